@@ -1,0 +1,104 @@
+using System;
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class AIEnemyAnimationTestScene : MonoBehaviour
+{
+	private void Awake()
+	{
+		ControllerHelper.Init();
+	}
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+
+	public void PlayAnimation(AIEnemyAnimationAnimationNames animation, int frameNumber)
+	{
+		if (!AIEnemyAnimationTestScene.isConfigDataInited)
+		{
+			ConfigData.Init();
+			AIEnemyAnimationTestScene.isConfigDataInited = true;
+		}
+		ControllerHelper.Init();
+		if (this.aiEnemyAnimator != null)
+		{
+			this.currentAnimationFrameCount = this.aiEnemyAnimator.GoToFrameAndStayThere(animation, frameNumber, new Vector3(0f, 0.16f, 0f), false);
+		}
+	}
+
+	public int GetCurrentAnimationFrameCount()
+	{
+		return this.currentAnimationFrameCount;
+	}
+
+	public void InstantiateNewAiEnemy()
+	{
+		this.DestroyCurrentAIEnemy();
+		GameObject gameObject = Resources.Load("Prefabs/AIEnemies/" + this.aiEnemyType.ToString()) as GameObject;
+		if (gameObject != null)
+		{
+			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject, new Vector3(0f, 0.16f, 0f), gameObject.transform.rotation);
+			if (gameObject2 != null)
+			{
+				this.aiEnemyGameObject = gameObject2;
+				this.aiEnemyAnimator = this.aiEnemyGameObject.GetComponent<AIEnemyAnimator>();
+				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().AwakeHelper();
+				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().InitSpriteRenderers();
+				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().SetColorToNormal();
+			}
+		}
+	}
+
+	public void DestroyCurrentAIEnemy()
+	{
+		if (this.aiEnemyGameObject != null)
+		{
+			UnityEngine.Object.DestroyImmediate(this.aiEnemyGameObject);
+		}
+	}
+
+	public void DestroyALlAIEnemies()
+	{
+		this.DestroyCurrentAIEnemy();
+		GameObject[] array = GameObject.FindGameObjectsWithTag("AIEnemy");
+		if (array != null)
+		{
+			int num = 0;
+			while (num < array.Length)
+			{
+				if (array[num] != null)
+				{
+					UnityEngine.Object.DestroyImmediate(array[num]);
+				}
+				num++;
+			}
+		}
+	}
+
+	[NonSerialized]
+	[HideInInspector]
+	public GameObject aiEnemyGameObject;
+
+	public AIEnemyAnimator aiEnemyAnimator;
+
+	public AIEnemyType aiEnemyType;
+
+	public AIEnemyAnimationAnimationNames aiEnemyAnimation = AIEnemyAnimationAnimationNames.Idle;
+
+	private AIEnemyAnimationAnimationNames currentAnimation;
+
+	[NonSerialized]
+	[HideInInspector]
+	public int frameNumber;
+
+	private int currentAnimationFrameCount;
+
+	private int currentFrameNumber;
+
+	private static bool isConfigDataInited = false;
+}

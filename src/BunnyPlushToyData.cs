@@ -1,0 +1,41 @@
+using Kernys.Bson;
+
+public class BunnyPlushToyData : WorldItemBase
+{
+    public BunnyPlushToyData(): base( 0, World.BlockType.BunnyPlushToy )
+    {
+    }
+
+    public BunnyPlushToyData( int itemId ): base( itemId, World.BlockType.BunnyPlushToy )
+    {
+    }
+
+    public override BSONObject GetAsBSON()
+    {
+        BSONObject bson = new BSONObject();
+
+        WriteBaseDataToBSON( bson, GetType().Name );
+
+        return bson;
+    }
+
+    public override void SetViaBSON( BSONObject bson )
+    {
+        ReadBaseDataFromBSON( bson );
+    }
+
+    public override bool DoesValidate( BSONObject bson )
+    {
+        if( !ValidateKeys( bson ) )
+        {
+            return false;
+        }
+
+        return true;
+    }
+
+    bool ValidateKeys( BSONObject bson )
+    {
+        return true;
+    }
+}

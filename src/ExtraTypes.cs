@@ -1,0 +1,127 @@
+/*
+ * Returns the data classes tied to particular blocks and items as Type objects, in one flat array
+ * that callers can loop over or pass on. The list is written out by hand, so a new data class is
+ * returned only after it is added to the list in this method.
+ */
+using System;
+
+/// <summary>
+/// Lists the extra data types of blocks and items.
+/// </summary>
+public static class ExtraTypes {
+
+	/// <summary>
+	/// Takes no input and has no side effects; the result depends only on the type names written
+	/// below.
+	/// </summary>
+	public static Type[] GetExtraTypes() {
+		// A new array is built on every call, so a caller that changes or reorders its copy
+		// affects no other caller. Entries are kept in roughly alphabetical order by class name.
+		return new Type[] {
+			typeof(ArmchairData),
+			typeof(ArmChairLeopardData),
+			typeof(ArrowSignData),
+			typeof(ATMData),
+			typeof(BarnDoorData),
+			typeof(BarStoolData),
+			typeof(BatData),
+			typeof(BathtubData),
+			typeof(BedData),
+			typeof(BlackLeatherChairData),
+			typeof(BonusDoorVIPData),
+			typeof(BrazierData),
+			typeof(BuzzsawData),
+			typeof(CakeData),
+			typeof(CandleStandData),
+			typeof(CastleDoorData),
+			typeof(CeilingLampWhiteData),
+			typeof(CheckPointData),
+			typeof(ChickenData),
+			typeof(CoffinData),
+			typeof(CowData),
+			typeof(DiceData),
+			typeof(DiscoBallData),
+			typeof(DiscoBlockData),
+			typeof(DoorData),
+			typeof(DungeonDoorData),
+			typeof(EntrancePortalData),
+			typeof(FireBarrelData),
+			typeof(FireplaceData),
+			typeof(FireTrapData),
+			typeof(FishBowlData),
+			typeof(FishtankData),
+			typeof(FlatScreenTVData),
+			typeof(FloorLampData),
+			typeof(FountainData),
+			typeof(GargoyleData),
+			typeof(GlassDoorData),
+			typeof(GlassDoorTintedData),
+			typeof(GlowingContainerData),
+			typeof(GoldenToiletData),
+			typeof(GramophoneData),
+			typeof(GummyBearGreenData),
+			typeof(GummyBearOrangeData),
+			typeof(GummyBearRedData),
+			typeof(HatchMetalData),
+			typeof(HatchWoodenData),
+			typeof(HauntedMirrorData),
+			typeof(HelloBotData),
+			typeof(HotTubData),
+			typeof(HugeMetalFanData),
+			typeof(IronChandelierData),
+			typeof(LanternData),
+			typeof(LavaLampData),
+			typeof(LEDSignData),
+			typeof(LockDiamondData),
+			typeof(LockGoldData),
+			typeof(LockLargeData),
+			typeof(LockMediumData),
+			typeof(LockSmallData),
+			typeof(LockWorldData),
+			typeof(MagicCauldronData),
+			typeof(MailboxData),
+			typeof(ManekiNekoRData),
+			typeof(MarbleFireplaceData),
+			typeof(MetalChairBlueData),
+			typeof(MetalChairGreenData),
+			typeof(MetalChairPinkData),
+			typeof(MetalChairRedData),
+			typeof(MetalChairYellowData),
+			typeof(MiniatureSpaceshipData),
+			typeof(MirrorWardrobeData),
+			typeof(MushroomData),
+			typeof(NoteBoardData),
+			typeof(OldTVData),
+			typeof(OpenSignData),
+			typeof(ParrotCageData),
+			typeof(PennantBlackData),
+			typeof(PortalData),
+			typeof(RadioactiveBarrelData),
+			typeof(SafeData),
+			typeof(SargophagusData),
+			typeof(ScifiComputerData),
+			typeof(ScifiDoorData),
+			typeof(ScifiGeneratorData),
+			typeof(ScifiLightsData),
+			typeof(SellOMatData),
+			typeof(SheepData),
+			typeof(SignData),
+			typeof(SkullBlockData),
+			typeof(SmallChestData),
+			typeof(SpikeTrapData),
+			typeof(StereosData),
+			typeof(SwingChairData),
+			typeof(ThroneData),
+			typeof(TorchData),
+			typeof(TutorialBotData),
+			typeof(TVChairData),
+			typeof(VortexPortalData),
+			typeof(WardrobeData),
+			typeof(WaterBedData),
+			typeof(WhiteboardData),
+			typeof(WinterBellsData),
+			typeof(WoodenChairData),
+			typeof(YardLampData)
+		};
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using World;
+
+public class GraveSlantData : WorldItemBase, ISign
+{
+    private static readonly string textKey = "text";
+
+    public string text = String.Empty;
+
+    public GraveSlantData() : base(0, World.BlockType.GraveSlant) { }
+
+    public GraveSlantData(int itemId) : base(itemId, World.BlockType.GraveSlant) { }
+
+    public override Kernys.Bson.BSONObject GetAsBSON()
+    {
+        Kernys.Bson.BSONObject bsonObject = new Kernys.Bson.BSONObject();
+        WriteBaseDataToBSON(bsonObject, GetType().Name);
+        bsonObject[textKey] = text;
+
+        return bsonObject;
+    }
+
+    public override void SetViaBSON(Kernys.Bson.BSONObject bson)
+    {
+        ReadBaseDataFromBSON(bson);
+        if (bson.ContainsKey(textKey))
+        {
+            text = (string)bson[textKey];
+        }
+    }
+
+    public override bool DoesValidate(Kernys.Bson.BSONObject bson)
+    {
+        if (!ValidateKeys(bson)) return false;
+        return true;
+    }
+
+    private bool ValidateKeys(Kernys.Bson.BSONObject bson)
+    {
+        if (!bson.ContainsKey(textKey)) return false;
+        return true;
+    }
+
+    public void SetText(string newValue)
+    {
+        text = newValue;
+    }
+
+    public string GetText()
+    {
+        return text;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+public class ImmortalHurtModel : AIHurtModel
+{
+    public ImmortalHurtModel(AIBase parentObject)
+        : base(parentObject, AIHurtModelType.Immortal)
+    {
+        this.parentObject = parentObject;
+    }
+}

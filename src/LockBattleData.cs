@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using BasicTypes;
+using Kernys.Bson;
+using World;
+
+public class LockBattleData : WorldItemBase, ILockSmall
+{
+    private static readonly string playerWhoOwnsLockIdKey = "playerWhoOwnsLockId";
+    private static readonly string playerWhoOwnsLockNameKey = "playerWhoOwnsLockName";
+    private static readonly string playersWhoHaveAccessToLockKey = "playersWhoHaveAccessToLock";
+    private static readonly string isOpenKey = "isOpen";
+    private static readonly string ignoreEmptyAreaKey = "ignoreEmptyArea";
+    private static readonly string lockMapPointsKey = "lockMapPoints";
+    private static readonly string creationTimeKey = "creationTime";
+    private static readonly string lastActivatedTimeKey = "lastActivatedTime";
+    private static readonly string isBattleOnKey = "isBattleOn";
+
+    public string playerWhoOwnsLockId = String.Empty;
+    public string playerWhoOwnsLockName = String.Empty;
+    public List<string> playersWhoHaveAccessToLock = new List<string>();
+    public bool isOpen = false;
+    public bool ignoreEmptyArea = false;
+    public List<Vector2i> lockMapPoints = new List<Vector2i>();
+    public DateTime creationTime = DateTime.MinValue;
+    public DateTime lastActivatedTime = DateTime.MinValue;
+    public bool isBattleOn = false;
+
+    public LockBattleData() : base(0, World.BlockType.LockBattle) { }
+
+    public LockBattleData(int itemId) : base(itemId, World.BlockType.LockBattle) { }
+
+    public override BSONObject GetAsBSON()
+    {
+        BSONObject bsonObject = new BSONObject();
+        WriteBaseDataToBSON(bsonObject, GetType().Name);
+        bsonObject[playerWhoOwnsLockIdKey] = playerWhoOwnsLockId;
+        bsonObject[playerWhoOwnsLockNameKey] = playerWhoOwnsLockName;
+        bsonObject[playersWhoHaveAccessToLockKey] = playersWhoHaveAccessToLock;
+        bsonObject[isOpenKey] = isOpen;
+        bsonObject[ignoreEmptyAreaKey] = ignoreEmptyArea;
+        bsonObject[lockMapPointsKey] = lockMapPoints;
+        bsonObject[creationTimeKey] = creationTime;
+        bsonObject[lastActivatedTimeKey] = lastActivatedTime;
+        bsonObject[isBattleOnKey] = isBattleOn;
+
+        return bsonObject;
+    }
+
+    public override void SetViaBSON(BSONObject bson)
+    {
+        ReadBaseDataFromBSON(bson);
+        if (bson.ContainsKey(playerWhoOwnsLockIdKey))
+        {
+            playerWhoOwnsLockId = (string)bson[playerWhoOwnsLockIdKey];
+        }
+        if (bson.ContainsKey(playerWhoOwnsLockNameKey))
+        {
+            playerWhoOwnsLockName = (string)bson[playerWhoOwnsLockNameKey];
+        }
+        if (bson.ContainsKey(playersWhoHaveAccessToLockKey))
+        {
+            playersWhoHaveAccessToLock = (List<string>)bson[playersWhoHaveAccessToLockKey];
+        }
+        if (bson.ContainsKey(isOpenKey))
+        {
+            isOpen = (bool)bson[isOpenKey];
+        }
+        if (bson.ContainsKey(ignoreEmptyAreaKey))
+        {
+            ignoreEmptyArea = (bool)bson[ignoreEmptyAreaKey];
+        }
+        if (bson.ContainsKey(lockMapPointsKey))
+        {
+            lockMapPoints = (List<Vector2i>)bson[lockMapPointsKey];
+        }
+        if (bson.ContainsKey(creationTimeKey))
+        {
+            creationTime = (DateTime)bson[creationTimeKey];
+        }
+        if (bson.ContainsKey(lastActivatedTimeKey))
+        {
+            lastActivatedTime = (DateTime)bson[lastActivatedTimeKey];
+        }
+        if (bson.ContainsKey(isBattleOnKey))
+        {
+            isBattleOn = (bool)bson[isBattleOnKey];
+        }
+    }
+
+    public override bool DoesValidate(BSONObject bson)
+    {
+        if (!ValidateKeys(bson)) return false;
+        return true;
+    }
+
+    private bool ValidateKeys(BSONObject bson)
+    {
+        if (!bson.ContainsKey(playerWhoOwnsLockIdKey)) return false;
+        if (!bson.ContainsKey(playerWhoOwnsLockNameKey)) return false;
+        if (!bson.ContainsKey(playersWhoHaveAccessToLockKey)) return false;
+        if (!bson.ContainsKey(isOpenKey)) return false;
+        if (!bson.ContainsKey(ignoreEmptyAreaKey)) return false;
+        if (!bson.ContainsKey(lockMapPointsKey)) return false;
+        if (!bson.ContainsKey(creationTimeKey)) return false;
+        if (!bson.ContainsKey(lastActivatedTimeKey)) return false;
+        if (!bson.ContainsKey(isBattleOnKey)) return false;
+        return true;
+    }
+
+    public void SetPlayerWhoOwnsLockId(string newPlayerId)
+    {
+        playerWhoOwnsLockId = newPlayerId;
+    }
+
+    public string GetPlayerWhoOwnsLockId()
+    {
+        return playerWhoOwnsLockId;
+    }
+
+    public void SetPlayerWhoOwnsLockName(string newPlayerName)
+    {
+        playerWhoOwnsLockName = newPlayerName;
+    }
+
+    public string GetPlayerWhoOwnsLockName()
+    {
+        return playerWhoOwnsLockName;
+    }
+
+    public void SetIsOpen(bool newIsOpen)
+    {
+        isOpen = newIsOpen;
+        isAnimationOn = !isOpen; // we want the animation on when the lock is Closed
+    }
+
+    public bool GetIsOpen()
+    {
+        return isOpen;
+    }
+
+    public void SetIgnoreEmptyArea(bool newIgnoreEmptyArea)
+    {
+        ignoreEmptyArea = newIgnoreEmptyArea;
+    }
+
+    public bool GetIgnoreEmptyArea()
+    {
+        return ignoreEmptyArea;
+    }
+
+    public void SetLockMapPoints(List<Vector2i> newLockMapPoints)
+    {
+        lockMapPoints = newLockMapPoints;
+    }
+
+    public List<Vector2i> GetLockMapPoints()
+    {
+        return lockMapPoints;
+    }
+
+    public void ReleaseLockMapPoints()
+    {
+        lockMapPoints.Clear();
+    }
+
+    public void SetPlayersWhoHaveAccessToLock(List<string> newPlayersWhoHaveAccessToLock)
+    {
+        playersWhoHaveAccessToLock = newPlayersWhoHaveAccessToLock;
+    }
+
+    public List<string> GetPlayersWhoHaveAccessToLock()
+    {
+        return playersWhoHaveAccessToLock;
+    }
+
+    public void AddPlayerToPlayersWhoHaveAccessToLock(string playerId)
+    {
+        if(playersWhoHaveAccessToLock.Count < ConfigData.playersWhoHaveAccessToLockMaxAmount)
+        {
+            playersWhoHaveAccessToLock.Add(playerId);
+        }
+    }
+
+    public void RemovePlayerFromPlayersWhoHaveAccessToLock(string playerId)
+    {
+        playersWhoHaveAccessToLock.Remove(playerId);
+    }
+
+    public bool DoesPlayerHaveAccessToLock(string playerId)
+    {
+        // check for locker
+        if (playerWhoOwnsLockId.Equals(playerId)) return true;
+
+        // check for player in list
+        if (playersWhoHaveAccessToLock != null)
+        {
+            if(playersWhoHaveAccessToLock.Count > 0)
+            {
+                for (int i = 0; i < playersWhoHaveAccessToLock.Count; i++)
+                {
+                    if (PlayerIdNameHelper.GetPlayerIdFromCombined(playersWhoHaveAccessToLock[i]).Equals(playerId)) 
+                        return true;
+                }
+            }
+        }
+
+        return false;
+    }
+
+    public void SetCreationTime(DateTime time)
+    {
+        creationTime = time;
+    }
+
+    public DateTime GetCreationTime()
+    {
+        return creationTime;
+    }
+
+    public void SetLastActivatedTime(DateTime time)
+    {
+        lastActivatedTime = time;
+    }
+
+    public DateTime GetLastActivatedTime()
+    {
+        return lastActivatedTime;
+    }
+
+    public void SetIsBattleOn(bool newIsBattleOn)
+    {
+        isBattleOn = newIsBattleOn;
+    }
+
+    public bool GetIsBattleOn()
+    {
+        return isBattleOn;
+    }
+
+    public BlockType GetBlockType()
+    {
+        return blockType;
+    }
+}

@@ -1,0 +1,290 @@
+using Prime31.ZestKit;
+using System;
+using System.Collections;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PopupChangePasswordUI : BaseMenuUI
+{
+    public TMP_InputField oldPasswordInput;
+
+    public TMP_InputField newPasswordInput;
+
+    public TMP_InputField reEnterPasswordInput;
+
+    public MainMenuIndicator newPasswordIndicator;
+
+    public MainMenuIndicator reEnterPasswordIndicator;
+
+    public Button doneButton;
+
+    public Button closeButton;
+
+    public RectTransform content;
+
+    public Button forgotMyPassword;
+
+    private ITween<Vector3> actionPopupUITween;
+
+    private Vector3 visibleScale = Vector3.one;
+
+    private Vector3 hiddenScale = Vector3.zero;
+
+    private GameObject helperBubbleUserPassword;
+
+    public PopupChangePasswordUI()
+    {
+    }
+
+    private void ActionPopupUIAnimation(Vector3 newLocalScale, MenuTweenState newState, bool forced, Action<ITween<Vector3>> doAfterTween)
+    {
+        if (forced)
+        {
+            this.tweenState = newState;
+            if (this.actionPopupUITween != null)
+            {
+                this.actionPopupUITween.stop(true, false);
+            }
+            base.transform.localScale = newLocalScale;
+            return;
+        }
+        this.tweenState = MenuTweenState.Tweening;
+        this.actionPopupUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+        this.actionPopupUITween.start();
+    }
+
+    private void CloseButtonClicked()
+    {
+        if (!this.ShouldWeHandleButtonPress())
+        {
+            return;
+        }
+        ControllerHelper.audioManager.PlayButtonClick();
+        MainMenuLogic.GetInstance().HideChangePasswordWindow();
+    }
+
+    private void ContentAnimation(Vector3 scale)
+    {
+        ITween<Vector3> vector3 = this.content.ZKlocalScaleTo(scale, 0.25f).setContext(this);
+        vector3.start();
+    }
+
+    private void DoneButtonClicked()
+    {
+        if (!this.ShouldWeHandleButtonPress())
+        {
+            return;
+        }
+        ControllerHelper.audioManager.PlayButtonClick();
+        if (this.newPasswordInput.text.CompareTo(this.reEnterPasswordInput.text) == 0)
+        {
+            if (this.helperBubbleUserPassword != null)
+            {
+                MainMenuPoolManager.ReturnHelperBubble(this.helperBubbleUserPassword);
+            }
+            MainMenuLogic.GetInstance().HideChangePasswordWindow();
+            LoadingScreenController.ShowLoading("Loading", false, string.Empty, 0f, true);
+            UserIdent.ChangePassword(StaticPlayer.playerName, this.oldPasswordInput.text, this.newPasswordInput.text);
+        }
+    }
+
+    public override bool DoesMenuNeedBlackVeil()
+    {
+        return true;
+    }
+
+    private void HandleEmailChangeMessage(bool b, string response)
+    {
+        LoadingScreenController.HideLoading();
+        if (b)
+        {
+            MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change", "Password Changed Successfully!", new PopupEvent(this.MessageWindowClosed), false);
+            return;
+        }
+        if (response.Contains("tooManyFailedAttempts"))
+        {
+            MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change Error", "Too many failed attempts, try again later.", new PopupEvent(this.MessageWindowClosedOnError), false);
+            return;
+        }
+        MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change Error", "Wrong old password.", new PopupEvent(this.MessageWindowClosedOnError), false);
+    }
+
+    private void HideCompleted()
+    {
+        this.tweenState = MenuTweenState.Hidden;
+        MainMenuLogic.GetInstance().HideBlackVeil(false);
+        base.gameObject.SetActive(false);
+    }
+
+    private void ShowCompleted()
+    {
+        this.tweenState = MenuTweenState.Visible;
+    }
+
+    protected override IEnumerator DoHideAnimation(bool doInstant = false)
+    {
+        yield return null;
+        if (doInstant)
+        {
+            base.transform.localScale = this.hiddenScale;
+            this.HideCompleted();
+        }
+        else
+        {
+            Action<ITween<Vector3>> action = (ITween<Vector3> tween) => {
+                PopupChangePasswordUI context = (PopupChangePasswordUI)((ITweenControl)tween).context;
+                context.HideCompleted();
+            };
+            this.ActionPopupUIAnimation(this.hiddenScale, MenuTweenState.Hidden, false, action);
+        }
+    }
+
+    public override void HardwareBackButtonPressed()
+    {
+        this.CloseButtonClicked();
+    }
+
+    public void ForgotMyInfoClicked()
+    {
+        if (!this.ShouldWeHandleButtonPress())
+        {
+            return;
+        }
+        ControllerHelper.audioManager.PlayButtonClick();
+        Application.OpenURL(MainMenuLogin.lostPasswordUrl);
+    }
+
+    public override int GetBlackVeilLayer()
+    {
+        return base.GetBlackVeilLayer();
+    }
+
+    public override void DoVisualRefresh()
+    {
+        base.DoVisualRefresh();
+        if (StaticPlayer.email.Equals(string.Empty))
+        {
+            this.forgotMyPassword.gameObject.SetActive(false);
+        }
+        else
+        {
+            this.forgotMyPassword.gameObject.SetActive(true);
+        }
+    }
+
+    private void MessageWindowClosed()
+    {
+        this.HideMenu(false);
+    }
+
+    private void MessageWindowClosedOnError()
+    {
+        this.ContentAnimation(Vector3.one);
+    }
+
+    private void OnDestroy()
+    {
+        UserIdent.OnUserPasswordChange -= new Action<bool, string>(this.HandleEmailChangeMessage);
+    }
+
+    private void OnUserPasswordChanged(string _value)
+    {
+        NameValidity nameValidity = PasswordChecker.Validate(_value);
+        if (this.helperBubbleUserPassword != null)
+        {
+            MainMenuPoolManager.ReturnHelperBubble(this.helperBubbleUserPassword);
+        }
+        if (nameValidity != NameValidity.Valid)
+        {
+            this.newPasswordIndicator.SetAsNegative();
+            RectTransform component = this.newPasswordIndicator.GetComponent<RectTransform>();
+            Vector2 rectPivot = MainMenuLogic.GetRectPivot(component, Pivot.RightMiddle);
+            this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble(PasswordChecker.GetErrorMessage(nameValidity), new Vector3(rectPivot.x + 5f, rectPivot.y, 0f));
+            return;
+        }
+        if (this.reEnterPasswordInput.text.Length <= 0)
+        {
+            this.newPasswordIndicator.SetAsPositive();
+        }
+        else if (this.reEnterPasswordInput.text.CompareTo(_value) != 0)
+        {
+            this.newPasswordIndicator.SetAsNegative();
+            RectTransform rectTransform = this.newPasswordIndicator.GetComponent<RectTransform>();
+            Vector2 rectPivot1 = MainMenuLogic.GetRectPivot(rectTransform, Pivot.RightMiddle);
+            this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble("Passwords do not match", new Vector3(rectPivot1.x + 5f, rectPivot1.y, 0f));
+        }
+        else
+        {
+            this.newPasswordIndicator.SetAsPositive();
+            this.reEnterPasswordIndicator.SetAsPositive();
+        }
+    }
+
+    private void OnUserReEnterPasswordChanged(string _value)
+    {
+        NameValidity nameValidity = PasswordChecker.Validate(_value);
+        if (this.helperBubbleUserPassword != null)
+        {
+            MainMenuPoolManager.ReturnHelperBubble(this.helperBubbleUserPassword);
+        }
+        if (nameValidity != NameValidity.Valid)
+        {
+            this.reEnterPasswordIndicator.SetAsNegative();
+            RectTransform component = this.reEnterPasswordIndicator.GetComponent<RectTransform>();
+            Vector2 rectPivot = MainMenuLogic.GetRectPivot(component, Pivot.RightMiddle);
+            this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble(PasswordChecker.GetErrorMessage(nameValidity), new Vector3(rectPivot.x + 5f, rectPivot.y, 0f));
+            return;
+        }
+        if (_value.CompareTo(this.newPasswordInput.text) != 0)
+        {
+            this.reEnterPasswordIndicator.SetAsNegative();
+            RectTransform rectTransform = this.reEnterPasswordIndicator.GetComponent<RectTransform>();
+            Vector2 vector2 = MainMenuLogic.GetRectPivot(rectTransform, Pivot.RightMiddle);
+            this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble("Passwords do not match", new Vector3(vector2.x + 5f, vector2.y, 0f));
+        }
+        else
+        {
+            this.reEnterPasswordIndicator.SetAsPositive();
+            this.newPasswordIndicator.SetAsPositive();
+        }
+    }
+
+    protected override IEnumerator DoShowAnimation(bool doInstant = false)
+    {
+        yield return null;
+        if (doInstant)
+        {
+            base.transform.localScale = this.visibleScale;
+            this.ShowCompleted();
+        }
+        else
+        {
+            Action<ITween<Vector3>> action = (ITween<Vector3> tween) => {
+                PopupChangePasswordUI context = (PopupChangePasswordUI)((ITweenControl)tween).context;
+                context.ShowCompleted();
+            };
+            this.ActionPopupUIAnimation(this.visibleScale, MenuTweenState.Visible, false, action);
+        }
+    }
+
+    protected override void SetupMenu(int width, int height)
+    {
+        UserIdent.OnUserPasswordChange += new Action<bool, string>(this.HandleEmailChangeMessage);
+        this.closeButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.CloseButtonClicked));
+        this.doneButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.DoneButtonClicked));
+    }
+
+    public void SetupForMainMenu()
+    {
+        this.visibleScale = BaseMenuUI.IsSmallScreen() ? Vector3.Min(Vector3.one * 1.3f, Vector3.one / BaseMenuUI.globalScaleFactor) : new Vector3(1f, 1f, 1f);
+    }
+
+    public void Start()
+    {
+        this.newPasswordInput.onEndEdit.AddListener(new UnityEngine.Events.UnityAction<string>(this.OnUserPasswordChanged));
+        this.reEnterPasswordInput.onEndEdit.AddListener(new UnityEngine.Events.UnityAction<string>(this.OnUserReEnterPasswordChanged));
+        this.forgotMyPassword.onClick.AddListener(new UnityEngine.Events.UnityAction(this.ForgotMyInfoClicked));
+        base.transform.localScale = this.hiddenScale;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Parameterless callback shape for a popup event.
+/// </summary>
+public delegate void PopupEvent();

@@ -1,0 +1,10 @@
+/// <summary>
+/// Byte button layouts for a popup, fixed from JustAction at 0 to OkAndCancelAndClose at 4.
+/// </summary>
+public enum PopupMode : byte {
+    JustAction      = 0,
+    JustClose       = 1,
+    OkAndCancel     = 2,
+    ActionAndClose  = 3,
+    OkAndCancelAndClose   = 4
+}

@@ -1,0 +1,36 @@
+public class VikingFigureheadData : WorldItemBase
+{
+    public VikingFigureheadData() : base(0, World.BlockType.VikingFigurehead)
+    {
+    }
+
+    public VikingFigureheadData(int itemId) : base(itemId, World.BlockType.VikingFigurehead)
+    {
+    }
+
+    public override Kernys.Bson.BSONObject GetAsBSON()
+    {
+        Kernys.Bson.BSONObject bSONObject = new Kernys.Bson.BSONObject();
+        base.WriteBaseDataToBSON(bSONObject, base.GetType().Name);
+
+        return bSONObject;
+    }
+
+    public override void SetViaBSON(Kernys.Bson.BSONObject bson)
+    {
+        base.ReadBaseDataFromBSON(bson);
+    }
+
+    public override bool DoesValidate(Kernys.Bson.BSONObject bson)
+    {
+        if (!this.ValidateKeys(bson))
+            return false;
+
+        return true;
+    }
+
+    private bool ValidateKeys(Kernys.Bson.BSONObject bson)
+    {
+        return true;
+    }
+}
