@@ -115,7 +115,8 @@ public enum AIEnemyType
 	StaffCasterSpell,
 	Wraith,
 	
-    END_OF_ENUM
+    END_OF_ENUM,
+    Nil = None
 }
 
 /// <summary>

@@ -8,6 +8,7 @@ public class AdminToolsReportsDisplaySystemUI : BaseMenuUI
 {
     private static readonly Vector3 hiddenScale = globalHiddenScaleVector3;
     private static readonly string elementName = "Element";
+    private const int MINS_IN_AN_HOUR = 60;
 
     private Vector3 visibleScale = Vector3.one;
 

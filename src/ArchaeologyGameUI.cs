@@ -446,7 +446,7 @@ public class ArchaeologyGameUI : BaseMenuUI
                     ControllerHelper.rootUI.SwapToMenu(typeof(PopupUI), typeof(GenericClaimPopupUI));
                 }
                 ControllerHelper.rootUI.OnOrOffMenu(typeof(ArchaeologyGameUI));
-                ControllerHelper.rootUI.HideBlackVeil();
+                ControllerHelper.rootUI.HideBlackVeil(false);
             }
             archaeologyGameUI.ClearValues();
 

@@ -22,7 +22,10 @@ public abstract class BaseMenuUI : MonoBehaviour {
     public static readonly float globalHiddenScale          = 0.0001f; // Scale to use in hidden state
     public static readonly Vector3 globalHiddenScaleVector3 = Vector3.one * 0.0001f;
 
-    protected readonly float[] menuScaleFactorsBasedOnSpriteMultipliers = { 0.4f, 0.4f, 0.58f, 0.8f, 1.03f, 1.1f };
+    public static readonly float[] menuScaleFactorsBasedOnSpriteMultipliers = { 0.4f, 0.4f, 0.58f, 0.8f, 1.03f, 1.1f };
+
+    // Animated familiar images are kept between half of this and this scale
+    public static readonly float maxFamiliarAnimatedImageScale = 2f;
 
     public static float dpi {
         get {
@@ -359,7 +362,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// <param name="wantedWidthInVisiblePixels"></param>
     /// <param name="wantedHeightInVisiblePixels"></param>
     /// <param name="scale"></param>
-    public static void SetScaleAndSize(RectTransform rec, int wantedWidthInVisiblePixels, int wantedHeightInVisiblePixels, float scale) {
+    public static void SetScaleAndSize(RectTransform rec, int wantedWidthInVisiblePixels, int wantedHeightInVisiblePixels, float scale = 1f) {
         rec.sizeDelta = new Vector2(wantedWidthInVisiblePixels / scale, wantedHeightInVisiblePixels / scale);
         rec.localScale = new Vector3(scale, scale, 1);
     }
@@ -437,6 +440,18 @@ public abstract class BaseMenuUI : MonoBehaviour {
         }
 
         return size;
+    }
+
+    /// <summary>
+    /// The largest slot size allowed on this device (the default size when none is allowed).
+    /// </summary>
+    public static int GetMaxSizeOfSlotInPixels(int height) {
+        int[] allowedSizes = GetAllowedSlotSizes(height);
+        if (allowedSizes.Length > 0) {
+            return slotSizes[allowedSizes[allowedSizes.Length - 1]];
+        }
+
+        return GetDefaultSizeOfSlotInPixels(height);
     }
 
     /// <summary>
@@ -583,7 +598,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// Just some convenience methods for enabling and disabling stuff.
     /// </summary>
     /// <param name="buttons"></param>
-    public static void EnableButtons(Button[] buttons) {
+    public static void EnableButtons(params Button[] buttons) {
         EnableOrDisable(buttons, true);
     }
 
@@ -599,7 +614,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// Just some convenience methods for enabling and disabling stuff.
     /// </summary>
     /// <param name="buttons"></param>
-    public static void DisableButtons(Button[] buttons) {
+    public static void DisableButtons(params Button[] buttons) {
         EnableOrDisable(buttons, false);
     }
 
@@ -623,7 +638,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// Just some convenience methods for enabling and disabling stuff.
     /// </summary>
     /// <param name="texts"></param>
-    public static void EnableTexts(Text[] texts) {
+    public static void EnableTexts(params Text[] texts) {
         EnableOrDisable(texts, true);
     }
 
@@ -639,7 +654,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// Just some convenience methods for enabling and disabling stuff.
     /// </summary>
     /// <param name="texts"></param>
-    public static void DisableTexts(Text[] texts) {
+    public static void DisableTexts(params Text[] texts) {
         EnableOrDisable(texts, false);
     }
 
@@ -661,7 +676,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// Just some convenience methods for enabling and disabling stuff.
     /// </summary>
     /// <param name="texts"></param>
-    public static void EnableTexts(TextMeshProUGUI[] texts) {
+    public static void EnableTexts(params TextMeshProUGUI[] texts) {
         EnableOrDisable(texts, true);
     }
 
@@ -677,7 +692,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// Just some convenience methods for enabling and disabling stuff.
     /// </summary>
     /// <param name="texts"></param>
-    public static void DisableTexts(TextMeshProUGUI[] texts) {
+    public static void DisableTexts(params TextMeshProUGUI[] texts) {
         EnableOrDisable(texts, false);
     }
 
@@ -692,7 +707,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// </summary>
     /// <param name="trans"></param>
     /// <param name="arrayToDisable"></param>
-    public static void DisableFollowingChildren(Transform trans, string[] arrayToDisable) {
+    public static void DisableFollowingChildren(Transform trans, params string[] arrayToDisable) {
         for (int i = 0; i < arrayToDisable.Length; i++) {
             if (trans.Find(arrayToDisable[i]) != null) {
                 trans.Find(arrayToDisable[i]).gameObject.SetActive(false);

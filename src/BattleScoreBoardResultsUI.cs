@@ -198,7 +198,7 @@ public class BattleScoreBoardResultsUI : BaseMenuUI
 					}
 					else
 					{
-						newData.name = NetworkPlayers.GetNameWithId(playerIds[i], false);
+						newData.name = NetworkPlayers.GetNameWithId(playerIds[i]);
 					}
 					newData.pd = pd;
 					newData.kills = kills[i];

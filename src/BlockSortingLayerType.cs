@@ -1,6 +1,6 @@
 /*
  * Lists rendering layers for blocks, props, collectables, the player and front elements, stored as
- * a byte. Values follow declaration order from Default at 0 to LockBorders at 29.
+ * a byte. Values follow declaration order from Default at 0 to TrapProjectiles at 30.
  */
 using UnityEngine;
 
@@ -53,8 +53,10 @@ public enum BlockSortingLayerType : byte
     // Lock is always in the front of other things
     LockBorders,
 
+    TrapProjectiles,
+
     /// <summary>
-    /// Equals 30, the count of real layers, so it can size arrays or bound loops; inserting a layer
+    /// Equals 31, the count of real layers, so it can size arrays or bound loops; inserting a layer
     /// above shifts every later value.
     /// </summary>
     END_OF_ENUM

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using World;
+using static World;
 using Prime31.ZestKit;
 
 public class BlockSpawnerUI : BaseMenuUI

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using World;
+using static World;
 
 public class BlockViewerShadow : MonoBehaviour
 {
@@ -249,7 +249,7 @@ public class BlockViewerShadow : MonoBehaviour
 
         foreach (BlockType value in System.Enum.GetValues(typeof(BlockType)))
         {
-            if (ConfigData.GetBlockTypeInventoryItemType(value) == InventoryItemType.Block
+            if (ConfigData.GetBlockTypeInventoryItemType(value) == PlayerData.InventoryItemType.Block
                 && value != BlockType.Tree)
             {
                 if (value == BlockType.END_OF_THE_ENUM)

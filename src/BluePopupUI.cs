@@ -209,6 +209,15 @@ public class BluePopupUI : BaseMenuUI {
 		gameObject.SetActive (false); //save processing power
 	}
 
+	// Hides at once, ending a running tween first
+	public void ForceHideMenu()
+	{
+		if (popupTween != null && popupTween.isRunning ()) {
+			popupTween.stop (true, true);
+		}
+		HideCompleted ();
+	}
+
 	private void ShowCompleted()
 	{
 		tweenState = MenuTweenState.Visible;

@@ -1,4 +1,3 @@
-using Assets._Scripts.Blockopolis.UI;
 using Kernys.Bson;
 using Prime31.ZestKit;
 using System;
@@ -42,7 +41,7 @@ public class BuyItempackUI : BaseMenuUI
 		var mainMenuLogic = MainMenuLogic.GetInstance();
 		if (mainMenuLogic != null)
 		{
-			mainMenuLogic.HideBlackVeil(boolf: false);
+			mainMenuLogic.HideBlackVeil(false);
 		}
 		if (ControllerHelper.rootUI == null && showOverUI != null)
 		{

@@ -56,6 +56,12 @@ public abstract class Channel {
 		return false;
 	}
 	
+	public virtual void SetChannelVisibleName(string newName) {
+	}
+
+	public virtual void ChannelButtonAction(ChatUI chatUI) {
+	}
+
 	public virtual void FormatText(ref ChatMessage msg, ref TextMeshProUGUI txt, ref ChatLine line) {
 		line.Format(string.Empty, msg.nick, msg.userID, msg.message, formatting.textColor, formatting.nameColor, false, channelType);
 		txt.text = txt.text + line.GetText();

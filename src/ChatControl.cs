@@ -1,3 +1,4 @@
+using static BaseMenuUI;
 using Prime31.ZestKit;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -9,6 +9,7 @@ public class ChatLine
     string playerID;
     string playerName;
     string message;
+    string worldName;
 
     string text;
 
@@ -103,6 +104,22 @@ public class ChatLine
         stringBuilder.Insert(0, "<link=" + index.ToString("D3") + "><#" + ColorUtility.ToHtmlStringRGBA(this.textColor) + ">");
         stringBuilder.Append("</color></link>\n");
         text = stringBuilder.ToString();
+    }
+
+    /// <summary>
+    /// Like Format, but shows visibleName where the nick would be; the nick is still kept as the
+    /// line's player name.
+    /// </summary>
+    internal void Format(string timeStamp, string nick, string id, string message, Color textColor, Color nameColor, bool bullet, ChatUI.ChannelTypes type, string visibleName)
+    {
+        Format(timeStamp, visibleName, id, message, textColor, nameColor, bullet, type);
+        ChatMessage.StripTags(ref nick);
+        playerName = nick;
+    }
+
+    internal void SetWorld(string worldName)
+    {
+        this.worldName = worldName;
     }
 
     internal void SetLineCount(int lines)

@@ -1,4 +1,3 @@
-using Stores;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,6 +28,8 @@ public class ChatUI : MonoBehaviour
 
     Channel[] channels;
     ServerMessages serverChannel;
+    Channel privateChannel;
+    Channel frequencyChannel;
 
     Queue<ChatMessage> preMessageQueue = new Queue<ChatMessage>();
 
@@ -66,6 +67,8 @@ public class ChatUI : MonoBehaviour
         channels[1] = new GlobalChannel(channelFormattings[1]);
 
         serverChannel = new ServerMessages(null);
+        privateChannel = new FriendPrivateChannel(channelFormattings[2]);
+        frequencyChannel = new FRQChannel(channelFormattings[3]);
 
         inputField = new ChatInputField(GetComponent<RectTransform>(), channels[selectedChannel]);
         chatPointerGesture = ControllerHelper.rootUI.GetTapAndHoldObject();
@@ -150,7 +153,7 @@ public class ChatUI : MonoBehaviour
         else Debug.LogError("Tried to access ChatUI by a static variable but it does not exist! (Mute())");
     }
 
-    public static void Report(string playerID, string playerName, bool fromChat)
+    public static void Report(string playerID, string playerName, bool fromChat = false)
     {
         if (instance != null)
         {
@@ -287,6 +290,14 @@ public class ChatUI : MonoBehaviour
             c = serverChannel;
             chatMainWindow.HandleNewMessage(msg, c, highlightBackground.gameObject.activeSelf);
             return;
+        }
+        else if (msg.channelType == (int)ChatMessage.ChannelTypes.FRIEND_MESSAGE)
+        {
+            c = privateChannel;
+        }
+        else if (msg.channelType == (int)ChatMessage.ChannelTypes.FRQ_MESSAGE)
+        {
+            c = frequencyChannel;
         }
         else
         {
@@ -520,6 +531,18 @@ public class ChatUI : MonoBehaviour
             {
                 Mute(playerID, playerName);
             }
+        }
+    }
+
+    public static void SendPrivateMessage(string friendID, string message)
+    {
+        if (instance != null)
+        {
+            instance.chatClient.SendPrivateMessage(friendID, ProfanityFilter.Censor(message));
+        }
+        else
+        {
+            Debug.LogError("Tried to access ChatUI by a static variable but it does not exist! (SendPrivateMessage())");
         }
     }
 

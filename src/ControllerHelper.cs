@@ -59,6 +59,8 @@ public static class ControllerHelper
     public static PlayerNamesManager playerNamesManager;
     public static CharacterRenderOrderController characterRenderOrderController;
     public static TeleportController teleportController;
+    public static ChatUI chatUI;
+    public static WearableAnimationStorage wearableAnimationStorage;
 
     public static SpriteStorage itempackCoverStorage;
     /// <summary>
@@ -304,6 +306,19 @@ public static class ControllerHelper
         if (teleportControllerObj != null)
         {
             teleportController = teleportControllerObj.GetComponent<TeleportController>();
+        }
+
+        // Chat UI and the wearable animation store have no tag; they are found by their type
+        ChatUI foundChatUI = Object.FindObjectOfType<ChatUI>();
+        if (foundChatUI != null)
+        {
+            chatUI = foundChatUI;
+        }
+
+        WearableAnimationStorage foundWearableAnimationStorage = Object.FindObjectOfType<WearableAnimationStorage>();
+        if (foundWearableAnimationStorage != null)
+        {
+            wearableAnimationStorage = foundWearableAnimationStorage;
         }
 
     }

@@ -250,7 +250,7 @@ public class ConvertItemsUI : BaseMenuUI
 			else
 			{
 				ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.PurchaseFail, 0f, -1);
-				BluePopupUI.SetPopupValue(PopupMode.JustAction, TextManager.GetText("Inventory is Full"), TextManager.GetText("Your inventory is full, please make room for one item and try again!"), "Ok", "Cancel", null, null, 0f, 0, false);
+				BluePopupUI.SetPopupValue(PopupMode.JustAction, TextManager.GetText("Inventory is Full"), TextManager.GetText("Your inventory is full, please make room for one item and try again!"), "Ok", "Cancel", null, null, 0f, 0);
 				ControllerHelper.rootUI.SwapToMenu(typeof(ConvertItemsUI), typeof(BluePopupUI), false);
 			}
 		}
@@ -260,7 +260,7 @@ public class ConvertItemsUI : BaseMenuUI
 			BluePopupUI.SetPopupValue(PopupMode.YesNo, "Not Enough of " + TextManager.GetBlockTypeName(currentItemIk.blockType), conversionRate + " Needed! ", "Ok", "Cancel", delegate
 			{
 				ControllerHelper.rootUI.OnOrOffMenu(typeof(ConvertItemsUI));
-			}, null, 0f, 0, false);
+			}, null, 0f, 0);
 			ControllerHelper.rootUI.SwapToMenu(typeof(ConvertItemsUI), typeof(BluePopupUI), false);
 		}
 	}

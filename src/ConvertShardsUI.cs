@@ -273,11 +273,10 @@ public class ConvertShardsUI : BaseMenuUI
                     "Ok", 
                     "Cancel", 
                     null, 
-                    null, 
-                    displayMode: 0);
+                    null);
                 // The popup replaces this menu; it gets no action, so nothing else happens on
                 // confirm.
-                ControllerHelper.rootUI.SwapToMenu (typeof (ConvertShardsUI), typeof (BluePopupUI), fromVeil: false);
+                ControllerHelper.rootUI.SwapToMenu (typeof (ConvertShardsUI), typeof (BluePopupUI));
             }
         }
         else
@@ -294,12 +293,11 @@ public class ConvertShardsUI : BaseMenuUI
                     //Close UIs
                     ControllerHelper.rootUI.OnOrOffMenu(typeof(ConvertShardsUI));
                 }),  
-                null, 
-                displayMode: 0);
+                null);
 
             // Unlike the full-inventory case, confirming this popup also toggles this menu off
             // through the attached event.
-            ControllerHelper.rootUI.SwapToMenu (typeof (ConvertShardsUI), typeof (BluePopupUI), fromVeil: false);
+            ControllerHelper.rootUI.SwapToMenu (typeof (ConvertShardsUI), typeof (BluePopupUI));
         }
     }
 

@@ -36,6 +36,7 @@ public abstract class DailyQuest
 		ChangeMusic,
 		BattleKill,
 		AIEnemyKill,
+		None = NONE,
     }
 
 	public enum PrizeType
@@ -48,7 +49,8 @@ public abstract class DailyQuest
 		GEM,
 		XP,
 		ShopItem,
-		AIEnemy
+		AIEnemy,
+		None = NONE
 	}
 
 	public enum Rarity

@@ -2,7 +2,6 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static JalvovikManager;
 using static PlayerData;
 
 public class DailyQuestButton : MonoBehaviour

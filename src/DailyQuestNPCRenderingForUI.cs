@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static JalvovikManager;
 using static PlayerData;
 
 public class DailyQuestNPCRenderingForUI : MonoBehaviour {

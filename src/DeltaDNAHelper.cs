@@ -40,6 +40,8 @@ public class DeltaDNAHelper : MonoBehaviour {
 
     public delegate void AdStartedDelegate();
 
+    public delegate void EventPrizeDelegate();
+
     /// <summary>
     /// Raised right after rewardedAd.Show() is called.
     /// </summary>
@@ -368,9 +370,10 @@ public class DeltaDNAHelper : MonoBehaviour {
 
     /// <summary>
     /// Clears the watching flag, then shows the out-of-ads popup through the root UI controller
-    /// when one exists, and otherwise through the main menu popup anchored on the shop.
+    /// when one exists (on the given black veil layer), and otherwise through the main menu popup
+    /// anchored on the shop.
     /// </summary>
-    public void ShowAdErrorMessage()
+    public void ShowAdErrorMessage(int blackVeilLayer = 0)
     {
         isWatchingAd = false;
 
@@ -381,7 +384,11 @@ public class DeltaDNAHelper : MonoBehaviour {
                 MainMenuShopLogic.outOfAdsTitle,
                 MainMenuShopLogic.outOfAdsBody,
                 TextManager.GetText("Close"),
-                "Cancel");
+                "Cancel",
+                null,
+                null,
+                0f,
+                blackVeilLayer);
 
             ControllerHelper.rootUI.OnOrOffMenu(typeof(BluePopupUI));
         }
@@ -393,7 +400,7 @@ public class DeltaDNAHelper : MonoBehaviour {
             {
                 MainMenuShop mainmenuShop = GameObject.FindObjectOfType<MainMenuShop>();
 
-                mainmenu.ShowGeneralPopup(mainmenuShop.transform, MainMenuShopLogic.outOfAdsTitle, MainMenuShopLogic.outOfAdsBody, TextManager.GetText("Close"));
+                mainmenu.ShowGeneralPopup(mainmenuShop.transform, MainMenuShopLogic.outOfAdsTitle, MainMenuShopLogic.outOfAdsBody, TextManager.GetText("Close"), string.Empty, PopupMode.JustClose, null);
             }
         }
     }
@@ -825,6 +832,21 @@ public class DeltaDNAHelper : MonoBehaviour {
         DDNA.Instance.RecordEvent(gameEvent);
         DDNA.Instance.Upload();
     }
+    #endregion
+
+    #region DDNA Quests
+
+    public void RecordQuestPhaseComplete(string questID, int questPhase)
+    {
+        if (!DDNA.Instance.HasStarted) return;
+
+        GameEvent gameEvent = new GameEvent("questPhaseCompleted")
+                    .AddParam("questID", questID)
+                    .AddParam("questPhase", questPhase);
+
+        DDNA.Instance.RecordEvent(gameEvent);
+    }
+
     #endregion
 
     public void RecordExitFromWorldToMainmenu(string worldName)

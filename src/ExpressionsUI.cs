@@ -49,7 +49,7 @@ public class ExpressionsUI: MonoBehaviour
 		var faciallist = ConfigData.GetFacialExpressionList();
 		foreach (var item in faciallist)
 		{
-			buttons[item.Key].SetFacialExpression(item.Key, StaticPlayer.playerData.experienceLevel < item.Value);
+			buttons[item.Key].SetFacialExpression(item.Key, StaticPlayer.playerData.experienceLevel < item.Value.experienceNeeded);
 		}
 	}
 
@@ -93,10 +93,10 @@ public class ExpressionsUI: MonoBehaviour
 			if ((int)StaticPlayer.playerData.playerAdminStatus >= 1)
 				isLocked = false;
 			else
-				isLocked = StaticPlayer.playerData.experienceLevel < item.Value;
+				isLocked = StaticPlayer.playerData.experienceLevel < item.Value.experienceNeeded;
 
 			button.SetFacialExpression(item.Key, isLocked);
-			button.SetLevelInfo(item.Value);
+			button.SetLevelInfo(item.Value.experienceNeeded);
 			buttons.Add(item.Key, button);
 		}
 

@@ -1,4 +1,4 @@
-using World;
+using static World;
 using System;
 using System.Collections;
 
@@ -1036,14 +1036,14 @@ public class FAMEvolveratorUI: BaseMenuUI{
 		familiarMainImage.gameObject.SetActive(false);
 
 
-		EvolveratorClaimPopupUI.SetPopupValue(collectedFamiliar, delegate{
+		GenericClaimPopupUI.SetPopupValue(collectedFamiliar, positiveButtonAction: delegate{
 
 			if (familiarRendererForUI != null){
 				familiarMainImage.gameObject.SetActive(true);
 				familiarRendererForUI.Activate();
 			}
-		}, 1);
-		ControllerHelper.rootUI.OnOrOffMenu(typeof(EvolveratorClaimPopupUI));
+		}, blackVeilLayer: 1);
+		ControllerHelper.rootUI.OnOrOffMenu(typeof(GenericClaimPopupUI));
 	}
 
 	private void FinishEvolutionWithGems(bool calledFromPopup)

@@ -134,6 +134,34 @@ public partial class FFMUI : BaseMenuUI {
         }
     }
 
+    /// <summary>
+    /// One slot in the top list for each familiar food there is; the left-most slot and its food
+    /// come back for the first selection.
+    /// </summary>
+    void SetupTopFoodList(out TopLevelSlotWithProgress slotLeftMost, out PlayerData.InventoryKey ikLeftMost) {
+        slotLeftMost = null;
+        ikLeftMost = PlayerData.InventoryKey.GetNoneBlockKey();
+        blockSizeWithThisResolution = Mathf.Min(BaseMenuUI.GetDefaultSizeOfSlotInPixels(Screen.height), BaseMenuUI.slotSizes[2]);
+        foreach (World.BlockType foodBlockType in FamiliarFoodDatas.GetAllFamiliarFoodDatas().Keys) {
+            TopLevelSlotWithProgress slot = Instantiate(topLevelSlotPrefab, topScrollContent.transform).GetComponent<TopLevelSlotWithProgress>();
+            if (slotScale == Vector3.zero) {
+                slot.CalculateScales(topScrollContent.transform, visibleScale, out slotScale, out itemScale, blockSizeWithThisResolution);
+            }
+            PlayerData.InventoryKey ik = new PlayerData.InventoryKey(foodBlockType, ConfigData.GetBlockTypeInventoryItemType(foodBlockType));
+            slot.UpdateItem(slotScale, itemScale, ik);
+            slot.HideProgress();
+            slot.GetComponentInChildren<Button>().onClick.AddListener(delegate { TopFoodListSlotClicked(slot, ik); });
+            if (slotLeftMost == null) {
+                slotLeftMost = slot;
+                ikLeftMost = ik;
+            }
+        }
+        if (slotLeftMost != null) {
+            slotHeight = slotLeftMost.GetUnscaledHeight();
+            ResizeWindowBasedOnSlotSize(slotHeight);
+        }
+    }
+
     void ResizeWindowBasedOnSlotSize(float slotHeight) {
         RectTransform canvasRectTransform = bodyBG.parent.GetComponent<RectTransform>();
         float verticalPadding = (topScrollContent.padding.top + topScrollContent.padding.bottom) * 4;

@@ -1,4 +1,3 @@
-using Messages;
 using TMPro;
 using UnityEngine;
 public class FRQChannel:Channel

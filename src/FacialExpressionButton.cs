@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Zalvozo.World;
 using System;
 using System.Collections;
 

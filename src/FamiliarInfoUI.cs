@@ -286,7 +286,7 @@ public class FamiliarInfoUI : BaseMenuUI
 	private void PlayFamiliarAnimationForUI (FamiliarType familiarType, FamiliarAnimationNames familiarAnimation)
 	{
 		if (familiarRendererForUI != null && familiarRendererForUI.GetFamiliarScript () != null) {
-			familiarRendererForUI.GetFamiliarScript().InitAnimationsArray (familiarType, string.Empty);
+			familiarRendererForUI.GetFamiliarScript().InitAnimationsArray (familiarType, string.Empty, false);
 			familiarRendererForUI.GetFamiliarScript().Play (familiarAnimation);
 		}
 	}
@@ -451,7 +451,7 @@ public class FamiliarInfoUI : BaseMenuUI
 
                 if (trimmedString.Length > 0)
                 {
-                    if (WorldNameChecker.Validate(trimmedString) != WorldNameChecker.ValidationResult.Success)
+                    if (WorldNameChecker.Validate(trimmedString) != NameValidity.Ok)
                     {
                         nameInput.text = string.Empty;
                         ControllerHelper.notificationController.MakeUINotification(NotificationController.NotificationType.InvalidName, inputField.transform);

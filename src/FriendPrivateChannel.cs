@@ -1,5 +1,4 @@
 using System;
-using Messages;
 using TMPro;
 using UnityEngine;
 public class FriendPrivateChannel:Channel

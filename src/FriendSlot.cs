@@ -1,4 +1,3 @@
-using Zalvozo.World;
 using System;
 
 using TMPro;
@@ -362,8 +361,7 @@ public class FriendSlot : PlayerSlot
                                     TextManager.GetText("Remove"),
                                     TextManager.GetText("Cancel"),
                                     RemoveFriend,
-                                    () => { ControllerHelper.rootUI.OnOrOffMenu(typeof(PopupUI)); },
-                                    mode: TwoButtonPopupMode.StartFromTop);
+                                    () => { ControllerHelper.rootUI.OnOrOffMenu(typeof(PopupUI)); });
         ControllerHelper.rootUI.OnOrOffMenu(typeof(PopupUI));
     }
 

@@ -30,6 +30,9 @@ public class FriendsUI : PlayerListsUI.PlayerListsTab
 
 	private static bool showNotificationIcon = false;
 
+	// The online friends of the last friend list, whom private messages can go to
+	private static System.Collections.Generic.List<FriendSlot.FriendData> friendsForPrivateMessages = new System.Collections.Generic.List<FriendSlot.FriendData>();
+
 	private UnityEngine.RectTransform friendsContainer;
 
 	private TMPro.TextMeshProUGUI noFriendsText;
@@ -230,6 +233,7 @@ public class FriendsUI : PlayerListsUI.PlayerListsTab
 			ignoreNextRefresh = false;
 			return;
 		}
+		friendsForPrivateMessages.Clear();
 		if (requests.Length + friendNames.Length > 0)
 		{
 			System.Collections.Generic.List<FriendSlot.FriendData> entries = new System.Collections.Generic.List<FriendSlot.FriendData>();
@@ -262,6 +266,10 @@ public class FriendsUI : PlayerListsUI.PlayerListsTab
 					friend.playerData.playerId = friend.userID;
 				}
 				entries.Add(friend);
+				if (friend.IsOnline())
+				{
+					friendsForPrivateMessages.Add(friend);
+				}
 				count++;
 			}
 			for (int i = count; i < friendList.Count; i++)
@@ -381,9 +389,15 @@ public class FriendsUI : PlayerListsUI.PlayerListsTab
 		OutgoingMessages.GetFriendsList();
 	}
 
+	public static System.Collections.Generic.List<FriendSlot.FriendData> GetCurrentListForPrivateMessages()
+	{
+		return friendsForPrivateMessages;
+	}
+
 	public static void ClearValues()
 	{
 		friendList.Clear();
+		friendsForPrivateMessages.Clear();
 		gameplayUInotificationIcon = null;
 		friendsUIInstance = null;
 		ControllerHelper.networkClient.actionGetFriendList = null;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Prime31.ZestKit;
-using Stores;
 using System;
 
 public class GameplayUI : BaseMenuUI {
@@ -57,6 +56,18 @@ public class GameplayUI : BaseMenuUI {
     private Button drawInventoryButton;
     private Image drawInventoryArrowBoth;
     private Image drawInventoryArrowOne;
+
+    private RectTransform channelSettingsGroup;
+
+    // The world random events running now (answer of QueryAllActiveWorldRandomEvents)
+    private WorldRandomEventType[] activeWorldRandomEvents = new WorldRandomEventType[0];
+
+    /// <summary>
+    /// Client data of the world random event of this world (set when the event's data arrives); ShowResultsUI reads the player's results from it.
+    /// </summary>
+    public WorldRandomEventClientCustomData worldRandomEventClientCustomData;
+
+    private const float showResultsUIDelay = 1f;
 
     // Veil
     private Image fullInventoryVeil;
@@ -201,6 +212,12 @@ public class GameplayUI : BaseMenuUI {
     public override void RegisterListeners()
     {
         StaticPlayer.playerData.AddListenerForGemAmountChanged(UpdateGemAmount);
+
+        if (ControllerHelper.networkClient != null)
+        {
+            ControllerHelper.networkClient.actionGotActiveWorldRandomEvents = SetActiveWorldRandomEvents;
+            OutgoingMessages.QueryAllActiveWorldRandomEvents();
+        }
     }
 
     public override void RemoveListeners()
@@ -211,6 +228,11 @@ public class GameplayUI : BaseMenuUI {
         chatControl.SavePosition();
         StaticPlayer.playerData.RemoveListenerFromGemAmountChanged(UpdateGemAmount);
         FloatingUIElementUtility.ClearZoomLevelChangedEvents();
+
+        if (ControllerHelper.networkClient != null && ControllerHelper.networkClient.actionGotActiveWorldRandomEvents == new Action<WorldRandomEventType[]>(SetActiveWorldRandomEvents))
+        {
+            ControllerHelper.networkClient.actionGotActiveWorldRandomEvents = null;
+        }
 
         if (InstructionEventListener.GetInstance() != null) {
             InstructionEventListener.ExitedWorld();
@@ -304,6 +326,51 @@ public class GameplayUI : BaseMenuUI {
     private void ModifyNotificationIconFor(Button button, bool newState)
     {
         button.transform.Find("Notification").gameObject.SetActive(newState);
+    }
+
+    /// <summary>
+    /// The expressions button shows its notification while some expression has not been seen yet (is not in the notify list).
+    /// </summary>
+    public void CheckExpressionNotify()
+    {
+        var notifyList = StaticPlayer.playerData.GetExpressionNotifyList();
+        bool hasNewExpressions = false;
+
+        foreach (var item in ConfigData.GetFacialExpressionList())
+        {
+            if (!notifyList.Contains((int)item.Key))
+            {
+                hasNewExpressions = true;
+                break;
+            }
+        }
+
+        ModifyNotificationIconFor(expressionsButton, hasNewExpressions);
+    }
+
+    private void SetActiveWorldRandomEvents(WorldRandomEventType[] eventTypes)
+    {
+        activeWorldRandomEvents = eventTypes ?? new WorldRandomEventType[0];
+    }
+
+    public bool IsWorldRandomEventActive(WorldRandomEventType eventType)
+    {
+        return Array.IndexOf(activeWorldRandomEvents, eventType) >= 0;
+    }
+
+    /// <summary>
+    /// Shows the challenge results of the world random event after a short while: the player's progress and the gift boxes they opened.
+    /// </summary>
+    public System.Collections.IEnumerator ShowResultsUI(bool failure = false)
+    {
+        yield return new WaitForSeconds(showResultsUIDelay);
+
+        HalloweenTowerClientCustomData halloweenTowerData = worldRandomEventClientCustomData as HalloweenTowerClientCustomData;
+        int progressPercentage = halloweenTowerData != null ? halloweenTowerData.GetPlayerCompletionPercentage() : 100;
+        CollectableData[] drops = halloweenTowerData != null ? halloweenTowerData.GetCollectedGiftBoxes() : null;
+
+        ChallengeResultsUI.SetChallengeResultsUIValues(TextManager.GetText(failure ? "Challenge Failed" : "Challenge Completed"), failure, progressPercentage, string.Empty, string.Empty, drops ?? new CollectableData[0]);
+        ControllerHelper.rootUI.OnOrOffMenu(typeof(ChallengeResultsUI));
     }
 
     ////////////////////////
@@ -673,6 +740,22 @@ public class GameplayUI : BaseMenuUI {
             chatButton.image.sprite = ControllerHelper.uiSpriteStorage.smallHudButton;
             chatIcon.gameObject.SetActive(true);
         }
+    }
+
+    public void SetChatButtonImage(bool isChatOpen)
+    {
+        chatButton.image.sprite = isChatOpen ? ControllerHelper.uiSpriteStorage.chatSmallHudButton : ControllerHelper.uiSpriteStorage.smallHudButton;
+        chatIcon.gameObject.SetActive(!isChatOpen);
+    }
+
+    public RectTransform GetChannelSettingsGroup()
+    {
+        if (channelSettingsGroup == null)
+        {
+            channelSettingsGroup = FindComponent<RectTransform>("-- Chat Drawer --/ChatDrawer/ChannelSettingsGroup");
+        }
+
+        return channelSettingsGroup;
     }
 
     public void ExpressionsButtonClicked()

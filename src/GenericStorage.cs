@@ -75,6 +75,12 @@ public class GenericStorage : MonoBehaviour
     int[][] animationDefaultAlternativeSpriteIndex;
     int[][][][] animationSpritesIndex;
 
+    // AI enemy and familiar animation tables: the entries of AIEnemyStorage and FamiliarStorage indexed by type, and their animations indexed by type and animation name
+    AIEnemyStorage.AIEnemyArray[] aiEnemyArrays;
+    AIEnemyStorage.AnimationsArray[][] aiEnemyAnimations;
+    FamiliarStorage.FamiliarArray[] familiarArrays;
+    FamiliarStorage.AnimationsArray[][] familiarAnimations;
+
 
     public Sprite GetAnimationSprite(World.BlockType blockType, AnimationHotSpots hotSpot, AnimationNames animationName, int frameIndex, bool useAlternative = false)
     {
@@ -216,6 +222,433 @@ public class GenericStorage : MonoBehaviour
     }
 
 
+    // AI enemy animation getters
+
+    // The AI enemy store lives on its own object (kept between scenes); its tables are made on first use
+    void InitAIEnemyTables()
+    {
+        AIEnemyStorage aiEnemyStorage = FindObjectOfType<AIEnemyStorage>();
+        if (aiEnemyStorage != null && aiEnemyStorage.aiEnemies != null)
+        {
+            aiEnemyArrays = new AIEnemyStorage.AIEnemyArray[(int)AIEnemyType.END_OF_ENUM];
+            aiEnemyAnimations = new AIEnemyStorage.AnimationsArray[(int)AIEnemyType.END_OF_ENUM][];
+            for (int i = 0; i < aiEnemyStorage.aiEnemies.Length; i++)
+            {
+                int aiEnemyIndex = (int)aiEnemyStorage.aiEnemies[i].aiEnemyType;
+                aiEnemyArrays[aiEnemyIndex] = aiEnemyStorage.aiEnemies[i];
+                aiEnemyAnimations[aiEnemyIndex] = new AIEnemyStorage.AnimationsArray[(int)AIEnemyAnimationAnimationNames.END_OF_THE_ENUM];
+                for (int j = 0; j < aiEnemyStorage.aiEnemies[i].animations.Length; j++)
+                {
+                    aiEnemyAnimations[aiEnemyIndex][(int)aiEnemyStorage.aiEnemies[i].animations[j].animation] = aiEnemyStorage.aiEnemies[i].animations[j];
+                }
+            }
+        }
+    }
+
+    AIEnemyStorage.AIEnemyArray GetAIEnemyArray(AIEnemyType aiEnemyType)
+    {
+        if (aiEnemyArrays == null)
+        {
+            InitAIEnemyTables();
+        }
+
+        if (aiEnemyArrays != null && (int)aiEnemyType >= 0 && (int)aiEnemyType < aiEnemyArrays.Length)
+        {
+            return aiEnemyArrays[(int)aiEnemyType];
+        }
+
+        return null;
+    }
+
+    AIEnemyStorage.AnimationsArray GetAIEnemyAnimationArray(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        if (GetAIEnemyArray(aiEnemyType) != null && aiEnemyAnimations[(int)aiEnemyType] != null)
+        {
+            return aiEnemyAnimations[(int)aiEnemyType][(int)animationName];
+        }
+
+        return null;
+    }
+
+    // Sprite index of the frame; when the animation has no such frame, the given default index
+    int GetAIEnemySpriteIndex(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName, int frameIndex, int defaultIndex)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        if (animationArray != null && frameIndex >= 0 && frameIndex < animationArray.spriteIndex.Length)
+        {
+            return animationArray.spriteIndex[frameIndex];
+        }
+
+        return defaultIndex;
+    }
+
+    public AIEnemyAnimationAnimationNames[] GetAIEnemyAnimations(AIEnemyType aiEnemyType)
+    {
+        AIEnemyStorage.AIEnemyArray aiEnemyArray = GetAIEnemyArray(aiEnemyType);
+
+        if (aiEnemyArray == null)
+        {
+            return new AIEnemyAnimationAnimationNames[0];
+        }
+
+        AIEnemyAnimationAnimationNames[] animations = new AIEnemyAnimationAnimationNames[aiEnemyArray.animations.Length];
+        for (int i = 0; i < animations.Length; i++)
+        {
+            animations[i] = aiEnemyArray.animations[i].animation;
+        }
+
+        return animations;
+    }
+
+    public bool DoesAIEnemyHaveAnimation(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        return GetAIEnemyAnimationArray(aiEnemyType, animationName) != null;
+    }
+
+    public Sprite GetAIEnemyAnimationSprite(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName, int frameIndex)
+    {
+        AIEnemyStorage.AIEnemyArray aiEnemyArray = GetAIEnemyArray(aiEnemyType);
+
+        if (aiEnemyArray != null)
+        {
+            int spriteIndex = GetAIEnemySpriteIndex(aiEnemyType, animationName, frameIndex, aiEnemyArray.defaultSpriteIndex);
+            if (spriteIndex >= 0 && spriteIndex < aiEnemyArray.sprites.Length)
+            {
+                return aiEnemyArray.sprites[spriteIndex];
+            }
+        }
+
+        return null;
+    }
+
+    public Vector2 GetAIEnemyAnimationSpritePivot(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName, int frameIndex)
+    {
+        AIEnemyStorage.AIEnemyArray aiEnemyArray = GetAIEnemyArray(aiEnemyType);
+
+        if (aiEnemyArray != null)
+        {
+            int spriteIndex = GetAIEnemySpriteIndex(aiEnemyType, animationName, frameIndex, aiEnemyArray.defaultSpriteIndex);
+            if (spriteIndex >= 0 && spriteIndex < aiEnemyArray.pivots.Length)
+            {
+                return aiEnemyArray.pivots[spriteIndex];
+            }
+        }
+
+        return Vector2.zero;
+    }
+
+    public Sprite GetAIEnemyAnimationEyeLidsSprite(AIEnemyType aiEnemyType)
+    {
+        AIEnemyStorage.AIEnemyArray aiEnemyArray = GetAIEnemyArray(aiEnemyType);
+
+        return aiEnemyArray != null ? aiEnemyArray.eyeLidsSprite : null;
+    }
+
+    // The eye lids pivots go with the body sprites: the pivot of the frame's body sprite index
+    public Vector2 GetAIEnemyAnimationSpriteEyeLidsPivot(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName, int frameIndex)
+    {
+        AIEnemyStorage.AIEnemyArray aiEnemyArray = GetAIEnemyArray(aiEnemyType);
+
+        if (aiEnemyArray != null)
+        {
+            int spriteIndex = GetAIEnemySpriteIndex(aiEnemyType, animationName, frameIndex, aiEnemyArray.defaultEyeLidsSpriteIndex);
+            if (spriteIndex >= 0 && spriteIndex < aiEnemyArray.eyeLidsPivots.Length)
+            {
+                return aiEnemyArray.eyeLidsPivots[spriteIndex];
+            }
+        }
+
+        return Vector2.zero;
+    }
+
+    public Vector2 GetAIEnemyAnimationOffset(AIEnemyType aiEnemyType)
+    {
+        AIEnemyStorage.AIEnemyArray aiEnemyArray = GetAIEnemyArray(aiEnemyType);
+
+        return aiEnemyArray != null ? aiEnemyArray.offset : Vector2.zero;
+    }
+
+    public AudioManager.SoundType GetAIEnemyAnimationSoundType(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName, int frameIndex)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        if (animationArray != null && animationArray.soundType != null && frameIndex >= 0 && frameIndex < animationArray.soundType.Length)
+        {
+            return animationArray.soundType[frameIndex];
+        }
+
+        return AudioManager.SoundType.None;
+    }
+
+    public bool GetAIEnemyAnimationUseEyeLidsBlink(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        return animationArray != null && animationArray.useEyeLidsBlink;
+    }
+
+    public AIEnemyAnimationAnimationNames GetAIEnemyNextAnimation(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        return animationArray != null ? animationArray.nextAnimation : AIEnemyAnimationAnimationNames.None;
+    }
+
+    public bool GetAIEnemyAnimationLoop(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        return animationArray != null && animationArray.loop;
+    }
+
+    public int GetAIEnemyAnimationMaxLoopCount(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        return animationArray != null ? animationArray.maxLoopCount : 0;
+    }
+
+    public bool GetAIEnemyAnimationPlayToEnd(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        return animationArray != null && animationArray.playToEnd;
+    }
+
+    public int GetAIEnemyAnimationFrameRate(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        return animationArray != null ? animationArray.frameRate : 0;
+    }
+
+    // Number of frames (sprites) in the animation
+    public int GetAIEnemyAnimationFrameCount(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        return animationArray != null ? animationArray.spriteIndex.Length : 0;
+    }
+
+    // How many ticks one frame lasts (0 counts as 1)
+    public int GetAIEnemyAnimationFrameCount(AIEnemyType aiEnemyType, AIEnemyAnimationAnimationNames animationName, int frameIndex)
+    {
+        AIEnemyStorage.AnimationsArray animationArray = GetAIEnemyAnimationArray(aiEnemyType, animationName);
+
+        if (animationArray != null && animationArray.frameCount != null && frameIndex >= 0 && frameIndex < animationArray.frameCount.Length)
+        {
+            return animationArray.frameCount[frameIndex];
+        }
+
+        return 0;
+    }
+
+    // Familiar animation getters
+
+    // The familiar store lives on its own object (kept between scenes); its tables are made on first use
+    void InitFamiliarTables()
+    {
+        FamiliarStorage familiarStorage = FindObjectOfType<FamiliarStorage>();
+        if (familiarStorage != null && familiarStorage.familiars != null)
+        {
+            familiarArrays = new FamiliarStorage.FamiliarArray[(int)FamiliarType.END_OF_THE_ENUM];
+            familiarAnimations = new FamiliarStorage.AnimationsArray[(int)FamiliarType.END_OF_THE_ENUM][];
+            for (int i = 0; i < familiarStorage.familiars.Length; i++)
+            {
+                int familiarIndex = (int)familiarStorage.familiars[i].familiarType;
+                familiarArrays[familiarIndex] = familiarStorage.familiars[i];
+                familiarAnimations[familiarIndex] = new FamiliarStorage.AnimationsArray[(int)FamiliarAnimationNames.END_OF_THE_ENUM];
+                for (int j = 0; j < familiarStorage.familiars[i].animations.Length; j++)
+                {
+                    familiarAnimations[familiarIndex][(int)familiarStorage.familiars[i].animations[j].animation] = familiarStorage.familiars[i].animations[j];
+                }
+            }
+        }
+    }
+
+    FamiliarStorage.FamiliarArray GetFamiliarArray(FamiliarType familiarType)
+    {
+        if (familiarArrays == null)
+        {
+            InitFamiliarTables();
+        }
+
+        if (familiarArrays != null && (int)familiarType >= 0 && (int)familiarType < familiarArrays.Length)
+        {
+            return familiarArrays[(int)familiarType];
+        }
+
+        return null;
+    }
+
+    FamiliarStorage.AnimationsArray GetFamiliarAnimationArray(FamiliarType familiarType, FamiliarAnimationNames animationName)
+    {
+        if (GetFamiliarArray(familiarType) != null && familiarAnimations[(int)familiarType] != null)
+        {
+            return familiarAnimations[(int)familiarType][(int)animationName];
+        }
+
+        return null;
+    }
+
+    // Sprite index of the frame; when the animation has no such frame, the given default index
+    int GetFamiliarSpriteIndex(FamiliarType familiarType, FamiliarAnimationNames animationName, int frameIndex, int defaultIndex)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        if (animationArray != null && frameIndex >= 0 && frameIndex < animationArray.spriteIndex.Length)
+        {
+            return animationArray.spriteIndex[frameIndex];
+        }
+
+        return defaultIndex;
+    }
+
+    public FamiliarAnimationNames[] GetFamiliarAnimations(FamiliarType familiarType)
+    {
+        FamiliarStorage.FamiliarArray familiarArray = GetFamiliarArray(familiarType);
+
+        if (familiarArray == null)
+        {
+            return new FamiliarAnimationNames[0];
+        }
+
+        FamiliarAnimationNames[] animations = new FamiliarAnimationNames[familiarArray.animations.Length];
+        for (int i = 0; i < animations.Length; i++)
+        {
+            animations[i] = familiarArray.animations[i].animation;
+        }
+
+        return animations;
+    }
+
+    public Sprite GetFamiliarAnimationSprite(FamiliarType familiarType, FamiliarAnimationNames animationName, int frameIndex)
+    {
+        FamiliarStorage.FamiliarArray familiarArray = GetFamiliarArray(familiarType);
+
+        if (familiarArray != null)
+        {
+            int spriteIndex = GetFamiliarSpriteIndex(familiarType, animationName, frameIndex, familiarArray.defaultSpriteIndex);
+            if (spriteIndex >= 0 && spriteIndex < familiarArray.sprites.Length)
+            {
+                return familiarArray.sprites[spriteIndex];
+            }
+        }
+
+        return null;
+    }
+
+    public Vector2 GetFamiliarAnimationSpritePivot(FamiliarType familiarType, FamiliarAnimationNames animationName, int frameIndex)
+    {
+        FamiliarStorage.FamiliarArray familiarArray = GetFamiliarArray(familiarType);
+
+        if (familiarArray != null)
+        {
+            int spriteIndex = GetFamiliarSpriteIndex(familiarType, animationName, frameIndex, familiarArray.defaultSpriteIndex);
+            if (spriteIndex >= 0 && spriteIndex < familiarArray.pivots.Length)
+            {
+                return familiarArray.pivots[spriteIndex];
+            }
+        }
+
+        return Vector2.zero;
+    }
+
+    public Sprite GetFamiliarAnimationEyeLidsSprite(FamiliarType familiarType)
+    {
+        FamiliarStorage.FamiliarArray familiarArray = GetFamiliarArray(familiarType);
+
+        return familiarArray != null ? familiarArray.eyeLidsSprite : null;
+    }
+
+    // The eye lids pivots go with the body sprites: the pivot of the frame's body sprite index
+    public Vector2 GetFamiliarAnimationSpriteEyeLidsPivot(FamiliarType familiarType, FamiliarAnimationNames animationName, int frameIndex)
+    {
+        FamiliarStorage.FamiliarArray familiarArray = GetFamiliarArray(familiarType);
+
+        if (familiarArray != null)
+        {
+            int spriteIndex = GetFamiliarSpriteIndex(familiarType, animationName, frameIndex, familiarArray.defaultEyeLidsSpriteIndex);
+            if (spriteIndex >= 0 && spriteIndex < familiarArray.eyeLidsPivots.Length)
+            {
+                return familiarArray.eyeLidsPivots[spriteIndex];
+            }
+        }
+
+        return Vector2.zero;
+    }
+
+    public Vector2 GetFamiliarAnimationOffset(FamiliarType familiarType)
+    {
+        FamiliarStorage.FamiliarArray familiarArray = GetFamiliarArray(familiarType);
+
+        return familiarArray != null ? familiarArray.offset : Vector2.zero;
+    }
+
+    public bool GetFamiliarAnimationUseEyeLidsBlink(FamiliarType familiarType, FamiliarAnimationNames animationName)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        return animationArray != null && animationArray.useEyeLidsBlink;
+    }
+
+    public FamiliarAnimationNames GetFamiliarNextAnimation(FamiliarType familiarType, FamiliarAnimationNames animationName)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        return animationArray != null ? animationArray.nextAnimation : FamiliarAnimationNames.None;
+    }
+
+    public bool GetFamiliarAnimationLoop(FamiliarType familiarType, FamiliarAnimationNames animationName)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        return animationArray != null && animationArray.loop;
+    }
+
+    public int GetFamiliarAnimationMaxLoopCount(FamiliarType familiarType, FamiliarAnimationNames animationName)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        return animationArray != null ? animationArray.maxLoopCount : 0;
+    }
+
+    public bool GetFamiliarAnimationPlayToEnd(FamiliarType familiarType, FamiliarAnimationNames animationName)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        return animationArray != null && animationArray.playToEnd;
+    }
+
+    public int GetFamiliarAnimationFrameRate(FamiliarType familiarType, FamiliarAnimationNames animationName)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        return animationArray != null ? animationArray.frameRate : 0;
+    }
+
+    // Number of frames (sprites) in the animation
+    public int GetFamiliarAnimationFrameCount(FamiliarType familiarType, FamiliarAnimationNames animationName)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        return animationArray != null ? animationArray.spriteIndex.Length : 0;
+    }
+
+    // How many ticks one frame lasts (0 counts as 1)
+    public int GetFamiliarAnimationFrameCount(FamiliarType familiarType, FamiliarAnimationNames animationName, int frameIndex)
+    {
+        FamiliarStorage.AnimationsArray animationArray = GetFamiliarAnimationArray(familiarType, animationName);
+
+        if (animationArray != null && animationArray.frameCount != null && frameIndex >= 0 && frameIndex < animationArray.frameCount.Length)
+        {
+            return animationArray.frameCount[frameIndex];
+        }
+
+        return 0;
+    }
+
     public Sprite GetItempackCoverImage(string imageName)
     {
         return null; 
@@ -281,7 +714,7 @@ public class GenericStorage : MonoBehaviour
         return GetBlockDirectionSprite(blockType, blockDirection);
     }
 
-    public Sprite GetBlockSprite(World.BlockType blockType, BlockDirection blockDirection, int frameIndex = 0)
+    public Sprite GetBlockSprite(World.BlockType blockType, BlockDirection blockDirection = BlockDirection.None, int frameIndex = 0)
     {
         if (blockDirection == BlockDirection.None)
         {

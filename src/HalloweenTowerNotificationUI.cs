@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Pool;
 using Prime31.ZestKit;
 using UnityEngine;
 using UnityEngine.UI;
@@ -161,7 +160,7 @@ public class HalloweenTowerNotificationUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            locationUITween = transform.ZKlocalPositionTo(newLocalPos, leanTweenTime).setContext(this);
+            locationUITween = transform.ZKlocalPositionTo(newLocalPos, tweenTimeForElements).setContext(this);
 
             if (doAfterTween != null)
             {

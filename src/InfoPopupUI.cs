@@ -133,7 +133,7 @@ public class InfoPopupUI : BaseMenuUI
 		InfoPopupUI infoPopupUi = ControllerHelper.rootUI.GetUIElementOfType<InfoPopupUI>();
 		if (infoPopupUi != null)
 		{
-			if (infoPopupUi.tweenState == BaseMenuUI.MenuTweenState.Tweening || infoPopupUi.tweenState == BaseMenuUI.MenuTweenState.Visible)
+			if (infoPopupUi.tweenState == MenuTweenState.Tweening || infoPopupUi.tweenState == MenuTweenState.Visible)
 			{
 				infoPopupUi.tweenState = MenuTweenState.Visible;
 				if (infoPopupUi.gameObject.activeSelf)

@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static BaseMenuUI;
 
 public class InventoryControl : UIDrawer
 {
@@ -1443,7 +1444,7 @@ public class InventoryControl : UIDrawer
         if (currentTapAndHoldSelectionNumber < currentInventoryItems.Length)
         {
             PlayerData.InventoryKey ik = currentInventoryItems[currentTapAndHoldSelectionNumber]; //Item slots start from index 0
-            ItemInfoUI.SetItemInfoValues(ik);
+            ItemInfoUI.SetItemInfoValues(ik, null);
             ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemInfoUI));
             currentTapAndHoldSelectionNumber = 0;
         }

@@ -77,7 +77,7 @@ public class InventoryShopUI : BaseMenuUI
             if (menufromCache)
             {
                 MainMenuShopLogic component = menufromCache.GetComponent<MainMenuShopLogic>();
-                component.LoadCategory(1U);
+                component.LoadCategory(1);
             }
         }, delegate
         {

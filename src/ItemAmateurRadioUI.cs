@@ -108,7 +108,7 @@ public class ItemAmateurRadioUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            scaleUITween = transform.ZKlocalScaleTo(newLocalScale, leanTweenTime).setContext(this).setCompletionHandler(doAfterTween);
+            scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             scaleUITween.start();
         }
     }

@@ -119,7 +119,7 @@ public class ItemBattleBarrierUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            itemBattleBarrierUITween = transform.ZKlocalScaleTo(newLocalScale, leanTweenTime).setContext(this).setCompletionHandler(doAfterTween);
+            itemBattleBarrierUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             itemBattleBarrierUITween.start();
         }
     }

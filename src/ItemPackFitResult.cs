@@ -8,5 +8,6 @@ public enum ItemPackFitResult
     Ok,
     NotEnoughSpace,
     WouldHaveTooMuch,
-    ItemNotAllowed
+    ItemNotAllowed,
+    FITS = Ok
 }

@@ -14,6 +14,15 @@ using UnityEngine;
 
 public static class ItemPacks {
 	/// <summary>
+	/// What watching an ad does for a pack: nothing, gives the pack for free, or gives extra items.
+	/// </summary>
+	public enum AdSupportType {
+		NONE,
+		FREE_WITH_AD,
+		EXTRA_ITEMS
+	}
+
+	/// <summary>
 	/// One pack's data. Each drop array runs in parallel with its amount and weight arrays, so
 	/// index i of randomDropsBucket1 pairs with index i of randomDropAmountsBucket1 and
 	/// randomDropWeightsBucket1. The grant and fit code indexes these arrays together, so they must
@@ -44,6 +53,22 @@ public static class ItemPacks {
 		public byte[] randomDropAmountsBucket2;
 		public int[] randomDropWeightsBucket2;
 		public ItemRollValuation[] randomDropValuationsBucket2;
+		public AdSupportType adSupportType;
+		/// <summary>
+		/// True when a pack can be bought only once per player.
+		/// </summary>
+		public bool isOneTimeOnly;
+		/// <summary>
+		/// True when one draw never gives the same bucket entry twice.
+		/// </summary>
+		public bool isExclusiveRandom;
+
+		/// <summary>
+		/// How many items the draw from bucket 1 gives.
+		/// </summary>
+		public int howManyWeGive {
+			get { return numberOfRandomDropsBucket1; }
+		}
 
 		public ItemPack(string itemPackId, string categoryID, string imageURL, byte randomDropsAmountBucket1, byte randomDropsAmountBucket2, 
 			int price, int discount, PlayerData.InventoryKey[] guaranteedDrops, byte[] guaranteedAmounts, 
@@ -66,6 +91,9 @@ public static class ItemPacks {
 			randomDropWeightsBucket2 = lotteryWeights2;
 			randomDropValuationsBucket2 = lotteryItemRollValuations2;
 			randomDropAmountsBucket2 = lotteryAmounts2;
+			adSupportType = AdSupportType.NONE;
+			isOneTimeOnly = false;
+			isExclusiveRandom = true;
 		}
 	}
 
@@ -232,7 +260,7 @@ public static class ItemPacks {
 	/// slot, and returns Ok when the free slots cover that count. problematicItem reports an item
 	/// whose full amount cannot be picked up, but it does not change the return value.
 	/// </summary>
-	public static ItemPackFitResult CouldPackFitToInventory(string itemPackId, PlayerData inventoryToCheck, out int emptySlotsNeeded, out PlayerData.InventoryKey problematicItem) {
+	public static ItemPackFitResult CouldPackFitToInventory(string itemPackId, PlayerData inventoryToCheck, out int emptySlotsNeeded, out PlayerData.InventoryKey problematicItem, AdSupportType adSupportType = AdSupportType.NONE) {
 		emptySlotsNeeded = 0;
 
 		int itemProfitNotAlreadyInInventory = 0;
@@ -293,7 +321,8 @@ public static class ItemPacks {
 		// Only numberOfRandomDrops entries come out of a bucket, so at most that many new items
 		// can arrive from it. Example: bucket 1 has 5 items, 3 of them unowned, and 2 are drawn,
 		// giving min(3, 2) = 2.
-		itemProfitNotAlreadyInInventoryRandom1 = Math.Min (itemProfitNotAlreadyInInventoryRandom1, GetNumberOfRandomDropsOfBucket1 (itemPackId));
+		// The extra items of an ad come from bucket 1 too.
+		itemProfitNotAlreadyInInventoryRandom1 = Math.Min (itemProfitNotAlreadyInInventoryRandom1, GetNumberOfRandomDropsOfBucket1 (itemPackId) * (adSupportType == AdSupportType.EXTRA_ITEMS ? 2 : 1));
 		itemProfitNotAlreadyInInventoryRandom2 = Math.Min (itemProfitNotAlreadyInInventoryRandom2, GetNumberOfRandomDropsOfBucket2 (itemPackId));
 
 		int slotsNeeded = itemProfitNotAlreadyInInventory + itemProfitNotAlreadyInInventoryRandom1 + itemProfitNotAlreadyInInventoryRandom2;
@@ -306,6 +335,16 @@ public static class ItemPacks {
 		} else {
 			return ItemPackFitResult.NotEnoughSpace;
 		}
+	}
+
+	/// <summary>
+	/// False when some item of the pack cannot be added in full to its stack in the local player's
+	/// inventory; stackFullItem is then that item (else the none-block key).
+	/// </summary>
+	public static bool DoesItemPackFitInExistingStacks(string itemPackId, out PlayerData.InventoryKey stackFullItem) {
+		int emptySlotsNeeded;
+		CouldPackFitToInventory(itemPackId, StaticPlayer.playerData, out emptySlotsNeeded, out stackFullItem);
+		return stackFullItem.blockType == World.BlockType.None;
 	}
 
 	/// <summary>
@@ -741,7 +780,7 @@ public static class ItemPacks {
 	/// index to randomBucket1 or randomBucket2. The pack id must exist: for an unknown id,
 	/// GetItemPack returns null arrays and sureDrops.Length throws.
 	/// </summary>
-	public static void RollItemsFromPackAndAddToInventory(string itemPackId, PlayerData inventoryToAdd, List<int> randomBucket1, List<int> randomBucket2) {
+	public static void RollItemsFromPackAndAddToInventory(string itemPackId, PlayerData inventoryToAdd, List<int> randomBucket1, List<int> randomBucket2, bool isExclusiveRandom = true) {
 		var packToAdd = GetItemPack (itemPackId);
 
 		//Add sure drops
@@ -762,7 +801,7 @@ public static class ItemPacks {
 		var randomBucketDropWeigths = packToAdd.randomDropWeightsBucket1;
 		var randomBucketDropAmounts = packToAdd.randomDropAmountsBucket1;
 
-		HelperRollItemsFromPackAndAddToInventory (randomBucketDrops, randomBucketDropWeigths, randomBucketDropAmounts, numberToRoll, inventoryToAdd, randomBucket1);
+		HelperRollItemsFromPackAndAddToInventory (randomBucketDrops, randomBucketDropWeigths, randomBucketDropAmounts, numberToRoll, inventoryToAdd, randomBucket1, isExclusiveRandom);
 
 		//Add random bucket 2 drops
 		numberToRoll = packToAdd.numberOfRandomDropsBucket2;
@@ -770,7 +809,7 @@ public static class ItemPacks {
 		randomBucketDropWeigths = packToAdd.randomDropWeightsBucket2;
 		randomBucketDropAmounts = packToAdd.randomDropAmountsBucket2;
 
-		HelperRollItemsFromPackAndAddToInventory (randomBucketDrops, randomBucketDropWeigths, randomBucketDropAmounts, numberToRoll, inventoryToAdd, randomBucket2);
+		HelperRollItemsFromPackAndAddToInventory (randomBucketDrops, randomBucketDropWeigths, randomBucketDropAmounts, numberToRoll, inventoryToAdd, randomBucket2, isExclusiveRandom);
 	}
 
 	/// <summary>
@@ -779,7 +818,7 @@ public static class ItemPacks {
 	/// numberOfRandomDropsBucket distinct items have been granted.
 	/// </summary>
 	private static void HelperRollItemsFromPackAndAddToInventory(PlayerData.InventoryKey[] randomDropsBucket, int[] randomDropWeightsBucket, byte[] randomDropAmountsBucket,
-		byte numberOfRandomDropsBucket, PlayerData inventoryToAdd, List<int> randomBucket) {
+		byte numberOfRandomDropsBucket, PlayerData inventoryToAdd, List<int> randomBucket, bool isExclusiveRandom) {
 		// Add random drops
 		if (randomDropsBucket.Length > 0) {
 			int totalWeight = 0;
@@ -797,7 +836,7 @@ public static class ItemPacks {
 				int dropIndex = shuffleBag.Next ();
 				// randomBucket is read as well as filled, so any index already in the list passed
 				// in is never granted again by this call.
-				if (!randomBucket.Contains (dropIndex)) {
+				if (!isExclusiveRandom || !randomBucket.Contains (dropIndex)) {
 					randomBucket.Add (dropIndex);
 					var itemToAdd = randomDropsBucket [dropIndex];
 					short canAdd = inventoryToAdd.HowMuchCanPlayerPick (itemToAdd);

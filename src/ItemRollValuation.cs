@@ -1,5 +1,5 @@
 /*
- * Rarity grades for a rolled item; END_OF_ENUM equals 4, the count.
+ * Rarity grades for a rolled item; END_OF_ENUM equals 6, the count.
  */
 using UnityEngine;
 
@@ -9,5 +9,7 @@ public enum ItemRollValuation
     Common,
     Rare,
     UltraRare,
+    Uncommon,
+    Legendary,
     END_OF_ENUM
 }

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using Prime31.ZestKit;
 using System.Collections;
-using SubclassExtensios;
 
 
 public class ItemSignUI : BaseMenuUI

@@ -2,7 +2,7 @@ using System.Collections;
 using Prime31.ZestKit;
 using UnityEngine;
 using UnityEngine.UI;
-using World;
+using static World;
 using BasicTypes;
 using TMPro;
 

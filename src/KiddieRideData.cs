@@ -1,4 +1,4 @@
-using World;
+using static World;
 
 public class KiddieRideData : WorldItemBase
 {

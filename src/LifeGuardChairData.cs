@@ -1,5 +1,5 @@
 using System;
-using World;
+using static World;
 
 public class LifeGuardChairData : WorldItemBase, IReservedPosition
 {

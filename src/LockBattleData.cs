@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using BasicTypes;
 using Kernys.Bson;
-using World;
+using static World;
 
 public class LockBattleData : WorldItemBase, ILockSmall
 {
@@ -39,7 +39,7 @@ public class LockBattleData : WorldItemBase, ILockSmall
         bsonObject[playersWhoHaveAccessToLockKey] = playersWhoHaveAccessToLock;
         bsonObject[isOpenKey] = isOpen;
         bsonObject[ignoreEmptyAreaKey] = ignoreEmptyArea;
-        bsonObject[lockMapPointsKey] = lockMapPoints;
+        bsonObject[lockMapPointsKey] = Vector2i.ListToBSON(lockMapPoints);
         bsonObject[creationTimeKey] = creationTime;
         bsonObject[lastActivatedTimeKey] = lastActivatedTime;
         bsonObject[isBattleOnKey] = isBattleOn;
@@ -72,7 +72,7 @@ public class LockBattleData : WorldItemBase, ILockSmall
         }
         if (bson.ContainsKey(lockMapPointsKey))
         {
-            lockMapPoints = (List<Vector2i>)bson[lockMapPointsKey];
+            lockMapPoints = Vector2i.ListFromBSON(bson[lockMapPointsKey]);
         }
         if (bson.ContainsKey(creationTimeKey))
         {

@@ -38,7 +38,7 @@ public class LockLargeData : WorldItemBase, ILockSmall {
         bsonObj[LockLargeData.playersWhoHaveAccessToLockKey] = playersWhoHaveAccessToLock;
         bsonObj[LockLargeData.isOpenKey] = isOpen;
         bsonObj[LockLargeData.ignoreEmptyAreaKey] = ignoreEmptyArea;
-        bsonObj[LockLargeData.lockMapPointsKey] = lockMapPoints;
+        bsonObj[LockLargeData.lockMapPointsKey] = BasicTypes.Vector2i.ListToBSON(lockMapPoints);
         bsonObj[LockLargeData.creationTimeKey] = creationTime;
         bsonObj[LockLargeData.lastActivatedTimeKey] = lastActivatedTime;
         return bsonObj;
@@ -60,7 +60,7 @@ public class LockLargeData : WorldItemBase, ILockSmall {
             ignoreEmptyArea = (bool)bson[LockLargeData.ignoreEmptyAreaKey];
         }
         if (bson.ContainsKey(LockLargeData.lockMapPointsKey)) {
-            lockMapPoints = (List<BasicTypes.Vector2i>)bson[LockLargeData.lockMapPointsKey];
+            lockMapPoints = BasicTypes.Vector2i.ListFromBSON(bson[LockLargeData.lockMapPointsKey]);
         }
         if (bson.ContainsKey(LockLargeData.creationTimeKey)) {
             creationTime = (System.DateTime)bson[LockLargeData.creationTimeKey];

@@ -38,7 +38,7 @@ public class LockMediumData : WorldItemBase, ILockSmall {
         bsonObj[LockMediumData.playersWhoHaveAccessToLockKey] = playersWhoHaveAccessToLock;
         bsonObj[LockMediumData.isOpenKey] = isOpen;
         bsonObj[LockMediumData.ignoreEmptyAreaKey] = ignoreEmptyArea;
-        bsonObj[LockMediumData.lockMapPointsKey] = lockMapPoints;
+        bsonObj[LockMediumData.lockMapPointsKey] = BasicTypes.Vector2i.ListToBSON(lockMapPoints);
         bsonObj[LockMediumData.creationTimeKey] = creationTime;
         bsonObj[LockMediumData.lastActivatedTimeKey] = lastActivatedTime;
         return bsonObj;
@@ -60,7 +60,7 @@ public class LockMediumData : WorldItemBase, ILockSmall {
             ignoreEmptyArea = (bool)bson[LockMediumData.ignoreEmptyAreaKey];
         }
         if (bson.ContainsKey(LockMediumData.lockMapPointsKey)) {
-            lockMapPoints = (List<BasicTypes.Vector2i>)bson[LockMediumData.lockMapPointsKey];
+            lockMapPoints = BasicTypes.Vector2i.ListFromBSON(bson[LockMediumData.lockMapPointsKey]);
         }
         if (bson.ContainsKey(LockMediumData.creationTimeKey)) {
             creationTime = (System.DateTime)bson[LockMediumData.creationTimeKey];

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Kernys.Bson;
-using World;
+using static World;
 
 public class LockPlatinumData : WorldItemBase, ILockWorld
 {

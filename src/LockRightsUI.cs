@@ -829,10 +829,10 @@ public class LockRightsUI : BaseMenuUI {
 
     if (currentLockSmall != null) {
       currentLockSmall.SetPlayersWhoHaveAccessToLock(rightsDictionaryStringList);
-      OutgoingMessages.SendWorldItemUpdateMessage(currentMapPoint, currentLockSmall, PlayerTool.WrenchTool);
+      OutgoingMessages.SendWorldItemUpdateMessage(currentMapPoint, (WorldItemBase)currentLockSmall, PlayerTool.WrenchTool);
     } else if (currentLockWorld != null) {
       currentLockWorld.SetPlayersWhoHaveAccessToLock(rightsDictionaryStringList);
-      OutgoingMessages.SendWorldItemUpdateMessage(currentMapPoint, currentLockWorld, PlayerTool.WrenchTool);
+      OutgoingMessages.SendWorldItemUpdateMessage(currentMapPoint, (WorldItemBase)currentLockWorld, PlayerTool.WrenchTool);
     }
     positiveAction();
     ClearStaticDataAfterButtonPress();

@@ -68,7 +68,7 @@ public class LockSmallData : WorldItemBase, ILockSmall
         tBSONObject[playersWhoHaveAccessToLockKey] = playersWhoHaveAccessToLock;
         tBSONObject[isOpenKey] = isOpen;
         tBSONObject[ignoreEmptyAreaKey] = ignoreEmptyArea;
-        tBSONObject[lockMapPointsKey] = lockMapPoints;
+        tBSONObject[lockMapPointsKey] = Vector2i.ListToBSON(lockMapPoints);
         tBSONObject[creationTimeKey] = creationTime;
         tBSONObject[lastActivatedTimeKey] = lastActivatedTime;
 
@@ -103,7 +103,7 @@ public class LockSmallData : WorldItemBase, ILockSmall
         }
         if (bson.ContainsKey(lockMapPointsKey))
         {
-            lockMapPoints = (List<Vector2i>)bson[lockMapPointsKey];
+            lockMapPoints = Vector2i.ListFromBSON(bson[lockMapPointsKey]);
         }
         if (bson.ContainsKey(creationTimeKey))
         {

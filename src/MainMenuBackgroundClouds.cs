@@ -15,7 +15,7 @@ public class MainMenuBackgroundClouds : MonoBehaviour
 	private float speed = 50f;
 
 	// Use this for initialization
-	void Start ()
+	public void Start ()
 	{
 		if (backgroundImage1 != null)
 		{

@@ -2,7 +2,6 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ValviNor.UI.Animations;
 using DG.Tweening;
 
 public class MainMenuDailyBonusButton : MonoBehaviour {

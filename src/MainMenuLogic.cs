@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Jalvovik;
-using Jalvovik.Common;
 using Prime31.ZestKit;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,9 +8,7 @@ using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
-using Stores;
 using System.Collections.Generic;
-using Jalvovik.UI;
 using Kernys.Bson;
 using Random = UnityEngine.Random;
 
@@ -38,6 +34,8 @@ public class MainMenuLogic : MonoBehaviour
 
     // Only used for title screen/main menu transition
     private static string previousSceneName;
+
+    private static MainMenuLogic instance;
 
     public GameObject playerRenderingForUIPrefab;
 
@@ -79,6 +77,10 @@ public class MainMenuLogic : MonoBehaviour
     public HelpPopupUI helpPopups;
 
     public SimpleBluePopupUI simplePopups;
+
+    // World screens the main menu shows too (prefabs, set up like the popups above)
+    public OpenItemPackUI openItemPackUI;
+    public PopupChangePasswordUI popupChangePasswordUI;
 
     private float screenSizeInches;
 
@@ -235,8 +237,14 @@ public class MainMenuLogic : MonoBehaviour
         MainMenuAccountPopup.OnUserRecoveryEmailUpdated -= OnUserRecoveryEmailUpdated;
     }
 
+    public static MainMenuLogic GetInstance()
+    {
+        return instance;
+    }
+
     void Awake()
     {
+        instance = this;
         ControllerHelper.Init();
         ConfigData.Init();
 
@@ -520,6 +528,24 @@ public class MainMenuLogic : MonoBehaviour
             ourBluePopupUI.Init(canvas, Screen.width, Screen.height);
             ourBluePopupUI.SetupForMainMenu();
             ourBluePopupUI.HideMenu(true);
+        }
+
+        if (openItemPackUI != null)
+        {
+            openItemPackUI = GameObject.Instantiate(openItemPackUI);
+            ourCachedMenus[typeof(OpenItemPackUI)] = openItemPackUI;
+            openItemPackUI.Init(canvas, Screen.width, Screen.height);
+            openItemPackUI.SetupForMainMenu();
+            openItemPackUI.HideMenu(true);
+        }
+
+        if (popupChangePasswordUI != null)
+        {
+            popupChangePasswordUI = GameObject.Instantiate(popupChangePasswordUI);
+            ourCachedMenus[typeof(PopupChangePasswordUI)] = popupChangePasswordUI;
+            popupChangePasswordUI.Init(canvas, Screen.width, Screen.height);
+            popupChangePasswordUI.SetupForMainMenu();
+            popupChangePasswordUI.HideMenu(true);
         }
         
         blackVeilGraphic = SpawnAndBlackVeil(blackVeilPrefab).GetComponent<Image>();
@@ -1078,6 +1104,57 @@ public class MainMenuLogic : MonoBehaviour
         return popup;
     }
 
+
+    /// <summary>
+    /// A popup with a message and a close button; closing it runs closeEvent. Without the black
+    /// veil the popup shows over what is on screen as it is.
+    /// </summary>
+    public BluePopupUI ShowGeneralMessage(string title, string message, PopupEvent closeEvent, bool showBlackVeil = true)
+    {
+        BluePopupUI popup = ShowGeneralPopup(transform, title, message, "Ok", string.Empty, PopupMode.JustClose, closeEvent);
+
+        if (!showBlackVeil)
+        {
+            HideBlackVeil(true);
+        }
+
+        return popup;
+    }
+
+    /// <summary>
+    /// Shows the open-item-pack window; with a shop node it first shows that node's pack items,
+    /// else what it holds already.
+    /// </summary>
+    public void ShowOpenItemPackWindow(ShopNode shopNode)
+    {
+        if (openItemPackUI != null)
+        {
+            if (shopNode != null)
+            {
+                openItemPackUI.SetupItemPackContent(shopNode.GetPackItems(), shopNode.GetItemPackItemCount(), shopNode);
+            }
+
+            ShowBlackVeil(false, openItemPackUI.transform.GetSiblingIndex());
+            openItemPackUI.gameObject.SetActive(true);
+            openItemPackUI.ShowMenu(false);
+        }
+    }
+
+    public void HideOpenItemPackWindow()
+    {
+        if (openItemPackUI != null)
+        {
+            openItemPackUI.HideMenu();
+        }
+    }
+
+    public void HideChangePasswordWindow()
+    {
+        if (popupChangePasswordUI != null)
+        {
+            popupChangePasswordUI.HideMenu();
+        }
+    }
 
     public void HideGeneralPopup()
     {
@@ -2171,7 +2248,7 @@ public class MainMenuLogic : MonoBehaviour
         BlackVeilAnimation(blackVeilMaxAlpha, instantShow, null);
     }
 
-    public void HideBlackVeil(bool instantHide)
+    public void HideBlackVeil(bool instantHide = false)
     {
         Action<ITween<float>> tweenOperation = (tween) =>
         {
@@ -2337,7 +2414,7 @@ public class MainMenuLogic : MonoBehaviour
         worldName = worldName.Trim();
 
 
-        if (WorldNameChecker.Validate(worldName) != WorldNameChecker.JalvovikNameValidationResult.Valid)
+        if (WorldNameChecker.Validate(worldName) != NameValidity.Ok)
         {
             TryToJoinFail(WorldJoinResult.NotValidWorldName);
         }

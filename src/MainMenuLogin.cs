@@ -16,7 +16,7 @@ using UnityEngine.EventSystems;
 public class MainMenuLogin : MonoBehaviour
 {
 	private readonly static Vector3 hiddenScale = BaseMenuUI.globalHiddenScaleVector3;
-	private readonly static string lostPasswordUrl = "https://login.example/lostPassword.html";
+	internal readonly static string lostPasswordUrl = "https://login.example/lostPassword.html";
 
 	public GameObject groupLogin;
 	public Button buttonLogIn;

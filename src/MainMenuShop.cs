@@ -23,6 +23,12 @@ public class MainMenuShop : BaseMenuUI
 	private static readonly Vector3 hiddenScale = globalHiddenScaleVector3;
 	private Vector3 showScale = Vector3.one;
 
+	// The shop's tween states under the names other screens use
+	public static class TweenState
+	{
+		public const MenuTweenState kTweenShowCompleted = MenuTweenState.Visible;
+	}
+
 	private void Awake()
 	{
 		if(title != null)

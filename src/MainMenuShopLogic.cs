@@ -51,6 +51,10 @@ public class MainMenuShopLogic : MonoBehaviour {
 
     public Action<MainMenuShopLogic> onWWWFinished = null;
 
+    // Raised when buying inventory slots succeeds / fails for lack of gems
+    public event Action<MainMenuShopLogic> OnInventoryPurchaseSuccess;
+    public event Action<MainMenuShopLogic> OnInventoryPurchaseNotEnoughGems;
+
     public ScrollRect           scrollrectShop;
     public Transform            transformShopGrid;
 
@@ -99,6 +103,8 @@ public class MainMenuShopLogic : MonoBehaviour {
     Vector2 sizeButtonMainCategory = Vector2.zero;
     Vector2 sizeButtonItem = Vector2.zero;
     Vector2 sizeButtonSubItem = Vector2.zero;
+
+    private static MainMenuShopLogic instance;
 
     MainMenuShop mainMenuShop;
     Purchaser store;
@@ -186,6 +192,7 @@ public class MainMenuShopLogic : MonoBehaviour {
         }
     }
     void Awake() {
+        instance = this;
 
         if( transformShopGrid != null ) {
             gridShop = transformShopGrid.GetComponent<GridLayoutGroup>();
@@ -229,6 +236,10 @@ public class MainMenuShopLogic : MonoBehaviour {
         notEnoughInventorySpaceWindow.gameObject.SetActive(false);
         buyVIPPackWindow.gameObject.SetActive(false);
         StartCoroutine(LoadShop());
+    }
+
+    public static MainMenuShopLogic GetInstance() {
+        return instance;
     }
 
     void Start() {
@@ -314,7 +325,7 @@ public class MainMenuShopLogic : MonoBehaviour {
                         CategoryList[1].AddChild(tempNode);
                 }
 
-                if (category.Value[i].id != IapItems.IAP_ITEM_TYPE.FREE_GEM)
+                if (category.Value[i].id != iapId.AdReward01)
                 {
                         //Adding Iap
                     store.AddProduct(category.Value[i].storeID, ProductType.Consumable.ToString());
@@ -518,6 +529,61 @@ public class MainMenuShopLogic : MonoBehaviour {
             }
         }
     }
+    public void ClearLastShopPosition() {
+        shopItemUserWasBuying = 0;
+    }
+
+    /// <summary>
+    /// The item pack category node of that name (item pack categories keep their name as product id).
+    /// </summary>
+    public ShopNode FindShopCategoryNodeByCategoryName(string categoryName) {
+        return FindShopCategoryNodeByCategoryName(shopDataRootNode, categoryName);
+    }
+
+    ShopNode FindShopCategoryNodeByCategoryName(ShopNode _node, string categoryName) {
+        if (_node == null) {
+            return null;
+        }
+        List<ShopNode> children = _node.GetChildren();
+        if (children == null) {
+            return null;
+        }
+        if (_node.GetProductID() == categoryName) {
+            return _node;
+        }
+        for (int i = 0; i < children.Count; i++) {
+            ShopNode n = FindShopCategoryNodeByCategoryName(children[i], categoryName);
+            if (n != null) {
+                return n;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// A message with a close button, in the main menu or in the world.
+    /// </summary>
+    public void ShowGeneralMessage(string title, string message, PopupEvent closeEvent) {
+        if (IsInMainMenu() && ourMainMenuLogic != null) {
+            ourMainMenuLogic.ShowGeneralMessage(title, message, closeEvent);
+        } else if (ControllerHelper.rootUI != null) {
+            BluePopupUI.SetPopupValue(PopupMode.JustClose, TextManager.GetText(title), TextManager.GetText(message), TextManager.GetText("Ok"), string.Empty, closeEvent);
+            ControllerHelper.rootUI.OnOrOffMenu(typeof(BluePopupUI));
+        }
+    }
+
+    public void ShowAlreadyBoughtPopup() {
+        ShowGeneralMessage("Already bought", "This item can only be bought once.", null);
+    }
+
+    /// <summary>
+    /// The pack has room in free slots, but the stack of one of its items is full.
+    /// </summary>
+    public void ShowNotEnoughInventorySpaceStackFullWindow(ShopNode shopNode, PlayerData.InventoryKey stackFullItem) {
+        ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.PurchaseFail);
+        ShowGeneralMessage(itemPackNoRoom, string.Format(TextManager.GetText("Your stack of <#bcf910>{0}</color> is full. Make room for it before buying this pack."), TextManager.GetBlockTypeOrSeedName(stackFullItem)), null);
+    }
+
     public void SendUserToLastShopPosition() {
         if( shopItemUserWasBuying != 0 ) {
             ShopNode bnode = FindParentForShopNodeId( shopDataRootNode, shopItemUserWasBuying );
@@ -865,22 +931,24 @@ public class MainMenuShopLogic : MonoBehaviour {
         buyVIPPackWindow.HideMenu(false);
     }
 
-    public void LoadInAppPurchaseCategory(int nodeId = 0)
+    // categoryId picks the in-app category to open (1 gems, 2 VIP packs); 0 opens the default one
+    public void LoadInAppPurchaseCategory(int nodeId = 0, int categoryId = 0)
     {
+        int categoryToLoad = categoryId > 0 ? categoryId : inAppPurchaseCategory;
 
-        if (inAppPurchaseCategory > 0)
+        if (categoryToLoad > 0)
         {
             if (nodeId != 0)
             {
                 shopItemUserWasBuying = nodeId;
             }
-            ShopNode n = FindShopNodeById(shopDataRootNode, inAppPurchaseCategory);
+            ShopNode n = FindShopNodeById(shopDataRootNode, categoryToLoad);
             if (n != null)
             {
                 List<ShopNode> childs = n.GetChildren();
                 if (childs != null && childs.Count > 0)
                 {
-                    StartCoroutine(AnimateShopCategoryChange(inAppPurchaseCategory));
+                    StartCoroutine(AnimateShopCategoryChange(categoryToLoad));
                 }
             }
         }
@@ -1054,9 +1122,15 @@ public class MainMenuShopLogic : MonoBehaviour {
             var cost = (int) message["RemoveGems"];
             StaticPlayer.playerData.UseGemsIfPossible(cost);
             ControllerHelper.audioManager.PlaySFX ( AudioManager.SoundType.PurchaseSuccess, 0.0f, -1 );
+            if (OnInventoryPurchaseSuccess != null) {
+                OnInventoryPurchaseSuccess(this);
+            }
         } else if (message.ContainsKey(NetStrings.ErrorReason)) {
             var reason = (string)message[NetStrings.ErrorReason];
             if (reason.CompareTo(NetStrings.NotEnoughMoney) == 0) {
+                if (OnInventoryPurchaseNotEnoughGems != null) {
+                    OnInventoryPurchaseNotEnoughGems(this);
+                }
                 ShowNotEnoughGemsPopup (notEnoughInventorySpaceWindow.GetActiveShopNode ());
             } else if (reason.CompareTo(NetStrings.InvalidAmount) == 0) {
                 ControllerHelper.audioManager.PlaySFX ( AudioManager.SoundType.PurchaseFail, 0.0f, -1 );

@@ -317,6 +317,53 @@ public class ShopNode
     private List<ItemRollValuation> randomBucket2RarityList = new List<ItemRollValuation>();
 
     /// <summary>
+    /// Who may buy the node: anyone, each player once, VIPs only, or only through Steam.
+    /// </summary>
+    public enum ShopNodeType
+    {
+        Normal,
+        OneTime,
+        VIPOnly,
+        SteamOnly
+    }
+
+    private ShopNodeType nodeType = ShopNodeType.Normal;
+
+    /// <summary>
+    /// A node of the given type with the other values as for a bare call; the end time of a
+    /// limited node is not kept.
+    /// </summary>
+    public ShopNode(ShopNodeType _nodeType, System.DateTime _endTime) : this()
+    {
+        nodeType = _nodeType;
+    }
+
+    public bool IsOneTimeOnly()
+    {
+        return nodeType == ShopNodeType.OneTime;
+    }
+
+    public bool IsVIPOnly()
+    {
+        return nodeType == ShopNodeType.VIPOnly;
+    }
+
+    public bool IsSteamOnly()
+    {
+        return nodeType == ShopNodeType.SteamOnly;
+    }
+
+    public void SetID(int _id)
+    {
+        id = _id;
+    }
+
+    public void SetProductID(string _productID)
+    {
+        productID = _productID;
+    }
+
+    /// <summary>
     /// Every argument has a default, so a bare call gives id 1, no price or reward, no pack items
     /// and no children.
     /// </summary>
@@ -960,4 +1007,19 @@ public class MainMenuItemPackPlaceholder : MonoBehaviour
     /// Box to show if it's a Rare amount.
     /// </summary>
     public GameObject rarityBadhe_R;
+
+    /// <summary>
+    /// Box to show if it's an Uncommon amount.
+    /// </summary>
+    public GameObject rarityBadge_Uncommon;
+
+    /// <summary>
+    /// Box to show if it's a Legendary amount.
+    /// </summary>
+    public GameObject rarityBadge_Legendary;
+
+    /// <summary>
+    /// Slot background behind the icon.
+    /// </summary>
+    public Image backgroundImage;
 }

@@ -401,7 +401,7 @@ public class MainMenuWorlds : BaseMenuUI
 
 				if (worldName.Length > 0)
 				{
-					if (WorldNameChecker.Validate(worldName) == WorldNameChecker.Result.VALID)
+					if (WorldNameChecker.Validate(worldName) == NameValidity.Ok)
 					{
 						loading = true;
 

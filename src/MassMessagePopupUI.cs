@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using Kernys.Bson;
-using NetMsg;
 
 using Prime31.ZestKit;
 

@@ -12,5 +12,6 @@ public enum NameValidity : byte
     Banned,
 	NotValid,
 	ReservedName,
-    MaxChangeReached
+    MaxChangeReached,
+    Valid = Ok
 }

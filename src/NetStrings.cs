@@ -37,6 +37,7 @@ public static class NetStrings
 	public const string AddFriend = "AddFriend";
 	public const string AddNetworkPlayer = "AddNetworkPlayer";
 	public const string AdjustStorageAndInventory = "AdjustStorageAndInventory";
+	public static readonly string AIEnemyData = "AIEnemyData";
 	/// <summary>
 	/// String equality with == is ordinal and case-sensitive, so this lowercase value and a
 	/// capitalised "AdminAddItem" would be two different names. The same holds for adminRemoveItem
@@ -180,6 +181,7 @@ public static class NetStrings
 	public const string InstructionEventCompleted= "InstructionEventCompleted";
 	public static readonly string InvalidAmount =  "InvalidAmount";
 	public static readonly string InventoryKey =  "InventoryKey";
+	public static readonly string InventoryDataKey =  "InventoryData";
 	public static readonly string InventoryFULL =  "InventoryFULL";
 	public static readonly string InventoryStackFULL =  "InventoryStackFull";
 	public static readonly string IsVIP =  "IsVIP";
@@ -233,9 +235,11 @@ public static class NetStrings
 	public static readonly string MyTradeItems =  "MyTradeItems";
 	public const string MaxAmountCollectablesInWorld = "MaxAmountCollectablesInWorld";
 	public const string MaxAmountCollectablesInMapPoint = "MaxAmountCollectablesInMapPoint";
+	public static readonly string MiniGameData =  "MiniGameData";
 	public const string NewCollectable = "NewCollectable";
 	public static readonly string NotEnoughMoney =  "NotEnoughMoney";
 	public static readonly string NoUpgradesAvailable =  "NoUpgradesAvailable";
+	public static readonly string NotAvailable =  "NotAvailable";
 	public static readonly string OsNameKey =  "OperatingSystem";
 	public const string OtherOwnerIP = "OtherOwnerIP";
 	public static readonly string OwnerIPKey =  "OwnerIP";
@@ -267,6 +271,9 @@ public static class NetStrings
 	public static readonly string Product =  "Product";
 	public static readonly string PublicRSAKey =  "PublicRSAKey";
 	public const string QueryPlayerInfo = "QueryPlayerInfo";
+	public static readonly string QuestPhaseKey =  "QuestPhase";
+	public static readonly string QuestPrizeAmount =  "QuestPrizeAmount";
+	public static readonly string QuestPrizeItem =  "QuestPrizeItem";
 	/// <summary>
 	/// These are five distinct keys: the unnumbered "QueryResult" plus four numbered ones. Each is
 	/// a separate field name, not an index into one field.

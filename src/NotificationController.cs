@@ -41,7 +41,14 @@ public class NotificationController : MonoBehaviour
 		WorldLockTradeYourExperienceLevelTooLow = 32,
 		WorldLockTradePlayerExperienceLevelTooLow = 33,
 		ItemLimitReachedInMapPoint = 34,
-		END_OF_ENUM = 35
+		END_OF_ENUM = 35,
+		CanNotAccessNow = 36,
+		Error = 37,
+		InvalidName = 38,
+		ReportLocationIsInSameWorld = 39,
+		ReportedPlayerIsInMenus = 40,
+		ReportedPlayerIsInSameWorld = 41,
+		ReportedPlayerIsOffline = 42
 	}
 
 	private List<string> notificationParameters;

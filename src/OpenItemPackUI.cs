@@ -188,7 +188,7 @@ public class OpenItemPackUI : BaseMenuUI
 		if (currentFreeSlotsCount < howManyWeGive)
 		{
 			MainMenuShopLogic.GetInstance().OnInventoryPurchaseSuccess += ReOpenMySelf;
-			MainMenuShopLogic.GetInstance().ShowNotEnoughInventorySpaceWindow(howManyWeGive, shopNode, 1);
+			MainMenuShopLogic.GetInstance().ShowNotEnoughInventorySpaceWindow(howManyWeGive, shopNode);
 		}
 		else
 		{
@@ -211,7 +211,7 @@ public class OpenItemPackUI : BaseMenuUI
 				if (instance != null)
 				{
 					PopupBuyMoreGems.SetupInformation("Not Enough Gems!", "You don't have enough Gems to buy this Pack.", string.Empty, "Get more!", null);
-					MainMenuShopLogic.GetInstance().ShowNotEnoughGemsPopup(shopNode, 1);
+					MainMenuShopLogic.GetInstance().ShowNotEnoughGemsPopup(shopNode);
 				}
 			}
 		}
@@ -417,7 +417,7 @@ public class OpenItemPackUI : BaseMenuUI
 						}
 					}
 				}
-				ShopNode shopNode = new ShopNode(1, default(DateTime), false, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, null, false);
+				ShopNode shopNode = new ShopNode();
 				shopNode.SetID(9999);
 				shopNode.SetPrice(itemPack.priceInGems);
 				shopNode.SetProductID(itemPack.id);
@@ -484,7 +484,7 @@ public class OpenItemPackUI : BaseMenuUI
 				HideMenu();
 			}
 			MainMenuShopLogic.GetInstance().OnInventoryPurchaseSuccess += ReOpenMySelf;
-			MainMenuShopLogic.GetInstance().ShowNotEnoughInventorySpaceWindow(howManyWeGive, shopNode, 1, false);
+			MainMenuShopLogic.GetInstance().ShowNotEnoughInventorySpaceWindow(howManyWeGive, shopNode);
 		}
 		else
 		{
@@ -585,7 +585,7 @@ public class OpenItemPackUI : BaseMenuUI
 					string itemId = i.ToString();
 					Sprite icon = MainMenuShopLogic.GetInstance().GetItemSprite(items[i].blockType.ToString(), items[i].itemType.ToString());
 					bool itemAtMax = StaticPlayer.playerData.GetCount(items[i]) >= ConfigData.maxItemsPerSlot;
-					component2.Init(icon, itemsCountData[i], TextManager.GetBlockTypeOrSeedName(items[i]), itemAtMax);
+					component2.Init(icon, itemsCountData[i], TextManager.GetBlockTypeOrSeedName(items[i]));
 					if (bucket1PackRarityList != null && i < bucket1PackRarityList.Count)
 					{
 						component2.SetRarity(bucket1PackRarityList[i]);
@@ -649,7 +649,7 @@ public class OpenItemPackUI : BaseMenuUI
 				string itemId = i.ToString();
 				Sprite icon = ControllerHelper.genericStorage.GetSpriteForUI(ik);
 				bool itemAtMax = StaticPlayer.playerData.GetCount(ik) >= ConfigData.maxItemsPerSlot;
-				component2.Init(icon, item.amount, TextManager.GetBlockTypeOrSeedName(ik), itemAtMax);
+				component2.Init(icon, item.amount, TextManager.GetBlockTypeOrSeedName(ik));
 				component2.SetRarity(genericItemRarity);
 				Functions.SetImageHSL(PlayerData.InventoryItemType.Block, World.BlockType.END_OF_THE_ENUM, component2.GetIcon().GetComponent<Image>());
 				component.onClick.RemoveAllListeners();

@@ -322,6 +322,28 @@ public class OptionsMenuUI : BaseMenuUI
         }
     }
 
+    /// <summary>
+    /// Shows the world's average rating and how many have rated it, e.g. "Rating: 4.5 (2)",
+    /// on the rating label when the menu has one.
+    /// </summary>
+    public void SetRatingText()
+    {
+        Transform ratingLabel = transform.Find("TopGroup/ScaleGroup/WorldRatingText");
+        if (ratingLabel == null)
+        {
+            return;
+        }
+
+        List<World.WorldRating> ratings = ControllerHelper.worldController.world.worldRatings;
+        float sum = 0f;
+        for (int i = 0; i < ratings.Count; i++)
+        {
+            sum += ratings[i].rating;
+        }
+
+        ratingLabel.GetComponent<TextMeshProUGUI>().text = string.Format(TextManager.GetText("Rating: {0} ({1})"), (ratings.Count > 0 ? sum / ratings.Count : 0f).ToString("0.0"), ratings.Count);
+    }
+
    public void GetWorldFavoriteStatus(bool isFavorite, bool isFavoriteWorldInventoryFull)
     {
         this.isFavorite = isFavorite;

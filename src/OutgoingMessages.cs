@@ -971,6 +971,366 @@ public static class OutgoingMessages
 		AddOneMessageToList( messageToServer );
 	}
 
+	public static void MarkReportAsResolvedByAdmin( string reportKey, string reportTime )
+	{
+		BSONObject messageToServer = new BSONObject();
+		messageToServer[ "ID" ] = "MarkReportAsResolvedByAdmin";
+		messageToServer[ "ReportKey" ] = reportKey;
+		messageToServer[ "ReportTime" ] = reportTime;
+		AddOneMessageToList( messageToServer );
+	}
+
+	public static void QueryReportsByAdmin( int minutes, string reasons )
+	{
+		BSONObject messageToServer = new BSONObject();
+		messageToServer[ "ID" ] = "QueryReportsByAdmin";
+		messageToServer[ "ReportTime" ] = minutes;
+		messageToServer[ NetStrings.ReportReason ] = reasons;
+		AddOneMessageToList( messageToServer );
+	}
+
+	public static void QueryPlayerLocationByAdmin( string userId )
+	{
+		BSONObject messageToServer = new BSONObject();
+		messageToServer[ "ID" ] = "QueryPlayerLocationByAdmin";
+		messageToServer[ "UserID" ] = userId;
+		AddOneMessageToList( messageToServer );
+	}
+
+	public static void SubmitMessageAtFrequency( int frequency, string message )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "FrequencyMessage";
+		m[ "Frequency" ] = frequency;
+		m[ NetStrings.message ] = message;
+		AddOneMessageToList( m );
+	}
+
+	public static void SendWorldRating( int rating )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "WorldRating";
+		m[ "Rating" ] = rating;
+		AddOneMessageToList( m );
+	}
+
+	public static void GetScoreBoardData()
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "GetScoreBoardData";
+		AddOneMessageToList( m );
+	}
+
+	public static void GetBattleScoreBoardData()
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "GetBattleScoreBoardData";
+		AddOneMessageToList( m );
+	}
+
+	public static void SendWorldResetScoresMessage( BasicTypes.Vector2i mapPoint )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "ResetScores";
+		mapPoint.StoreToBSON( m );
+		AddOneMessageToList( m );
+	}
+
+	public static void SendWorldResetBattleScoresMessage( BasicTypes.Vector2i mapPoint )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "ResetBattleScores";
+		mapPoint.StoreToBSON( m );
+		AddOneMessageToList( m );
+	}
+
+	public static void SendRemoveSingleScoreBoardScore( BasicTypes.Vector2i mapPoint, string userId )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "RemoveSingleScoreBoardScore";
+		mapPoint.StoreToBSON( m );
+		m[ "UserID" ] = userId;
+		AddOneMessageToList( m );
+	}
+
+	public static void SendUpdateDeathCounterMessage( BasicTypes.Vector2i mapPoint, int deathCount )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "UpdateDeathCounter";
+		mapPoint.StoreToBSON( m );
+		m[ "DeathCount" ] = deathCount;
+		AddOneMessageToList( m );
+	}
+
+	public static void SendHitAIEnemyMessage( BasicTypes.Vector2i mapPoint, int aiEnemyId )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "HitAIEnemy";
+		mapPoint.StoreToBSON( m );
+		m[ "AIEnemyID" ] = aiEnemyId;
+		AddOneMessageToList( m );
+	}
+
+	public static void QueryAllActiveWorldRandomEvents()
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "QueryAllActiveWorldRandomEvents";
+		AddOneMessageToList( m );
+	}
+
+	// Gift boxes keep their items like a storage, so they go the storage's way
+	public static void SendMoveFromInventoryToGiftBoxMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerTool pt = PlayerTool.WrenchTool )
+	{
+		SendAdjustStorageAndInventoryMessage( mapPoint, wib, pt );
+	}
+
+	public static void SendMoveFromGiftBoxToInventoryMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerTool pt = PlayerTool.WrenchTool )
+	{
+		SendAdjustStorageAndInventoryMessage( mapPoint, wib, pt );
+	}
+
+	public static void SendSetGiftBoxTakeAmountMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerTool pt = PlayerTool.WrenchTool )
+	{
+		SendWorldItemUpdateMessage( mapPoint, wib, pt );
+	}
+
+	#region Inventory item conversions
+	static void SendInventoryKeyMessage( string id, PlayerData.InventoryKey inventoryKey )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = id;
+		m[ NetStrings.InventoryKey ] = PlayerData.InventoryKey.InventoryKeyToInt( inventoryKey );
+		AddOneMessageToList( m );
+	}
+
+	public static void CraftBlueprint( PlayerData.InventoryKey blueprintKey )
+	{
+		SendInventoryKeyMessage( "CraftBlueprint", blueprintKey );
+	}
+
+	public static void ConvertItems( PlayerData.InventoryKey inventoryKey )
+	{
+		SendInventoryKeyMessage( "ConvertItems", inventoryKey );
+	}
+
+	public static void ConvertShards( PlayerData.InventoryKey shardKey )
+	{
+		SendInventoryKeyMessage( "ConvertShards", shardKey );
+	}
+
+	public static void CompressWorldLock( PlayerData.InventoryKey resultKey )
+	{
+		SendInventoryKeyMessage( "CompressWorldLock", resultKey );
+	}
+
+	public static void DeCompressWorldLock( PlayerData.InventoryKey resultKey )
+	{
+		SendInventoryKeyMessage( "DeCompressWorldLock", resultKey );
+	}
+
+	public static void SendGetInventoryDataMessage( PlayerData.InventoryKey inventoryKey )
+	{
+		SendInventoryKeyMessage( "GetInventoryData", inventoryKey );
+	}
+	#endregion
+
+	#region Familiars and their machines
+	static BSONObject GetWorldItemMessage( string id, BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerData.InventoryKey inventoryKey )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = id;
+		m[ NetStrings.WorldItemBase ] = wib.GetAsBSON();
+		mapPoint.StoreToBSON( m );
+		m[ NetStrings.InventoryKey ] = PlayerData.InventoryKey.InventoryKeyToInt( inventoryKey );
+		return m;
+	}
+
+	public static void SendCraftFAMFoodMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerData.InventoryKey foodKey )
+	{
+		AddOneMessageToList( GetWorldItemMessage( "CraftFAMFood", mapPoint, wib, foodKey ) );
+	}
+
+	public static void SendCollectFAMFoodMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerData.InventoryKey foodKey )
+	{
+		AddOneMessageToList( GetWorldItemMessage( "CollectFAMFood", mapPoint, wib, foodKey ) );
+	}
+
+	public static void SendInstantBuyFAMFoodMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerData.InventoryKey foodKey )
+	{
+		AddOneMessageToList( GetWorldItemMessage( "InstantBuyFAMFood", mapPoint, wib, foodKey ) );
+	}
+
+	public static void SendSkipWaitingTimeMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerData.InventoryKey inventoryKey )
+	{
+		AddOneMessageToList( GetWorldItemMessage( "SkipWaitingTime", mapPoint, wib, inventoryKey ) );
+	}
+
+	public static void SendCollectFamiliarFromEvolveratorMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerData.InventoryKey familiarKey )
+	{
+		AddOneMessageToList( GetWorldItemMessage( "CollectFamiliarFromEvolverator", mapPoint, wib, familiarKey ) );
+	}
+
+	public static void SendStartFamiliarEvolveMessage( BasicTypes.Vector2i mapPoint, WorldItemBase wib, PlayerData.InventoryKey oldFamiliarKey, InventoryItemBase oldFamiliarData, PlayerData.InventoryKey newFamiliarKey )
+	{
+		BSONObject m = GetWorldItemMessage( "StartFamiliarEvolve", mapPoint, wib, oldFamiliarKey );
+		m[ NetStrings.InventoryDataKey ] = oldFamiliarData.GetAsBSON();
+		m[ "NewFamiliar" ] = PlayerData.InventoryKey.InventoryKeyToInt( newFamiliarKey );
+		AddOneMessageToList( m );
+	}
+
+	public static void SendFamiliarFeed( PlayerData.InventoryKey foodKey, PlayerData.InventoryKey familiarKey, InventoryIFamiliar familiarData )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "FamiliarFeed";
+		m[ NetStrings.InventoryKey ] = PlayerData.InventoryKey.InventoryKeyToInt( familiarKey );
+		m[ NetStrings.InventoryDataKey ] = ( ( InventoryItemBase )familiarData ).GetAsBSON();
+		m[ "Food" ] = PlayerData.InventoryKey.InventoryKeyToInt( foodKey );
+		AddOneMessageToList( m );
+	}
+
+	public static void SendFamiliarRename( PlayerData.InventoryKey familiarKey, InventoryIFamiliar familiarData, string newName )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "FamiliarRename";
+		m[ NetStrings.InventoryKey ] = PlayerData.InventoryKey.InventoryKeyToInt( familiarKey );
+		m[ NetStrings.InventoryDataKey ] = ( ( InventoryItemBase )familiarData ).GetAsBSON();
+		m[ "Name" ] = newName;
+		AddOneMessageToList( m );
+	}
+	#endregion
+
+	#region Mini games
+	public static void SendStartArchaeologyGameMessage( PlayerData.InventoryKey fossilKey )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "StartMiniGame";
+		m[ "MiniGameType" ] = ( int )MiniGameType.Archaeology;
+		m[ NetStrings.InventoryKey ] = PlayerData.InventoryKey.InventoryKeyToInt( fossilKey );
+		AddOneMessageToList( m );
+	}
+
+	public static void SendArchaeologyGameActionMessage( int index )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "MiniGameAction";
+		m[ "MiniGameType" ] = ( int )MiniGameType.Archaeology;
+		m[ NetStrings.MiniGameData ] = index;
+		AddOneMessageToList( m );
+	}
+
+	public static void SendStopMiniGameMessage( MiniGameType miniGameType )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "StopMiniGame";
+		m[ "MiniGameType" ] = ( int )miniGameType;
+		AddOneMessageToList( m );
+	}
+	#endregion
+
+	#region Quests
+	public static void SendQuestStarted( string questId )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "QuestStarted";
+		m[ "QuestID" ] = questId;
+		AddOneMessageToList( m );
+	}
+
+	public static void CompleteQuestPhase( string questId, short phase )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "CompleteQuestPhase";
+		m[ "QuestID" ] = questId;
+		m[ NetStrings.QuestPhaseKey ] = ( int )phase;
+		AddOneMessageToList( m );
+	}
+
+	public static void GetDailyQuest( int questIndex )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "GetDailyQuest";
+		m[ "DailyQuestIndex" ] = questIndex;
+		AddOneMessageToList( m );
+	}
+
+	public static void DiscardDailyQuest( int questIndex )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "DiscardDailyQuest";
+		m[ "DailyQuestIndex" ] = questIndex;
+		AddOneMessageToList( m );
+	}
+	#endregion
+
+	#region Expressions
+	public static void BuyExpression( AnimationNames expression )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "BuyExpression";
+		m[ "Expression" ] = ( int )expression;
+		AddOneMessageToList( m );
+	}
+
+	public static void SendExpressionList()
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "ExpressionList";
+		m[ "ExpressionList" ] = StaticPlayer.playerData.GetExpressionList();
+		AddOneMessageToList( m );
+	}
+
+	public static void SaveNotifyList( List<int> notifyList )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "SaveExpressionNotifyList";
+		m[ "ExpressionNotifyList" ] = notifyList;
+		AddOneMessageToList( m );
+	}
+	#endregion
+
+	#region Shop, ads and Steam
+	public static void GiveItemPackExtraItems()
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "GiveItemPackExtraItems";
+		AddOneMessageToList( m );
+	}
+
+	public static void UpdateFreeItemPackAdTimer()
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "UpdateFreeItemPackAdTimer";
+		AddIfDoesNotContain( m );
+	}
+
+	public static void SendCanBuyLimitedTimeOffer( LimitedOfferType offerType )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "CanBuyLimitedTimeOffer";
+		m[ "LimitedOfferType" ] = ( int )offerType;
+		AddOneMessageToList( m );
+	}
+
+	public static void SendSteamInAppRequest( ulong steamId, string language, int itemId )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "SteamInAppRequest";
+		m[ "SteamID" ] = ( long )steamId;
+		m[ "Language" ] = language;
+		m[ "ItemId" ] = itemId;
+		AddOneMessageToList( m );
+	}
+
+	public static void SendSteamPurchaseConfirmation( ulong steamId, ulong orderId )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "SteamPurchaseConfirmation";
+		m[ "SteamID" ] = ( long )steamId;
+		m[ "OrderID" ] = ( long )orderId;
+		AddOneMessageToList( m );
+	}
+	#endregion
+
 	#endregion
 
 	#region Not true message functions

@@ -25,6 +25,8 @@ public class ParticleManager : MonoBehaviour
 	public GameObject claimPrize1;
 	public GameObject claimPrize2;
 	public GameObject achiementStar;
+	public GameObject replicatorClaim;
+	public GameObject blueprintTransform;
 
 	void Start()
 	{
@@ -129,6 +131,20 @@ public class ParticleManager : MonoBehaviour
 		currentAchiementStar.transform.localPosition = offset;
 		ParticleSystem myPs = currentAchiementStar.GetComponent<ParticleSystem>();
 		return currentAchiementStar;
+	}
+
+	public GameObject DoReplicatorClaimEffect(Transform target, Vector3 offset)
+	{
+		var currentReplicatorClaim = (GameObject)Instantiate(replicatorClaim , target);
+		currentReplicatorClaim.transform.localPosition = offset;
+		return currentReplicatorClaim;
+	}
+
+	public GameObject DoBlueprintTransformEffect(Transform target, Vector3 offset)
+	{
+		var currentBlueprintTransform = (GameObject)Instantiate(blueprintTransform , target);
+		currentBlueprintTransform.transform.localPosition = offset;
+		return currentBlueprintTransform;
 	}
 
 	public void DoChangeBackgroundEffect(Transform playerTransfrom)

@@ -8,5 +8,7 @@ public enum PickUpResult : byte
     NoSpace,
     Partial,
     All,
-    NotAllowed
+    NotAllowed,
+    None,
+    NotEnough
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using BasicTypes;
-using Stores;
 
 public partial class Player : MonoBehaviour {
 	public int DropItems (PlayerData.InventoryKey inventoryKey, short amount) {
@@ -219,7 +218,7 @@ public partial class Player : MonoBehaviour {
 
 	public void ActualCollectedItem (CollectableData collectableData) {
 		ControllerHelper.worldController.world.RemoveCollectableIfPossible (collectableData.id);
-		ControllerHelper.worldController.RemoveCollectable (collectableData.id);
+		ControllerHelper.worldController.RemoveCollectable (collectableData.id, true);
 		PickUpResult pickUpResult = myPlayerData.CanPlayerPick (collectableData);
 		if (pickUpResult == PickUpResult.All) {
 			myPlayerData.AddFromCollectable (collectableData);

@@ -162,6 +162,32 @@ public partial class Player : MonoBehaviour {
     }
 
 
+    public bool CanGiveAIEnemyDamageByTimeCounter() {
+        return !isDead;
+    }
+
+    /// The enemy's damage model gives the damage against what the player wears.
+    public void HitPlayerFromAIEnemy(AIBase aiBase, AIDamageModelType damageType) {
+        bool wasCritical;
+        int damage = aiBase.GetCurrentAIDamageModel().DamagePlayerBasedOnArmor(myPlayerData.hotSpotsBlockTypes, out wasCritical);
+        if (!HitPlayer(damage, World.BlockType.None)) {
+            DoTakeHitNotStunnedAnimation(true);
+            AIEnemyTouchKnockbackHelper(new Vector3(aiBase.GetX() * ConfigData.tileSizeX, aiBase.GetY() * ConfigData.tileSizeY), damageType);
+        }
+    }
+
+    /// Takes off what the player wears or holds of an item that leaves the inventory.
+    public void StripItemOnInventoryRemove(PlayerData.InventoryKey ik) {
+        if (!myPlayerData.DoPlayerWearWearable(ik.blockType)) {
+            return;
+        }
+        if (ik.itemType == PlayerData.InventoryItemType.WearableItem) {
+            ChangeWearableToDefault(ik.blockType, true);
+        } else if (ik.itemType == PlayerData.InventoryItemType.Weapon) {
+            ChangeWeapon(World.BlockType.None);
+        }
+    }
+
     public void DoLevelUpEffects(int newLevel) {
         if (this.isLocalPlayer) {
             ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.LevelUpPlayer);

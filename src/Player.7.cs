@@ -1,11 +1,6 @@
 using BasicTypes;
 using System;
 using UnityEngine;
-using Facebook.Unity.Example;
-using Facebook.MiniJSON;
-using PaymentSystem;
-using Gameplay;
-using Assets.Code.General;
 using UnityEngine.Networking;
 
 public partial class Player : MonoBehaviour
@@ -298,7 +293,7 @@ public partial class Player : MonoBehaviour
                                 throwBlocks[throwBlocksIndex].ThrowBlockToTarget(
                                     throwBlockBlockType,
                                     topArmGlove.transform.position,
-                                    throwBlockTargetPosition);
+                                    throwBlockTargetPosition, false);
                             }
                         }
                         // updated 0.3.9 for sound effects. //
@@ -616,6 +611,7 @@ public partial class Player : MonoBehaviour
     public void DoDyingAnimation(World.BlockType hitFromBlockBlockType)
     {
         isDead = true;
+        if (isLocalPlayer) myPlayerData.IncreaseDeathCounter();
         isDeadTimeCounter = 0.0f;
         isResetDoneAfterDyingAnimation = false;
         ControllerHelper.freeSpaceController.ForceUpdate();
@@ -674,6 +670,23 @@ public partial class Player : MonoBehaviour
         DoTakeHitNotStunnedAnimation(doTakeHitEffect);
 
         ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.GotHitFromOtherPlayer, isLocalPlayer ? 0.0f : Functions.GetDistanceFromLocalPlayer(myTransform));
+    }
+
+    // Knockback away from an AI enemy or trap at sourcePosition, stronger for the stronger touch models. //
+    public void AIEnemyTouchKnockbackHelper(Vector3 sourcePosition, AIDamageModelType damageType)
+    {
+        float strength;
+        switch (damageType)
+        {
+            case AIDamageModelType.TouchKnockbackWeak: strength = 1.0f; break;
+            case AIDamageModelType.TouchKnockbackMedium: strength = 1.5f; break;
+            case AIDamageModelType.TouchKnockbackStrong: strength = 2.0f; break;
+            default: return;
+        }
+        velocityChangeFromHit = 0f;
+        velocityChangeFromHitMax = ConfigData.playerHitOtherPlayerVelocityMax * strength * (playerCharacterController2D.isGrounded ? 1.0f : 0.5f);
+        velocityChangeFromHitDirection = myTransform.position.x >= sourcePosition.x ? Direction.Right : Direction.Left;
+        didTakeVelocityChangeFromHit = true;
     }
 
     // Set everything as 0 or false here to make receiving hits better. //

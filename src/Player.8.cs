@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using AdminCommands;
 
 public partial class Player : MonoBehaviour
 {
@@ -249,13 +248,13 @@ public partial class Player : MonoBehaviour
 	{
 		AnimationNames bodyExpression = ConfigData.GetBodyExpression(index);
 
-		Dictionary<AnimationNames, int> facialExpressionList = ConfigData.GetFacialExpressionList();
+		Dictionary<AnimationNames, ConfigData.ExpressionConfig> facialExpressionList = ConfigData.GetFacialExpressionList();
 
 		if (facialExpressionList.ContainsKey(bodyExpression))
 		{
-			bool hasExperience = myPlayerData.experienceLevel >= facialExpressionList[bodyExpression];
+			bool hasExperience = myPlayerData.experienceLevel >= facialExpressionList[bodyExpression].experienceNeeded;
 
-			if ((int)StaticPlayer.playerData.playerAdminStatus >= (int)PlayerAdminStatus.Admin)//Bypass if you are admin.
+			if ((int)StaticPlayer.playerData.playerAdminStatus >= (int)PlayerData.AdminStatus.AdminStatus_Admin)//Bypass if you are admin.
 			{
 				hasExperience = true;
 			}
@@ -370,7 +369,7 @@ public partial class Player : MonoBehaviour
 		return takenOff;
 	}
 	
-	public void ChangeWearableToDefault(World.BlockType originalBlockType, bool playAudio)
+	public void ChangeWearableToDefault(World.BlockType originalBlockType, bool playAudio = true)
 	{
 		// Reset to default.
 		AnimationHotSpots[] animationHotSpots = ControllerHelper.genericStorage.GetAnimationHotSpots(originalBlockType);

@@ -14,12 +14,6 @@ using UnityEngine.UI;
 using System;
 using TMPro;
 using Prime31;
-using Amazon;
-using Amazon.CognitoIdentity;
-using Amazon.CognitoSync;
-using Amazon.CognitoSync.SyncManager;
-using Amazon.Lambda;
-using Amazon.Lambda.Model;
 using CodeStage.AntiCheat;
 using CodeStage.AntiCheat.ObscuredTypes;
 using LitJson;
@@ -462,6 +456,22 @@ public partial class Player : MonoBehaviour {
 	/// Vector3 is a struct, so callers get a copy. Changing it has no effect until it is passed
 	/// back through SetVelocity.
 	/// </summary>
+	public float GetRocketFuel() {
+		return rocketFuel;
+	}
+
+	public float GetRocketFuelMax() {
+		return fullRocketFuel;
+	}
+
+	public Transform GetTransform() {
+		return myTransform;
+	}
+
+	public BoxCollider2D GetCollider() {
+		return playerBoxCollider2D;
+	}
+
 	public Vector3 GetVelocity() {
 		return velocity;
 	}
@@ -565,6 +575,7 @@ public partial class Player : MonoBehaviour {
 			// The player shares the same PlayerData object as StaticPlayer, so changes made
 			// through either reference are seen by both.
 			myPlayerData = StaticPlayer.playerData;
+			myPlayerData.ResetDeathCounter();
 		}
 
 		gravity = ConfigData.gravity;

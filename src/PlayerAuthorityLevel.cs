@@ -6,5 +6,6 @@ using UnityEngine;
 public enum PlayerAuthorityLevel
 {
     Basic,
-    WorldOwner
+    WorldOwner,
+    Normal = Basic
 }

@@ -14,5 +14,6 @@ public enum PlayerConnectionStatus : byte
     InMenus,
     JoiningRoom,
     InRoom,
-    InLimbo
+    InLimbo,
+    Connected = TcpConnectionOpened
 }

@@ -83,6 +83,7 @@ public class PlayerData {
 
     private Dictionary<int, short> inventory;
     private Dictionary<int, short> inventorySeenItems;
+    private Dictionary<int, InventoryItemBase> inventoryData = new Dictionary<int, InventoryItemBase>();
 
     public int currentNewsVersion;
     public int lastReadNewsVersion;
@@ -491,6 +492,9 @@ public class PlayerData {
     public short GetCurrentFreeSlotsCount() {
         return (short)(inventorySlots - inventory.Count);
     }
+    public int GetInventorySize() {
+        return inventorySlots;
+    }
 
     public PickUpResult CanPlayerPick(CollectableData cd, bool isAdminPick = false) {
         if (!isAdminPick && !ConfigData.CanPlayerPickCollectableFromMapPoint(
@@ -505,6 +509,10 @@ public class PlayerData {
         } else {
             return CanPlayerPick(new InventoryKey(cd.blockType, cd.inventoryItemType), cd.amount, isAdminPick);
         }
+    }
+
+    public PickUpResult CanPlayerPick(InventoryKey ik) {
+        return CanPlayerPick(ik, 1);
     }
 
     public PickUpResult CanPlayerPick(InventoryKey ik, short pickAmount, bool isAdminPick = false) {
@@ -619,6 +627,29 @@ public class PlayerData {
         this.AddItemToInventory(blockType, inventoryItemType, 1);
     }
 
+    // With item data (familiars, trophies ...): an item keeps the data it already has.
+    public void AddItemToInventory(InventoryKey ik, InventoryItemBase inventoryItemBase) {
+        this.AddItemToInventory(ik.blockType, ik.itemType, 1, inventoryItemBase);
+    }
+
+    public void AddItemToInventory(InventoryKey ik, short addAmount, InventoryItemBase inventoryItemBase) {
+        this.AddItemToInventory(ik.blockType, ik.itemType, addAmount, inventoryItemBase);
+    }
+
+    public void AddItemToInventory(World.BlockType blockType, InventoryItemType inventoryItemType, short addAmount, InventoryItemBase inventoryItemBase) {
+        int invItemKeytAsInt = InventoryKey.BlockTypeAndInventoryItemTypeToInt(blockType, inventoryItemType);
+        if (addAmount > 0 && inventoryItemBase != null && !inventoryData.ContainsKey(invItemKeytAsInt)) {
+            inventoryData[invItemKeytAsInt] = inventoryItemBase;
+        }
+        this.AddItemToInventory(blockType, inventoryItemType, addAmount);
+    }
+
+    public InventoryItemBase GetInventoryData(InventoryKey ik) {
+        InventoryItemBase inventoryItemBase;
+        inventoryData.TryGetValue(InventoryKey.InventoryKeyToInt(ik), out inventoryItemBase);
+        return inventoryItemBase;
+    }
+
     public void AddItemToInventory(World.BlockType blockType, InventoryItemType inventoryItemType, short addAmount) {
         if (addAmount < 1) return;
 
@@ -717,9 +748,14 @@ public class PlayerData {
                 this.CallInventoryItemAmountChanged(new InventoryKey(blockType, inventoryItemType), newCount, -amount); //For UI
             } else {
                 this.inventory.Remove(invItemKeytAsInt);
+                this.inventoryData.Remove(invItemKeytAsInt);
                 this.CallInventoryItemAddedOrRemoved(new InventoryKey(blockType, inventoryItemType)); //For UI
             }
         }
+    }
+
+    public bool HasItemAmountInInventory(World.BlockType blockType, InventoryItemType inventoryItemType, int amount) {
+        return this.HasItemAmountInInventory(new InventoryKey(blockType, inventoryItemType), (short)amount);
     }
 
     public bool HasItemAmountInInventory(InventoryKey inventoryKey, short amount) {
@@ -964,6 +1000,193 @@ public class PlayerData {
         }
     }
 
+    #region Expressions
+    // The expression belt: the first maxFaceExpressionCount are faces, the rest body expressions (AnimationNames as ints).
+    private List<int> expressionList = GetDefaultExpressionList();
+    private List<int> expressionNotifyList = new List<int>(); // expressions the player has already been shown as new
+    private List<int> boughtExpressionList = new List<int>();
+
+    private static List<int> GetDefaultExpressionList() {
+        List<int> list = new List<int>();
+        for (int i = 0; i < ConfigData.maxFaceExpressionCount; i++) {
+            list.Add((int)ConfigData.GetFaceAnimation(i));
+        }
+        for (int i = 0; i < ConfigData.maxBodyExpressionCount; i++) {
+            list.Add((int)ConfigData.GetBodyExpression(i));
+        }
+        return list;
+    }
+
+    public List<int> GetExpressionList() {
+        return expressionList;
+    }
+
+    public List<int> GetFacialExpressionList() {
+        return expressionList.GetRange(0, ConfigData.maxFaceExpressionCount);
+    }
+
+    public List<int> GetBodyExpressionList() {
+        return expressionList.GetRange(ConfigData.maxFaceExpressionCount, expressionList.Count - ConfigData.maxFaceExpressionCount);
+    }
+
+    public int GetExpressionListIndex(AnimationNames expression) {
+        return expressionList.IndexOf((int)expression);
+    }
+
+    public void ReplaceExpression(int slotIndex, int expression) {
+        expressionList[slotIndex] = expression;
+    }
+
+    public List<int> GetExpressionNotifyList() {
+        return expressionNotifyList;
+    }
+
+    public bool IsExpressionBought(AnimationNames expression) {
+        return boughtExpressionList.Contains((int)expression);
+    }
+
+    /// Pays the expression's unlock price in gems and unlocks it; false when it is not for sale, already bought or the gems don't suffice.
+    public bool TryToUseGemsForExpression(AnimationNames expression) {
+        Dictionary<AnimationNames, ConfigData.ExpressionConfig> expressionConfigs = ConfigData.GetFacialExpressionList();
+        if (!expressionConfigs.ContainsKey(expression) || IsExpressionBought(expression)) {
+            return false;
+        }
+        if (UseGemsIfPossible(expressionConfigs[expression].unlockPrize) != UseResult.Success) {
+            return false;
+        }
+        boughtExpressionList.Add((int)expression);
+        return true;
+    }
+    #endregion
+
+    #region Quests
+    public class Quest {
+        public enum PhaseState {
+            NotStarted,
+            OnGoing,
+            Ended
+        }
+
+        public short currentPhase = -1;
+        public PhaseState phaseState = PhaseState.NotStarted;
+    }
+
+    private Dictionary<string, Quest> quests = new Dictionary<string, Quest>();
+
+    public bool IsQuestStarted(string questId) {
+        return quests.ContainsKey(questId);
+    }
+
+    public void StartQuest(QuestGivers.QuestGiver questGiver) {
+        quests[questGiver.GetID()] = new Quest();
+    }
+
+    /// Moves to the next phase of the quest line; after its last phase the quest has ended.
+    public void StartQuestNextPhase(string questId) {
+        Quest quest = quests[questId];
+        if (quest.currentPhase + 1 < QuestGivers.GetQuestGiver(questId).GetQuestlineLength()) {
+            quest.currentPhase++;
+            quest.phaseState = Quest.PhaseState.OnGoing;
+        } else {
+            quest.phaseState = Quest.PhaseState.Ended;
+        }
+    }
+
+    public short GetCurrentQuestPhase(string questId) {
+        return quests.ContainsKey(questId) ? quests[questId].currentPhase : (short)0;
+    }
+
+    public Quest.PhaseState QuestPhaseState(string questId) {
+        return quests.ContainsKey(questId) ? quests[questId].phaseState : Quest.PhaseState.NotStarted;
+    }
+    #endregion
+
+    #region Daily quests
+    public class DailyQuestHolder {
+        private static readonly string questIdKey = "questId";
+        private static readonly string nextTimeSlotKey = "nextTimeSlot";
+
+        public DailyQuest currentQuest;
+        public DateTime nextTimeSlotIsAvailable = DateTime.MinValue;
+
+        /// A holder as the server sends it: the quest's ID (empty when the slot is free), when the slot is next free, and the quest's progress.
+        public void ReadFromBSON(BSONObject bson, PlayerData playerData, bool isTutorialQuest = false) {
+            currentQuest = null;
+            if (bson.ContainsKey(questIdKey) && bson[questIdKey].stringValue != string.Empty) {
+                currentQuest = isTutorialQuest ? DailyQuestGiver.GetTutorialQuest(bson[questIdKey].stringValue) : DailyQuestGiver.FindQuest(bson[questIdKey].stringValue);
+                if (currentQuest != null) {
+                    currentQuest.SetTargetPlayerData(playerData);
+                    currentQuest.ReadFromBSON(bson);
+                }
+            }
+            if (bson.ContainsKey(nextTimeSlotKey)) {
+                nextTimeSlotIsAvailable = new DateTime(bson[nextTimeSlotKey].int64Value);
+            }
+        }
+    }
+
+    private DailyQuestHolder[] dailyQuestHolders = null;
+    private DailyQuestHolder tutorialQuestHolder = new DailyQuestHolder();
+    public bool isTutorialQuestsCompleted = false;
+
+    public DailyQuestHolder[] GetDailyGuestHolders() {
+        return dailyQuestHolders;
+    }
+
+    public DailyQuestHolder GetDailyQuestHolder(int index) {
+        return (dailyQuestHolders != null && index < dailyQuestHolders.Length) ? dailyQuestHolders[index] : null;
+    }
+
+    public DailyQuest GetOnGoingTutorialQuest() {
+        return tutorialQuestHolder.currentQuest;
+    }
+    #endregion
+
+    #region Death counter, one-time items, limited offers and daily ads
+    private int deathCounter = 0; // deaths of the local player in the current world
+
+    public int GetDeathCounter() {
+        return deathCounter;
+    }
+
+    public void IncreaseDeathCounter() {
+        deathCounter++;
+    }
+
+    public void ResetDeathCounter() {
+        deathCounter = 0;
+    }
+
+    private List<string> alreadyBoughtOneTimeItems = new List<string>();
+
+    public void AddAlreadyBoughtOneTimeItem(string id) {
+        if (!alreadyBoughtOneTimeItems.Contains(id)) {
+            alreadyBoughtOneTimeItems.Add(id);
+        }
+    }
+
+    public bool HasPlayerAlreadyBoughtOneTimeItem(string id) {
+        return alreadyBoughtOneTimeItems.Contains(id);
+    }
+
+    private List<LimitedOffer> limitedOffers = new List<LimitedOffer>();
+
+    public bool IsLimitedTimeOfferAvailable(LimitedOfferType offerType) {
+        LimitedOffer offer = limitedOffers.Find(o => o.type == offerType);
+        return offer != null && offer.status == LimitedOfferStatus.Available && JalvovikTime.Get() < offer.endTime;
+    }
+
+    public TimeSpan GetTimeLeftForLimitedOffer(LimitedOfferType offerType) {
+        if (!IsLimitedTimeOfferAvailable(offerType)) {
+            return TimeSpan.Zero;
+        }
+        return limitedOffers.Find(o => o.type == offerType).endTime - JalvovikTime.Get();
+    }
+
+    public int dailyAdsWatched = 0;
+    public DateTime nextDailyAdsRefreshTime = DateTime.MinValue;
+    #endregion
+
     #region BSON implementation
     // Serialize
     private static readonly string tutorialStateKey = "tutorialState";
@@ -997,6 +1220,20 @@ public class PlayerData {
     private static readonly string showLocationKey = "showLocation";
     private static readonly string lastReadNewsVersionKey = "lastReadNewsVersion";
     private static readonly string adminGhostModeKey = "adminGhostModeKey";
+    private static readonly string inventoryDataKey = "invData";
+    private static readonly string expressionsKey = "expressions";
+    private static readonly string expressionsNotifyKey = "expressionsNotify";
+    private static readonly string boughtExpressionsKey = "boughtExpressions";
+    private static readonly string questsKey = "quests";
+    private static readonly string questPhaseKey = "phase";
+    private static readonly string questPhaseStateKey = "phaseState";
+    private static readonly string dailyQuestsKey = "dailyQuests";
+    private static readonly string tutorialQuestKey = "tutorialQuest";
+    private static readonly string tutorialQuestsCompletedKey = "tutorialQuestsCompleted";
+    private static readonly string oneTimeItemsKey = "oneTimeItems";
+    private static readonly string limitedOffersKey = "limitedOffers";
+    private static readonly string dailyAdsWatchedKey = "dailyAdsWatched";
+    private static readonly string nextDailyAdsRefreshTimeKey = "nextDailyAdsRefreshTime";
 
     public byte[] GetAsBSONBinary() {
         BSONObject bson = new BSONObject();
@@ -1108,6 +1345,48 @@ public class PlayerData {
             lastReadNewsVersion = (int)bson[lastReadNewsVersionKey];
         if (bson.ContainsKey(adminGhostModeKey))
             adminWantsToGoGhostMode = bson[adminGhostModeKey].boolValue;
+        if (bson.ContainsKey(inventoryDataKey)) {
+            foreach (KeyValuePair<string, BSONValue> kvp in (BSONObject)bson[inventoryDataKey]) {
+                int ikAsInt = int.Parse(kvp.Key);
+                InventoryItemBase inventoryItemBase = InventoryDataFactory.SpawnDataClassForEnum(InventoryKey.IntToInventoryKey(ikAsInt).blockType);
+                inventoryItemBase.SetViaBSON((BSONObject)kvp.Value);
+                inventoryData[ikAsInt] = inventoryItemBase;
+            }
+        }
+        if (bson.ContainsKey(expressionsKey) && bson[expressionsKey].int32ListValue.Count == expressionList.Count)
+            expressionList = bson[expressionsKey].int32ListValue;
+        if (bson.ContainsKey(expressionsNotifyKey))
+            expressionNotifyList = bson[expressionsNotifyKey].int32ListValue;
+        if (bson.ContainsKey(boughtExpressionsKey))
+            boughtExpressionList = bson[boughtExpressionsKey].int32ListValue;
+        if (bson.ContainsKey(questsKey)) {
+            foreach (KeyValuePair<string, BSONValue> kvp in (BSONObject)bson[questsKey]) {
+                quests[kvp.Key] = new Quest() { currentPhase = (short)kvp.Value[questPhaseKey].int32Value, phaseState = (Quest.PhaseState)kvp.Value[questPhaseStateKey].int32Value };
+            }
+        }
+        if (bson.ContainsKey(dailyQuestsKey)) {
+            BSONArray holders = (BSONArray)bson[dailyQuestsKey];
+            dailyQuestHolders = new DailyQuestHolder[holders.Count];
+            for (int i = 0; i < holders.Count; i++) {
+                dailyQuestHolders[i] = new DailyQuestHolder();
+                dailyQuestHolders[i].ReadFromBSON((BSONObject)holders[i], this);
+            }
+        }
+        if (bson.ContainsKey(tutorialQuestKey))
+            tutorialQuestHolder.ReadFromBSON((BSONObject)bson[tutorialQuestKey], this, true);
+        if (bson.ContainsKey(tutorialQuestsCompletedKey))
+            isTutorialQuestsCompleted = bson[tutorialQuestsCompletedKey].boolValue;
+        if (bson.ContainsKey(oneTimeItemsKey))
+            alreadyBoughtOneTimeItems = bson[oneTimeItemsKey].stringListValue;
+        if (bson.ContainsKey(limitedOffersKey)) {
+            foreach (BSONValue offer in (BSONArray)bson[limitedOffersKey]) {
+                limitedOffers.Add(new LimitedOffer((BSONObject)offer));
+            }
+        }
+        if (bson.ContainsKey(dailyAdsWatchedKey))
+            dailyAdsWatched = bson[dailyAdsWatchedKey].int32Value;
+        if (bson.ContainsKey(nextDailyAdsRefreshTimeKey))
+            nextDailyAdsRefreshTime = new DateTime(bson[nextDailyAdsRefreshTimeKey].int64Value);
 
         instructionState.ReadFromBSON(bson);
         achievementState.ReadFromBSON(bson);
@@ -1206,6 +1485,10 @@ public class PlayerData {
         public InventoryKey(World.BlockType bt, InventoryItemType itt) {
             this.blockType = bt;
             this.itemType = itt;
+        }
+
+        /// The item type is the block's own inventory item type.
+        public InventoryKey(World.BlockType bt) : this(bt, ConfigData.GetBlockTypeInventoryItemType(bt)) {
         }
 
         public static int InventoryKeyToInt(InventoryKey ik) {
@@ -1411,7 +1694,8 @@ public class PlayerData {
         Instagram,
         Youtube,
         Secret1,
-        Achievement_Count //Not an actual achievement, just a variable in the C++ sense
+        Achievement_Count, //Not an actual achievement, just a variable in the C++ sense
+        General //Not an achievement either: a notification with no achievement of its own
     }
 
     /// All of these functions might not be strictly valid but simply approximate to reduce the amount of network traffic
@@ -1753,13 +2037,36 @@ public class PlayerData {
         Weapon,
         Throwable,
         Consumable,
+        Blueprint,
+        Familiar,
+        FamiliarInProgress,
+        FAMFood,
+        Shard,
+        Currency,
+        Undefined,
+        // Names other files use for the same item types.
+        BlockFront = Block,
+        Elements = Block,
+        Simple = Block,
+        Music = Block,
+        Decoration = BlockBackground,
+        FluidElements = BlockWater,
+        BlockStandardSeed = Seed,
+        Plant = Seed,
+        Helmet = WearableItem,
+        Sword = Weapon,
+        FightingGear = Weapon,
+        Gear = Throwable,
+        blueprintsItem = Blueprint,
+        Count = Currency,
     }
 
     public enum TutorialState {
         NotStarted,
         CharacterCreation,
         TutorialWorld,
-        TutorialCompleted //When this is reached, the player will never enter a tutorial again
+        TutorialCompleted, //When this is reached, the player will never enter a tutorial again
+        NONE = NotStarted
     }
     
     public enum Gender {
@@ -1767,6 +2074,11 @@ public class PlayerData {
         Female
     };
     
+    // The hot spot that holds the item in the player's hand
+    public enum HotSpotItemType {
+        Block = (int)AnimationHotSpots.TopArm
+    };
+
     public enum HandItemType {
         Melee,
         Gun

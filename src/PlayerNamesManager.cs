@@ -49,7 +49,10 @@ public class PlayerNamesManager : MonoBehaviour
 	{
 		None = 0,
 		InMenus = 1,
-		Typing = 2
+		Typing = 2,
+		Empty = None,
+		Reading = InMenus,
+		Trade = InMenus
 	}
 
 	// Use this for initialization
@@ -209,6 +212,11 @@ public class PlayerNamesManager : MonoBehaviour
 	/// Unlike UpdatePlayerEntryValues, this ignores the admin, mod and influencer roles, so passing
 	/// false sets any role colour back to white.
 	/// </summary>
+	public Color GetVipStatusColor()
+	{
+		return vipStatusColor;
+	}
+
 	public void SetVIPStatus( string playerID, bool isVIP )
 	{
 		if( playerNameEntries.ContainsKey( playerID ) )

@@ -28,6 +28,15 @@ public class PlayerRenderingForHeadImage : MonoBehaviour
 	private int textureWidth = 40;
 	private int textureHeight = 40;
 
+	/// <summary>
+	/// Faces of the head image by their index in ConfigData.faceAnimations (the default face index):
+	/// a dazed head shows the tired face, as an eliminated player's head does.
+	/// </summary>
+	public enum eFaceSheetIndex
+	{
+		Dazed = 9
+	}
+
 	public class PlayerHeadStorage
 	{
 		public string playerId;

@@ -85,6 +85,26 @@ public class PlayerRenderingForUI : MonoBehaviour
 		playerForUIScript.PlayMainAnimation( AnimationNames.Idle, 0, 0, 0 );
 	}
 
+	/// <summary>
+	/// Like Activate, then the rig plays the body expression; a face expression is shown on the
+	/// idle rig as the head's default face (the head animator is not reachable from here).
+	/// </summary>
+	public void ActivateExpressionPreview( AnimationNames expression )
+	{
+		this.transform.parent.gameObject.SetActive( true );
+
+		StartCoroutine( WaitForItExpressionPreview( expression ) );
+	}
+
+	IEnumerator WaitForItExpressionPreview( AnimationNames expression )
+	{
+		yield return new WaitForFixedUpdate();
+
+		playerForUIScript.SetPlayerForUI();
+		playerForUIScript.PlayMainAnimation( AnimationNames.Move, 0, 0, 0 );
+		playerForUIScript.PlayMainAnimation( expression.ToString().StartsWith( "Face" ) ? AnimationNames.Idle : expression, 0, 0, 0 );
+	}
+
 	public void Deactivate()
 	{
 		transform.parent.gameObject.SetActive( false );

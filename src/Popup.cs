@@ -15,5 +15,8 @@ public enum Popup
     PersonalLogin,
     PersonalSendRecovery,
     ButtonPopup,
-    BuyVIP
+    BuyVIP,
+    // Names other screens use for the not-enough-gems popup
+    BuyGems = NotEnoughDiamonds,
+    NotEnoughGems = NotEnoughDiamonds
 }

@@ -124,7 +124,7 @@ public class PopupBuyMoreGems : BaseMenuUI
 		base.gameObject.SetActive(value: false);
 		if (instance != null)
 		{
-			instance.HideBlackVeil(doInstantly: false);
+			instance.HideBlackVeil(false);
 		}
 	}
 

@@ -103,7 +103,7 @@ public class PopupBuyMoreInventory : BaseMenuUI
 		base.gameObject.SetActive(value: false);
 		if (instance != null)
 		{
-			instance.HideBlackVeil(doInstantly: false);
+			instance.HideBlackVeil(false);
 		}
 	}
 

@@ -6,5 +6,14 @@ public enum PopupMode : byte {
     JustClose       = 1,
     OkAndCancel     = 2,
     ActionAndClose  = 3,
-    OkAndCancelAndClose   = 4
+    OkAndCancelAndClose   = 4,
+    // Names other screens use for the same layouts.
+    Action          = JustAction,
+    Ok              = JustAction,
+    YesNo           = OkAndCancel,
+    YESNO           = OkAndCancel,
+    TwoButtons      = OkAndCancel,
+    TwoActions      = OkAndCancel,
+    BuyMoreGems     = OkAndCancel,
+    GemShopAndAction = OkAndCancel
 }

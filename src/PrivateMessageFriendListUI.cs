@@ -268,7 +268,7 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 		ClearScrollList();
 		if (callerMenu != null && ControllerHelper.rootUI.blackVeilTweenStates[GetBlackVeilLayer()] != RootUI.BlackVeilTweenState.Showing)
 		{
-			ControllerHelper.rootUI.ShowBlackVeil(enableTouch: true, callerMenu.transform.GetSiblingIndex());
+			ControllerHelper.rootUI.ShowBlackVeil(true, callerMenu.transform.GetSiblingIndex());
 		}
 		callerMenu = null;
 	}

@@ -88,7 +88,7 @@ public class ProductionRunningUI : BaseMenuUI
                                 currentProgress = 1 - (float)(timeLeftInTicks / totalTimeForProductionInTicks);
                             }
                             progressBar.SetProgress(currentProgress);
-                            positiveButtonLabel.text = FamiliarFoodDatas.GetPriceForTimeReduction(timeLeftInTicks).SeparateThousandsWithSpaces().ToString();
+                            positiveButtonLabel.text = TextManager.SeparateThousandsWithSpaces(FamiliarFoodDatas.GetPriceForTimeReduction(timeLeftInTicks));
                         }
                         else
                         {
@@ -126,7 +126,7 @@ public class ProductionRunningUI : BaseMenuUI
                                 currentProgress = 1 - (float)(timeLeftInTicks / totalTimeForProductionInTicks);
                             }
                             progressBar.SetProgress(currentProgress);
-                            positiveButtonLabel.text = FamiliarFoodDatas.GetPriceForTimeReduction(timeLeftInTicks).SeparateThousandsWithSpaces().ToString();
+                            positiveButtonLabel.text = TextManager.SeparateThousandsWithSpaces(FamiliarFoodDatas.GetPriceForTimeReduction(timeLeftInTicks));
                         }
                         else
                         {

@@ -11,7 +11,7 @@ public class Progressbar : MonoBehaviour
 	private float maxWidth;
 	private Vector2 progressVector;
 
-	private void Start()
+	public void Start()
 	{
 		progressVector = barImage.rectTransform.sizeDelta;
 		maxWidth = barImage.rectTransform.sizeDelta.x;

@@ -1,10 +1,8 @@
 using BasicTypes;
-using LANRIVEXLogging;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
-using StoresCommon;
 using TMPro;
 using Prime31.ZestKit;
 

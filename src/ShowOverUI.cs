@@ -1,4 +1,3 @@
-using LANRIVEXLogging;
 using UnityEngine;
 using TMPro;
 
@@ -22,6 +21,9 @@ public class ShowOverUI : BaseMenuUI
     float scaleFactor;
     int bgHeightInPixels;
 
+    // The tooltip set up last, which the static Show uses
+    static ShowOverUI lastSetUp;
+
     private void FindComponents()
     {
         showOverParent = base.transform;
@@ -40,12 +42,32 @@ public class ShowOverUI : BaseMenuUI
 
         scaleFactor = scale;
         tooltipTimer = 0f;
+        lastSetUp = this;
     }
 
-    public void ShowItemInfoShowOver(Vector3 pos, PlayerData.InventoryKey ik, string smallText)
+    /// <summary>
+    /// Shows the tooltip of the item at pos. With no small text it gives the item's complexity; a big text replaces the item's name.
+    /// </summary>
+    public static void Show(Vector3 pos, PlayerData.InventoryKey ik, string smallText = null, string bigText = "")
+    {
+        if (lastSetUp != null)
+        {
+            if (smallText == null)
+            {
+                smallText = tooltipSmallText + ConfigData.GetBlockComplexity(ik.blockType);
+            }
+            lastSetUp.ShowItemInfoShowOver(pos, ik, smallText, bigText);
+        }
+    }
+
+    public void ShowItemInfoShowOver(Vector3 pos, PlayerData.InventoryKey ik, string smallText, string bigText = "")
     {
         string itemName;
-        if (ik.itemType == PlayerData.InventoryItemType.Seed)
+        if (!string.IsNullOrEmpty(bigText))
+        {
+            itemName = bigText;
+        }
+        else if (ik.itemType == PlayerData.InventoryItemType.Seed)
         {
             itemName = TextManager.GetBlockTypeName(ik.blockType) + " " + TextManager.GetText("Seed");
         }

@@ -1,5 +1,4 @@
 using BasicTypes;
-using LANRIVEXLogging;
 using UnityEngine;
 
 public class ShowWorldItemTextUI : MonoBehaviour

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using Prime31.ZestKit;
 using System;
-using UISpriteStorage;
+using static UISpriteStorage;
 
 public class SimpleBluePopupPrizeAnimator : MonoBehaviour
 {

@@ -29,6 +29,15 @@ public class SliderUI : BaseMenuUI
 	static string destinationString = String.Empty;
 	static int blackVeilLayer = 0;
 
+    // How the slider's numbers read: plain, or a frequency with one decimal (1015 is 101.5)
+    public enum SliderNumberFormatting
+    {
+        Standard,
+        IntToFrequency
+    }
+    static SliderNumberFormatting numberFormatting = SliderNumberFormatting.Standard;
+    static bool showItemSlot = true;
+
 	private static readonly Vector3 hiddenScale = globalHiddenScaleVector3;
 	private static Vector3 visibleScale = Vector3.one;
     private int ourBlockSizeMultiplier;
@@ -123,7 +132,8 @@ public class SliderUI : BaseMenuUI
         {
             headerBG.sprite = ControllerHelper.uiSpriteStorage.GetMiscSprite(UISpriteStorage.MiscSprites.green_header_slider);
         }
-        string currentItem = (currentInventoryItem.itemType != PlayerData.InventoryItemType.Seed) ? TextManager.GetBlockTypeName(currentInventoryItem.blockType) :
+        itemSlot.SetActive(showItemSlot);
+        string currentItem = !showItemSlot ? String.Empty : (currentInventoryItem.itemType != PlayerData.InventoryItemType.Seed) ? TextManager.GetBlockTypeName(currentInventoryItem.blockType) :
             TextManager.GetBlockTypeName(currentInventoryItem.blockType) + " " + TextManager.GetText("Seed");
         itemNameText.text = String.Format(item,currentItem);
 		bodyText.text = body;
@@ -458,6 +468,34 @@ public class SliderUI : BaseMenuUI
         SliderUI.blackVeilLayer = blackVeilLayer;
     }
 
+    /// <summary>
+    /// A slider for any number from minAmount to maxAmount (not limited to a stack), with the
+    /// caller's texts; the item slot shows only when showSlot is set.
+    /// </summary>
+    public static void SetSliderForCustom(PlayerData.InventoryKey ik, short minAmount, short maxAmount, World.BlockType storageItem, string topicText, string bodyText,
+        string source, string destination, Action<PlayerData.InventoryKey, short> positiveAction, Action negativeAction, bool showSlot,
+        Type menuAfterClose, short initialAmount = 0, int blackVeilLayer = 0, SliderNumberFormatting formatting = SliderNumberFormatting.Standard)
+    {
+        topic = topicText;
+        item = String.Empty;
+        body = bodyText;
+        sourceString = source;
+        destinationString = destination;
+
+        currentInventoryItem = ik;
+        minBlockAmount = minAmount;
+        maxBlockAmount = maxAmount;
+        initialBlockAmount = (short)Mathf.Clamp(initialAmount, minAmount, maxAmount);
+        currentStorageBlockType = storageItem;
+        currentActionVerb = ItemActionVerb.Move;
+        positiveButtonAction = positiveAction;
+        negativeButtonAction = negativeAction;
+        menuAfterOkOrCancel = menuAfterClose;
+        SliderUI.blackVeilLayer = blackVeilLayer;
+        showItemSlot = showSlot;
+        numberFormatting = formatting;
+    }
+
 	public short? GetSliderValue()
 	{
 		if (positiveButtonAction != null)
@@ -518,6 +556,18 @@ public class SliderUI : BaseMenuUI
 		negativeButtonAction = null;
 		positiveButtonAction = null;
         menuAfterOkOrCancel = null;
+        showItemSlot = true;
+        numberFormatting = SliderNumberFormatting.Standard;
+    }
+
+    string FormatSliderNumber(int value)
+    {
+        if (numberFormatting == SliderNumberFormatting.IntToFrequency)
+        {
+            return (value / 10) + "." + (value % 10);
+        }
+
+        return value.ToString();
     }
 
     public override void HardwareBackButtonPressed()
@@ -600,7 +650,7 @@ public class SliderUI : BaseMenuUI
         numberSlider.maxValue = maxNum;
 		numberSlider.value = initialBlockAmount;
 
-        sliderFloatAmountText.text = maxNum.ToString();
+        sliderFloatAmountText.text = FormatSliderNumber(maxNum);
 	}
 
     public void NewSliderValueSet()
@@ -608,9 +658,9 @@ public class SliderUI : BaseMenuUI
         var value = Mathf.RoundToInt(numberSlider.value);
         var left = maxNum - value + minBlockAmount;
         var right = value;
-        sliderFloatAmountText.text = value.ToString();
-        sourceAmountText.text = left.ToString();
-        targetAmountText.text = right.ToString();
+        sliderFloatAmountText.text = FormatSliderNumber(value);
+        sourceAmountText.text = FormatSliderNumber(left);
+        targetAmountText.text = FormatSliderNumber(right);
 
         CheckAndSetStateForPositiveButton();
     }

@@ -219,7 +219,7 @@ public class Spirit : MonoBehaviour
 				Vector3 position = this.myTransform.position;
 				position.x += UnityEngine.Random.Range(-0.04f, 0.04f);
 				position.y += UnityEngine.Random.Range(-0.04f, 0.04f);
-				this.hitEffectAnimations[this.hitEffectAnimationsIndex].Activate(position, true, topArmBlockType);
+				this.hitEffectAnimations[this.hitEffectAnimationsIndex].Activate(position, true);
 			}
 		}
 		ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.BlockTakeHitExtraAudio, topArmBlockType, Functions.GetDistanceFromLocalPlayer(this.myTransform), -1);

@@ -22,6 +22,7 @@ public static class StaticPlayer
     private static PlayerData _playerData = null;
     public static string email = string.Empty;
     public static string theRealPlayername = string.Empty;
+    public static string reportToKeep = string.Empty; // the admin's open report list, kept while warping to a report
     public static PlayerData playerData
     {
         get { return _playerData; }

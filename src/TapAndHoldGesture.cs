@@ -27,7 +27,7 @@ using UnityEngine.UI;
         GameObject caller;
         Action instantTriggerAction;
 
-        public enum GestureState { Unknown, Scrolling, Holding, Highlighting }
+        public enum GestureState { Unknown, Scrolling, Holding, Highlighting, Selected = Scrolling }
         GestureState state = GestureState.Unknown;
 
         private void FindOwnComponents()

@@ -1,4 +1,3 @@
-using Common;
 using Prime31.ZestKit;
 using System;
 using TMPro;

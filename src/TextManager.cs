@@ -112,6 +112,142 @@ public static class TextManager
 		return blockTiers[bt];
 	}
 
+	/// <summary>
+	/// A seed's name is its block's name followed by the word Seed, e.g. "Tree Seed".
+	/// </summary>
+	public static string GetBlockTypeOrSeedName(PlayerData.InventoryKey ik)
+	{
+		if (ik.itemType == PlayerData.InventoryItemType.Seed)
+		{
+			return GetBlockTypeName(ik.blockType) + " " + GetText("Seed");
+		}
+
+		return GetBlockTypeName(ik.blockType);
+	}
+
+	public static string GetRarityText(ShardRarity rarity)
+	{
+		switch (rarity)
+		{
+		case ShardRarity.Common:
+			return GetText("Common");
+		case ShardRarity.Uncommon:
+			return GetText("Uncommon");
+		case ShardRarity.Rare:
+			return GetText("Rare");
+		case ShardRarity.UltraRare:
+			return GetText("Ultra Rare");
+		case ShardRarity.Legendary:
+			return GetText("Legendary");
+		}
+
+		return string.Empty;
+	}
+
+	/// <summary>
+	/// The rarity text of the shard the item gives (by its complexity).
+	/// </summary>
+	public static string GetShardRarity(World.BlockType bt)
+	{
+		return GetRarityText(ConfigData.GetShardRarity(bt));
+	}
+
+	/// <summary>
+	/// An item's rarity grade follows the rarity of the shard it gives.
+	/// </summary>
+	public static ItemRollValuation GetGenericItemRarity(PlayerData.InventoryKey ik)
+	{
+		switch (ConfigData.GetShardRarity(ik.blockType))
+		{
+		case ShardRarity.Uncommon:
+			return ItemRollValuation.Uncommon;
+		case ShardRarity.Rare:
+			return ItemRollValuation.Rare;
+		case ShardRarity.UltraRare:
+			return ItemRollValuation.UltraRare;
+		case ShardRarity.Legendary:
+			return ItemRollValuation.Legendary;
+		}
+
+		return ItemRollValuation.Common;
+	}
+
+	/// <summary>
+	/// Groups of three digits split by spaces, e.g. 1234567 gives "1 234 567". Fractions are rounded.
+	/// </summary>
+	public static string SeparateThousandsWithSpaces(double value)
+	{
+		return value.ToString("#,0", thousandsWithSpacesFormat);
+	}
+
+	static System.Globalization.NumberFormatInfo thousandsWithSpacesFormat = new System.Globalization.NumberFormatInfo { NumberGroupSeparator = " " };
+
+	/// <summary>
+	/// At most maxUnits units from the largest non-zero one, of those shown, e.g. "2d 5h" or "4m 9s".
+	/// A unit that is not shown adds its time to the next smaller unit that is shown (no days: "50h").
+	/// A span that is over or shorter than the smallest unit shown gives 0 of that unit, e.g. "0s".
+	/// </summary>
+	public static string ParseTimespan(System.TimeSpan timeSpan, int maxUnits, bool showDays = true, bool showHours = true, bool showMinutes = true, bool showSeconds = true)
+	{
+		long secondsLeft = timeSpan.Ticks > 0 ? (long)timeSpan.TotalSeconds : 0;
+		bool[] shown = { showDays, showHours, showMinutes, showSeconds };
+		long[] unitSeconds = { 86400, 3600, 60, 1 };
+		string[] units = { LocalizationHelper.GetDay(), LocalizationHelper.GetHour(), LocalizationHelper.GetMinute(), LocalizationHelper.GetSecond() };
+		string result = string.Empty;
+		int written = 0;
+		int smallestShown = -1;
+
+		for (int i = 0; i < units.Length; i++)
+		{
+			if (!shown[i])
+			{
+				continue;
+			}
+
+			smallestShown = i;
+			long value = secondsLeft / unitSeconds[i];
+			secondsLeft %= unitSeconds[i];
+
+			if (written < maxUnits && (written > 0 || value > 0))
+			{
+				result += (written > 0 ? " " : string.Empty) + value + units[i];
+				written++;
+			}
+		}
+
+		if (written == 0 && smallestShown >= 0)
+		{
+			result = "0" + units[smallestShown];
+		}
+
+		return result;
+	}
+
+	/// <summary>
+	/// Clock style minutes and seconds, e.g. 65 gives "01:05"; an hour or more leads with the hours, "1:01:05".
+	/// </summary>
+	public static string GetTimerStringFromSeconds(int seconds)
+	{
+		System.TimeSpan timeSpan = System.TimeSpan.FromSeconds(Mathf.Max(0, seconds));
+
+		if (timeSpan.TotalHours >= 1)
+		{
+			return string.Format("{0}:{1:00}:{2:00}", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
+		}
+
+		return string.Format("{0:00}:{1:00}", timeSpan.Minutes, timeSpan.Seconds);
+	}
+
+	/// <summary>
+	/// Minutes, seconds and milliseconds of a run, e.g. 65432 gives "01:05.432".
+	/// </summary>
+	public static string GetTimerStringFromMilliseconds(int milliseconds)
+	{
+		System.TimeSpan timeSpan = System.TimeSpan.FromMilliseconds(Mathf.Max(0, milliseconds));
+
+		return string.Format("{0:00}:{1:00}.{2:000}", (int)timeSpan.TotalMinutes, timeSpan.Seconds, timeSpan.Milliseconds);
+	}
+
 	public static string GetItemPackDesc(string itemPackID)
 	{
 		return GetText("ITEMPACK_" + itemPackID + "_DESCRIPTION");

@@ -169,6 +169,26 @@ public class TopLevelSlotWithProgress : MonoBehaviour
 		plusIcon.gameObject.SetActive(showPlusIcon);
 	}
 
+	/// <summary>
+	/// Works out, for slots of the given size in pixels, the scales the other UpdateItem overload
+	/// takes, the same way the first overload does, and keeps the size's sprite multiplier for it.
+	/// </summary>
+	public void CalculateScales(Transform parentTransform, Vector3 parentVisibleScale, out Vector3 slotScale, out Vector3 itemScale, int slotSizeInPixels)
+	{
+		blockSizeMultiplier = slotSizeInPixels / 32;
+		var scaleVectorFloat = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[blockSizeMultiplier - 1];
+
+		slotScale = new Vector3(scaleVectorFloat / parentVisibleScale.x, scaleVectorFloat / parentVisibleScale.y, scaleVectorFloat / parentVisibleScale.z);
+		itemScale = new Vector3(1.0f / parentVisibleScale.x, 1.0f / parentVisibleScale.x, 1.0f / parentVisibleScale.z);
+
+		Transform curTransform = transform.parent;
+		while (curTransform != null && curTransform != parentTransform)
+		{
+			slotScale = new Vector3(slotScale.x * 1.0f/curTransform.localScale.x, slotScale.y * 1.0f/curTransform.localScale.y, slotScale.z * 1.0f/curTransform.localScale.z);
+			curTransform = curTransform.parent;
+		}
+	}
+
 	public float GetUnscaledHeight()
 	{
 		// Returns the slot's height multiplied by its local y scale.

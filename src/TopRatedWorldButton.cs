@@ -102,7 +102,7 @@ public class TopRatedWorldButton : MonoBehaviour {
             this.playerName.text = worldInfo.worldOwnerName;
             this.orderNumber.text = iOrderNumber.ToString();
 
-            if (worldInfo.worldTag == World.WorldTag.None)
+            if (worldInfo.worldTag == WorldTag.None)
             {
                 this.worldTagImage.gameObject.SetActive(false);
             }

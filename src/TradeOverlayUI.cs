@@ -521,13 +521,13 @@ public class TradeOverlayUI : MonoBehaviour
         {
             if (myItems[slotNumber] == PlayerData.InventoryKey.GetNoneBlockKey())
             {
-                inventoryRef.WaitForItem(itemSlots[emptySlotButtonIndex], emptySlotButtonIndex);
+                inventoryRef.WaitForItem(itemSlots[emptySlotButtonIndex], emptySlotButtonIndex, true);
                 inventoryRef.CheckItemForTrading(inventoryRef.GetCurrentSelection());
                 return;
             }
             else if (myItems[slotNumber] == inventoryRef.GetCurrentSelection())
             {
-                inventoryRef.WaitForItem(itemSlots[slotNumber], emptySlotButtonIndex);
+                inventoryRef.WaitForItem(itemSlots[slotNumber], emptySlotButtonIndex, true);
                 inventoryRef.CheckItemForTrading(inventoryRef.GetCurrentSelection());
                 return;
             }

@@ -10,5 +10,6 @@ public enum TrapFrequencyType : byte {
     Normal,
     Slow,
     ExtraSlow,
-    END_OF_ENUM
+    END_OF_ENUM,
+    Medium = Normal
 }

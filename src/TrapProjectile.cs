@@ -217,7 +217,7 @@ public class TrapProjectile : MonoBehaviour
 				//Damage player if necessary
 				if (other.gameObject.GetComponent<Player> ().GetIsLocalPlayer ()
 				    && other.gameObject.GetComponent<Player> ().CanGiveAIEnemyDamageByTimeCounter ()) {
-					other.gameObject.GetComponent<Player> ().HitPlayerFromBlock (this.spritesArray [this.spritesArrayIndex].blockType, ControllerHelper.worldController.player.currentPlayerMapPoint);
+					other.gameObject.GetComponent<Player> ().HitPlayer (this.spritesArray [this.spritesArrayIndex].blockType);
 					other.gameObject.GetComponent<Player> ().AIEnemyTouchKnockbackHelper (this.myTransform.position, AIDamageModelType.TouchKnockbackWeak);
 				} else {
 					return;

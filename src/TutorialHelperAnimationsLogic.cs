@@ -195,7 +195,7 @@ public class TutorialHelperAnimationsLogic : MonoBehaviour
     public void AnimatePortalButton(RectTransform button)
     {
 
-        Transform backgroundParent = BaseMenuUI.FindGameObject(button.transform, "Bubble/Button");
+        Transform backgroundParent = BaseMenuUI.FindGameObject(button.transform, "Bubble/Button").transform;
 
         RectTransform backgroundParentRT = backgroundParent.GetComponent<RectTransform>();
 

@@ -14,5 +14,8 @@ public enum UIDrawerVisibilityState : byte
     MaxDrag,
     FullScreen,
     Custom,
-    END
+    END,
+    // The chat drawer's names for the MaxDrag slot.
+    ZeroFadeLevel = MaxDrag,
+    ActionButtons = MaxDrag
 }

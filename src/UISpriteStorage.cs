@@ -26,6 +26,16 @@ public class UISpriteStorage : MonoBehaviour
 
     public Material spriteHSVMaterial;
 
+    // Indexed by ItemRollValuation
+    public Sprite[] itemRaritySlots;
+    public Sprite[] itemRarityBadges;
+    public Color[] itemRarityColors;
+
+    public Sprite[] dailyQuestSprites;          // indexed by DailyQuestIcon
+    public QuestWaveRibbonSprites[] questWaveRibbonSprites; // indexed by quest wave
+    public Sprite[] worldTagSprites;            // indexed by WorldTag
+    public Sprite[] customItemSprites;          // named after the block type they stand for
+
     public Image[] storeImages;
 
     Dictionary<AnimationNames, Sprite> normalExpressionCacheDict = new Dictionary<AnimationNames, Sprite>();
@@ -65,7 +75,14 @@ public class UISpriteStorage : MonoBehaviour
         TradeIconConfirmed,
         TradeIconError,
         ItemDarkBG,
-        ItemDarkBGRed
+        ItemDarkBGRed,
+        LifeSkullEmpty,
+        LifeSkullFilled,
+        ExitIcon,
+        green_header_slider,
+        red_header_slider,
+        Available = TradeIconConfirmed,
+        Unavailable = TradeIconError
     }
 
     public enum ButtonSprites
@@ -79,7 +96,29 @@ public class UISpriteStorage : MonoBehaviour
         NegativeButtonFloat,
         GreenButton,
         BlueButton,
-        PinkButton
+        PinkButton,
+        // Names other screens use for the same sprites.
+        Normal = AcceptButton,
+        Standard_Normal = AcceptButton,
+        Lock = InactiveButton,
+        GREY = InactiveButton,
+        Standard_Disabled = InactiveButton,
+        ReadyndDisabledGrayButton = InactiveButton,
+        YELLOW = OrangeButtonFloat,
+        SmallLightBlueButton = BlueButton
+    }
+
+    public enum DailyQuestIcon
+    {
+        Default = 0
+    }
+
+    [Serializable]
+    public class QuestWaveRibbonSprites
+    {
+        public Sprite ribbonLeft;
+        public Sprite ribbonMiddle;
+        public Sprite ribbonRight;
     }
 
     public enum StoreSprites
@@ -93,7 +132,7 @@ public class UISpriteStorage : MonoBehaviour
         DailyBonus
     }
 
-    public Sprite GetExpression(AnimationNames expression, bool isLocked)
+    public Sprite GetExpression(AnimationNames expression, bool isLocked = false)
     {
         Dictionary<AnimationNames, Sprite> spriteDict = normalExpressionCacheDict;
         string lockStr = string.Empty;
@@ -381,5 +420,106 @@ public class UISpriteStorage : MonoBehaviour
     public Image GetStoreImages(UISpriteStorage.StoreSprites sprite)
     {
         return storeImages[(int)sprite];
+    }
+
+    public Sprite GetItemRaritySlot(ItemRollValuation rarity)
+    {
+        if (itemRaritySlots != null && (int)rarity < itemRaritySlots.Length && itemRaritySlots[(int)rarity] != null)
+        {
+            return itemRaritySlots[(int)rarity];
+        }
+
+        return GetEmptySlotGraphic();
+    }
+
+    // Common items have no badge
+    public Sprite GetItemRarityBadge(ItemRollValuation rarity)
+    {
+        if (itemRarityBadges != null && (int)rarity < itemRarityBadges.Length)
+        {
+            return itemRarityBadges[(int)rarity];
+        }
+
+        return null;
+    }
+
+    public Color GetItemRarityColor(ItemRollValuation rarity)
+    {
+        if (itemRarityColors != null && (int)rarity < itemRarityColors.Length)
+        {
+            return itemRarityColors[(int)rarity];
+        }
+
+        return Color.white;
+    }
+
+    // Rare and ultra rare slots are tinted through the HSV material, the others are drawn plainly
+    public Material GetItemRaritySlotMaterial(ItemRollValuation rarity)
+    {
+        if (rarity == ItemRollValuation.Rare || rarity == ItemRollValuation.UltraRare)
+        {
+            return spriteHSVMaterial;
+        }
+
+        return null;
+    }
+
+    public Color GetItemRarityHSLColor(ItemRollValuation rarity)
+    {
+        if (rarity == ItemRollValuation.Rare)
+        {
+            return Functions.HSLToColor(-160, 35, 0);
+        }
+        else if (rarity == ItemRollValuation.UltraRare)
+        {
+            return Functions.HSLToColor(96, 0, 0);
+        }
+
+        return Color.white;
+    }
+
+    public Sprite GetDailyQuestSprite(UISpriteStorage.DailyQuestIcon icon)
+    {
+        if (dailyQuestSprites != null && (int)icon < dailyQuestSprites.Length)
+        {
+            return dailyQuestSprites[(int)icon];
+        }
+
+        return null;
+    }
+
+    public QuestWaveRibbonSprites GetQuestWaveRibbonSprites(int wave)
+    {
+        if (questWaveRibbonSprites != null && wave >= 0 && wave < questWaveRibbonSprites.Length)
+        {
+            return questWaveRibbonSprites[wave];
+        }
+
+        return null;
+    }
+
+    public Sprite GetTagSprite(WorldTag worldTag)
+    {
+        if (worldTagSprites != null && (int)worldTag < worldTagSprites.Length)
+        {
+            return worldTagSprites[(int)worldTag];
+        }
+
+        return null;
+    }
+
+    // A hand-made UI sprite for the item when there is one, else its usual UI sprite
+    public Sprite GetCustomItemSpriteForUI(PlayerData.InventoryKey inventoryKey)
+    {
+        string searchString = inventoryKey.blockType.ToString();
+
+        Sprite result = customItemSprites != null ? Array.Find(customItemSprites, element => element != null && element.name == searchString) : null;
+
+        if (result == null)
+        {
+            result = ControllerHelper.genericStorage.GetSpriteForUI(inventoryKey);
+        }
+
+        return result;
     }
 }

@@ -7,5 +7,6 @@ public enum UseResult : byte
 {
     NotEnough,
     InvalidAmount,
-    Success
+    Success,
+    NotSuffiecientGems = NotEnough
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Kernys.Bson;
-using Pathfinding.Ionic.Zlib;
 using UnityEngine;
 
 

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class WearableAnimatorJalvovik : MonoBehaviour 
 {
+	public enum WearableAnimationType { None }
+
 	private Transform myTransform;
 	private GameObject myGameObject;
 	private WearableAnimatorJalvovik myScript;

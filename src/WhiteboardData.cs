@@ -1,6 +1,5 @@
 using System;
 using Kernys.Bson;
-using Pathfinding.Ionic.Zlib;
 using UnityEngine;
 
 

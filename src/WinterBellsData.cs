@@ -1,5 +1,4 @@
 using Kernys.Bson;
-using Pathfinding.Ionic.Zlib;
 using UnityEngine;
 
 

@@ -917,4 +917,49 @@ public partial class WorldController : MonoBehaviour
             }
         }
     }
+
+    public void PlayQuestNPCAnimation(BasicTypes.Vector2i mapPoint, QuestNPC.QuestNPCBodyAnimationType questNPCBodyAnimation, float changeAnimationAfterTime, QuestNPC.QuestNPCBodyAnimationType questNPCNextBodyAnimation)
+    {
+        if (blockGameObjects[mapPoint.x, mapPoint.y] != null)
+        {
+            QuestNPC questNPC = blockGameObjects[mapPoint.x, mapPoint.y].GetComponent<QuestNPC>();
+            if (questNPC != null)
+            {
+                questNPC.PlayBodyAnimation(questNPCBodyAnimation, changeAnimationAfterTime, questNPCNextBodyAnimation);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Takes the AI enemy out of the world; projectiles go back to their pool, the others are destroyed.
+    /// </summary>
+    public void DestroyAIEnemy(int aiEnemyID)
+    {
+        AIEnemyMonoBehaviourBase aiEnemyMonoBehaviour;
+        if (aiEnemyMonoBehaviours.TryGetValue(aiEnemyID, out aiEnemyMonoBehaviour))
+        {
+            aiEnemyMonoBehaviours.Remove(aiEnemyID);
+            if (aiEnemyMonoBehaviour != null)
+            {
+                aiEnemyMonoBehaviour.Destroy();
+            }
+        }
+    }
+
+    public void DoAIEnemyDyingAnimationOrDestroy(int aiEnemyID)
+    {
+        AIEnemies.PlayAnimation(aiEnemyID, AIEnemyAnimationAnimationNames.Dying);
+    }
+
+    public void DoTakeHitEffectForAIEnemy(Vector3 position, World.BlockType topArmBlockType)
+    {
+        hitEffectAnimationsIndex++;
+        hitEffectAnimationsIndex %= hitEffectAnimations.Length;
+        if (hitEffectAnimations[hitEffectAnimationsIndex] != null)
+        {
+            position.x += UnityEngine.Random.Range(-0.04f, 0.04f);
+            position.y += UnityEngine.Random.Range(-0.04f, 0.04f);
+            hitEffectAnimations[hitEffectAnimationsIndex].Activate(position, true);
+        }
+    }
 } // end class WorldController

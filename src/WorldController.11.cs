@@ -6,15 +6,6 @@ using System.Linq;
 using Kernys.Bson;
 
 public partial class WorldController : MonoBehaviour {
-    public enum SelectedTool {
-        Fist,
-        SetBlockBackgroundLayer,
-        SetBlockLayer,
-        SetBlockWaterLayer,
-        SetSeed,
-        ToolWrench
-    }
-
     //In x/y order to match BlockType i.e. LockBorders32Top is 32
     private enum LockEffectiveAreaType
     {

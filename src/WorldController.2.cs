@@ -333,7 +333,7 @@ public partial class WorldController : MonoBehaviour
 			}
 		}
 		
-		if (ConfigData.useShadows && ConfigData.GetBlockTypeInventoryItemType(blockType) == InventoryItemType.Block)
+		if (ConfigData.useShadows && ConfigData.GetBlockTypeInventoryItemType(blockType) == PlayerData.InventoryItemType.Block)
 		{
 			SetShadowHelper(blockType, worldItemBase != null ? worldItemBase.blockDirection : BlockDirection.None, worldItemBase != null ? worldItemBase.useAnotherSprite : false, 
 			                shadowCenterRenderer, shadowRightRenderer, shadowBottomRenderer, shadowCornerRenderer, shadowCenterSprite, shadowRightSprite, shadowBottomSprite, shadowCornerSprite);

@@ -84,7 +84,7 @@ public partial class WorldController : MonoBehaviour
                         }
 
                         blockWaterQuadAlternativeTransforms[mapPoint.x, mapPoint.y - 1].gameObject.SetActive(true);
-                        SetQuadHelper(blockWaterQuadAlternativeTransforms[mapPoint.x, mapPoint.y - 1], world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1), ControllerHelper.genericStorage.GetAlternativeSharedMaterial(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedX(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedY(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), null, true);
+                        SetQuadHelper(blockWaterQuadAlternativeTransforms[mapPoint.x, mapPoint.y - 1], world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1), ControllerHelper.genericStorage.GetAlternativeSharedMaterial(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedX(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedY(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), null, true, null, null, null, null, null, null, null, null);
                     }
                 }
                 else
@@ -141,7 +141,7 @@ public partial class WorldController : MonoBehaviour
                 }
 
                 blockWaterQuadAlternativeTransforms[mapPoint.x, mapPoint.y].gameObject.SetActive(true);
-                SetQuadHelper(blockWaterQuadAlternativeTransforms[mapPoint.x, mapPoint.y], blockType, ControllerHelper.genericStorage.GetAlternativeSharedMaterial(blockType), ConfigData.GetOffsetAnimationSpeedX(blockType), ConfigData.GetOffsetAnimationSpeedY(blockType), null, true);
+                SetQuadHelper(blockWaterQuadAlternativeTransforms[mapPoint.x, mapPoint.y], blockType, ControllerHelper.genericStorage.GetAlternativeSharedMaterial(blockType), ConfigData.GetOffsetAnimationSpeedX(blockType), ConfigData.GetOffsetAnimationSpeedY(blockType), null, true, null, null, null, null, null, null, null, null);
             }
             else
             {
@@ -151,7 +151,7 @@ public partial class WorldController : MonoBehaviour
                 }
 
                 blockWaterQuadTransforms[mapPoint.x, mapPoint.y].gameObject.SetActive(true);
-                SetQuadHelper(blockWaterQuadTransforms[mapPoint.x, mapPoint.y], blockType, ControllerHelper.genericStorage.GetSharedMaterial(blockType), ConfigData.GetOffsetAnimationSpeedX(blockType), ConfigData.GetOffsetAnimationSpeedY(blockType), null, false);
+                SetQuadHelper(blockWaterQuadTransforms[mapPoint.x, mapPoint.y], blockType, ControllerHelper.genericStorage.GetSharedMaterial(blockType), ConfigData.GetOffsetAnimationSpeedX(blockType), ConfigData.GetOffsetAnimationSpeedY(blockType), null, false, null, null, null, null, null, null, null, null);
             }
 
             if (mapPoint.y > 0)
@@ -166,7 +166,7 @@ public partial class WorldController : MonoBehaviour
                         }
 
                         blockWaterQuadTransforms[mapPoint.x, mapPoint.y - 1].gameObject.SetActive(true);
-                        SetQuadHelper(blockWaterQuadTransforms[mapPoint.x, mapPoint.y - 1], world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1), ControllerHelper.genericStorage.GetSharedMaterial(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedX(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedY(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), null, false);
+                        SetQuadHelper(blockWaterQuadTransforms[mapPoint.x, mapPoint.y - 1], world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1), ControllerHelper.genericStorage.GetSharedMaterial(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedX(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedY(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), null, false, null, null, null, null, null, null, null, null);
                     }
                     else
                     {
@@ -204,11 +204,11 @@ public partial class WorldController : MonoBehaviour
 
             if (world.ShouldBLockWaterUseAlternativeSprite(mapPoint.x, mapPoint.y) && ControllerHelper.genericStorage.GetBlockAlternativeSprite(blockType, 0) != null)
             {
-                SetSpriteHelper(mapPoint, blockWaterSpriteRenderers[mapPoint.x, mapPoint.y], blockType, null, null, null, true, ControllerHelper.genericStorage.GetBlockAlternativeSprite(blockType, 0));
+                SetSpriteHelper(mapPoint, blockWaterSpriteRenderers[mapPoint.x, mapPoint.y], blockType, null, null, null, true, ControllerHelper.genericStorage.GetBlockAlternativeSprite(blockType, 0), null, null, null, null, null, null, null, null);
             }
             else
             {
-                SetSpriteHelper(mapPoint, blockWaterSpriteRenderers[mapPoint.x, mapPoint.y], blockType, null, null, null, false, ControllerHelper.genericStorage.GetBlockSprite(blockType, BlockDirection.None, 0));
+                SetSpriteHelper(mapPoint, blockWaterSpriteRenderers[mapPoint.x, mapPoint.y], blockType, null, null, null, false, ControllerHelper.genericStorage.GetBlockSprite(blockType, BlockDirection.None, 0), null, null, null, null, null, null, null, null);
             }
 
             if (mapPoint.y > 0)
@@ -223,7 +223,7 @@ public partial class WorldController : MonoBehaviour
                         }
 
                         blockWaterQuadTransforms[mapPoint.x, mapPoint.y - 1].gameObject.SetActive(true);
-                        SetQuadHelper(blockWaterQuadTransforms[mapPoint.x, mapPoint.y - 1], world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1), ControllerHelper.genericStorage.GetSharedMaterial(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedX(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedY(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), null, false);
+                        SetQuadHelper(blockWaterQuadTransforms[mapPoint.x, mapPoint.y - 1], world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1), ControllerHelper.genericStorage.GetSharedMaterial(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedX(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), ConfigData.GetOffsetAnimationSpeedY(world.GetBlockWaterType(mapPoint.x, mapPoint.y - 1)), null, false, null, null, null, null, null, null, null, null);
                     }
                     else
                     {

@@ -5,24 +5,6 @@ using BasicTypes;
 
 public partial class WorldController : MonoBehaviour {
 	
-	public World world;
-	public Player player;
-	public GameObject lightPrefab;
-	public GameObject effectPrefab;
-	
-	private GameObject[,] blockBackgroundGameObjects;
-	private GameObject[,] blockGameObjects;
-	private SpriteRenderer[,] blockSpriteRenderers;
-	private SpriteAnimation[,] blockSpriteAnimations;
-	private AnimalAnimation[,] blockAnimalAnimations;
-	private SpriteRenderer[,] blockShadowCenterRenderers;
-	private SpriteRenderer[,] blockShadowRightRenderers;
-	private SpriteRenderer[,] blockShadowBottomRenderers;
-	private SpriteRenderer[,] blockShadowCornerRenderers;
-	
-	private Dictionary<Vector2i, GameObject> trees;
-	private Vector2i checkShadowsWithBackgroundTreePositionHelper;
-	
 	private void CheckShadowsWithBackground(int x, int y) {
 		if (x >= 0 && x < world.worldSizeX && y >= 0 && y < world.worldSizeY) {
 			

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PlayerData;
+using static PlayerData;
 using System;
 using UnityEngine.SceneManagement;
 
@@ -227,7 +227,7 @@ public partial class WorldController : MonoBehaviour
 
 
 
-    public void RemoveCollectable(int id, bool isCalledByLocalPlayer) {
+    public void RemoveCollectable(int id, bool isCalledByLocalPlayer = true) {
         GameObject destroyObject = null;
         CollectableData tempData = null;
         int counter = -1;

@@ -622,4 +622,46 @@ public partial class WorldController : MonoBehaviour
 
         return playerRenderingForUI;
     }
+
+    public FamiliarRenderingForUI CreateFamiliarRenderingForUI(FamiliarType familiarType, Vector3 ? position = null)
+    {
+        FamiliarRenderingForUI familiarRenderingForUI = null;
+
+        if (familiarUIWrapper != null)
+        {
+            GameObject instantiatedGameObject = GameObject.Instantiate(familiarUIWrapper, position ?? familiarUIWrapper.transform.position, Quaternion.identity) as GameObject;
+
+            if (instantiatedGameObject != null)
+            {
+                familiarRenderingForUI = instantiatedGameObject.GetComponentInChildren<FamiliarRenderingForUI>();
+                if (familiarRenderingForUI != null)
+                {
+                    familiarRenderingForUI.MyStart(familiarType);
+                }
+            }
+        }
+
+        return familiarRenderingForUI;
+    }
+
+    public QuestNPCRenderingForUI CreateQuestNPCRenderingForUI(QuestNPCVisualType questNPCVisualType, Vector3 ? position = null)
+    {
+        QuestNPCRenderingForUI questNPCRenderingForUI = null;
+
+        if (questNPCUIWrapper != null)
+        {
+            GameObject instantiatedGameObject = GameObject.Instantiate(questNPCUIWrapper, position ?? questNPCUIWrapper.transform.position, Quaternion.identity) as GameObject;
+
+            if (instantiatedGameObject != null)
+            {
+                questNPCRenderingForUI = instantiatedGameObject.GetComponentInChildren<QuestNPCRenderingForUI>();
+                if (questNPCRenderingForUI != null)
+                {
+                    questNPCRenderingForUI.MyStart(questNPCVisualType);
+                }
+            }
+        }
+
+        return questNPCRenderingForUI;
+    }
 }

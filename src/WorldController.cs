@@ -56,6 +56,11 @@ public partial class WorldController : MonoBehaviour
     public GameObject treePrefab;
 
     public GameObject characterUIWrapper;
+    public GameObject familiarUIWrapper;
+    public GameObject questNPCUIWrapper;
+
+    // The AI enemies in the world by their id
+    public Dictionary<int, AIEnemyMonoBehaviourBase> aiEnemyMonoBehaviours = new Dictionary<int, AIEnemyMonoBehaviourBase>();
 
     public readonly Vector3 quadDefaultLocalScale = new Vector3(0.32f, 0.32f, 0.32f);
     private readonly Vector3 damageTransformLocalScale = new Vector3(0.1f, 0.126f, -0.126f);
@@ -147,7 +152,14 @@ public partial class WorldController : MonoBehaviour
     {
         Fist,
         Hammer,
-        World
+        World,
+        SetBlockBackgroundLayer,
+        SetBlockLayer,
+        SetBlockWaterLayer,
+        SetSeed,
+        ToolWrench,
+        ToolHands,
+        ToolSelectBlock
     }
     public SelectedTool selectedTool = SelectedTool.Fist;
 

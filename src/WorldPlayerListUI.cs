@@ -152,7 +152,7 @@ public class WorldPlayerListUI : PlayerListsUI.PlayerListsTab
             {
                 if (playerList[i].DataIsValid() == true)
                 {
-                    RectTransform element = Instantiate(playerSlotPrefab).GetComponent<RectTransform>();
+                    RectTransform element = UnityEngine.Object.Instantiate(playerSlotPrefab).GetComponent<RectTransform>();
 
                     element.SetParent(playersContainer);
                     element.localScale = Vector3.one;
@@ -447,7 +447,7 @@ public class WorldPlayerSlot : PlayerListsUI.PlayerSlot
 
     private void ShowUserInfo()
     {
-        PlayerInfoLiteUI.SetPlayerInfoLiteUIValues(userData.name, userData.userID, PlayerInfoLiteUIType.Playerlist);
+        PlayerInfoLiteUI.SetPlayerInfoLiteUIValues(userData.name, userData.userID);
         ControllerHelper.rootUI.OnOrOffMenu(typeof(PlayerInfoLiteUI));
     }
 

@@ -391,7 +391,7 @@ public class WorldRandomEventRewardClaimUI : BaseMenuUI
 			else
 			{
 				BluePopupUI.SetPopupValue(PopupMode.JustAction, TextManager.GetText("Inventory is Full"),
-					TextManager.GetText("Can't watch ad for more items because there is no room for the reward item!"), "Ok", "Cancel", null, null, 0, 0, false);
+					TextManager.GetText("Can't watch ad for more items because there is no room for the reward item!"), "Ok", "Cancel", null, null, 0, 0);
 				ControllerHelper.rootUI.OnOrOffMenu(typeof(BluePopupUI));
 			}
 		}

@@ -13,5 +13,8 @@ public enum iapId : byte {
     Vip02       = 7,
     Vip03       = 8,
     Vip04       = 9,
-    Vip05       = 10
+    Vip05       = 10,
+    StarterPack = 11,
+    VipTime24hPack   = Vip01,
+    VipTime1yearPack = Vip05
 }

@@ -9,12 +9,12 @@ public static class oCsvParser {
 #region dictionary for reading csv-files
 
 	static Dictionary<CSVType, CSVParserDelegate> parserDictionary = new Dictionary<CSVType, CSVParserDelegate>(6) {
-		{CSVType.WorldBlocks, ParseWorldBlocks},
+		{CSVType.Blocks, ParseWorldBlocks},
 		{CSVType.CommonValues, ParseCommonValues},
-		{CSVType.Defaults, ParseDefaultsForBlocks},
+		{CSVType.DefaultsForBlocks, ParseDefaultsForBlocks},
 		{CSVType.ItemPacks, ParseItemPacks},
-		{CSVType.IAPs, ParseIAPs},
-		{CSVType.DailyBonus, ParseDailyBonuses},
+		{CSVType.IapItems, ParseIAPs},
+		{CSVType.DailyBonuses, ParseDailyBonuses},
 		{CSVType.ProfanityFilter, ParseProfanityFilterWords},
 		{CSVType.InventorySpace, ParseInventorySpace},
 		{CSVType.LocalizationGeneric, ParseLocalizationGeneric},

@@ -1,0 +1,79 @@
+// The start's host: the server stand-ins on loopback, the settings that point the client at them,
+// the engine's folders and the scenes. Tests use it the same way as Program does.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public sealed class Host : IDisposable
+{
+    public const string ReturningPlayerId = "example-returning-player";
+    public const string ReturningPlayerName = "EXAMPLE";
+
+    public LocalGameServer.GameServer GameServer { get; private set; }
+    public LocalChatServer.ChatServer ChatServer { get; private set; }
+
+    // worldName: join that world as a player the server already knows; null: start as a new player.
+    public void Start(string worldName = null, string dataFolder = null)
+    {
+        EngineHost.Reset();
+        EngineHost.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
+        EngineHost.PersistentDataPath = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-client-" + Guid.NewGuid().ToString("N"));
+        EngineHost.LogReceived += (text, type) => Console.WriteLine("[" + type + "] " + text);
+
+        Environment.SetEnvironmentVariable("GAME_SERVER_HOST", IPAddress.Loopback.ToString());
+        Environment.SetEnvironmentVariable("GAME_SERVER_PORT", FreePort().ToString());
+        Environment.SetEnvironmentVariable("CHAT_SERVER_HOST", IPAddress.Loopback.ToString());
+        Environment.SetEnvironmentVariable("CHAT_SERVER_PORT", FreePort().ToString());
+        GameServer = LocalGameServer.GameServer.FromSettings();
+        GameServer.Start();
+        ChatServer = LocalChatServer.ChatServer.FromSettings();
+        ChatServer.Start();
+
+        if (worldName != null)
+        {
+            GameServer.AddReturningPlayer(ReturningPlayerId, ReturningPlayerName);
+            PlayerPrefs.SetString("CognitoID", ReturningPlayerId); // UserIdent's saved identity
+            NetworkClient.joinWorldOnConnect = worldName;
+        }
+
+        Scenes.Register();
+        EngineHost.LoadScene(SceneLoader.titleSceneName);
+    }
+
+    public bool HasArrived(string worldName)
+    {
+        if (worldName != null)
+        {
+            return SceneManager.GetActiveScene().name == SceneLoader.worldSceneName
+                && ControllerHelper.worldController != null && ControllerHelper.worldController.player != null
+                && ControllerHelper.worldController.world != null && ControllerHelper.worldController.world.worldName == worldName;
+        }
+        return GameObject.Find("MainMenuLogic") != null || GameObject.Find("CharacterCreationLogic") != null;
+    }
+
+    public string Describe()
+    {
+        var world = ControllerHelper.worldController != null ? ControllerHelper.worldController.world : null;
+        return "scene " + SceneManager.GetActiveScene().name
+            + ", player " + (StaticPlayer.playerData != null ? StaticPlayer.playerName : "(no player data)")
+            + (world != null ? ", world " + world.worldName + " " + world.worldSizeX + "x" + world.worldSizeY : string.Empty);
+    }
+
+    public void Dispose()
+    {
+        ChatServer?.Stop();
+        GameServer?.Stop();
+    }
+
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}

@@ -1,0 +1,486 @@
+/*
+ * Hands each message from the server, by its ID, to the code that waits for it: the handshake
+ * steps, the menus' callbacks (the action* fields the screens set), the world (WorldController's
+ * Remote* methods) and the other players (NetworkPlayers). A reply carries the ID of the request it
+ * answers; messages about other players carry their UserID.
+ */
+using System.Collections.Generic;
+using Kernys.Bson;
+using UnityEngine;
+using BasicTypes;
+
+public partial class NetworkClient
+{
+	// Key of the lists of player data (each one PlayerData's BSON bytes) in the menus' replies.
+	private static readonly string playerDatasKey = "PlayerDatas";
+
+	private void HandleMessage(BSONObject message)
+	{
+		string messageId = message[NetStrings.messageId].stringValue;
+
+		switch (messageId)
+		{
+			// Handshake and connection
+			case NetStrings.VersionCheck:
+				HandleVersionCheck(message);
+				break;
+			case NetStrings.SharePublicKey:
+				HandleSharePublicKey(message);
+				break;
+			case NetStrings.CsvCheck:
+				HandleCsvCheck(message);
+				break;
+			case NetStrings.CsvDownload:
+				HandleCsvDownload(message);
+				break;
+			case NetStrings.GetPlayerData:
+				HandleGetPlayerData(message);
+				break;
+			case NetStrings.PlayerDataLoadError:
+				Debug.Log("The server could not load the player data.");
+				ConnectionRefused();
+				break;
+			case NetStrings.AlreadyConnectedError:
+				ConnectionRefused();
+				if (actionAlreadyConnected != null)
+				{
+					actionAlreadyConnected();
+				}
+				break;
+			case NetStrings.MaintenanceBreakOnConnect:
+				ConnectionRefused();
+				if (actionShowMaintenanceBreak != null)
+				{
+					actionShowMaintenanceBreak();
+				}
+				break;
+			case NetStrings.MaintenanceBreak:
+				AsynchronousClient.maintenanceStartTime = new System.DateTime(message[NetStrings.DateTime].int64Value);
+				Debug.Log("Maintenance break starts at " + AsynchronousClient.maintenanceStartTime);
+				if (actionShowMaintenanceBreak != null)
+				{
+					actionShowMaintenanceBreak();
+				}
+				else if (ControllerHelper.rootUI != null)
+				{
+					ControllerHelper.rootUI.OnOrOffMenu(typeof(MaintenanceBreakUI));
+				}
+				break;
+			case NetStrings.DoDisconnect:
+				ConnectionLost();
+				break;
+			case NetStrings.DoReconnect:
+				// The world lives on another server: restart there and join the same world.
+				AsynchronousClient.serverReconnectAddress = message[NetStrings.OwnerIPKey].stringValue;
+				joinWorldOnConnect = currentWorld;
+				ConnectionLost();
+				break;
+			case NetStrings.SyncTime:
+				JalvovikTime.SetServerTime(message[NetStrings.Timestamp].int64Value);
+				break;
+			case NetStrings.Ping:
+				break;
+
+			// Main menu
+			case NetStrings.GetActiveWorlds:
+				if (actionMainMenuActiveWorlds != null) actionMainMenuActiveWorlds(message);
+				break;
+			case NetStrings.GetFavoriteWorld:
+				if (actionMainMenuFavoritedWorlds != null) actionMainMenuFavoritedWorlds(message);
+				break;
+			case NetStrings.GetRecentWorlds:
+				if (actionMainMenuRecentlyVisitedWorlds != null) actionMainMenuRecentlyVisitedWorlds(message);
+				break;
+			case NetStrings.MenuWorldLoadInfo:
+				if (actionMainMenuUpdateLoadWorldInfo != null) actionMainMenuUpdateLoadWorldInfo(message);
+				break;
+			case NetStrings.RenamePlayer:
+				HandleRenamePlayer(message);
+				break;
+			case NetStrings.BuyInventorySlots:
+				if (actionBuyInventorySpace != null) actionBuyInventorySpace(message);
+				break;
+			case NetStrings.BuyItemPack:
+				if (actionOnItemPackBought != null) actionOnItemPackBought(message);
+				break;
+			case NetStrings.GlobalMessage:
+				// The answer to our own global message; another player's line carries the message.
+				if (message.ContainsKey(NetStrings.GlobalMessageSendResult) && actionGlobalMessageSent != null)
+				{
+					actionGlobalMessageSent((GlobalMessageResult)message[NetStrings.GlobalMessageSendResult].int32Value);
+				}
+				break;
+			case NetStrings.GetFriendList:
+				HandleFriendList(message);
+				break;
+			case NetStrings.GetLockRightsListPlayerDatas:
+				if (actionGetOfflineLockPlayerDatas != null)
+				{
+					actionGetOfflineLockPlayerDatas(message[NetStrings.friendIDs].stringListValue.ToArray(), GetPlayerDatas(message, playerDatasKey));
+				}
+				break;
+			case NetStrings.QueryPlayerInfo:
+				HandleQueryPlayerInfo(message);
+				break;
+			case NetStrings.GiveGems:
+				StaticPlayer.playerData.AddGems(message[NetStrings.Amount].int32Value);
+				break;
+			case NetStrings.RemoveGems:
+				StaticPlayer.playerData.AddGems(-message[NetStrings.Amount].int32Value);
+				break;
+			case NetStrings.AdminGive:
+				StaticPlayer.playerData.AddItemFromBSONBinary(message[NetStrings.adminAddItem].binaryValue);
+				break;
+			case NetStrings.AdminRemove:
+				StaticPlayer.playerData.RemoveItemFromBSONBinary(message[NetStrings.adminRemoveItem].binaryValue);
+				break;
+
+			// Joining a world
+			case NetStrings.TryToJoinToWorld:
+				HandleTryToJoin(message);
+				break;
+			case NetStrings.GetWorld:
+				HandleGetWorld(message);
+				break;
+			case NetStrings.RequestOtherPlayers:
+				// Every player already in the world has come (AddNetworkPlayer); we are in.
+				playerConnectionStatus = PlayerConnectionStatus.InRoom;
+				OutgoingMessages.ReadyToPlay();
+				ControllerHelper.worldController.LocalPlayerReadyToPlay();
+				Debug.Log("In world " + currentWorld);
+				break;
+
+			// Other players
+			case NetStrings.AddNetworkPlayer:
+				NetworkPlayers.AddNewNetworkPlayer(message, playerPrefab);
+				break;
+			case NetStrings.PlayerLeft:
+				NetworkPlayers.PlayerLeft(GetUserId(message));
+				break;
+			case NetStrings.MyPos:
+				NetworkPlayers.HandlePositionMessage(GetUserId(message),
+					PlayerBsonHelper.ParseVector3PosFromPlayerBSON(message),
+					PlayerBsonHelper.GetAnimationFromPlayerBSON(message),
+					PlayerBsonHelper.GetDirectionFromPlayerBSON(message),
+					PlayerBsonHelper.GetTeleportFromPlayerBSON(message));
+				break;
+			case NetStrings.PlayPlayerAudio:
+				NetworkPlayers.HandleAudioMessage(GetUserId(message),
+					message[PlayerBsonHelper.audioTypeKey].int32Value, message[PlayerBsonHelper.audioBlockTypeKey].int32Value);
+				break;
+			case NetStrings.WearableChange:
+				NetworkPlayers.PlayerChangedWearable(GetUserId(message),
+					(AnimationHotSpots)message[PlayerBsonHelper.hotSpotIndexKey].int32Value,
+					(World.BlockType)message[PlayerBsonHelper.hotSpotBlockTypeKey].int32Value);
+				break;
+			case NetStrings.WeaponChange:
+				NetworkPlayers.PlayerChangedWeapon(GetUserId(message),
+					(AnimationHotSpots)message[PlayerBsonHelper.hotSpotIndexKey].int32Value,
+					(World.BlockType)message[PlayerBsonHelper.hotSpotBlockTypeKey].int32Value);
+				break;
+			case NetStrings.ChangeDefaultFace:
+				NetworkPlayers.DefaultFaceChange(GetUserId(message), EnumTools.GetAnimationNamesFromBSON(message));
+				break;
+			case NetStrings.ShowFaceAnimation:
+				NetworkPlayers.ShowFaceAnimation(GetUserId(message), EnumTools.GetAnimationNamesFromBSON(message));
+				break;
+			case NetStrings.PlayerStatusIconUpdate:
+				NetworkPlayers.ChangeStatusIcon(GetUserId(message), message[NetStrings.StatusIcon].int32Value);
+				break;
+			case NetStrings.PlayerActivateOutPortal:
+				NetworkPlayers.ActivateOutPortal(GetUserId(message), Vector2i.GetFromBSON(message));
+				break;
+			case NetStrings.PlayerActivateInPortal:
+				NetworkPlayers.ActivateInPortal(GetUserId(message), Vector2i.GetFromBSON(message));
+				break;
+			case NetStrings.ResurrectPlayer:
+				NetworkPlayers.ResurrectPlayer(GetUserId(message), Vector2i.GetFromBSON(message));
+				break;
+			case NetStrings.ChangeBackground:
+				HandleChangeBackground(message);
+				break;
+			case NetStrings.PlayerInfoUpdate:
+				NetworkPlayers.ChangeGender(GetUserId(message), (PlayerData.Gender)message[NetStrings.PlayerInfoGenderKey].int32Value);
+				NetworkPlayers.ChangeCountryCode(GetUserId(message), (short)message[NetStrings.PlayerInfoCountryCodeKey].int32Value);
+				NetworkPlayers.ChangeSkinColorIndex(GetUserId(message), message[NetStrings.SkinColorIndex].int32Value);
+				break;
+			case NetStrings.OtherPlayerExperienceLevelUpdate:
+				NetworkPlayers.UpdateExperienceLevel(GetUserId(message), message[NetStrings.XPLevelIDKey].int32Value);
+				break;
+			case NetStrings.AdminSetEditMode:
+				NetworkPlayers.AdminEditModeChanged(GetUserId(message), message[NetStrings.AdminSetEditModeValue].boolValue);
+				break;
+			case NetStrings.AdminSetGoThroughDoorsMode:
+				NetworkPlayers.AdminGoThroughDoorsModeChanged(GetUserId(message), message[NetStrings.AdminSetGoThroughDoorsModeValue].boolValue);
+				break;
+			case NetStrings.HitOtherPlayer:
+				// Someone punched someone else: show the swing and the one taking the hit.
+				NetworkPlayers.DoHitAnimation(GetUserId(message), Vector2i.GetFromBSON(message));
+				NetworkPlayers.DoTakeHitFromOtherPlayer(message[NetStrings.TargetUserID].stringValue, GetUserId(message), true);
+				break;
+			case NetStrings.PlayerDeathByCollider:
+				NetworkPlayers.PlayerDied(GetUserId(message), ControllerHelper.worldController.world.GetBlockType(Vector2i.GetFromBSON(message)));
+				break;
+
+			// Blocks, collectables and world items
+			case NetStrings.SetBlock:
+			case NetStrings.SetBlockBackground:
+			case NetStrings.SetBlockWater:
+				HandleSetBlock(messageId, message);
+				break;
+			case NetStrings.HitBlock:
+			case NetStrings.HitBlockBackground:
+			case NetStrings.HitBlockWater:
+				HandleHitBlock(messageId, message);
+				break;
+			case NetStrings.NewCollectable:
+				HandleNewCollectable(message);
+				break;
+			case NetStrings.CollectedCollectable:
+			case NetStrings.RemoveCollectable:
+				HandleRemoveCollectable(messageId, message);
+				break;
+			case NetStrings.TryToSecureWorldItemForEditing:
+				if (actionManagedToLockWorldItemForEditing != null)
+				{
+					actionManagedToLockWorldItemForEditing(message[NetStrings.Success].boolValue);
+				}
+				break;
+			case NetStrings.WorldItemUpdate:
+				HandleWorldItemUpdate(message);
+				break;
+
+			// Trade and daily bonus
+			case NetStrings.Trade:
+				TradeUIUtility.HandleTradeMessage(message);
+				break;
+			case NetStrings.RollDailyBonus:
+				DailyBonusUI.HandleRolledBonus(message);
+				break;
+
+			default:
+				Debug.Log("Unhandled message from server: " + messageId);
+				break;
+		}
+	}
+
+	private static string GetUserId(BSONObject message)
+	{
+		return message[NetStrings.UserID].stringValue;
+	}
+
+	private static bool IsFromLocalPlayer(BSONObject message)
+	{
+		return message.ContainsKey(NetStrings.UserID) && StaticPlayer.playerData != null
+			&& GetUserId(message) == StaticPlayer.playerData.playerId;
+	}
+
+	// Player data lists travel as arrays of PlayerData BSON bytes.
+	private static PlayerData[] GetPlayerDatas(BSONObject message, string key)
+	{
+		if (!message.ContainsKey(key))
+		{
+			return null;
+		}
+		BSONArray array = (BSONArray)message[key];
+		PlayerData[] playerDatas = new PlayerData[array.Count];
+		for (int i = 0; i < array.Count; i++)
+		{
+			playerDatas[i] = new PlayerData(array[i].binaryValue);
+		}
+		return playerDatas;
+	}
+
+	#region Menus
+
+	private void HandleRenamePlayer(BSONObject message)
+	{
+		if (message.ContainsKey(NetStrings.Success) && message[NetStrings.Success].boolValue)
+		{
+			StaticPlayer.playerName = message[NetStrings.Username].stringValue;
+			StaticPlayer.theRealPlayername = StaticPlayer.playerName;
+		}
+		if (actionMainMenuRenameSucceed != null)
+		{
+			actionMainMenuRenameSucceed(message);
+		}
+	}
+
+	private void HandleFriendList(BSONObject message)
+	{
+		if (actionGetFriendList == null)
+		{
+			return;
+		}
+		actionGetFriendList(
+			message[NetStrings.FriendRequestNames].stringListValue.ToArray(),
+			message[NetStrings.FriendRequests].stringListValue.ToArray(),
+			message[NetStrings.friends].stringListValue.ToArray(),
+			message[NetStrings.friendIDs].stringListValue.ToArray(),
+			message[NetStrings.FriendLocations].stringListValue.ToArray(),
+			GetPlayerDatas(message, NetStrings.friendRequestPlayerDatas),
+			GetPlayerDatas(message, NetStrings.friendPlayerDatas));
+	}
+
+	private void HandleQueryPlayerInfo(BSONObject message)
+	{
+		if (playerInfoUpdate == null)
+		{
+			return;
+		}
+		List<List<string>> values = new List<List<string>>();
+		string[] keys = { NetStrings.QueryResult, NetStrings.QueryResult1, NetStrings.QueryResult2, NetStrings.QueryResult3, NetStrings.QueryResult4 };
+		for (int i = 0; i < keys.Length && message.ContainsKey(keys[i]); i++)
+		{
+			values.Add(message[keys[i]].stringListValue);
+		}
+		playerInfoUpdate(values);
+	}
+
+	#endregion
+
+	#region World
+
+	private void HandleTryToJoin(BSONObject message)
+	{
+		WorldJoinResult result = (WorldJoinResult)message[NetStrings.JoinResponse].int32Value;
+		Debug.Log("Join world " + message[NetStrings.WorldKey].stringValue + ": " + result);
+
+		if (result == WorldJoinResult.Ok)
+		{
+			if (tryToJoinSuccess != null)
+			{
+				tryToJoinSuccess(result);
+			}
+		}
+		else if (tryToJoinFailed != null)
+		{
+			tryToJoinFailed(result);
+		}
+	}
+
+	// The world comes as its BSON document (World.GetEverythingAsBSON's format); the world scene is
+	// then built from it and the players already there are asked for.
+	private void HandleGetWorld(BSONObject message)
+	{
+		WorldController worldController = ControllerHelper.worldController;
+		if (worldController == null)
+		{
+			return;
+		}
+
+		BSONObject worldBson = SimpleBSON.Load(message[NetStrings.WorldKey].binaryValue);
+		worldController.world.SetWorldFromBSON(worldBson);
+		currentWorld = worldController.world.worldName;
+		AsynchronousClient.serverReconnectAddress = null;
+
+		GameObject chatClientObject = GameObject.Find("ChatClient");
+		if (chatClientObject != null)
+		{
+			currentChatClient = chatClientObject.GetComponent<ChatClient>();
+		}
+
+		Debug.Log("World " + currentWorld + " received (" + worldController.world.worldSizeX + "x" + worldController.world.worldSizeY + ")");
+		worldController.ReInit();
+	}
+
+	private void HandleChangeBackground(BSONObject message)
+	{
+		World.LayerBackgroundType backgroundType = EnumTools.GetBackgroundTypeFromBSON(message);
+		ControllerHelper.worldController.ChangeBackground(backgroundType);
+		if (!IsFromLocalPlayer(message))
+		{
+			NetworkPlayers.DoChangeBackgroundAnimation(GetUserId(message), backgroundType);
+		}
+	}
+
+	// A block set by anyone, our own included: our own was drawn as a waiting block until now.
+	private void HandleSetBlock(string messageId, BSONObject message)
+	{
+		WorldController worldController = ControllerHelper.worldController;
+		Vector2i mapPoint = Vector2i.GetFromBSON(message);
+		World.BlockType blockType = EnumTools.GetBlockTypeFromBSON(message);
+
+		switch (messageId)
+		{
+			case NetStrings.SetBlock:
+				worldController.world.SetIsWaitingForBlock(false, mapPoint, -1, false);
+				worldController.RemoteSetBlock(blockType, mapPoint);
+				break;
+			case NetStrings.SetBlockBackground:
+				worldController.world.SetIsWaitingForBackground(false, mapPoint, -1);
+				worldController.RemoteSetBlockBackground(blockType, mapPoint);
+				break;
+			case NetStrings.SetBlockWater:
+				worldController.world.SetIsWaitingWater(false, mapPoint, -1);
+				worldController.RemoteSetBlockWater(blockType, mapPoint);
+				break;
+		}
+	}
+
+	// Our own hits were played when we made them; the others' are played here.
+	private void HandleHitBlock(string messageId, BSONObject message)
+	{
+		if (IsFromLocalPlayer(message))
+		{
+			return;
+		}
+
+		WorldController worldController = ControllerHelper.worldController;
+		Vector2i mapPoint = Vector2i.GetFromBSON(message);
+		World.BlockType topArmBlockType = EnumTools.GetTopArmBlockTypeFromBSON(message);
+		System.DateTime hitTime = new System.DateTime(message[NetStrings.Timestamp].int64Value);
+
+		switch (messageId)
+		{
+			case NetStrings.HitBlock:
+				worldController.RemoteMineBlock(mapPoint, topArmBlockType, GetUserId(message), hitTime);
+				break;
+			case NetStrings.HitBlockBackground:
+				worldController.RemoteMineBlockBackground(mapPoint, topArmBlockType, GetUserId(message), hitTime);
+				break;
+			case NetStrings.HitBlockWater:
+				worldController.RemoteMineBlockWater(mapPoint, topArmBlockType, GetUserId(message), hitTime);
+				break;
+		}
+	}
+
+	// A collectable's fields come in the message itself (CollectableData's BSON keys).
+	private void HandleNewCollectable(BSONObject message)
+	{
+		CollectableData collectableData = new CollectableData(message);
+		ControllerHelper.worldController.world.collectables.Add(collectableData);
+		ControllerHelper.worldController.DoCollectableBlock(collectableData);
+	}
+
+	// CollectedCollectable goes to the one who picked it up (into the inventory); RemoveCollectable
+	// to everyone else in the world.
+	private void HandleRemoveCollectable(string messageId, BSONObject message)
+	{
+		WorldController worldController = ControllerHelper.worldController;
+
+		if (messageId == NetStrings.CollectedCollectable)
+		{
+			worldController.player.ActualCollectedItem(new CollectableData(message));
+		}
+		else
+		{
+			int collectableId = CollectableData.GetCollectableIdFromBSON(message);
+			worldController.world.RemoveCollectableIfPossible(collectableId);
+			worldController.RemoveCollectable(collectableId, false);
+		}
+	}
+
+	private void HandleWorldItemUpdate(BSONObject message)
+	{
+		Vector2i mapPoint = Vector2i.GetFromBSON(message);
+		BSONObject worldItemBson = (BSONObject)message[NetStrings.WorldItemBase];
+		WorldItemBase worldItemBase = ControllerHelper.worldController.world.GetWorldItemData(mapPoint);
+		if (worldItemBase != null)
+		{
+			worldItemBase.SetViaBSON(worldItemBson);
+		}
+	}
+
+	#endregion
+}
