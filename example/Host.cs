@@ -15,13 +15,13 @@ public sealed class Host : IDisposable
     public LocalGameServer.GameServer GameServer { get; private set; }
     public LocalChatServer.ChatServer ChatServer { get; private set; }
 
-    // worldName: join that world as a player the server already knows; null: start as a new player.
-    public void Start(string worldName = null, string dataFolder = null)
+    // worldName: join that world as a player the server already knows; null: start as a new player,
+    // or with returning the player the server knows, who goes to the main menu.
+    public void Start(string worldName = null, string dataFolder = null, bool returning = false)
     {
         EngineHost.Reset();
         EngineHost.ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
         EngineHost.PersistentDataPath = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-client-" + Guid.NewGuid().ToString("N"));
-        EngineHost.LogReceived += (text, type) => Console.WriteLine("[" + type + "] " + text);
 
         Environment.SetEnvironmentVariable("GAME_SERVER_HOST", IPAddress.Loopback.ToString());
         Environment.SetEnvironmentVariable("GAME_SERVER_PORT", FreePort().ToString());
@@ -32,7 +32,7 @@ public sealed class Host : IDisposable
         ChatServer = LocalChatServer.ChatServer.FromSettings();
         ChatServer.Start();
 
-        if (worldName != null)
+        if (worldName != null || returning)
         {
             GameServer.AddReturningPlayer(ReturningPlayerId, ReturningPlayerName);
             PlayerPrefs.SetString("CognitoID", ReturningPlayerId); // UserIdent's saved identity

@@ -19,6 +19,7 @@ public static class Program
             else worldName = args[i].ToUpperInvariant();
         }
 
+        EngineHost.Paced = true;
         using (var host = new Host())
         {
             host.Start(worldName);

@@ -7,5 +7,9 @@ public static class Scenes
     {
         Prefabs.Clear();
         EngineHost.RegisterScene(SceneLoader.titleSceneName, TitleScene.Build);
+        EngineHost.RegisterScene(SceneLoader.loginSceneName, LoginScene.Build);
+        EngineHost.RegisterScene("CharacterCreation", CharacterCreationScene.Build);
+        EngineHost.RegisterScene(SceneLoader.mainMenuSceneName, MainMenuScene.Build);
+        EngineHost.RegisterScene(SceneLoader.worldSceneName, WorldScene.Build);
     }
 }

@@ -238,7 +238,7 @@ namespace LocalGameServer
                 return;
             }
             ServerPlayer found = server.GetOrCreatePlayer(cognitoId);
-            if (found.session != null && found.session != this)
+            if ((found.session != null && found.session != this) || found.connectedElsewhere)
             {
                 Send(new BSONObject { ["ID"] = "AlreadyConnected" });
                 return;

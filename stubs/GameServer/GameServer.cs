@@ -180,6 +180,15 @@ namespace LocalGameServer
             }
         }
 
+        // The player is playing on another device.
+        public void ConnectElsewhere(string cognitoId)
+        {
+            lock (stateLock)
+            {
+                GetOrCreatePlayer(cognitoId).connectedElsewhere = true;
+            }
+        }
+
         internal ServerPlayer FindPlayerByName(string name)
         {
             foreach (ServerPlayer player in playersByCognitoId.Values)

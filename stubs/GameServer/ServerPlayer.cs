@@ -38,6 +38,8 @@ namespace LocalGameServer
         public readonly List<string> favoriteWorlds = new List<string>();
 
         public ClientSession session;
+        // Playing on another device, through another server.
+        public bool connectedElsewhere;
         public ServerWorld world;
         public double posX;
         public double posY;

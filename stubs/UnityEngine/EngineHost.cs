@@ -103,6 +103,7 @@ namespace UnityEngine
             Physics2D.Reset();
             SceneManagement.SceneManager.ClearEvents();
             PlayerPrefs.Reload();
+            AndroidDialog.Clear();
             QuitRequested = false;
         }
 

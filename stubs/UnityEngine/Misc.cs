@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (modules held as data): ParticleSystem, Animator, JsonUtility, the Android bridge (not on Android:
-// calls do nothing and return defaults), Tilemaps.
+// Java calls are remembered and answer defaults; an alert dialog is shown to the host through AndroidDialog), Tilemaps.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -53,15 +53,56 @@ namespace UnityEngine
     // ---- Android bridge: this host is not Android ----
     public delegate void AndroidJavaRunnable();
 
+    // An object of the Java side: calls are remembered, builder calls return the object itself, an
+    // activity runs what it is handed for its UI thread, and a dialog's show() puts it on the screen
+    // that AndroidDialog reads.
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => default;
+        internal readonly string className;
+        internal readonly Dictionary<string, object[]> calls = new Dictionary<string, object[]>();
+
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public void Call(string methodName, params object[] args)
+        {
+            calls[methodName] = args;
+            if (methodName == "runOnUiThread" && args.Length == 1 && args[0] is AndroidJavaRunnable run) run();
+            else if (methodName == "show") AndroidDialog.Show(this);
+        }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            Call(methodName, args);
+            return this is T self ? self : default;
+        }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) => default;
-        public T GetStatic<T>(string fieldName) => default;
+        public T GetStatic<T>(string fieldName) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(fieldName) : default;
         public void Dispose() { }
+    }
+
+    // The dialog on the screen, for the host: its title and message, and its neutral button to press.
+    public static class AndroidDialog
+    {
+        static AndroidJavaObject shown;
+
+        public static string Title => Text("setTitle");
+        public static string Message => Text("setMessage");
+
+        static string Text(string call) => shown != null && shown.calls.TryGetValue(call, out var args) ? (string)args[0] : null;
+
+        internal static void Clear() => shown = null;
+
+        internal static void Show(AndroidJavaObject dialog)
+        {
+            shown = dialog;
+            Debug.Log("Dialog: " + Title + ": " + Message);
+        }
+
+        public static void PressNeutralButton()
+        {
+            var args = shown.calls["setNeutralButton"];
+            shown = null;
+            args[1].GetType().GetMethod("onClick").Invoke(args[1], new object[] { null, -3 });
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -1,0 +1,9 @@
+// the character creation scene as its scene file holds it.
+using UnityEngine;
+
+public static class CharacterCreationScene
+{
+    public static void Build()
+    {
+    }
+}

@@ -1,0 +1,68 @@
+// Job 1: start and connect, from the title scene, with the error paths the title screen shows.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void NewPlayerConnectsAndGoesToCharacterCreation()
+    {
+        using (var start = new Start())
+        {
+            Assert.True(start.RunUntil(() => SceneManager.GetSceneByName("CharacterCreation").isLoaded));
+            Assert.Equal(PlayerData.TutorialState.CharacterCreation, StaticPlayer.playerData.GetTutorialState());
+            Assert.True(ConfigData.GetHitsRequired(World.BlockType.SoilBlock) > 0);
+        }
+    }
+
+    [Fact]
+    public void MaintenanceBreakAndAlreadyConnectedShowTheirWindows()
+    {
+        using (var start = new Start("ANYWORLD"))
+        {
+            start.Host.GameServer.maintenanceBreak = true;
+            Assert.True(start.RunUntil(() => AndroidDialog.Title != null));
+            Assert.Equal(TextManager.GetText("Maintenance break"), AndroidDialog.Title);
+        }
+        using (var start = new Start("ANYWORLD"))
+        {
+            start.Host.GameServer.ConnectElsewhere(Host.ReturningPlayerId);
+            Assert.True(start.RunUntil(() => AndroidDialog.Title != null));
+            Assert.Equal(TextManager.GetText("Already Connected"), AndroidDialog.Title);
+        }
+    }
+
+    [Fact]
+    public void ClientOlderOrNewerThanServerIsTold()
+    {
+        using (var start = new Start())
+        {
+            start.Host.GameServer.gameVersion += 1;
+            Assert.True(start.RunUntil(() => AndroidDialog.Title != null));
+            Assert.Equal(TextManager.GetText("New update available!"), AndroidDialog.Title);
+        }
+        using (var start = new Start())
+        {
+            start.Host.GameServer.gameVersion -= 1;
+            Assert.True(start.RunUntil(() => AndroidDialog.Title != null));
+            Assert.Equal(TextManager.GetText("Too new client"), AndroidDialog.Title);
+        }
+    }
+
+    [Fact]
+    public void NoServerTimesOutAndRetryConnects()
+    {
+        using (var start = new Start())
+        {
+            start.Host.GameServer.Stop();
+            Assert.True(start.RunUntil(() => AndroidDialog.Title != null));
+            Assert.Equal(TextManager.GetText("No connection"), AndroidDialog.Title);
+            Assert.Null(StaticPlayer.playerData);
+
+            start.Host.GameServer.Start();
+            AndroidDialog.PressNeutralButton();
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData != null));
+        }
+    }
+}
