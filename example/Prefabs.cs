@@ -46,5 +46,5 @@ public static class Prefabs
         return screen.gameObject;
     });
 
-    public static GameObject Player() => Once("Player", () => EngineHost.CreatePrefab("Player"));
+    public static GameObject Player() => Once("Player", WorldPrefabs.Player);
 }

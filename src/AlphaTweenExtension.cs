@@ -11,7 +11,7 @@ public static class AlphaTweenExtension
 {
 	public static ITween<float> ImageAlphaTo(this Image image, float to, float duration)
 	{
-		return PropertyTweens.floatPropertyTo(new ImageAlpha(image), "alpha", to, duration);
+		return new FloatTween(new ImageAlpha(image), to, duration);
 	}
 
 	public static ITween<float> TMPalphaTo(this TMP_Text text, float to, float duration)
@@ -20,9 +20,10 @@ public static class AlphaTweenExtension
 	}
 
 	/// <summary>
-	/// Exposes the image colour's alpha as the float property the tween drives.
+	/// Exposes the image colour's alpha as the float the tween drives. The image is the tween's
+	/// target, so the babysitter drops the tween once the image is destroyed.
 	/// </summary>
-	public class ImageAlpha
+	public class ImageAlpha : ITweenTarget<float>
 	{
 		private readonly Image image;
 
@@ -31,15 +32,21 @@ public static class AlphaTweenExtension
 			this.image = image;
 		}
 
-		public float alpha
+		public void setTweenedValue(float value)
 		{
-			get { return image.color.a; }
-			set
-			{
-				Color color = image.color;
-				color.a = value;
-				image.color = color;
-			}
+			Color color = image.color;
+			color.a = value;
+			image.color = color;
+		}
+
+		public float getTweenedValue()
+		{
+			return image.color.a;
+		}
+
+		public object getTargetObject()
+		{
+			return image;
 		}
 	}
 }

@@ -218,6 +218,10 @@ public partial class NetworkClient
 				NetworkPlayers.DoHitAnimation(GetUserId(message), Vector2i.GetFromBSON(message));
 				NetworkPlayers.DoTakeHitFromOtherPlayer(message[NetStrings.TargetUserID].stringValue, GetUserId(message), true);
 				break;
+			case NetStrings.RespawnPlayer:
+				// Our player died: the server says where it comes back.
+				ControllerHelper.worldController.player.AllowResurrect(Vector2i.GetFromBSON(message));
+				break;
 			case NetStrings.PlayerDeathByCollider:
 				NetworkPlayers.PlayerDied(GetUserId(message), ControllerHelper.worldController.world.GetBlockType(Vector2i.GetFromBSON(message)));
 				break;
@@ -232,6 +236,12 @@ public partial class NetworkClient
 			case NetStrings.HitBlockBackground:
 			case NetStrings.HitBlockWater:
 				HandleHitBlock(messageId, message);
+				break;
+			case NetStrings.SetSeed:
+				HandleSetSeed(message);
+				break;
+			case NetStrings.DestroyBlockKey:
+				HandleDestroyBlock(message);
 				break;
 			case NetStrings.NewCollectable:
 				HandleNewCollectable(message);
@@ -441,6 +451,40 @@ public partial class NetworkClient
 				break;
 			case NetStrings.HitBlockWater:
 				worldController.RemoteMineBlockWater(mapPoint, topArmBlockType, GetUserId(message), hitTime);
+				break;
+		}
+	}
+
+	// A seed planted by anyone, our own included (a waiting tree until now), or crossbred with the
+	// one already there: the message holds the seed (SeedData's keys), which grows into a tree.
+	private void HandleSetSeed(BSONObject message)
+	{
+		WorldController worldController = ControllerHelper.worldController;
+		SeedData seedData = new SeedData(message);
+		worldController.world.PlantSeed(seedData);
+		worldController.ChangeBlock(World.BlockType.Tree, seedData.position, true, false, 0f);
+		worldController.SetupOrResetupVisualTree(seedData.position, seedData.blockType, seedData, true);
+	}
+
+	// The last hit broke the block (ours or another player's): it goes from its layer, which its
+	// type tells.
+	private void HandleDestroyBlock(BSONObject message)
+	{
+		WorldController worldController = ControllerHelper.worldController;
+		Vector2i mapPoint = Vector2i.GetFromBSON(message);
+		World.BlockType blockType = (World.BlockType)message[NetStrings.DestroyBlockBlockType].int32Value;
+		bool isLocal = message[NetStrings.DestroyBLockIsLocal].boolValue;
+
+		switch (ConfigData.GetBlockTypeInventoryItemType(blockType))
+		{
+			case PlayerData.InventoryItemType.BlockBackground:
+				worldController.DestroyBlock(mapPoint, worldController.world.SetBlockBackground, worldController.ChangeBlockBackground, blockType, isLocal);
+				break;
+			case PlayerData.InventoryItemType.BlockWater:
+				worldController.DestroyBlock(mapPoint, worldController.world.SetBlockWater, worldController.ChangeBlockWater, blockType, isLocal);
+				break;
+			default:
+				worldController.DestroyBlock(mapPoint, worldController.world.SetBlock, worldController.ChangeBlock, blockType, isLocal);
 				break;
 		}
 	}

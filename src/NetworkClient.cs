@@ -326,6 +326,8 @@ public partial class NetworkClient : MonoBehaviour
 
 		playerConnectionStatus = PlayerConnectionStatus.InMenus;
 		Debug.Log("Player data received for " + playerData.playerId + " (" + StaticPlayer.playerName + "), tutorial state " + playerData.GetTutorialState());
+		// Analytics and ads start once the player is known (a second call does nothing).
+		DeltaDNAHelper.Instance.Init(playerData.playerId);
 		StaticPlayer.playerData = playerData;
 	}
 

@@ -495,9 +495,10 @@ public partial class Player : MonoBehaviour {
 		return ControllerHelper.worldController.world.GetBlockType (tempCurrentPlayerBelowMapPointForWithCollider);
 	}
 
+	// The item in the hand (a weapon or tool), as PlayerForUI reads it: its hot spot is TopArmItem.
 	public World.BlockType GetTopArmBlockType () {
 		if (myPlayerData != null) {
-			return myPlayerData.GetPlayerHotSpot ((int)AnimationHotSpots.TopArm);
+			return myPlayerData.GetPlayerHotSpot ((int)AnimationHotSpots.TopArmItem);
 		} else {
 			return World.BlockType.None;
 		}

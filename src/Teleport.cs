@@ -351,7 +351,9 @@ public class Teleport : MonoBehaviour {
 		}
 		int i = 0;
 		int count = 0;
-		foreach (Particle p in particles) {
+		// By index: on .NET writing an element back (particles [i] = p) ends a foreach over the list.
+		for (int pi = 0; pi < particles.Count; pi++) {
+			Particle p = particles [pi];
 			if (p.lifetime > 0f)
             {
 				p.Update (this.vPositions [p.index], p);

@@ -84,6 +84,12 @@ namespace LocalGameServer
                 case "GetRecentWorlds":
                     Send(new BSONObject { ["ID"] = id, ["World"] = new List<string>(player.recentWorlds), ["WorldName"] = new List<string>(player.recentWorlds), ["Count"] = GetPlayerCounts(player.recentWorlds) });
                     break;
+                case "BuyItemPack":
+                    HandleBuyItemPack(m["ItemPackId"].stringValue);
+                    break;
+                case "BuyInventorySlots":
+                    HandleBuyInventorySlots();
+                    break;
                 case "GetFavoriteWorlds":
                     Send(new BSONObject { ["ID"] = id, ["World"] = new List<string>(player.favoriteWorlds), ["Count"] = GetPlayerCounts(player.favoriteWorlds) });
                     break;
@@ -170,9 +176,19 @@ namespace LocalGameServer
                 case "PlayerActivateOutPortal":
                 case "PlayerActivateInPortal":
                 case "Resurrect":
-                case "PlayerDeathByCollider":
                 case "HitOtherPlayer":
                     PassOn(m);
+                    break;
+                case "PlayerDeathByCollider":
+                    PassOn(m);
+                    AllowRespawn();
+                    break;
+                case "ForceKillPlayerByBlockHit":
+                case "RespawnPlayer":
+                    AllowRespawn();
+                    break;
+                case "CheckPointUpdate":
+                    SetCheckPoint(m["x"].int32Value, m["y"].int32Value);
                     break;
                 case "ChangeBackground":
                     if (player.world != null)
@@ -476,15 +492,15 @@ namespace LocalGameServer
                     world.waterHitsLeft[x, y] = server.csvFiles.GetHitsRequired(blockType);
                     break;
                 case "SetSeed":
-                    world.SetBlock(x, y, world.tree);
-                    world.blockHitsLeft[x, y] = server.csvFiles.GetHitsRequired(world.tree);
+                    PlantSeed(world, x, y, blockType, m);
                     break;
                 default:
                     world.SetBlock(x, y, blockType);
                     world.blockHitsLeft[x, y] = server.csvFiles.GetHitsRequired(blockType);
                     break;
             }
-            player.RemoveOneOfBlockType(blockType);
+            // The item placed: the seed, else the block of the layer's kind.
+            player.AddItem(blockType | ((id == "SetSeed" ? SeedInventoryItemType : server.csvFiles.GetInventoryItemType(blockType)) << 24), -1);
             SendToWorldWithSender(m);
         }
 
@@ -521,17 +537,8 @@ namespace LocalGameServer
             if (hitsLeft[x, y] <= 0)
             {
                 layer[x, y] = ServerWorld.None;
-                if (layer == world.blocks)
-                {
-                    world.worldItems.Remove(x * ServerWorld.Height + y);
-                }
-                BSONObject drop = world.AddCollectable(blockType, 1, server.csvFiles.GetInventoryItemType(blockType), x + 0.5, y + 0.25);
-                BSONObject newCollectable = new BSONObject { ["ID"] = "NewCollectable" };
-                foreach (KeyValuePair<string, BSONValue> field in drop)
-                {
-                    newCollectable[field.Key] = field.Value;
-                }
-                server.SendToWorld(world, newCollectable, null);
+                SendDestroyBlock(world, x, y, blockType);
+                DropBrokenBlock(world, layer == world.blocks, x, y, blockType);
             }
         }
 
@@ -550,7 +557,7 @@ namespace LocalGameServer
             }
             else
             {
-                player.gems += collectable["AmountKey"].int32Value;
+                player.gems += collectable["AmountKey"].int32Value * server.csvFiles.GetGemValue(collectable["GemType"].int32Value);
             }
 
             BSONObject collected = new BSONObject { ["ID"] = "CollectedCollectable", ["UserID"] = player.userId };

@@ -23,6 +23,18 @@ namespace LocalGameServer
         private readonly Dictionary<int, int> hitsRequired = new Dictionary<int, int>();
         private readonly Dictionary<int, int> inventoryItemTypes = new Dictionary<int, int>();
         private readonly Dictionary<string, int> blockNumbers = new Dictionary<string, int>();
+        // A gem's worth by World.GemType, columns 46, 47, 48, 65 and 66 of the common values file.
+        private readonly int[] gemValues = { 1, 5, 10, 50, 100 };
+        // Column 42: a seed's growth time; columns 20 and 21: the two seeds a crossbred seed comes from.
+        private int defaultGrowthSeconds = 60;
+        // Columns 9 and 10: the chance (%) a grown tree gives a seed back and how many blocks it gives ("min max").
+        private string defaultTreeDropSeedPercentage = "50", defaultTreeDropBlockRange = "1 2";
+        private readonly Dictionary<int, string> treeDropSeedPercentages = new Dictionary<int, string>();
+        private readonly Dictionary<int, string> treeDropBlockRanges = new Dictionary<int, string>();
+        private readonly Dictionary<int, int> growthSeconds = new Dictionary<int, int>();
+        private readonly List<(string first, string second, int result)> crossBreedings = new List<(string, string, int)>();
+        // Column 60: a new block of the type starts with its animation on.
+        private readonly HashSet<int> newBlockAnimationOn = new HashSet<int>();
 
         public CsvFiles(string folder)
         {
@@ -43,10 +55,29 @@ namespace LocalGameServer
                     int.TryParse(items[8], out defaultHitsRequired);
                     defaultInventoryItemType = Math.Max(0, Array.IndexOf(inventoryItemTypeNames, items[2].Trim()));
                 }
+                if (items.Length > 42)
+                {
+                    int.TryParse(items[42], out defaultGrowthSeconds);
+                    defaultTreeDropSeedPercentage = items[9];
+                    defaultTreeDropBlockRange = items[10];
+                }
             }
             if (blocksPath != null)
             {
                 ReadBlocks(File.ReadAllLines(blocksPath));
+            }
+            string commonValuesPath = paths.Find(p => Path.GetFileNameWithoutExtension(p) == "ocsvcache_commonvalues");
+            if (commonValuesPath != null)
+            {
+                string[] items = File.ReadAllText(commonValuesPath).Split('\n')[0].Split(',');
+                int[] columns = { 46, 47, 48, 65, 66 };
+                for (int i = 0; i < columns.Length; i++)
+                {
+                    if (items.Length > columns[i])
+                    {
+                        int.TryParse(items[columns[i]], out gemValues[i]);
+                    }
+                }
             }
         }
 
@@ -71,6 +102,27 @@ namespace LocalGameServer
                 {
                     inventoryItemTypes[blockType] = itemType;
                 }
+                if (items.Length > 10 && items[9].Trim().Length > 0)
+                {
+                    treeDropSeedPercentages[blockType] = items[9];
+                }
+                if (items.Length > 10 && items[10].Trim().Length > 0)
+                {
+                    treeDropBlockRanges[blockType] = items[10];
+                }
+                int growth;
+                if (items.Length > 42 && int.TryParse(items[42], out growth))
+                {
+                    growthSeconds[blockType] = growth;
+                }
+                if (items.Length > 21 && items[20].Trim().Length > 0 && items[21].Trim().Length > 0)
+                {
+                    crossBreedings.Add((items[20].Trim(), items[21].Trim(), blockType));
+                }
+                if (items.Length > 60 && items[60].Trim() == "1")
+                {
+                    newBlockAnimationOn.Add(blockType);
+                }
             }
         }
 
@@ -86,6 +138,63 @@ namespace LocalGameServer
         {
             int hits;
             return hitsRequired.TryGetValue(blockType, out hits) ? hits : defaultHitsRequired;
+        }
+
+        public int GetGrowthSeconds(int blockType)
+        {
+            int seconds;
+            return growthSeconds.TryGetValue(blockType, out seconds) ? seconds : defaultGrowthSeconds;
+        }
+
+        public int GetTreeDropSeedPercentage(int blockType)
+        {
+            string value;
+            int percentage;
+            return int.TryParse(treeDropSeedPercentages.TryGetValue(blockType, out value) ? value : defaultTreeDropSeedPercentage, out percentage) ? percentage : 0;
+        }
+
+        public (int min, int max) GetTreeDropBlockRange(int blockType)
+        {
+            string value;
+            string[] range = (treeDropBlockRanges.TryGetValue(blockType, out value) ? value : defaultTreeDropBlockRange).Trim().Split(' ');
+            int min, max;
+            int.TryParse(range[0], out min);
+            if (range.Length < 2 || !int.TryParse(range[range.Length - 1], out max))
+            {
+                max = min;
+            }
+            return (min, Math.Max(min, max));
+        }
+
+        // The seed two seeds planted on one spot give (in either order), or 0.
+        public int GetCrossBreedingResult(int seed1, int seed2)
+        {
+            foreach (var (first, second, result) in crossBreedings)
+            {
+                int a = BlockNumber(first), b = BlockNumber(second);
+                if ((a == seed1 && b == seed2) || (a == seed2 && b == seed1))
+                {
+                    return result;
+                }
+            }
+            return 0;
+        }
+
+        // A block named by its number or its name.
+        private int BlockNumber(string nameOrNumber)
+        {
+            int number;
+            return int.TryParse(nameOrNumber, out number) ? number : GetBlockNumber(nameOrNumber, -1);
+        }
+
+        public int GetGemValue(int gemType)
+        {
+            return gemType >= 0 && gemType < gemValues.Length ? gemValues[gemType] : 0;
+        }
+
+        public bool IsNewBlockAnimationOn(int blockType)
+        {
+            return newBlockAnimationOn.Contains(blockType);
         }
 
         public int GetInventoryItemType(int blockType)

@@ -11,7 +11,7 @@ using Kernys.Bson;
 
 namespace LocalGameServer
 {
-    public class GameServer
+    public partial class GameServer
     {
         public const int DefaultPort = 10001;
         public const int DefaultGameVersion = 25;

@@ -1,5 +1,5 @@
 // Stand-in for the game server's world store: a world's block, background and water layers, its
-// world items, collectables and players, and the hits each block still takes. A new world is a
+// world items, planted seeds, collectables and players, and the hits each block still takes. A new world is a
 // plain generated one: bedrock at the bottom, soil with cave wall behind it, air above, and the
 // entrance portal on the surface, its blocks named by the game's data files.
 using System;
@@ -27,6 +27,8 @@ namespace LocalGameServer
         // World item BSON by map point (x * Height + y).
         public readonly Dictionary<int, BSONObject> worldItems = new Dictionary<int, BSONObject>();
         public readonly List<BSONObject> collectables = new List<BSONObject>();
+        // Planted seeds by map point (x * Height + y), as SeedData's documents.
+        public readonly Dictionary<int, BSONObject> seeds = new Dictionary<int, BSONObject>();
         public readonly List<ServerPlayer> players = new List<ServerPlayer>();
         public readonly int spawnX;
         public readonly int spawnY;
@@ -36,10 +38,12 @@ namespace LocalGameServer
         private int nextItemId = 1;
 
         public readonly int tree;
+        private readonly CsvFiles csvFiles;
 
         public ServerWorld(string name, CsvFiles csvFiles)
         {
             this.name = name;
+            this.csvFiles = csvFiles;
             // World.BlockType numbers, as the blocks file gives them.
             int soilBlock = csvFiles.GetBlockNumber("SoilBlock", 1);
             int bedrock = csvFiles.GetBlockNumber("Bedrock", 2);
@@ -68,10 +72,31 @@ namespace LocalGameServer
         {
             blocks[x, y] = blockType;
             worldItems.Remove(x * Height + y);
+            if (blockType != tree)
+            {
+                seeds.Remove(x * Height + y);
+            }
             if (blockType != None)
             {
-                worldItems[x * Height + y] = new BSONObject { ["itemId"] = nextItemId++, ["blockType"] = blockType };
+                worldItems[x * Height + y] = new BSONObject { ["itemId"] = nextItemId++, ["blockType"] = blockType, ["animOn"] = csvFiles.IsNewBlockAnimationOn(blockType) };
             }
+        }
+
+        // A tree on the main layer grown from the seed, fully grown growthSeconds after planted.
+        public BSONObject PlantSeed(int x, int y, int seedType, int growthSeconds, DateTime planted)
+        {
+            SetBlock(x, y, tree);
+            BSONObject seed = new BSONObject
+            {
+                ["blockType"] = seedType,
+                ["x"] = x,
+                ["y"] = y,
+                ["growthEndTime"] = planted.AddSeconds(growthSeconds),
+                ["growthDurationInSeconds"] = growthSeconds,
+                ["isAlreadyCrossBred"] = false
+            };
+            seeds[x * Height + y] = seed;
+            return seed;
         }
 
         public bool IsInWorld(int x, int y)

@@ -1,7 +1,7 @@
 // Stand-in for the game server's world serialisation: a ServerWorld as the document the client's
 // World.SetWorldFromBSON reads (WorldName, WorldSizeX/Y, the three layers as little-endian int16 block
-// numbers indexed y * WorldSizeX + x, WorldItems with x and y, Collectables, StartPoint, SpawnPoint,
-// musicIndex, BackgroundType).
+// numbers indexed y * WorldSizeX + x, WorldItems with x and y, Collectables, PlantedSeeds,
+// StartPoint, SpawnPoint, musicIndex, BackgroundType).
 using System.Collections.Generic;
 using Kernys.Bson;
 
@@ -17,6 +17,11 @@ namespace LocalGameServer
                 item.Value["x"] = item.Key / ServerWorld.Height;
                 item.Value["y"] = item.Key % ServerWorld.Height;
                 items.Add(item.Value);
+            }
+            BSONArray seeds = new BSONArray();
+            foreach (BSONObject seed in world.seeds.Values)
+            {
+                seeds.Add(seed);
             }
             BSONArray collectables = new BSONArray();
             foreach (BSONObject collectable in world.collectables)
@@ -35,6 +40,7 @@ namespace LocalGameServer
                 ["WaterLayer"] = LayerToBytes(world.water),
                 ["WorldItems"] = items,
                 ["Collectables"] = collectables,
+                ["PlantedSeeds"] = seeds,
                 ["StartPoint"] = new BSONObject { ["x"] = world.spawnX, ["y"] = world.spawnY },
                 ["SpawnPoint"] = new BSONObject { ["x"] = world.spawnX, ["y"] = world.spawnY },
                 ["musicIndex"] = world.musicIndex,

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.EventSystems (Unity UI event system): the event system, event data,
-// EventTrigger and the handler interfaces, as plain data; no input is read and nothing is raycast.
+// EventTrigger and the handler interfaces; the host's fingers on UI objects (InputHost) press them, nothing is raycast.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -27,7 +27,8 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject;
     }
 
-    /// <summary>The scene's event system: holds the selected object; the host drives it, nothing is raycast.</summary>
+    /// <summary>The scene's event system: holds the selected object and presses the UI objects the host's fingers are on
+    /// (InputHost); nothing is raycast.</summary>
     public class EventSystem : UIBehaviour
     {
         private static EventSystem s_current;
@@ -57,8 +58,40 @@ namespace UnityEngine.EventSystems
             alreadySelecting = false;
         }
 
-        // No pointer is over the UI headless.
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
+        // A finger the host put on a UI object (InputHost) is over the UI.
+        public bool IsPointerOverGameObject(int pointerId) { return InputHost.GetTarget(pointerId) != null; }
+
+        // The fingers on UI objects press them: pointer down when the finger comes, pointer up and click when it goes,
+        // each sent to the handlers on the nearest object up the hierarchy that handles it.
+        protected virtual void Update()
+        {
+            if (s_current != this) return;
+            foreach (Touch touch in Input.touches)
+            {
+                GameObject target = InputHost.GetTarget(touch.fingerId);
+                if (target == null) continue;
+                var data = new PointerEventData(this) { position = touch.position };
+                if (touch.phase == TouchPhase.Began)
+                {
+                    foreach (var h in Handlers<IPointerDownHandler>(target)) h.OnPointerDown(data);
+                }
+                else if (touch.phase == TouchPhase.Ended)
+                {
+                    foreach (var h in Handlers<IPointerUpHandler>(target)) h.OnPointerUp(data);
+                    foreach (var h in Handlers<IPointerClickHandler>(target)) h.OnPointerClick(data);
+                }
+            }
+        }
+
+        // The handlers of the nearest object up the hierarchy that has any.
+        static List<T> Handlers<T>(GameObject target) where T : class
+        {
+            var handlers = new List<T>();
+            for (Transform t = target.transform; t != null && handlers.Count == 0; t = t.parent)
+                foreach (Component c in t.GetComponents<Component>())
+                    if (c is T handler && (!(c is Behaviour b) || b.isActiveAndEnabled)) handlers.Add(handler);
+            return handlers;
+        }
 
         // Nothing is drawn, so a raycast hits nothing.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }

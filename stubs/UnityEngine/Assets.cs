@@ -31,11 +31,13 @@ namespace UnityEngine
 
         void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
         public Color32[] GetPixels32() { var r = new Color32[m_Pixels.Length]; for (int i = 0; i < r.Length; i++) r[i] = m_Pixels[i]; return r; }
-        // Nothing is drawn, so the render target reads back as transparent pixels.
+        // Reads the active render texture (what a camera drew into it, see Camera.Render); transparent without one.
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
         {
+            RenderTexture target = RenderTexture.active;
             for (int y = 0; y < (int)source.height; y++)
-                for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.clear);
+                for (int x = 0; x < (int)source.width; x++)
+                    SetPixel(destX + x, destY + y, target != null ? target.GetPixel((int)source.x + x, (int)source.y + y) : Color.clear);
         }
         public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
         public void Apply() { }
@@ -46,8 +48,17 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        Color[] m_Pixels;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
+
+        internal Color GetPixel(int x, int y) => m_Pixels != null && x >= 0 && y >= 0 && x < width && y < height ? m_Pixels[y * width + x] : Color.clear;
+        internal void Clear(Color color) { m_Pixels = new Color[Math.Max(0, width * height)]; for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = color; }
+        internal void Fill(int x0, int y0, int x1, int y1, Color color)
+        {
+            for (int y = Math.Max(0, y0); y < Math.Min(height, y1); y++)
+                for (int x = Math.Max(0, x0); x < Math.Min(width, x1); x++) m_Pixels[y * width + x] = color;
+        }
     }
 
     public sealed class Sprite : Object

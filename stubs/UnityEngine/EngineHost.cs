@@ -11,6 +11,7 @@
 //   EngineHost.QuitRequested                            // set by Application.Quit (OnApplicationQuit has run then)
 //   EngineHost.Build(() => { ... });                    // creates objects with Awake/OnEnable deferred to the end, like a loaded scene
 //   EngineHost.Reset();                                 // for tests: drops all objects, scenes, registrations and time
+//   InputHost.Press(0, screenPos, uiObject); InputHost.Release(0);   // a finger on the touch screen (on a UI object or the world)
 //
 // Single-threaded: everything runs on the caller's thread. With Paced = true each frame sleeps to last FrameTime of wall-clock time.
 using System;
@@ -96,11 +97,13 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            Runtime.Drop();
             Runtime = new Runtime();
             Time.Reset();
             Resources.ClearCache();
             Resources.ClearRegistered();
             Physics2D.Reset();
+            InputHost.Reset();
             SceneManagement.SceneManager.ClearEvents();
             PlayerPrefs.Reload();
             AndroidDialog.Clear();

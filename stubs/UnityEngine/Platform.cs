@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (engine core): Application, PlayerPrefs (a file under the persistent data path), Resources
-// (files under EngineHost.ResourcesRoot, placeholders for art and prefabs), Screen (fixed 1280x720), Input (no input), SystemInfo.
+// (files under EngineHost.ResourcesRoot, placeholders for art and prefabs), Screen (fixed 1280x720), Input (the host's
+// touches, see InputHost), SystemInfo.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -159,19 +160,69 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    // No input device: nothing is pressed, the mouse stays at the origin.
+    // Input: the touch screen's fingers as the host puts them down (InputHost); the first finger also
+    // works the left mouse button, as Unity simulates the mouse with touches. No keys are pressed.
     public static class Input
     {
-        public static Vector3 mousePosition => Vector3.zero;
-        public static int touchCount => 0;
-        public static Touch[] touches => Array.Empty<Touch>();
+        public static Vector3 mousePosition { get { var t = FirstTouch(); return t.HasValue ? (Vector3)t.Value.position : Vector3.zero; } }
+        public static int touchCount => InputHost.Touches().Length;
+        public static Touch[] touches => InputHost.Touches();
         public static string inputString => "";
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && FirstTouch().HasValue && FirstTouch().Value.phase != TouchPhase.Ended;
+        public static bool GetMouseButtonDown(int button) => button == 0 && FirstTouch()?.phase == TouchPhase.Began;
+        public static bool GetMouseButtonUp(int button) => button == 0 && FirstTouch()?.phase == TouchPhase.Ended;
+
+        static Touch? FirstTouch()
+        {
+            var all = InputHost.Touches();
+            return all.Length > 0 ? all[0] : (Touch?)null;
+        }
         public static float GetAxis(string axisName) => 0f;
+    }
+
+    // The host's fingers on the touch screen (the start and tests put them down). A finger is Began the frame after
+    // it is put down, Stationary while it stays, Ended the frame after it is lifted and gone after that. A finger put on
+    // a UI object is over the UI: the event system presses that object instead of the game seeing a tap in the world.
+    public static class InputHost
+    {
+        sealed class Finger { public int id, down, up = int.MaxValue; public Vector2 position; public GameObject target; }
+        static readonly List<Finger> s_Fingers = new List<Finger>();
+
+        public static void Press(int fingerId, Vector2 position, GameObject uiTarget = null)
+        {
+            s_Fingers.RemoveAll(f => f.id == fingerId);
+            s_Fingers.Add(new Finger { id = fingerId, position = position, target = uiTarget, down = Time.frameCount + 1 });
+        }
+
+        public static void Release(int fingerId)
+        {
+            foreach (var f in s_Fingers) if (f.id == fingerId && f.up == int.MaxValue) f.up = Math.Max(f.down, Time.frameCount + 1);
+        }
+
+        // The UI object the finger is on (null: none, or no such finger).
+        public static GameObject GetTarget(int fingerId)
+        {
+            foreach (var f in s_Fingers) if (f.id == fingerId && Time.frameCount >= f.down && Time.frameCount <= f.up) return f.target;
+            return null;
+        }
+
+        internal static Touch[] Touches()
+        {
+            int now = Time.frameCount;
+            s_Fingers.RemoveAll(f => now > f.up);
+            var touches = new List<Touch>();
+            foreach (var f in s_Fingers)
+            {
+                if (now < f.down) continue;
+                var phase = now == f.up ? TouchPhase.Ended : now == f.down ? TouchPhase.Began : TouchPhase.Stationary;
+                touches.Add(new Touch { fingerId = f.id, position = f.position, phase = phase });
+            }
+            return touches.ToArray();
+        }
+
+        internal static void Reset() => s_Fingers.Clear();
     }
 
     public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7, Social = 9, Search = 10 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine (rendering): renderers, camera, mesh, fonts, sorting layers hold their values and draw nothing.
+// Stand-in for UnityEngine (rendering): renderers, camera, mesh, fonts, sorting layers hold their values and draw nothing,
+// except that a camera with a target texture fills it with the bounds of the sprites it sees (ReadPixels reads them back).
 // A camera's OnPreRender/OnPostRender messages run on Camera.Render() and once a frame after LateUpdate.
 using System;
 using System.Collections.Generic;
@@ -180,9 +181,23 @@ namespace UnityEngine
             current = this;
             foreach (var c in gameObject.m_Components.ToArray())
                 if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Messages.Call(mb, "OnPreRender");
+            if (targetTexture != null) Draw(targetTexture);
             foreach (var c in gameObject.m_Components.ToArray())
                 if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Messages.Call(mb, "OnPostRender");
             current = null;
+        }
+
+        // Into a render texture each visible sprite is drawn as its bounds in its colour (the art is blank).
+        void Draw(RenderTexture target)
+        {
+            target.Clear(backgroundColor);
+            foreach (var sr in Object.FindObjectsOfType<SpriteRenderer>())
+            {
+                if (!sr.isVisible || sr.sprite == null) continue;
+                Bounds b = sr.bounds;
+                Vector3 min = WorldToScreenPoint(b.min), max = WorldToScreenPoint(b.max);
+                target.Fill((int)Math.Floor(min.x), (int)Math.Floor(min.y), (int)Math.Ceiling(max.x), (int)Math.Ceiling(max.y), sr.color);
+            }
         }
 
         internal bool IsLive => m_Enabled && !m_Destroyed && m_GameObject.IsLiveInScene;

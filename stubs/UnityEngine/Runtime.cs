@@ -53,7 +53,7 @@ namespace UnityEngine
         readonly Dictionary<int, SceneData> m_Scenes = new Dictionary<int, SceneData>();
         readonly List<SceneData> m_Loaded = new List<SceneData>();
         readonly SceneData m_DontDestroy, m_Assets;
-        SceneData m_Active;
+        SceneData m_Active, m_Building;
         int m_NextHandle = 1;
 
         readonly List<MonoBehaviour> m_Behaviours = new List<MonoBehaviour>();
@@ -116,10 +116,10 @@ namespace UnityEngine
                     foreach (var s in m_Loaded.ToArray()) UnloadScene(s);
                 var scene = NewScene(name, true);
                 m_Loaded.Add(scene);
-                SceneData previous = m_Active;
-                m_Active = scene;   // the builder's objects go into the new scene
-                Build(m_Builders[name]);
-                if (mode == LoadSceneMode.Additive && previous != null && previous.isLoaded) m_Active = previous;
+                // The builder's objects go into the new scene; an additive load leaves the active scene as it
+                // was, also while the new objects wake.
+                if (mode == LoadSceneMode.Single || m_Active == null || !m_Active.isLoaded) m_Active = scene;
+                Build(() => { m_Building = scene; try { m_Builders[name](); } finally { m_Building = null; } });
                 op.Complete();
                 SceneManager.RaiseSceneLoaded(new Scene(scene.handle), mode);
             }
@@ -168,7 +168,7 @@ namespace UnityEngine
         internal void Register(GameObject go)
         {
             if (m_Active == null) { m_Active = NewScene("Untitled", true); m_Loaded.Add(m_Active); }
-            SceneData s = m_Active;
+            SceneData s = m_Building ?? m_Active;
             go.m_SceneHandle = s.handle;
             s.roots.Add(go.m_Transform);
         }
@@ -226,6 +226,16 @@ namespace UnityEngine
             foreach (var s in m_Loaded.ToArray())
                 foreach (var t in s.roots.ToArray()) yield return t.m_GameObject;
             foreach (var t in m_DontDestroy.roots.ToArray()) yield return t.m_GameObject;
+        }
+
+        // EngineHost.Reset: every object of this runtime is gone (compares as null), without messages.
+        internal void Drop()
+        {
+            foreach (var go in new List<GameObject>(AllSceneObjects()))
+            {
+                go.m_Destroyed = true;
+                foreach (var c in go.m_Components) MarkDestroyed(c);
+            }
         }
 
         internal IEnumerable<GameObject> AllSceneObjects()

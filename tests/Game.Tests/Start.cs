@@ -12,12 +12,13 @@ public sealed class Start : IDisposable
 
     public readonly Host Host = new Host();
 
-    // worldName: join that world as a player the server knows; null: a new player.
-    public Start(string worldName = null)
+    // worldName: join that world as a player the server knows; null: a new player, or with
+    // returning the player the server knows, who goes to the main menu.
+    public Start(string worldName = null, bool returning = false)
     {
         RestoreStatics();
         EngineHost.Paced = true;
-        Host.Start(worldName);
+        Host.Start(worldName, returning: returning);
     }
 
     public bool RunUntil(Func<bool> condition, float seconds = 20f)

@@ -1,0 +1,409 @@
+// The world scene from the start: entering a world, moving in it, breaking and placing blocks,
+// the inventory and the belt, each run through the game's own classes as the program joins them.
+using System;
+using System.Linq;
+using Prime31;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+public class WorldTests
+{
+    const string WorldName = "MYWORLD";
+    readonly ITestOutputHelper output;
+
+    public WorldTests(ITestOutputHelper output)
+    {
+        this.output = output;
+    }
+
+    static WorldController Controller => ControllerHelper.worldController;
+
+    // In the world: the server's world arrived, every player already there came, and the local
+    // player stands in it (after the teleport it enters by has played).
+    static bool InWorld()
+    {
+        return ControllerHelper.networkClient != null && ControllerHelper.networkClient.playerConnectionStatus == PlayerConnectionStatus.InRoom
+            && Controller != null && Controller.player != null && Controller.player.gameObject.activeInHierarchy
+            && Controller.player.GetComponent<CharacterController2D>().isGrounded;
+    }
+
+    [Fact]
+    public void EnterWorldAndStandOnItsBlocks()
+    {
+        using (var start = new Start(WorldName))
+        {
+            Assert.True(start.RunUntil(InWorld, 20f), "player not standing in the world");
+            var world = Controller.world;
+            var player = Controller.player;
+            Assert.Equal(WorldName, world.worldName);
+            Assert.Equal(SceneLoader.worldSceneName, SceneManager.GetActiveScene().name);
+
+            // The blocks the server sent are laid out, one object each.
+            int blocks = 0;
+            for (int x = 0; x < world.worldSizeX; x++)
+                for (int y = 0; y < world.worldSizeY; y++)
+                    if (world.GetBlockType(x, y) != World.BlockType.None) blocks++;
+            Assert.True(blocks > 0);
+            Assert.Equal(blocks, GameObject.FindGameObjectWithTag("BlockLayer").transform.childCount);
+            Assert.Equal(World.BlockType.EntrancePortal, world.GetBlockType(world.GetPlayerStartPosition()));
+
+            // The player stands on the block below the entrance and the camera follows it.
+            start.RunUntil(() => false, 1f);
+            Assert.True(player.GetComponent<CharacterController2D>().isGrounded);
+            Assert.Equal(world.GetPlayerStartPosition(), player.GetPlayerMapPoint());
+            Assert.Same(player.transform, ControllerHelper.jalvovikCamera.targetTransform);
+        }
+    }
+
+    [Fact]
+    public void LosingTheServerInTheWorldGoesBackToTheTitleScene()
+    {
+        using (var start = new Start(WorldName))
+        {
+            Assert.True(start.RunUntil(InWorld, 20f));
+            start.Host.GameServer.Stop();
+            Assert.True(start.RunUntil(() => AndroidDialog.Title == "No connection", 20f), "no retry window");
+            Assert.Equal(SceneLoader.titleSceneName, SceneManager.GetActiveScene().name);
+        }
+    }
+
+    // A finger on the on-screen button at a path under the HUD, held for a while and lifted.
+    static void Hold(Start start, string button, float seconds)
+    {
+        var target = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + button).gameObject;
+        InputHost.Press(0, new Vector2(100f, 100f), target);
+        start.RunUntil(() => false, seconds);
+        InputHost.Release(0);
+        start.RunUntil(() => false, 0.1f);
+    }
+
+    const string RightButton = "-- Movement Buttons --/RightMoveButtonX";
+    const string LeftButton = "-- Movement Buttons --/LeftMoveButtonX";
+    const string JumpButton = "-- Action Buttons --/JumpButtonX";
+
+    static float HeldDistance(Start start, string button, float seconds)
+    {
+        float from = Controller.player.transform.position.x;
+        Hold(start, button, seconds);
+        return Controller.player.transform.position.x - from;
+    }
+
+    [Fact]
+    public void WalkAndJumpWithTheOnScreenButtons()
+    {
+        using (var start = new Start(WorldName))
+        {
+            Assert.True(start.RunUntil(InWorld, 20f));
+            var player = Controller.player;
+            var controller = player.GetComponent<CharacterController2D>();
+
+            // About the run speed (3 units a second) for the second held.
+            Assert.InRange(HeldDistance(start, RightButton, 1f), 2.5f, 3.3f);
+            Assert.True(HeldDistance(start, LeftButton, 0.5f) < 0f);
+
+            float ground = player.transform.position.y, top = ground;
+            var jump = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + JumpButton).gameObject;
+            InputHost.Press(0, new Vector2(1200f, 100f), jump);
+            start.RunUntil(() => { top = Math.Max(top, player.transform.position.y); return false; }, 0.2f);
+            InputHost.Release(0);
+            Assert.True(start.RunUntil(() => { top = Math.Max(top, player.transform.position.y); return top > ground && controller.isGrounded; }, 3f));
+            Assert.True(top - ground > 0.32f, "jumped less than a block");
+            Assert.Equal(ground, player.transform.position.y, 2);
+        }
+    }
+
+    [Fact]
+    public void InWaterThePlayerSwimsSlower()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var (x, y) = start.Host.GameServer.GetSpawnPoint(WorldName);
+            for (int dx = -6; dx <= 6; dx++)
+                for (int dy = 0; dy < 3; dy++)
+                    start.Host.GameServer.PutWater(WorldName, x + dx, y + dy, (int)World.BlockType.Water);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            // The water's run speed (2 units a second) instead of the ground's.
+            Assert.InRange(HeldDistance(start, RightButton, 1f), 1.5f, 2.2f);
+        }
+    }
+
+    [Fact]
+    public void SpikesKillThePlayerWhoComesBackAtTheEntranceOrTheLastCheckPoint()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var (x, y) = start.Host.GameServer.GetSpawnPoint(WorldName);
+            start.Host.GameServer.PutBlock(WorldName, x + 3, y, (int)World.BlockType.Spikes);
+            start.Host.GameServer.PutBlock(WorldName, x - 2, y, (int)World.BlockType.CheckPoint);
+            start.Host.GameServer.PutBlock(WorldName, x - 5, y, (int)World.BlockType.Spikes);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            var player = Controller.player;
+
+            // Into the spikes on the right: dead, and back at the entrance.
+            var button = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + RightButton).gameObject;
+            InputHost.Press(0, new Vector2(200f, 100f), button);
+            Assert.True(start.RunUntil(() => player.IsPlayerDead(), 3f), "not killed by the spikes");
+            InputHost.Release(0);
+            Assert.Equal(1, player.myPlayerData.GetDeathCounter());
+            Assert.True(start.RunUntil(() => !player.IsPlayerDead(), 10f), "not back alive");
+            Assert.Equal(new BasicTypes.Vector2i(x, y), player.GetPlayerMapPoint());
+
+            // Over the checkpoint on the left into the spikes behind it: back at the checkpoint.
+            button = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + LeftButton).gameObject;
+            InputHost.Press(0, new Vector2(100f, 100f), button);
+            Assert.True(start.RunUntil(() => player.IsPlayerDead(), 5f), "not killed by the spikes");
+            InputHost.Release(0);
+            Assert.True(start.RunUntil(() => !player.IsPlayerDead(), 10f), "not back alive");
+            Assert.Equal(new BasicTypes.Vector2i(x - 2, y), player.GetPlayerMapPoint());
+        }
+    }
+
+    // A finger tapping the world at a map point (on the screen where the main camera shows it).
+    static void Tap(Start start, BasicTypes.Vector2i mapPoint)
+    {
+        Vector3 screen = ControllerHelper.mainCamera.WorldToScreenPoint(Controller.ConvertMapPointToWorldPoint(mapPoint));
+        InputHost.Press(0, new Vector2(screen.x, screen.y));
+        start.RunUntil(() => false, 0.1f);
+        InputHost.Release(0);
+        start.RunUntil(() => false, 0.3f);
+    }
+
+    // A tip over the game closes on a tap on it once it says so (after two seconds).
+    static void CloseTip(Start start)
+    {
+        start.RunUntil(() => false, 2.2f);
+        InputHost.Press(0, new Vector2(640f, 360f), ControllerHelper.rootUI.GetMenufromCache(typeof(InstructionPopupUI)).gameObject);
+        start.RunUntil(() => false, 0.1f);
+        InputHost.Release(0);
+        start.RunUntil(() => false, 0.1f);
+        Assert.Equal(typeof(GameplayUI), ControllerHelper.rootUI.GetTopMostMenuItem());
+    }
+
+    [Fact]
+    public void PunchABlockToPiecesAndCollectWhatItDrops()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            server.PutGems(WorldName, x - 2, y, (int)World.GemType.Gem2, 1);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            var world = Controller.world;
+            var soil = new BasicTypes.Vector2i(x + 1, y - 1);
+            Assert.Equal(World.BlockType.SoilBlock, world.GetBlockType(soil));
+
+            // Each punch takes a hit off the block; the last breaks it, here and on the server.
+            int punches = 0;
+            while (world.GetBlockType(soil) != World.BlockType.None && punches < 10)
+            {
+                Tap(start, soil);
+                punches++;
+            }
+            Assert.Equal(ConfigData.GetHitsRequired(World.BlockType.SoilBlock), punches);
+            Assert.True(start.RunUntil(() => server.GetBlock(WorldName, soil.x, soil.y) == 0 && world.collectables.Count == 2, 3f), "no drop");
+
+            // Walking over the drop picks it up: the server moves it into the inventory.
+            var soilKey = new PlayerData.InventoryKey(World.BlockType.SoilBlock, PlayerData.InventoryItemType.Block);
+            var button = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + RightButton).gameObject;
+            InputHost.Press(0, new Vector2(200f, 100f), button);
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(soilKey) == 1, 3f), "drop not collected");
+            InputHost.Release(0);
+            Assert.Equal(1, server.GetItemCount(Host.ReturningPlayerId, (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block));
+
+            // The first item picked up brings a tip, which a tap closes.
+            Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(InstructionPopupUI), 2f), "no tip");
+            CloseTip(start);
+
+            // The gems lying to the left go to the gem count.
+            int gems = StaticPlayer.playerData.GetGemAmount();
+            Hold(start, JumpButton, 0.3f);
+            button = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + LeftButton).gameObject;
+            InputHost.Press(0, new Vector2(100f, 100f), button);
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetGemAmount() > gems, 5f), "gems not collected");
+            InputHost.Release(0);
+            Assert.Equal(gems + ConfigData.GetGemValue(World.GemType.Gem2), StaticPlayer.playerData.GetGemAmount());
+            Assert.Equal(StaticPlayer.playerData.GetGemAmount(), server.GetGems(Host.ReturningPlayerId));
+            Assert.Empty(world.collectables);
+        }
+    }
+
+    // A finger on a UI object (a button, a slot), lifted a moment later.
+    static void Press(Start start, GameObject target)
+    {
+        InputHost.Press(0, new Vector2(640f, 100f), target);
+        start.RunUntil(() => false, 0.1f);
+        InputHost.Release(0);
+        start.RunUntil(() => false, 0.2f);
+    }
+
+    // Selects the item in the inventory drawer: a press on its slot's button.
+    static void SelectItem(Start start, World.BlockType blockType, PlayerData.InventoryItemType itemType)
+    {
+        var slot = ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(new PlayerData.InventoryKey(blockType, itemType));
+        Press(start, slot.Find("Button").gameObject);
+        // The first item of a kind selected brings a tip about it.
+        if (ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(InstructionPopupUI))
+        {
+            CloseTip(start);
+        }
+    }
+
+    [Fact]
+    public void PlaceBlocksBackgroundsWaterAndSeedsThatGrowAndCrossbreed()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            string me = Host.ReturningPlayerId;
+            server.GiveItem(me, (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block, 3);
+            server.GiveItem(me, (int)World.BlockType.CaveWall, (int)PlayerData.InventoryItemType.BlockBackground, 2);
+            server.GiveItem(me, (int)World.BlockType.Water, (int)PlayerData.InventoryItemType.BlockWater, 2);
+            server.GiveItem(me, (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Seed, 2);
+            server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Seed, 1);
+            server.PutSeed(WorldName, x - 4, y, (int)World.BlockType.SoilBlock, 2);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            var world = Controller.world;
+            Press(start, ControllerHelper.gameplayUI.GetInventoryControl().transform.Find("UIDrawerButtonX").gameObject);
+
+            // A block: shown at once as a waiting block, set when the server says so.
+            SelectItem(start, World.BlockType.SoilBlock, PlayerData.InventoryItemType.Block);
+            Assert.Equal(WorldController.SelectedTool.SetBlockLayer, Controller.selectedTool);
+            Tap(start, new BasicTypes.Vector2i(x + 2, y));
+            Assert.True(start.RunUntil(() => world.GetBlockType(x + 2, y) == World.BlockType.SoilBlock, 2f), "block not set");
+            Assert.Equal((int)World.BlockType.SoilBlock, server.GetBlock(WorldName, x + 2, y));
+            Assert.Equal(2, StaticPlayer.playerData.GetCount(new PlayerData.InventoryKey(World.BlockType.SoilBlock, PlayerData.InventoryItemType.Block)));
+
+            // A background and water, each on its own layer.
+            SelectItem(start, World.BlockType.CaveWall, PlayerData.InventoryItemType.BlockBackground);
+            Tap(start, new BasicTypes.Vector2i(x - 2, y + 1));
+            SelectItem(start, World.BlockType.Water, PlayerData.InventoryItemType.BlockWater);
+            Tap(start, new BasicTypes.Vector2i(x - 2, y));
+            Assert.True(start.RunUntil(() => world.GetBlockWaterType(x - 2, y) == World.BlockType.Water, 2f), "water not set");
+            Assert.Equal(World.BlockType.CaveWall, world.GetBlockBackgroundType(x - 2, y + 1));
+            Assert.Equal((int)World.BlockType.CaveWall, server.GetBackground(WorldName, x - 2, y + 1));
+            Assert.Equal((int)World.BlockType.Water, server.GetWater(WorldName, x - 2, y));
+
+            // A seed becomes a growing tree; a sand seed on it crossbreeds the two into granite.
+            var planted = new BasicTypes.Vector2i(x + 3, y);
+            SelectItem(start, World.BlockType.SoilBlock, PlayerData.InventoryItemType.Seed);
+            Assert.Equal(WorldController.SelectedTool.SetSeed, Controller.selectedTool);
+            Tap(start, planted);
+            Assert.True(start.RunUntil(() => world.GetSeedDataAt(planted) != null, 2f), "seed not planted");
+            Assert.Equal(World.BlockType.Tree, world.GetBlockType(planted));
+            Assert.Equal(World.BlockType.SoilBlock, Controller.GetTreeVisualization(planted).GetSeedData().blockType);
+            SelectItem(start, World.BlockType.Sand, PlayerData.InventoryItemType.Seed);
+            start.RunUntil(() => false, 0.3f);
+            Tap(start, planted);
+            Assert.True(start.RunUntil(() => world.GetSeedDataAt(planted).blockType == World.BlockType.Granite, 2f), "no crossbreeding");
+            Assert.True(world.GetSeedDataAt(planted).isAlreadyCrossBred);
+
+            // The tree planted before grows ready in its time: the harvest text and the full tree.
+            var grown = new BasicTypes.Vector2i(x - 4, y);
+            var tree = Controller.GetTreeVisualization(grown);
+            Assert.True(start.RunUntil(() => tree.spriteRendererTop.sprite == ControllerHelper.genericStorage.GetTreeTop(World.BlockType.SoilBlock, (int)SeededTreeMono.TreeGrowthSteps.ReadyForHarvesting), 4f), "tree not grown");
+        }
+    }
+
+    [Fact]
+    public void WearAndHoldItemsFromTheInventoryAndPutThemOnTheBelt()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            string me = Host.ReturningPlayerId;
+            server.GiveItem(me, (int)World.BlockType.CapeAchievementBlue, (int)PlayerData.InventoryItemType.WearableItem, 1);
+            server.GiveItem(me, (int)World.BlockType.WeaponPickAxe, (int)PlayerData.InventoryItemType.Weapon, 1);
+            server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 5);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            var player = Controller.player;
+            Press(start, ControllerHelper.gameplayUI.GetInventoryControl().transform.Find("UIDrawerButtonX").gameObject);
+
+            // A block selected goes on the belt, here and on the server.
+            SelectItem(start, World.BlockType.Sand, PlayerData.InventoryItemType.Block);
+            var sand = new PlayerData.InventoryKey(World.BlockType.Sand, PlayerData.InventoryItemType.Block);
+            Assert.Equal(sand, StaticPlayer.playerData.GetBeltItem());
+            Assert.True(start.RunUntil(() => server.GetBeltItem(me) == ((int)World.BlockType.Sand | ((int)PlayerData.InventoryItemType.Block << 24)), 2f), "belt not on the server");
+
+            // A wearable selected twice is worn, a weapon selected twice is held.
+            SelectItem(start, World.BlockType.CapeAchievementBlue, PlayerData.InventoryItemType.WearableItem);
+            SelectItem(start, World.BlockType.CapeAchievementBlue, PlayerData.InventoryItemType.WearableItem);
+            Assert.True(StaticPlayer.playerData.DoPlayerWearWearable(World.BlockType.CapeAchievementBlue));
+            SelectItem(start, World.BlockType.WeaponPickAxe, PlayerData.InventoryItemType.Weapon);
+            SelectItem(start, World.BlockType.WeaponPickAxe, PlayerData.InventoryItemType.Weapon);
+            Assert.Equal(World.BlockType.WeaponPickAxe, player.GetTopArmBlockType());
+            Assert.True(start.RunUntil(() => server.GetHotSpot(me, (int)AnimationHotSpots.TopArmItem) == (int)World.BlockType.WeaponPickAxe
+                && server.GetHotSpot(me, (int)AnimationHotSpots.Back) == (int)World.BlockType.CapeAchievementBlue, 2f), "not worn on the server");
+
+            // The fist slot on the belt takes the fist again.
+            var belt = ControllerHelper.gameplayUI.GetInventoryControl().transform.parent.GetComponentInChildren<BeltControl>();
+            Press(start, belt.transform.Find("BeltMain/Button").gameObject);
+            Assert.Equal(WorldController.SelectedTool.Fist, Controller.selectedTool);
+
+            // The cape is a parachute: held jump, the fall is slow.
+            float fastest = 0f;
+            var jump = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + JumpButton).gameObject;
+            InputHost.Press(0, new Vector2(1200f, 100f), jump);
+            var controller = player.GetComponent<CharacterController2D>();
+            start.RunUntil(() => { fastest = Math.Min(fastest, controller.velocity.y); return false; }, 2.5f);
+            InputHost.Release(0);
+            Assert.InRange(fastest, ConfigData.maxFallVelocityParachute - 0.5f, 0f);
+        }
+    }
+
+    // Holds a finger on the item's slot until its action popup opens, and picks an action there.
+    static void ItemAction(Start start, PlayerData.InventoryKey item, int button)
+    {
+        var slot = ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(item);
+        InputHost.Press(0, new Vector2(640f, 100f), slot.Find("Button").gameObject);
+        Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(ActionPopupUI), 2f), "no action popup");
+        InputHost.Release(0);
+        start.RunUntil(() => false, 0.4f);
+        Press(start, ControllerHelper.rootUI.GetMenufromCache(typeof(ActionPopupUI)).transform.Find("Button" + button).gameObject);
+        Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(SliderUI), 2f), "no amount slider");
+        start.RunUntil(() => false, 0.3f);
+    }
+
+    // Slides the amount and accepts it.
+    static void AcceptAmount(Start start, int amount)
+    {
+        var slider = ControllerHelper.rootUI.GetMenufromCache(typeof(SliderUI)).transform;
+        slider.Find("SliderItems/Slider").GetComponent<UnityEngine.UI.Slider>().value = amount;
+        Press(start, slider.Find("BottomItems/PositiveButton").gameObject);
+    }
+
+    [Fact]
+    public void DropAndTrashItemsFromTheInventory()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            string me = Host.ReturningPlayerId;
+            var sand = new PlayerData.InventoryKey(World.BlockType.Sand, PlayerData.InventoryItemType.Block);
+            server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 5);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            Press(start, ControllerHelper.gameplayUI.GetInventoryControl().transform.Find("UIDrawerButtonX").gameObject);
+
+            // Dropped items lie in front of the player.
+            ItemAction(start, sand, 2);
+            AcceptAmount(start, 2);
+            Assert.True(start.RunUntil(() => Controller.world.collectables.Count == 1, 2f), "nothing dropped");
+            Assert.Equal(2, Controller.world.collectables[0].amount);
+            Assert.Equal(3, StaticPlayer.playerData.GetCount(sand));
+            Assert.Equal(3, server.GetItemCount(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block));
+
+            // Trashed items are gone, once the trashing is confirmed.
+            ItemAction(start, sand, 1);
+            AcceptAmount(start, 1);
+            Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(PopupUI), 2f), "no confirmation");
+            start.RunUntil(() => false, 0.3f);
+            Press(start, ControllerHelper.rootUI.GetMenufromCache(typeof(PopupUI)).transform.Find("PositiveButton").gameObject);
+            Assert.Equal(2, StaticPlayer.playerData.GetCount(sand));
+            Assert.True(start.RunUntil(() => server.GetItemCount(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block) == 2, 2f), "not trashed on the server");
+            Assert.Single(Controller.world.collectables);
+        }
+    }
+}
