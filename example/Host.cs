@@ -14,6 +14,10 @@ public sealed class Host : IDisposable
 
     public LocalGameServer.GameServer GameServer { get; private set; }
     public LocalChatServer.ChatServer ChatServer { get; private set; }
+    public LocalNewsServer.NewsServer NewsServer { get; private set; }
+
+    // The content hosts of the news, social and world of the week pages, served by the news server.
+    static readonly string[] contentHosts = { "news.example", "s3.amazonaws.com", "img.youtube.com", "i.ytimg.com" };
 
     // worldName: join that world as a player the server already knows; null: start as a new player,
     // or with returning the player the server knows, who goes to the main menu.
@@ -31,6 +35,10 @@ public sealed class Host : IDisposable
         GameServer.Start();
         ChatServer = LocalChatServer.ChatServer.FromSettings();
         ChatServer.Start();
+        Environment.SetEnvironmentVariable("NEWS_SERVER_PORT", FreePort().ToString());
+        NewsServer = LocalNewsServer.NewsServer.FromSettings();
+        NewsServer.Start();
+        foreach (var host in contentHosts) EngineHost.RedirectWebHost(host, NewsServer.BaseUrl);
 
         if (worldName != null || returning)
         {
@@ -47,9 +55,13 @@ public sealed class Host : IDisposable
     {
         if (worldName != null)
         {
+            var controller = ControllerHelper.worldController;
             return SceneManager.GetActiveScene().name == SceneLoader.worldSceneName
-                && ControllerHelper.worldController != null && ControllerHelper.worldController.player != null
-                && ControllerHelper.worldController.world != null && ControllerHelper.worldController.world.worldName == worldName;
+                && controller != null && controller.player != null
+                && controller.world != null && controller.world.worldName == worldName
+                && ControllerHelper.networkClient.playerConnectionStatus == PlayerConnectionStatus.InRoom
+                && controller.player.gameObject.activeInHierarchy
+                && controller.player.GetComponent<Prime31.CharacterController2D>().isGrounded;
         }
         return GameObject.Find("MainMenuLogic") != null || GameObject.Find("CharacterCreationLogic") != null;
     }
@@ -57,13 +69,17 @@ public sealed class Host : IDisposable
     public string Describe()
     {
         var world = ControllerHelper.worldController != null ? ControllerHelper.worldController.world : null;
+        var player = ControllerHelper.worldController != null ? ControllerHelper.worldController.player : null;
         return "scene " + SceneManager.GetActiveScene().name
             + ", player " + (StaticPlayer.playerData != null ? StaticPlayer.playerName : "(no player data)")
-            + (world != null ? ", world " + world.worldName + " " + world.worldSizeX + "x" + world.worldSizeY : string.Empty);
+            + (world != null ? ", world " + world.worldName + " " + world.worldSizeX + "x" + world.worldSizeY : string.Empty)
+            + (player != null ? ", " + GameObject.FindGameObjectWithTag("BlockLayer").transform.childCount + " blocks laid out, player at map point "
+                + player.GetPlayerMapPoint() + (player.GetComponent<Prime31.CharacterController2D>().isGrounded ? " standing" : " in the air") : string.Empty);
     }
 
     public void Dispose()
     {
+        NewsServer?.Stop();
         ChatServer?.Stop();
         GameServer?.Stop();
     }

@@ -303,6 +303,36 @@ public static class MainMenuPrefabs
         return button.gameObject;
     }
 
+    // A news item of the size's layout (1: picture, title and short text; 2: picture with title and
+    // footer; 3: a card that flips to its long text).
+    public static GameObject NewsItem(int size)
+    {
+        var button = Ui<Button>("ButtonNewsItem" + size + "x3");
+        var root = button.transform;
+        ((RectTransform)root).sizeDelta = new Vector2(800f, 300f * size);
+        if (size == 3)
+        {
+            At<TextMeshProUGUI>(root, "Group/Content Front/Title");
+            At<Image>(root, "Group/Content Front/Group/Image Local");
+            At<RawImage>(root, "Group/Content Front/Group/Image Web");
+            At<TextMeshProUGUI>(root, "Group/Content Front/Corner Front/Label");
+            At<TextMeshProUGUI>(root, "Group/Content Back/Long Text");
+            At<Image>(root, "Group/Corner Back");
+        }
+        else
+        {
+            At<TextMeshProUGUI>(root, "Title");
+            At<TextMeshProUGUI>(root, size == 1 ? "Footer Text" : "Group/Text Group/Footer Text");
+            if (size == 1) At<TextMeshProUGUI>(root, "Short Text");
+            At<Image>(root, "Item Background/Mask Area/Image Local");
+            At<RawImage>(root, "Item Background/Mask Area/Image Web");
+        }
+        var item = button.gameObject.AddComponent<MainMenuNewsButtonScript>();
+        item.size = size;
+        SceneKit.Wire(item);
+        return button.gameObject;
+    }
+
     // The bubble that points at a field with its error.
     public static GameObject HelperBubble() => Once("HelperBubble", () =>
     {

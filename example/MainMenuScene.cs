@@ -97,6 +97,7 @@ public static class MainMenuScene
         return SceneKit.Wire(go.AddComponent<T>());
     }
 
+    // The news page: the feed's items are laid out in its scroll content.
     static MainMenuNews News(Transform content)
     {
         return Page<MainMenuNews>(content, "News", true);
@@ -114,9 +115,15 @@ public static class MainMenuScene
     static MainMenuWorlds Worlds(Transform content)
     {
         var worlds = Page<MainMenuWorlds>(content, "Worlds");
-        MainMenuPrefabs.At<Image>(worlds.buttonDailyBonus.transform, "Planet");
-        MainMenuPrefabs.At<Image>(worlds.buttonDailyBonus.transform, "Icon");
+        // The daily bonus planet tells whether the bonus can be claimed now (glow) or when (timer).
+        var dailyBonus = worlds.buttonDailyBonus.AddComponent<MainMenuDailyBonusButton>();
+        dailyBonus.bgImage = MainMenuPrefabs.At<Image>(worlds.buttonDailyBonus.transform, "Planet");
+        dailyBonus.iconImage = MainMenuPrefabs.At<Image>(worlds.buttonDailyBonus.transform, "Icon");
+        SceneKit.Wire(dailyBonus);
         Click(worlds.buttonDailyBonus, worlds.DailyBonusButtonClicked);
+        // The special event's button, shown while an event runs.
+        Click(worlds.buttonSpecialEvent.gameObject, worlds.SpecialEventButtonClicked);
+        worlds.buttonSpecialEvent.gameObject.SetActive(false);
         Click(worlds.buttonActiveWorlds, worlds.ActiveWorldsButtonClicked);
         Click(worlds.buttonRecentlyVisited, worlds.RecentlyVisitedButtonClicked);
         Click(worlds.buttonWorldOfTheWeek, worlds.WorldOfTheWeekButtonClicked);
@@ -157,9 +164,26 @@ public static class MainMenuScene
         return help;
     }
 
+    // The social page: the video (its thumbnail is the play button) and the links, in pairs that
+    // appear together.
     static MainMenuSocial Social(Transform content)
     {
-        return Page<MainMenuSocial>(content, "Social");
+        var social = Page<MainMenuSocial>(content, "Social");
+        Click(social.imageVideoThumbnail.gameObject, social.VideoPlayButtonClicked);
+        var links = new (string, UnityEngine.Events.UnityAction)[]
+        {
+            ("ButtonYoutube", social.YoutubeButtonClicked), ("ButtonTwitch", social.TwitchButtonClicked),
+            ("ButtonMobcrush", social.MobcrushButtonClicked), ("ButtonInstagram", social.InstagramButtonClicked),
+            ("ButtonFacebook", social.FacebookButtonClicked), ("ButtonTwitter", social.TwitterButtonClicked),
+            ("ButtonForums", social.ForumsButtonClicked), ("ButtonWiki", social.WikiButtonClicked)
+        };
+        foreach (var (name, action) in links)
+        {
+            var button = MainMenuPrefabs.At<Button>(social.transform, "Contents/" + name);
+            button.onClick.AddListener(action);
+            social.buttons.Add(button.gameObject);
+        }
+        return social;
     }
 
     // The shop page carries the shop's logic too.
@@ -241,6 +265,9 @@ public static class MainMenuScene
         pool.prefabPopupWithTwoButtonsAndAccept = MainMenuPrefabs.Popup("PopupWithTwoButtonsAndAccept");
         pool.prefabPopupAccount = MainMenuPrefabs.AccountPopup();
         pool.prefabHelperBubble = MainMenuPrefabs.HelperBubble();
+        pool.prefabButtonNewsItem1x3 = MainMenuPrefabs.NewsItem(1);
+        pool.prefabButtonNewsItem2x3 = MainMenuPrefabs.NewsItem(2);
+        pool.prefabButtonNewsItem3x3 = MainMenuPrefabs.NewsItem(3);
     }
 
     // The art of the items the shop sells and its packs give (placeholders): a sprite for each

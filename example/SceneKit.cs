@@ -90,7 +90,7 @@ public static class SceneKit
         }
         if (type == typeof(Sprite)) return new Sprite();
         if (type == typeof(Texture2D)) return new Texture2D(1, 1);
-        if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+        if (type.IsArray) return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
         if (type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
             && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)

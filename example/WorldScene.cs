@@ -4,7 +4,6 @@
 // chat client and the UI canvas (RootUI) with its menu prefabs. Each part has its own method, so the
 // scene can grow part by part.
 using System;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -24,6 +23,7 @@ public static class WorldScene
         Controllers();
         Storages();
         Ui();
+        foreach (var part in WorldScenePartAttribute.Builders()) part.Invoke(null, null);
     }
 
     static void Updater()

@@ -9,6 +9,27 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
+// Marks a static, parameterless method of the start: [WorldMenu] builds a menu prefab that RootUI
+// spawns in the world scene; [WorldScenePart] adds objects to the world scene as it is built.
+[AttributeUsage(AttributeTargets.Method)]
+public sealed class WorldMenuAttribute : Attribute
+{
+    public static IEnumerable<System.Reflection.MethodInfo> Builders() => Marked(typeof(WorldMenuAttribute));
+
+    internal static IEnumerable<System.Reflection.MethodInfo> Marked(Type attribute)
+    {
+        foreach (var type in typeof(WorldMenuAttribute).Assembly.GetTypes())
+            foreach (var method in type.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (method.IsDefined(attribute, false)) yield return method;
+    }
+}
+
+[AttributeUsage(AttributeTargets.Method)]
+public sealed class WorldScenePartAttribute : Attribute
+{
+    public static IEnumerable<System.Reflection.MethodInfo> Builders() => WorldMenuAttribute.Marked(typeof(WorldScenePartAttribute));
+}
+
 public static class WorldUiPrefabs
 {
     static readonly Dictionary<string, GameObject> made = new Dictionary<string, GameObject>();
@@ -91,11 +112,14 @@ public static class WorldUiPrefabs
 
     #region Menus
 
-    // The menus RootUI spawns by type; a prefab's name is its type's name.
+    // The menus RootUI spawns by type; a prefab's name is its type's name. Menus built elsewhere
+    // in the start are the static builders marked [WorldMenu].
     public static GameObject[] Menus()
     {
-        return new[] { GameplayUI(), ShowOverUI(), InstructionPopupUI(), ActionPopupUI(), SliderUI(), PopupUI(),
+        var menus = new List<GameObject> { GameplayUI(), ShowOverUI(), InstructionPopupUI(), ActionPopupUI(), SliderUI(), PopupUI(), ItemInfoUI(),
             OptionsPrefabs.OptionsMenu(), OptionsPrefabs.Settings(), MainMenuPrefabs.BluePopup().gameObject };
+        foreach (var builder in WorldMenuAttribute.Builders()) menus.Add((GameObject)builder.Invoke(null, null));
+        return menus.ToArray();
     }
 
     // The HUD: inventory drawer, chat drawer, the buttons left and right, the move and action
@@ -256,26 +280,28 @@ public static class WorldUiPrefabs
         return go;
     });
 
-    // The buttons that pop up over what was held (an inventory slot, a player): a topic, up to
-    // seven buttons with their texts, the backgrounds for two to seven buttons and four peaks.
+    // The buttons that pop up over what was held (an inventory slot, a player): the backgrounds
+    // for two to seven buttons and four peaks behind a topic and up to seven buttons with their
+    // texts.
     public static GameObject ActionPopupUI() => Once("ActionPopupUI", () =>
     {
         var go = Template("ActionPopupUI", 300f, 400f);
         var popup = go.AddComponent<ActionPopupUI>();
+        // Behind the buttons: the backgrounds for two to seven buttons and the peaks.
+        for (int i = 2; i <= 7; i++)
+        {
+            Ui<Image>(go.transform, "BGfor" + i, 300f, 60f * i).rectTransform.localPosition = new Vector3(0f, 30f * i, 0f);
+        }
+        for (int i = 1; i <= 4; i++)
+        {
+            Ui<Image>(go.transform, "Peak" + i, 24f, 24f);
+        }
         Ui<TextMeshProUGUI>(go.transform, "Topic", 280f, 40f);
         for (int i = 1; i <= 7; i++)
         {
             var button = ImageButton(go.transform, "Button" + i, 260f, 50f);
             button.onClick.AddListener(PersistentCall.On(button.gameObject, popup, nameof(global::ActionPopupUI.ActionPopupButtonClicked), i).Invoke);
             Ui<TextMeshProUGUI>(go.transform, "Text" + i, 260f, 50f);
-        }
-        for (int i = 1; i <= 4; i++)
-        {
-            Ui<Image>(go.transform, "Peak" + i, 24f, 24f);
-        }
-        for (int i = 2; i <= 7; i++)
-        {
-            Ui<Image>(go.transform, "BGfor" + i, 300f, 60f * i).rectTransform.localPosition = new Vector3(0f, 30f * i, 0f);
         }
         return go;
     });
@@ -300,6 +326,25 @@ public static class WorldUiPrefabs
         {
             Ui<TextMeshProUGUI>(go.transform, "SliderItems/" + text, 200f, 30f);
         }
+        return go;
+    });
+
+    // An item's name, text, complexity and tier, and the seeds it is crossbred from.
+    public static GameObject ItemInfoUI() => Once("ItemInfoUI", () =>
+    {
+        var go = Template("ItemInfoUI", 600f, 500f);
+        var info = go.AddComponent<ItemInfoUI>();
+        Ui<Image>(go.transform, "CrossbreedInfoBG", 560f, 120f);
+        foreach (var text in new[] { "CrossbredTitle", "SeedsText", "ComplexityAndTier", "HeaderText", "InfoText" })
+        {
+            Ui<TextMeshProUGUI>(go.transform, text, 560f, 60f);
+        }
+        Ui<Image>(go.transform, "ItemSlot", 96f, 96f);
+        Ui<Image>(go.transform, "SpriteShadow", 64f, 64f);
+        Ui<Image>(go.transform, "SpriteIcon", 64f, 64f);
+        ImageButton(go.transform, "CloseButton", 60f, 60f).onClick.AddListener(info.NegativeButtonClicked);
+        ImageButton(go.transform, "NextButton", 60f, 60f).onClick.AddListener(info.NextItemButtonClicked);
+        ImageButton(go.transform, "PreviousButton", 60f, 60f).onClick.AddListener(info.PreviousItemButtonClicked);
         return go;
     });
 

@@ -73,13 +73,15 @@ public class ChatUI : MonoBehaviour
         inputField = new ChatInputField(GetComponent<RectTransform>(), channels[selectedChannel]);
         chatPointerGesture = ControllerHelper.rootUI.GetTapAndHoldObject();
 
-        channelButtonActions = new System.Action[2];
+        channelButtonActions = new System.Action[channels.Length + 1];
         for(int i = 0; i < channels.Length; ++i)
         {
             int index = i;
             channelButtonActions[i] = () => { selectedChannel = index;
                 FormatTextField(index); };
         }
+        // The private channel: its own action picks the friend to send the message to.
+        channelButtonActions[channels.Length] = () => { privateChannel.ChannelButtonAction(this); };
 
         playerHighlightActions = new System.Action[3];
 
@@ -549,12 +551,13 @@ public class ChatUI : MonoBehaviour
     public void OnChannelButtonClick()
     {
         ControllerHelper.audioManager.PlayButtonClick();
-        string[] types = new string[(int)ChannelTypes.CHANNEL_COUNT];
+        string[] types = new string[(int)ChannelTypes.CHANNEL_COUNT + 1];
 
         for (int i = 0; i < channels.Length; ++i)
         {
             types[i] = channels[i].GetVisibleName();
         }
+        types[channels.Length] = privateChannel.GetVisibleName();
         ActionPopupUI.SetActionPopupUI((Vector2)inputField.GetButtonCenterPosition(), PeakPosition.Top, "Message type:", types, channelButtonActions, null, null);
 
         System.Type type = typeof(ActionPopupUI);

@@ -35,6 +35,7 @@ public class MainMenuWorlds : BaseMenuUI
 	public GameObject buttonHelp;
 	public GameObject buttonRules;
 	public GameObject buttonEnterWorld;
+	public MainMenuSpecialEventButton buttonSpecialEvent;
 
 	[Header("World Group")]
 	public GameObject groupEnterWorld;
@@ -69,6 +70,11 @@ public class MainMenuWorlds : BaseMenuUI
 			dailyBonusPlanet = buttonDailyBonus.transform.Find("Planet").GetComponent<Image>();
 			dailyBonusIcon = buttonDailyBonus.transform.Find("Icon").GetComponent<Image>();
         }
+
+		if (buttonSpecialEvent != null)
+		{
+			buttonSpecialEvent.SetMainMenuWorldsLogic(this);
+		}
     }
 
     protected override void SetupMenu(int width, int height)
@@ -92,6 +98,10 @@ public class MainMenuWorlds : BaseMenuUI
 		buttonWorldOfTheWeek.SetActive(false);
 		buttonHelp.SetActive(false);
 		buttonRules.SetActive(false);
+		if (buttonSpecialEvent != null)
+		{
+			buttonSpecialEvent.gameObject.SetActive(false);
+		}
 		buttonEnterWorld.transform.localScale = DisplayMetricsUtil.GetScale(UIElement.ButtonOrange);
 		groupEnterWorld.transform.localScale = DisplayMetricsUtil.GetScale(UIElement.EnterWorldGroup);
 		contents.SetActive(true);
@@ -189,6 +199,12 @@ public class MainMenuWorlds : BaseMenuUI
         ourMainMenuLogic.SetMenuAnimating(false);
 
 		ShowButtonUIAnimation();
+
+		// The special event's button shows when the server tells of an event running.
+		if (buttonSpecialEvent != null)
+		{
+			buttonSpecialEvent.QueryForCurrentEvents();
+		}
 	}
 
 	private void ShowButtonUIAnimation()
@@ -344,6 +360,22 @@ public class MainMenuWorlds : BaseMenuUI
         SetDailyBonusAsHighlighted(false);
 
 		ourMainMenuLogic.ClickJoinWorldFromMainMenu("dailybonus", string.Empty);
+	}
+
+	public void SpecialEventButtonClicked()
+	{
+        if (!ShouldWeHandleButtonPress())
+        {
+            return;
+        }
+
+        ControllerHelper.audioManager.PlayButtonClick();
+
+		Action joinEventWorld = buttonSpecialEvent.GetActionBasedOnCurrentEvent(ourMainMenuLogic);
+		if (joinEventWorld != null)
+		{
+			joinEventWorld();
+		}
 	}
 
     void SetDailyBonusAsHighlighted(bool _active)

@@ -270,6 +270,9 @@ public static class NetStrings
 	public const string PlayPlayerAudio= "PlayPlayerAudio";
 	public static readonly string Product =  "Product";
 	public static readonly string PublicRSAKey =  "PublicRSAKey";
+	public const string QueryAllActiveWorldRandomEvents = "QueryAllActiveWorldRandomEvents";
+	// The answer's list of the WorldRandomEventType numbers running now.
+	public static readonly string ActiveWorldRandomEvents = "ActiveWorldRandomEvents";
 	public const string QueryPlayerInfo = "QueryPlayerInfo";
 	public static readonly string QuestPhaseKey =  "QuestPhase";
 	public static readonly string QuestPrizeAmount =  "QuestPrizeAmount";

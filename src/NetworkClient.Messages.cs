@@ -113,6 +113,29 @@ public partial class NetworkClient
 			case NetStrings.GetFriendList:
 				HandleFriendList(message);
 				break;
+			// Friends: the answers to our requests and the others' requests and confirmations, shown
+			// in the world's HUD.
+			case NetStrings.AddFriend:
+				if (ControllerHelper.rootUI != null) FriendsUI.FriendRequestHandled((FriendRequestResult)message[NetStrings.FriendRequestResult].int32Value);
+				break;
+			case NetStrings.ConfirmFriendRequest:
+				if (ControllerHelper.rootUI != null) FriendsUI.FriendConfirmHandled((FriendConfirmResult)message[NetStrings.FriendConfirmResult].int32Value);
+				break;
+			case NetStrings.FriendRequested:
+				if (ControllerHelper.rootUI != null) FriendsUI.FriendRequestReceived(GetUserId(message));
+				break;
+			case NetStrings.FriendConfirmed:
+				if (ControllerHelper.rootUI != null) FriendsUI.FriendConfirmationReceived(GetUserId(message));
+				break;
+			case NetStrings.Achievement:
+				HandleAchievement(message);
+				break;
+			case NetStrings.QueryAllActiveWorldRandomEvents:
+				if (actionGotActiveWorldRandomEvents != null)
+				{
+					actionGotActiveWorldRandomEvents(message[NetStrings.ActiveWorldRandomEvents].int32ListValue.ConvertAll(type => (WorldRandomEventType)type).ToArray());
+				}
+				break;
 			case NetStrings.GetLockRightsListPlayerDatas:
 				if (actionGetOfflineLockPlayerDatas != null)
 				{
@@ -121,6 +144,12 @@ public partial class NetworkClient
 				break;
 			case NetStrings.QueryPlayerInfo:
 				HandleQueryPlayerInfo(message);
+				break;
+			case NetStrings.DropItem:
+			case NetStrings.RemoveItemsFromInventory:
+				// The server took the dropped or trashed items: they leave the inventory.
+				CollectableData removedItems = new CollectableData((BSONObject)message[NetStrings.droppedItem]);
+				StaticPlayer.playerData.RemoveItemsFromInventory(removedItems.GetInventoryKey(), removedItems.amount);
 				break;
 			case NetStrings.GiveGems:
 				StaticPlayer.playerData.AddGems(message[NetStrings.Amount].int32Value);
@@ -313,6 +342,27 @@ public partial class NetworkClient
 		if (actionMainMenuRenameSucceed != null)
 		{
 			actionMainMenuRenameSucceed(message);
+		}
+	}
+
+	// An achievement message carries one of these keys.
+	private static void HandleAchievement(BSONObject message)
+	{
+		if (message.ContainsKey(NetStrings.AchievementProgressUpdate))
+		{
+			AchievementUtility.UpdateAchievementProgress(message);
+		}
+		else if (message.ContainsKey(NetStrings.AchievementLevelComplete))
+		{
+			AchievementUtility.SetAchievementLevel(message);
+		}
+		else if (message.ContainsKey(NetStrings.AchievementRewardClaimed))
+		{
+			AchievementUtility.GiveAchievementReward(message);
+		}
+		else if (message.ContainsKey(NetStrings.AchievementFailure))
+		{
+			AchievementUtility.HandleAchievementFailure(message);
 		}
 	}
 

@@ -245,7 +245,8 @@ public class SliderUI : BaseMenuUI
 	public void AdjustSlot(Transform slot, PlayerData.InventoryKey ik, int amount)
     {
 
-        slot.GetComponentInChildren<Image>().sprite = ControllerHelper.uiSpriteStorage.GetInventoryButtonSpriteBasedOnBlockUsageType(ik);
+        // The slider refreshes before it is shown again, while still switched off: inactive children count.
+        slot.GetComponentInChildren<Image>(true).sprite = ControllerHelper.uiSpriteStorage.GetInventoryButtonSpriteBasedOnBlockUsageType(ik);
 
         Transform blockSprite = slot.FindChild("Sprite");
         ModifyBlockSprite(blockSprite, ik);
@@ -253,7 +254,7 @@ public class SliderUI : BaseMenuUI
         ModifyShadowSprite(shadowSprite, blockSprite, ik);
   
 
-        slot.FindChild("AmountText").GetComponentInChildren<TextMeshProUGUI>().text = amount.ToString();
+        slot.FindChild("AmountText").GetComponentInChildren<TextMeshProUGUI>(true).text = amount.ToString();
 
     }
 

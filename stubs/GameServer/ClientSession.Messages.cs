@@ -12,6 +12,13 @@ namespace LocalGameServer
         private const int JoinNotValidWorldName = 4;
         private const int NameValidityReservedName = 7;
         private const int GlobalMessageSuccess = 7;
+        // FriendRequestResult and FriendConfirmResult numbers.
+        private const int FriendRequestUnknownFailure = 0;
+        private const int FriendRequestAlreadyFriends = 1;
+        private const int FriendRequestAlreadyRequested = 2;
+        private const int FriendRequestSuccess = 6;
+        private const int FriendConfirmRequestNotFound = 1;
+        private const int FriendConfirmSuccess = 4;
 
         private void HandleMessage(BSONObject m)
         {
@@ -72,6 +79,8 @@ namespace LocalGameServer
                     break;
                 case "RemoveItemsFromInventory":
                     RemoveDroppedItem((BSONObject)m["droppedItem"]);
+                    // The trashed items are gone: the client takes them out of its inventory.
+                    Send(new BSONObject { ["ID"] = id, ["droppedItem"] = m["droppedItem"] });
                     break;
 
                 // Main menu
@@ -133,6 +142,17 @@ namespace LocalGameServer
                     break;
                 case "RemoveFriend":
                     HandleRemoveFriend(m["UserID"].stringValue);
+                    break;
+
+                // Achievements and the daily bonus (ClientSession.Social.cs)
+                case "Achievement":
+                    HandleAchievement(m);
+                    break;
+                case "RollDailyBonus":
+                    HandleRollDailyBonus(m["RegularRoll"].boolValue);
+                    break;
+                case "QueryAllActiveWorldRandomEvents":
+                    Send(new BSONObject { ["ID"] = id, ["ActiveWorldRandomEvents"] = new List<int>(server.activeWorldRandomEvents) });
                     break;
 
                 // Worlds
@@ -336,7 +356,7 @@ namespace LocalGameServer
             {
                 ServerPlayer other = server.FindPlayerById(friendId);
                 friendNames.Add(other != null ? other.name : friendId);
-                locations.Add(other != null && other.session != null ? other.location : "#none");
+                locations.Add(other != null && (other.session != null || other.connectedElsewhere) ? other.location : "#none");
             }
             Send(new BSONObject
             {
@@ -367,6 +387,7 @@ namespace LocalGameServer
             ServerPlayer other = server.FindPlayerById(userId);
             if (other == null || other == player || other.friendIds.Contains(player.userId))
             {
+                Send(new BSONObject { ["ID"] = "AddFriend", ["FriendRequestResult"] = other == null || other == player ? FriendRequestUnknownFailure : FriendRequestAlreadyFriends });
                 return;
             }
             if (player.friendRequestIds.Contains(userId))
@@ -374,10 +395,13 @@ namespace LocalGameServer
                 HandleConfirmFriend(userId);
                 return;
             }
-            if (!other.friendRequestIds.Contains(player.userId))
+            if (other.friendRequestIds.Contains(player.userId))
             {
-                other.friendRequestIds.Add(player.userId);
+                Send(new BSONObject { ["ID"] = "AddFriend", ["FriendRequestResult"] = FriendRequestAlreadyRequested });
+                return;
             }
+            other.friendRequestIds.Add(player.userId);
+            Send(new BSONObject { ["ID"] = "AddFriend", ["FriendRequestResult"] = FriendRequestSuccess });
             if (other.session != null)
             {
                 other.session.Send(new BSONObject { ["ID"] = "FriendRequested", ["UserID"] = player.userId, ["Username"] = player.name });
@@ -389,10 +413,12 @@ namespace LocalGameServer
             ServerPlayer other = server.FindPlayerById(userId);
             if (other == null || !player.friendRequestIds.Remove(userId))
             {
+                Send(new BSONObject { ["ID"] = "ConfirmFriendRequest", ["FriendConfirmResult"] = FriendConfirmRequestNotFound });
                 return;
             }
             player.friendIds.Add(userId);
             other.friendIds.Add(player.userId);
+            Send(new BSONObject { ["ID"] = "ConfirmFriendRequest", ["FriendConfirmResult"] = FriendConfirmSuccess });
             SendFriendList();
             if (other.session != null)
             {
@@ -578,6 +604,7 @@ namespace LocalGameServer
                 return;
             }
             RemoveDroppedItem(item);
+            Send(new BSONObject { ["ID"] = "DropItem", ["droppedItem"] = item });
             BSONObject drop = world.AddCollectable(item["BlockTypeKey"].int32Value, item["AmountKey"].int32Value,
                 item["InventoryTypeKey"].int32Value, m["x"].int32Value + 0.5, m["y"].int32Value + 0.25);
             BSONObject newCollectable = new BSONObject { ["ID"] = "NewCollectable" };

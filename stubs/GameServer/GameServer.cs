@@ -176,6 +176,7 @@ namespace LocalGameServer
             {
                 ServerPlayer player = GetOrCreatePlayer(cognitoId);
                 player.name = name;
+                player.realName = name;
                 player.tutorialState = ServerPlayer.TutorialCompleted;
             }
         }

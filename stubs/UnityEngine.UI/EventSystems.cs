@@ -93,8 +93,23 @@ namespace UnityEngine.EventSystems
             return handlers;
         }
 
-        // Nothing is drawn, so a raycast hits nothing.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
+        // Under a host's finger at the position (InputHost) lies the UI object it is on, what that lies on (its parents)
+        // and what is drawn behind it there (the siblings before it, and before each parent); nothing is drawn, so
+        // nothing else is hit.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            GameObject target = null;
+            foreach (Touch touch in Input.touches)
+                if (touch.position == eventData.position) target = InputHost.GetTarget(touch.fingerId);
+            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+            {
+                raycastResults.Add(new RaycastResult { gameObject = t.gameObject });
+                if (t.parent == null) break;
+                for (int i = t.GetSiblingIndex() - 1; i >= 0; i--)
+                    raycastResults.Add(new RaycastResult { gameObject = t.parent.GetChild(i).gameObject });
+            }
+        }
     }
 
     public enum EventTriggerType

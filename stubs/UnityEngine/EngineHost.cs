@@ -4,6 +4,7 @@
 //   EngineHost.PersistentDataPath = "/tmp/...";         // Application.persistentDataPath (PlayerPrefs file lives here)
 //   EngineHost.RegisterScene("Title", () => { ... });   // builds the scene's objects; their Awake/OnEnable run after the builder
 //   EngineHost.RegisterResource("Prefabs/X", prefab);   // what Resources.Load("Prefabs/X") returns (otherwise a blank placeholder)
+//   EngineHost.RedirectWebHost("news.example", "http://127.0.0.1:8080");   // web requests to that host go to this address instead
 //   var prefab = EngineHost.CreatePrefab("X");          // a template object outside any scene (no lifecycle, not found by Find)
 //   EngineHost.LoadScene("Title");                      // SceneManager.LoadScene, carried out at once
 //   EngineHost.RunFrame(); EngineHost.RunFrames(600);   // one frame = FrameTime seconds (default 1/60); FixedUpdate every Time.fixedDeltaTime
@@ -52,6 +53,7 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build) => Runtime.RegisterScene(name, build);
         public static void RegisterResource(string path, Object asset) => Resources.Register(path, asset);
+        public static void RedirectWebHost(string host, string baseUrl) => Networking.Http.Redirects[host] = baseUrl.TrimEnd('/');
 
         public static GameObject CreatePrefab(string name)
         {
@@ -107,6 +109,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.ClearEvents();
             PlayerPrefs.Reload();
             AndroidDialog.Clear();
+            Networking.Http.Redirects.Clear();
             QuitRequested = false;
         }
 

@@ -11,6 +11,15 @@ namespace UnityEngine.Networking
     internal static class Http
     {
         internal static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        // Host -> the address that serves it instead (EngineHost.RedirectWebHost).
+        internal static readonly Dictionary<string, string> Redirects = new Dictionary<string, string>();
+
+        internal static string Map(string url)
+        {
+            Uri uri;
+            string to;
+            return Uri.TryCreate(url, UriKind.Absolute, out uri) && Redirects.TryGetValue(uri.Host, out to) ? to + uri.PathAndQuery : url;
+        }
     }
 
     public class DownloadHandler : IDisposable
@@ -91,7 +100,7 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using (var msg = new HttpRequestMessage(new HttpMethod(method), url))
+                using (var msg = new HttpRequestMessage(new HttpMethod(method), Http.Map(url)))
                 {
                     string contentType = null;
                     foreach (var h in m_Headers)

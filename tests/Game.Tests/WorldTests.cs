@@ -1,23 +1,15 @@
 // The world scene from the start: entering a world, moving in it, breaking and placing blocks,
 // the inventory and the belt, each run through the game's own classes as the program joins them.
 using System;
-using System.Linq;
 using Prime31;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 public class WorldTests
 {
     const string WorldName = "MYWORLD";
-    readonly ITestOutputHelper output;
-
-    public WorldTests(ITestOutputHelper output)
-    {
-        this.output = output;
-    }
 
     static WorldController Controller => ControllerHelper.worldController;
 
@@ -354,11 +346,13 @@ public class WorldTests
         }
     }
 
-    // Holds a finger on the item's slot until its action popup opens, and picks an action there.
+    // Selects the item (it goes on the belt), holds a finger on its belt slot until its action
+    // popup opens, and picks an action there.
     static void ItemAction(Start start, PlayerData.InventoryKey item, int button)
     {
-        var slot = ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(item);
-        InputHost.Press(0, new Vector2(640f, 100f), slot.Find("Button").gameObject);
+        SelectItem(start, item.blockType, item.itemType);
+        var belt = ControllerHelper.gameplayUI.GetInventoryControl().transform.parent.GetComponentInChildren<BeltControl>();
+        InputHost.Press(0, new Vector2(640f, 100f), belt.transform.Find("Belt3/Button").gameObject);
         Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(ActionPopupUI), 2f), "no action popup");
         InputHost.Release(0);
         start.RunUntil(() => false, 0.4f);
@@ -404,6 +398,20 @@ public class WorldTests
             Assert.Equal(2, StaticPlayer.playerData.GetCount(sand));
             Assert.True(start.RunUntil(() => server.GetItemCount(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block) == 2, 2f), "not trashed on the server");
             Assert.Single(Controller.world.collectables);
+
+            // The information on the item shows until closed.
+            SelectItem(start, sand.blockType, sand.itemType);
+            var belt = ControllerHelper.gameplayUI.GetInventoryControl().transform.parent.GetComponentInChildren<BeltControl>();
+            InputHost.Press(0, new Vector2(640f, 100f), belt.transform.Find("Belt3/Button").gameObject);
+            Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(ActionPopupUI), 2f), "no action popup");
+            InputHost.Release(0);
+            start.RunUntil(() => false, 0.4f);
+            Press(start, ControllerHelper.rootUI.GetMenufromCache(typeof(ActionPopupUI)).transform.Find("Button3").gameObject);
+            Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(ItemInfoUI), 2f), "no item information");
+            Assert.Equal(TextManager.GetBlockTypeName(World.BlockType.Sand), ControllerHelper.rootUI.GetMenufromCache(typeof(ItemInfoUI)).transform.Find("HeaderText").GetComponent<TMPro.TextMeshProUGUI>().text);
+            start.RunUntil(() => false, 0.3f);
+            Press(start, ControllerHelper.rootUI.GetMenufromCache(typeof(ItemInfoUI)).transform.Find("CloseButton").gameObject);
+            Assert.Equal(typeof(GameplayUI), ControllerHelper.rootUI.GetTopMostMenuItem());
         }
     }
 }
