@@ -284,6 +284,7 @@ public static class MainMenuScene
         }
         SceneKit.Object("Blocks_01", tag: "BlockSpriteStorage").AddComponent<SpriteStorage>().blockSprites = blocks.ToArray();
         SceneKit.Object("Animations_01", tag: "AnimationStorage").AddComponent<AnimationStorage>().wearables = wearables.ToArray();
+        WorldScene.UiSprites(SceneKit.Object("UISpriteStorage", tag: "UISpriteStorage").AddComponent<UISpriteStorage>());
         var generic = SceneKit.Object("GenericSpriteStorage", tag: "GenericSpriteStorage").AddComponent<GenericStorage>();
         generic.spriteSeeds = new Sprite[64];
         for (int i = 0; i < generic.spriteSeeds.Length; i++) generic.spriteSeeds[i] = new Sprite();

@@ -11,5 +11,6 @@ public static class Scenes
         EngineHost.RegisterScene("CharacterCreation", CharacterCreationScene.Build);
         EngineHost.RegisterScene(SceneLoader.mainMenuSceneName, MainMenuScene.Build);
         EngineHost.RegisterScene(SceneLoader.worldSceneName, WorldScene.Build);
+        ToolScenes.Register();
     }
 }

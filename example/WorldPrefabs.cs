@@ -271,6 +271,8 @@ public static class WorldPrefabs
                 nextAnimation = AnimationNames.Null,
                 instantiateEffect = new AnimatorJalvovik.InstantiateEffect[0],
                 loop = Array.IndexOf(loopingAnimations, name) >= 0 || name >= AnimationNames.FaceContent,
+                // A body expression plays to its end before the player stands idle again.
+                playToEnd = Array.IndexOf(ConfigData.bodyExpressions, name) >= 0,
                 frameRate = 10,
                 framesArray = new AnimatorJalvovik.FramesArray[frames]
             };

@@ -143,7 +143,7 @@ public static class WorldScene
     }
 
     // The art: block sprites by block type, the generic sprites, UI sprites and animations.
-    static void Storages()
+    public static void Storages()
     {
         var blocks = WorldPrefabs.Add<SpriteStorage>("Blocks_01", tag: "BlockSpriteStorage");
         var entries = new System.Collections.Generic.List<SpriteStorage.BlockSpriteArray>();
@@ -259,8 +259,8 @@ public static class WorldScene
         storage.fullFlags = flags.ToArray();
     }
 
-    // The UI canvas: RootUI on "CanvasUI" with the menus and pieces it spawns, and the UIScript
-    // object with the world buttons.
+    // The UI canvas: RootUI on "CanvasUI" with the menus and pieces it spawns (the world buttons
+    // among them), and the UIScript object.
     static void Ui()
     {
         var canvas = WorldPrefabs.Add<Canvas>("CanvasUI");
@@ -273,9 +273,13 @@ public static class WorldScene
         root.tapAndHoldPrefab = WorldUiPrefabs.TapAndHold();
         root.worldItemTextParentPrefab = WorldUiPrefabs.WorldItemTextParent();
         root.accountInfoLabel = null;
-
-        var uiScript = SceneKit.Object("UIScript", tag: "UIScript");
-        var worldButtons = WorldPrefabs.Wire(uiScript.AddComponent<WorldButtonsUI>());
+        // The world buttons come with the UI: RootUI spawns them when the world is in.
+        var buttons = EngineHost.CreatePrefab("WorldUIButtons");
+        buttons.AddComponent<RectTransform>();
+        var worldButtons = WorldPrefabs.Wire(buttons.AddComponent<WorldButtonsUI>());
         worldButtons.buttonPrefab = WorldUiPrefabs.WorldButton();
+        root.worldUIButtonsPrefab = worldButtons.gameObject;
+
+        SceneKit.Object("UIScript", tag: "UIScript");
     }
 }

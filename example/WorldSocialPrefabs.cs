@@ -1,10 +1,9 @@
 // The world canvas's social menus as their prefab files hold them (RootUI finds a menu's prefab by
 // the menu's type name): the player lists with the friends tab and their slots, the friend list for
-// a private message, the action popup, the achievements with their slots and the claim popup, the
-// daily bonus popup; and what the HUD holds for them: the chat's ChatUI on the chat drawer (with the
-// private channel's formatting), the achievement notification's button, and the scene's
-// JalvovikInputField object that reads the on-screen keyboard. WorldSocialPrefabs.AddTo(root) puts
-// them in the world scene.
+// a private message, the achievements with their slots and the claim popup, the daily bonus popup;
+// and what the world scene holds for them: on the HUD the chat's ChatUI on the chat drawer (with the
+// private channel's formatting) and the achievement notification's button, the JalvovikInputField
+// object that reads the on-screen keyboard, and the rig that draws the players' faces.
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -13,10 +12,9 @@ using UnityEngine.UI;
 
 public static class WorldSocialPrefabs
 {
-    public static void AddTo(RootUI root)
+    [WorldScenePart]
+    static void ScenePart()
     {
-        root.uiPrefabs = root.uiPrefabs.Concat(new[] { PlayerLists(), PrivateMessageFriendList(), ActionPopup(),
-            Achievements(), AchievementClaimPopup(), DailyBonus() }).ToArray();
         Hud(WorldUiPrefabs.GameplayUI().transform);
         SceneKit.Object("JalvovikInputField").AddComponent<JalvovikInputField>();
         HeadImageRig();
@@ -48,6 +46,7 @@ public static class WorldSocialPrefabs
 
     // The players of the world and the friends, a tab each; the friends tab has its own status
     // toggles and the button that shows the offline friends.
+    [WorldMenu]
     static GameObject PlayerLists()
     {
         var go = Template("PlayerListsUI");
@@ -106,6 +105,7 @@ public static class WorldSocialPrefabs
 
     // The online friends to send a private message to: an element a friend, copied from the
     // cloneable one.
+    [WorldMenu]
     static GameObject PrivateMessageFriendList()
     {
         var go = Template("PrivateMessageFriendListUI");
@@ -123,38 +123,12 @@ public static class WorldSocialPrefabs
         return go;
     }
 
-    // A menu of up to seven actions pointing at what it is about; each button passes its number.
-    static GameObject ActionPopup()
-    {
-        var go = Template("ActionPopupUI");
-        var root = go.transform;
-        var ui = go.AddComponent<ActionPopupUI>();
-        Texts(root, "Topic");
-        for (int i = 1; i <= 7; i++)
-        {
-            var call = At<ActionPopupButtonCall>(root, "Button" + i);
-            call.popup = ui;
-            call.buttonNumber = i;
-            Button(root, "Button" + i, call.Click);
-            Texts(root, "Text" + i);
-        }
-        for (int i = 1; i <= 4; i++) At<Image>(root, "Peak" + i).rectTransform.sizeDelta = new Vector2(40f, 40f);
-        for (int i = 2; i <= 7; i++)
-        {
-            var background = At<Image>(root, "BGfor" + i).rectTransform;
-            background.sizeDelta = new Vector2(400f, 80f * i);
-            background.localPosition = new Vector3(0f, 80f * i, 0f);
-        }
-        Button(root, "Misclick", ui.ActionPopupMisclick).transform.SetAsFirstSibling();
-        SceneKit.Wire(ui);
-        return go;
-    }
-
     #endregion
 
     #region Achievements
 
     // The achievements: the total's claim button above, a slot an achievement in the scroll list.
+    [WorldMenu]
     static GameObject Achievements()
     {
         var go = Template("AchievementsUI");
@@ -189,6 +163,7 @@ public static class WorldSocialPrefabs
     }
 
     // The reward of an achievement level, or a message, with one button.
+    [WorldMenu]
     static GameObject AchievementClaimPopup()
     {
         var go = Template("AchievementClaimPopupUI");
@@ -206,6 +181,7 @@ public static class WorldSocialPrefabs
 
     // The daily bonus box's popup: the prize shown once rolled, and the button that rolls and then
     // takes the prize (its listener is the menu's own).
+    [WorldMenu]
     static GameObject DailyBonus()
     {
         var go = Template("DailyBonusUI");
@@ -319,16 +295,7 @@ public static class WorldSocialPrefabs
     }
 }
 
-// What a button's call with an argument holds in a prefab: the menu it calls and the argument it
-// passes (the action popup's button number; the chat that the HUD's chat button opens).
-public class ActionPopupButtonCall : MonoBehaviour
-{
-    public ActionPopupUI popup;
-    public int buttonNumber;
-
-    public void Click() => popup.ActionPopupButtonClicked(buttonNumber);
-}
-
+// What the HUD's chat button's call holds in the prefab: the menu it calls and the chat it passes.
 public class ChatButtonCall : MonoBehaviour
 {
     public GameplayUI gameplayUI;

@@ -156,12 +156,14 @@ public static class WorldUiPrefabs
         ControlButton(ui, root, "MoveAndActionButtonsParent/-- Action Buttons --/ActionButtonX", UIActionButtonName.UseButton);
 
         Ui<Image>(root, "FullInventoryVeil", 1280f, 720f).color = new Color(0f, 0f, 0f, 0.5f);
+        WorldHudPrefabs.Layout(root);
         return go;
     });
 
     static void ControlButton(GameplayUI ui, Transform root, string path, UIActionButtonName name)
     {
         var button = Ui<Image>(root, path, 160f, 160f);
+        Ui<Button>(root, path).image = button;
         Ui<Image>(root, path + "/Icon", 96f, 96f);
         Ui<Text>(root, path + "/Label");
         var trigger = button.gameObject.AddComponent<EventTrigger>();
@@ -198,8 +200,8 @@ public static class WorldUiPrefabs
             }
             Ui<Image>(drawer, "TradeOverlay/" + side + "/OverlayBG/SelectionBorder", 96f, 96f);
         }
-        ImageButton(drawer, "TradeOverlay/AcceptButton", 160f, 64f);
-        ImageButton(drawer, "TradeOverlay/CancelButton", 160f, 64f);
+        ImageButton(drawer, "TradeOverlay/AcceptButton", 160f, 64f).onClick.AddListener(control.OnTradeAcceptClicked);
+        ImageButton(drawer, "TradeOverlay/CancelButton", 160f, 64f).onClick.AddListener(control.OnTradeCancelClicked);
         return control;
     }
 
@@ -215,6 +217,7 @@ public static class WorldUiPrefabs
         Ui<Image>(talk, "ChatInputField", 800f, 80f);
         Ui<TextMeshProUGUI>(talk, "ChatInputField/Placeholder", 780f, 80f);
         Ui<TextMeshProUGUI>(talk, "ChatInputField/Placeholder/Text", 780f, 80f);
+        WorldChatPrefabs.InputField(talk);
         Ui<RectMask2D>(talk, "ExpressionsAnimationMask", 1000f, 200f);
         var expressions = Script<ExpressionsUI>(talk, "ExpressionsAnimationMask/ExpressionsBGX");
         Ui<Image>(talk, "ExpressionsAnimationMask/ExpressionsBGX", 1000f, 160f);
@@ -235,6 +238,7 @@ public static class WorldUiPrefabs
         Rect(background, "ChatBGX/ViewportX", 1000f, 300f);
         Rect(background, "ChatBGX/ViewportX/ContentX", 800f, 300f);
         Ui<Image>(background, "ChatBGX/ViewportX/SpeechBGX", 800f, 40f);
+        WorldChatPrefabs.Window(background.Find("ChatBGX"));
         return control;
     }
 
@@ -242,7 +246,9 @@ public static class WorldUiPrefabs
     {
         var go = Template("ExpressionButton", 96f, 96f);
         var button = go.AddComponent<FacialExpressionButton>();
-        button.buttonImage = ImageButton(go.transform, "Button", 96f, 96f).image;
+        var tap = ImageButton(go.transform, "Button", 96f, 96f);
+        tap.onClick.AddListener(button.ShowFaceExpression);
+        button.buttonImage = tap.image;
         button.selectedImage = Ui<Image>(go.transform, "Selected", 96f, 96f);
         button.expressionImage = Ui<Image>(go.transform, "Expression", 80f, 80f);
         button.lockedImage = Ui<Image>(go.transform, "Locked", 32f, 32f);

@@ -249,7 +249,7 @@ public class BlockViewerShadow : MonoBehaviour
 
         foreach (BlockType value in System.Enum.GetValues(typeof(BlockType)))
         {
-            if (ConfigData.GetBlockTypeInventoryItemType(value) == PlayerData.InventoryItemType.Block
+            if (value != BlockType.END_OF_THE_ENUM && ConfigData.GetBlockTypeInventoryItemType(value) == PlayerData.InventoryItemType.Block
                 && value != BlockType.Tree)
             {
                 if (value == BlockType.END_OF_THE_ENUM)

@@ -17,5 +17,10 @@ public enum CSVType : byte
     InventorySpace,
     LocalizationGeneric,
     LocalizationItems,
-    FacialExpressions
+    FacialExpressions,
+    Blueprints,
+    Familiars,
+    FamiliarFoods,
+    QuestGivers,
+    DailyQuests
 }

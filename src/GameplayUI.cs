@@ -555,18 +555,18 @@ public class GameplayUI : BaseMenuUI {
         if (enabled)
         {
             actionButtonsTweens.setCompletionHandler(gameplay => {
-                leftMoveButton.GetComponentInChildren<Text>().raycastTarget = enabled;
-                rightMoveButton.GetComponentInChildren<Text>().raycastTarget = enabled;
-                jumpButton.GetComponentInChildren<Text>().raycastTarget = enabled;
-                actionButton.GetComponentInChildren<Text>().raycastTarget = enabled;
+                leftMoveButton.GetComponentInChildren<Text>(true).raycastTarget = enabled;
+                rightMoveButton.GetComponentInChildren<Text>(true).raycastTarget = enabled;
+                jumpButton.GetComponentInChildren<Text>(true).raycastTarget = enabled;
+                actionButton.GetComponentInChildren<Text>(true).raycastTarget = enabled;
             });
         }
         else
         {
-            leftMoveButton.GetComponentInChildren<Text>().raycastTarget = enabled;
-            rightMoveButton.GetComponentInChildren<Text>().raycastTarget = enabled;
-            jumpButton.GetComponentInChildren<Text>().raycastTarget = enabled;
-            actionButton.GetComponentInChildren<Text>().raycastTarget = enabled;
+            leftMoveButton.GetComponentInChildren<Text>(true).raycastTarget = enabled;
+            rightMoveButton.GetComponentInChildren<Text>(true).raycastTarget = enabled;
+            jumpButton.GetComponentInChildren<Text>(true).raycastTarget = enabled;
+            actionButton.GetComponentInChildren<Text>(true).raycastTarget = enabled;
         }
 
         actionButtonsTweens.start();

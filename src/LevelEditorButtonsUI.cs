@@ -221,6 +221,7 @@ public class LevelEditorButtonsUI : MonoBehaviour
 
 	public void UploadFile()
 	{
+		StartCoroutine(GetWorldId(ControllerHelper.worldController.world.worldName, true));
 	}
 
 	IEnumerator GetWorldId(string name, bool upload)

@@ -37,7 +37,10 @@ public static class NetStrings
 	public const string AddFriend = "AddFriend";
 	public const string AddNetworkPlayer = "AddNetworkPlayer";
 	public const string AdjustStorageAndInventory = "AdjustStorageAndInventory";
+	// An AI enemy's packet (AIPacketCreator's bytes under AIEnemyData).
+	public const string AI = "AI";
 	public static readonly string AIEnemyData = "AIEnemyData";
+	public static readonly string AIEnemyID = "AIEnemyID";
 	/// <summary>
 	/// String equality with == is ordinal and case-sensitive, so this lowercase value and a
 	/// capitalised "AdminAddItem" would be two different names. The same holds for adminRemoveItem
@@ -67,6 +70,9 @@ public static class NetStrings
 	public static readonly string AskTrade =  "AskTrade";
 	public static readonly string AskWorldTrade =  "AskWorldTrade";
 	public const string BeltUpdate = "BeltUpdate";
+	// A battle score board's kills and deaths, in the order of its ScoreBoardIDs.
+	public static readonly string BattleDeaths = "Deaths";
+	public static readonly string BattleKills = "Kills";
 	public static readonly string BeltItem =  "BeltItem";
 	public const string BuyInventorySlots = "BuyInventorySlots";
 	public const string BuyItemPack = "BuyItemPack";
@@ -136,6 +142,7 @@ public static class NetStrings
 	public static readonly string friends = "friends";
 	public const string GenderUpdate = "GenderUpdate";
 	public const string GetActiveWorlds = "GetActiveWorlds";
+	public const string GetBattleScoreBoardData = "GetBattleScoreBoardData";
 	/// <summary>
 	/// The member name is singular but the value is the plural "GetFavoriteWorlds".
 	/// RemoveFavoriteWorlds further down does the reverse and holds the singular
@@ -149,6 +156,7 @@ public static class NetStrings
 	public const string GetFriendList = "GetFrendlist";
 	public const string GetPlayerData = "GetPlayerData";
 	public const string GetRecentWorlds = "GetRecentWorlds";
+	public const string GetScoreBoardData = "GetScoreBoardData";
 	public const string GetWorld = "GetWorld";
 	public const string GetWorldCompressed = "GetWorldCompressed";
 	public const string GiveGems = "GiveGems";
@@ -159,6 +167,7 @@ public static class NetStrings
 	public static readonly string GlobalMessageSendResult = "GlobMsgResult";
 	public const string GlobalMessage = "GlobalMessage";
 	public const string GotHitOtherPlayer = "GotHitOtherPlayer";
+	public const string HitAIEnemy = "HitAIEnemy";
 	public const string HitAir = "HitAir";
 	public const string HitBlock = "HitBlock";
 	public const string HitBlockBackground = "HitBlockBackground";
@@ -235,7 +244,10 @@ public static class NetStrings
 	public static readonly string MyTradeItems =  "MyTradeItems";
 	public const string MaxAmountCollectablesInWorld = "MaxAmountCollectablesInWorld";
 	public const string MaxAmountCollectablesInMapPoint = "MaxAmountCollectablesInMapPoint";
+	public const string MiniGameAction = "MiniGameAction";
 	public static readonly string MiniGameData =  "MiniGameData";
+	public const string StartMiniGame = "StartMiniGame";
+	public const string StopMiniGame = "StopMiniGame";
 	public const string NewCollectable = "NewCollectable";
 	public static readonly string NotEnoughMoney =  "NotEnoughMoney";
 	public static readonly string NoUpgradesAvailable =  "NoUpgradesAvailable";
@@ -315,6 +327,9 @@ public static class NetStrings
 	public const string RollbackSetSeed= "RollbackSetSeed";
 	public const string RollDailyBonus = "RollDailyBonus";
 	public static readonly string RolledBonus = "RolledBonus";
+	// The players on a score board (user ids) and their names.
+	public static readonly string ScoreBoardIDs = "ScoreBoardIDs";
+	public static readonly string ScoreBoardNames = "ScoreBoardNames";
 	public const string SecretKeyError = "SecretKeyError";
 	public const string SetBlock = "SetBlock";
 	public const string SetBlockBackground = "SetBlockBackground";

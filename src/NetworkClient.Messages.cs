@@ -254,6 +254,32 @@ public partial class NetworkClient
 			case NetStrings.PlayerDeathByCollider:
 				NetworkPlayers.PlayerDied(GetUserId(message), ControllerHelper.worldController.world.GetBlockType(Vector2i.GetFromBSON(message)));
 				break;
+			// An admin's tools: the player killed (the server then lets ours come back), we are
+			// summoned to where the admin stands.
+			case NetStrings.AdminKillPlayer:
+				if (IsFromLocalPlayer(message))
+				{
+					ControllerHelper.worldController.player.KillPlayer(World.BlockType.None);
+				}
+				else
+				{
+					NetworkPlayers.PlayerDied(GetUserId(message), World.BlockType.None);
+				}
+				break;
+			case NetStrings.WarpPlayer:
+				ControllerHelper.worldController.player.WarpPlayer(new Vector3((float)message["PlayerPosX"].doubleValue,
+					(float)message["PlayerPosY"].doubleValue, ControllerHelper.worldController.player.transform.position.z));
+				break;
+			case "BuyExpression":
+				if (OnExpressionBuy != null) OnExpressionBuy(message);
+				break;
+			// The players' reports an admin asked for, and where a reported player is.
+			case "QueryReportsByAdmin":
+				if (playerReportsUpdate != null) playerReportsUpdate(message["Reports"].stringValue);
+				break;
+			case "QueryPlayerLocationByAdmin":
+				if (playerLocationUpdate != null) playerLocationUpdate(message[NetStrings.LocationStatus].stringValue);
+				break;
 
 			// Blocks, collectables and world items
 			case NetStrings.SetBlock:
@@ -288,6 +314,15 @@ public partial class NetworkClient
 			case NetStrings.WorldItemUpdate:
 				HandleWorldItemUpdate(message);
 				break;
+			case NetStrings.ChangeWorldMusic:
+				// Another player changed the world's music.
+				ControllerHelper.worldController.world.musicIndex = message[NetStrings.musicIndex].int32Value;
+				ControllerHelper.audioManager.PlayMusic(ControllerHelper.worldController.world.musicIndex);
+				break;
+			case "CompressWorldLock":
+			case "DeCompressWorldLock":
+				HandleWorldLockConversion(messageId, message);
+				break;
 
 			// Trade and daily bonus
 			case NetStrings.Trade:
@@ -295,6 +330,82 @@ public partial class NetworkClient
 				break;
 			case NetStrings.RollDailyBonus:
 				DailyBonusUI.HandleRolledBonus(message);
+				break;
+
+			// Crafting, conversion, familiars and quests (NetworkClient.Crafting.cs)
+			case "CraftBlueprint":
+				if (actionBlueprintItemCrafted != null) actionBlueprintItemCrafted(message);
+				break;
+			case "ConvertItems":
+			case "ConvertShards":
+				if (actionShardsConverted != null) actionShardsConverted(message);
+				break;
+			case "CraftFAMFood":
+			case "CollectFAMFood":
+			case "InstantBuyFAMFood":
+				HandleFAMFoodMachineReply(messageId, message);
+				break;
+			case "SkipWaitingTime":
+				HandleSkipWaitingTime(message);
+				break;
+			case "StartFamiliarEvolve":
+			case "CollectFamiliarFromEvolverator":
+				HandleEvolveratorReply(messageId, message);
+				break;
+			case "FamiliarFeed":
+			case "FamiliarRename":
+				HandleFamiliarReply(messageId, message);
+				break;
+			case "GetInventoryData":
+				HandleInventoryData(message);
+				break;
+			case "CompleteQuestPhase":
+				HandleQuestPhaseCompleted(message);
+				break;
+			case "GetDailyQuest":
+			case "DiscardDailyQuest":
+				HandleDailyQuestSlot(message);
+				break;
+
+			// AI enemies: our own hits were shown when we made them
+			case NetStrings.AI:
+				HandleAIPacket(message);
+				break;
+			case NetStrings.HitAIEnemy:
+				if (!IsFromLocalPlayer(message))
+				{
+					AIEnemies.DoGotHitFromPlayer(message[NetStrings.AIEnemyID].int32Value, EnumTools.GetTopArmBlockTypeFromBSON(message));
+				}
+				break;
+
+			// Mini-games and score boards: a solved puzzle's answer carries the prize's key
+			case NetStrings.StartMiniGame:
+				ArchaeologyGameUI.StartGame(message);
+				break;
+			case NetStrings.MiniGameAction:
+				if (message.ContainsKey(NetStrings.InventoryKey))
+				{
+					ArchaeologyGameUI.CompleteGame(message);
+				}
+				else
+				{
+					ArchaeologyGameUI.HandleGameActionResponse(message);
+				}
+				break;
+			case NetStrings.StopMiniGame:
+				ArchaeologyGameUI.StopGame(message);
+				break;
+			case NetStrings.GetScoreBoardData:
+				if (actionGetScoreBoardPlayerDatas != null)
+				{
+					actionGetScoreBoardPlayerDatas(message[NetStrings.ScoreBoardIDs].stringListValue.ToArray(), message[NetStrings.ScoreBoardNames].stringListValue.ToArray(), GetPlayerDatas(message, playerDatasKey));
+				}
+				break;
+			case NetStrings.GetBattleScoreBoardData:
+				if (actionGetBattleScoreBoardPlayerDatas != null)
+				{
+					actionGetBattleScoreBoardPlayerDatas(message[NetStrings.ScoreBoardIDs].stringListValue.ToArray(), message[NetStrings.BattleKills].int32ListValue.ToArray(), message[NetStrings.BattleDeaths].int32ListValue.ToArray());
+				}
 				break;
 
 			default:
@@ -562,6 +673,25 @@ public partial class NetworkClient
 			int collectableId = CollectableData.GetCollectableIdFromBSON(message);
 			worldController.world.RemoveCollectableIfPossible(collectableId);
 			worldController.RemoveCollectable(collectableId, false);
+		}
+	}
+
+	// A lock conversion made: what it took leaves the inventory and the lock made comes in, then
+	// the conversion screen plays it. A refused one only ends the wait.
+	private void HandleWorldLockConversion(string messageId, BSONObject message)
+	{
+		if (!message[NetStrings.Success].boolValue)
+		{
+			Debug.Log("Lock conversion refused: " + messageId);
+			LoadingScreenController.HideLoading();
+			return;
+		}
+		StaticPlayer.playerData.RemoveItemFromBSONBinary(message[NetStrings.adminRemoveItem].binaryValue);
+		StaticPlayer.playerData.AddItemFromBSONBinary(message[NetStrings.adminAddItem].binaryValue);
+		System.Action<BSONObject> conversionDone = messageId == "CompressWorldLock" ? OnWorldLockCompressMessage : OnWorldLockDeCompressMessage;
+		if (conversionDone != null)
+		{
+			conversionDone(message);
 		}
 	}
 

@@ -24,6 +24,11 @@ public static class QuestGivers
 		QuestGivers.questGiverList[questID].AddToQuestLine(phase);
 	}
 
+	public static void ClearQuestGivers()
+	{
+		QuestGivers.questGiverList = new Dictionary<string, QuestGivers.QuestGiver>();
+	}
+
 	public static List<string> GetIDs()
 	{
 		List<string> list = new List<string>();

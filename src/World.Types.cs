@@ -292,6 +292,12 @@ public partial class World
         YardLamp = 552,
         ZombieTrap = 553,
 
+        // Crafting and familiar items: a blueprint (the replicator makes its result), a second shard
+        // and the familiar food the FAM food machine makes
+        BlueprintGoldenToilet = 554,
+        ShardFire = 555,
+        FAMFoodBasic = 556,
+
         Undefined = 738,
 
         // Familiars and the world-of-the-week trophy keep the numbers InventoryDataFactory indexes

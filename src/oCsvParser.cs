@@ -19,7 +19,12 @@ public static class oCsvParser {
 		{CSVType.InventorySpace, ParseInventorySpace},
 		{CSVType.LocalizationGeneric, ParseLocalizationGeneric},
 		{CSVType.LocalizationItems, ParseLocalizationItems},
-		{CSVType.FacialExpressions, ParseFacialExpressions}
+		{CSVType.FacialExpressions, ParseFacialExpressions},
+		{CSVType.Blueprints, ParseBlueprints},
+		{CSVType.Familiars, ParseFamiliars},
+		{CSVType.FamiliarFoods, ParseFamiliarFoods},
+		{CSVType.QuestGivers, ParseQuestGivers},
+		{CSVType.DailyQuests, ParseDailyQuests}
 	};
 #endregion
 
@@ -633,6 +638,144 @@ public static class oCsvParser {
 			line = tr.ReadLine();
 		}
 		TextManager.InitItemEntries (strippedLinesOld);
+	}
+
+	//Parse blueprints.csv: blueprint item, result item, then each required shard and its amount
+	static void ParseBlueprints(string inputString) {
+		TextReader tr = new StringReader(inputString);
+		string line = tr.ReadLine();
+		Blueprints.ClearBlueprints();
+
+		while (line != null) {
+			if (line.Length > 2) {
+				string[] items = line.Split(splitChar);
+				Blueprints.Blueprint blueprint = Blueprints.AddBlueprint(ParseBlockType(items[0]), ParseBlockType(items[1]));
+				for (int i = 2; i + 1 < items.Length; i += 2) {
+					blueprint.AddRequiredShard(ParseBlockType(items[i]), int.Parse(items[i + 1]));
+				}
+			}
+			line = tr.ReadLine();
+		}
+	}
+
+	//Parse familiars.csv: familiar, the forms it evolves into, evolve time in hours, evolve price, what it eats and how much a level
+	static void ParseFamiliars(string inputString) {
+		TextReader tr = new StringReader(inputString);
+		string line = tr.ReadLine();
+		Familiars.ClearAllFamiliarData();
+
+		while (line != null) {
+			if (line.Length > 2) {
+				string[] items = line.Split(splitChar);
+				string[] evolvesInto = items[1].Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+				string[] eatsPerLevel = items[5].Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+				Familiars.AddFamiliarData(
+					ParseBlockType(items[0]),
+					System.Array.ConvertAll(evolvesInto, ParseBlockType),
+					int.Parse(items[2]),
+					int.Parse(items[3]),
+					ParseBlockType(items[4]),
+					System.Array.ConvertAll(eatsPerLevel, int.Parse));
+			}
+			line = tr.ReadLine();
+		}
+	}
+
+	//Parse familiarFoods.csv: food, craft time in hours, instant buy price, uses stock (0/1), then each required item: name, item type, amount
+	static void ParseFamiliarFoods(string inputString) {
+		TextReader tr = new StringReader(inputString);
+		string line = tr.ReadLine();
+		FamiliarFoodDatas.ClearFamiliarFoodDatas();
+
+		while (line != null) {
+			if (line.Length > 2) {
+				string[] items = line.Split(splitChar);
+				FamiliarFoodDatas.FamiliarFoodData food = FamiliarFoodDatas.AddFamiliarFoodData(ParseBlockType(items[0]), int.Parse(items[1]), int.Parse(items[2]), items[3] == "1");
+				for (int i = 4; i + 2 < items.Length; i += 3) {
+					PlayerData.InventoryItemType itemType = (PlayerData.InventoryItemType)System.Enum.Parse(typeof(PlayerData.InventoryItemType), items[i + 1]);
+					food.AddRequiredItem(new PlayerData.InventoryKey(ParseBlockType(items[i]), itemType), int.Parse(items[i + 2]));
+				}
+			}
+			line = tr.ReadLine();
+		}
+	}
+
+	//Parse questGivers.csv: a phase a line, in order. Quest id, simple quest (0/1), start title, end title, start description,
+	//end description, short description, confirm text, three requirements, alternative requirements (0/1), prize, wave,
+	//wave step (0/1), required world random event. An item is "id TYPE amount".
+	static void ParseQuestGivers(string inputString) {
+		TextReader tr = new StringReader(inputString);
+		string line = tr.ReadLine();
+		QuestGivers.ClearQuestGivers();
+
+		while (line != null) {
+			if (line.Length > 2) {
+				string[] items = line.Split(splitChar);
+				if (QuestGivers.GetQuestGiver(items[0]) == null) {
+					QuestGivers.QuestGiver giver = new QuestGivers.QuestGiver(items[0]);
+					giver.SetSimpleQuest(items[1] == "1");
+					QuestGivers.AddNewQuestGiver(giver);
+				}
+				WorldRandomEventType eventRequirement = items[15].Length > 0 ? (WorldRandomEventType)System.Enum.Parse(typeof(WorldRandomEventType), items[15]) : WorldRandomEventType.None;
+				QuestGivers.AddPhaseToQuest(items[0], new QuestGivers.QuestGiverPhase(items[2], items[3], items[4], items[5], items[6], items[7],
+					ParseQuestItem(items[8]), ParseQuestItem(items[9]), ParseQuestItem(items[10]), items[11] == "1",
+					ParseQuestItem(items[12]), int.Parse(items[13]), items[14] == "1", eventRequirement));
+			}
+			line = tr.ReadLine();
+		}
+	}
+
+	static QuestGivers.QuestItem ParseQuestItem(string value) {
+		string[] parts = value.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length < 3) {
+			return null;
+		}
+		QuestGivers.QuestItem item = new QuestGivers.QuestItem();
+		item.id = parts[0];
+		item.itemType = (QuestGivers.QuestItem.QuestItemType)System.Enum.Parse(typeof(QuestGivers.QuestItem.QuestItemType), parts[1], true);
+		item.amount = short.Parse(parts[2]);
+		item.blockType = EnumTools.IsValidBlockTypeEnum(item.id) ? ParseBlockType(item.id) : World.BlockType.NONE;
+		return item;
+	}
+
+	//Parse dailyQuests.csv: quest class, id, name, target world, title, description, dialogue and complete message (pages
+	//split by |), extra args, requirement type, requirement item, requirement amount, requirement is a seed (0/1), prize type,
+	//prize is a seed (0/1), prize items, amounts and weights (space separated), weight, tutorial quest (0/1), icon
+	static void ParseDailyQuests(string inputString) {
+		TextReader tr = new StringReader(inputString);
+		string line = tr.ReadLine();
+		DailyQuestGiver.questList = null;
+		DailyQuestGiver.tutorialQuestList = null;
+
+		while (line != null) {
+			if (line.Length > 2) {
+				string[] items = line.Split(splitChar);
+				DailyQuest quest;
+				switch (items[0]) {
+					case "InventoryTrackingQuest": quest = new InventoryTrackingQuest(); break;
+					case "WorldTrackingQuest": quest = new WorldTrackingQuest(); break;
+					case "InventorySizeQuest": quest = new InventorySizeQuest(); break;
+					default: quest = new TrackingQuest(); break;
+				}
+				quest.Init(items[1], items[2], items[3], items[4], items[5], items[6].Split('|'), items[7].Split('|'),
+					(DailyQuest.ExtraArgsType)System.Enum.Parse(typeof(DailyQuest.ExtraArgsType), items[8], true),
+					(DailyQuest.PrizeType)System.Enum.Parse(typeof(DailyQuest.PrizeType), items[9], true),
+					items[10], int.Parse(items[11]), items[12] == "1",
+					(DailyQuest.PrizeType)System.Enum.Parse(typeof(DailyQuest.PrizeType), items[13], true),
+					items[14] == "1",
+					items[15].Split(' '),
+					System.Array.ConvertAll(items[16].Split(' '), int.Parse),
+					System.Array.ConvertAll(items[17].Split(' '), int.Parse));
+				quest.isTutorialQuest = items[19] == "1";
+				quest.SetIconName(items[20]);
+				DailyQuestGiver.AddQuest(quest, int.Parse(items[18]));
+			}
+			line = tr.ReadLine();
+		}
+	}
+
+	static World.BlockType ParseBlockType(string name) {
+		return name.Length > 0 ? (World.BlockType)EnumTools.TurnBlockTypeStringToInt(name) : World.BlockType.None;
 	}
 
 #endregion

@@ -167,6 +167,7 @@ namespace LocalGameServer
                     break;
                 case "ReadyToPlay":
                     server.SendToWorld(player.world, player.GetAsNetworkPlayer(true), player);
+                    server.EnemiesForNewPlayer(player.world, this);
                     break;
                 case "LeaveWorld":
                     server.LeaveWorld(this);
@@ -191,8 +192,11 @@ namespace LocalGameServer
                     player.statusIcon = m["StatusIcon"].int32Value;
                     PassOn(m);
                     break;
-                case "PlayPlayerAudio":
                 case "ShowFaceAnimation":
+                    player.faceAnimation = m["AnimationNames"].int32Value;
+                    PassOn(m);
+                    break;
+                case "PlayPlayerAudio":
                 case "PlayerActivateOutPortal":
                 case "PlayerActivateInPortal":
                 case "Resurrect":
@@ -243,6 +247,141 @@ namespace LocalGameServer
                     break;
                 case "WorldItemUpdate":
                     HandleWorldItemUpdate(m);
+                    break;
+
+                // Crafting, familiars and quests (ClientSession.Crafting.cs, .Familiars.cs, .Quests.cs)
+                case "CraftBlueprint":
+                    HandleCraftBlueprint(m);
+                    break;
+                case "ConvertItems":
+                case "ConvertShards":
+                    HandleConvert(id, m);
+                    break;
+                case "GetInventoryData":
+                    HandleGetInventoryData(m);
+                    break;
+                case "CraftFAMFood":
+                    HandleCraftFAMFood(m);
+                    break;
+                case "CollectFAMFood":
+                    HandleCollectFAMFood(m);
+                    break;
+                case "InstantBuyFAMFood":
+                    HandleInstantBuyFAMFood(m);
+                    break;
+                case "SkipWaitingTime":
+                    HandleSkipWaitingTime(m);
+                    break;
+                case "StartFamiliarEvolve":
+                    HandleStartFamiliarEvolve(m);
+                    break;
+                case "CollectFamiliarFromEvolverator":
+                    HandleCollectFamiliarFromEvolverator(m);
+                    break;
+                case "FamiliarFeed":
+                    HandleFamiliarFeed(m);
+                    break;
+                case "FamiliarRename":
+                    HandleFamiliarRename(m);
+                    break;
+                case "QuestStarted":
+                    HandleQuestStarted(m);
+                    break;
+                case "CompleteQuestPhase":
+                    HandleCompleteQuestPhase(m);
+                    break;
+                case "GetDailyQuest":
+                    HandleGetDailyQuest(m);
+                    break;
+                case "DiscardDailyQuest":
+                    HandleDiscardDailyQuest(m);
+                    break;
+
+                // World item settings and locks (ClientSession.Wrench.cs)
+                case "AdjustStorageAndInventory":
+                    HandleAdjustStorageAndInventory(m);
+                    break;
+                case "CompressWorldLock":
+                case "DeCompressWorldLock":
+                    HandleCompressWorldLock(id, m);
+                    break;
+                case "ChangeWorldMusic":
+                case "UpdateDeathCounter":
+                case "WorldRating":
+                case "ResetScores":
+                case "ResetBattleScores":
+                    HandleWorldSetting(id, m);
+                    break;
+                case "GetLockRightsListPlayerDatas":
+                    HandleLockRightsPlayerDatas(m);
+                    break;
+                case "HitAIEnemy":
+                    HandleHitAIEnemy(m);
+                    break;
+
+                // Mini-games and score boards (ClientSession.MiniGames.cs)
+                case "StartMiniGame":
+                    HandleStartMiniGame(m);
+                    break;
+                case "MiniGameAction":
+                    HandleMiniGameAction(m);
+                    break;
+                case "StopMiniGame":
+                    if (puzzle != null)
+                    {
+                        StopPuzzle(MiniGameCancelled);
+                    }
+                    break;
+                case "GetScoreBoardData":
+                    SendScoreBoardData();
+                    break;
+                case "GetBattleScoreBoardData":
+                    SendBattleScoreBoardData();
+                    break;
+
+                // Other players: trades, info cards, reports (ClientSession.Trade.cs, ClientSession.Players.cs)
+                case "Trade":
+                    server.HandleTrade(player, m);
+                    break;
+                case "QueryPlayerInfo":
+                    HandleQueryPlayerInfo(m["UserID"].stringValue);
+                    break;
+                case "ChatReport":
+                    HandleChatReport(m);
+                    break;
+
+                // Admin and moderator tools (ClientSession.Admin.cs); a world lock's owner kicks and
+                // bans from the world too (ClientSession.Wrench.cs)
+                case "KickPlayer":
+                case "BanPlayer":
+                    if (!HandleKickFromWorld(id, m))
+                    {
+                        HandleAdminTool(id, m);
+                    }
+                    break;
+                case "BanPlayerFromGame":
+                case "WarnPlayer":
+                case "AdminKillPlayer":
+                case "WarpPlayer":
+                case "LockWorld":
+                case "UnlockWorld":
+                case "SetEditWorldByAdmin ":
+                case "SetGoThroughDoorsByAdmin":
+                case "QueryReportsByAdmin":
+                case "MarkReportAsResolvedByAdmin":
+                case "QueryPlayerLocationByAdmin":
+                    HandleAdminTool(id, m);
+                    break;
+
+                // Expressions (ClientSession.Expressions.cs)
+                case "BuyExpression":
+                    HandleBuyExpression(m["Expression"].int32Value);
+                    break;
+                case "ExpressionList":
+                    player.expressions = m["ExpressionList"].int32ListValue;
+                    break;
+                case "SaveExpressionNotifyList":
+                    player.expressionNotifyList = m["ExpressionNotifyList"].int32ListValue;
                     break;
 
                 default:
@@ -461,6 +600,10 @@ namespace LocalGameServer
         {
             worldName = worldName.ToUpperInvariant();
             int result = IsValidWorldName(worldName) ? JoinOk : JoinNotValidWorldName;
+            if (result == JoinOk)
+            {
+                result = server.GetAdminJoinRefusal(player, worldName);
+            }
             Send(new BSONObject { ["ID"] = "TryToJoinToWorld", ["World"] = worldName, ["JoinResponse"] = result });
         }
 
@@ -528,6 +671,10 @@ namespace LocalGameServer
             // The item placed: the seed, else the block of the layer's kind.
             player.AddItem(blockType | ((id == "SetSeed" ? SeedInventoryItemType : server.csvFiles.GetInventoryItemType(blockType)) << 24), -1);
             SendToWorldWithSender(m);
+            if (id == "SetBlock")
+            {
+                SetLockOwner(world, x, y, blockType);
+            }
         }
 
         // The hit goes to the others to show; a block whose hits run out is gone and drops itself.

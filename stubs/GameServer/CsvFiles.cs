@@ -35,6 +35,11 @@ namespace LocalGameServer
         private readonly List<(string first, string second, int result)> crossBreedings = new List<(string, string, int)>();
         // Column 60: a new block of the type starts with its animation on.
         private readonly HashSet<int> newBlockAnimationOn = new HashSet<int>();
+        // Column 5: the block's class (World.BlockClass name: LockWorld, LockSmall, ...).
+        private readonly Dictionary<int, string> blockClasses = new Dictionary<int, string>();
+        // Column 6: the block has a collider (1) or not (0).
+        private bool defaultHasCollider = true;
+        private readonly Dictionary<int, bool> hasCollider = new Dictionary<int, bool>();
 
         public CsvFiles(string folder)
         {
@@ -54,6 +59,7 @@ namespace LocalGameServer
                 {
                     int.TryParse(items[8], out defaultHitsRequired);
                     defaultInventoryItemType = Math.Max(0, Array.IndexOf(inventoryItemTypeNames, items[2].Trim()));
+                    defaultHasCollider = items[6].Trim() != "0";
                 }
                 if (items.Length > 42)
                 {
@@ -123,6 +129,14 @@ namespace LocalGameServer
                 {
                     newBlockAnimationOn.Add(blockType);
                 }
+                if (items[5].Trim().Length > 0)
+                {
+                    blockClasses[blockType] = items[5].Trim();
+                }
+                if (items[6].Trim().Length > 0)
+                {
+                    hasCollider[blockType] = items[6].Trim() != "0";
+                }
             }
         }
 
@@ -190,6 +204,18 @@ namespace LocalGameServer
         public int GetGemValue(int gemType)
         {
             return gemType >= 0 && gemType < gemValues.Length ? gemValues[gemType] : 0;
+        }
+
+        public bool HasCollider(int blockType)
+        {
+            bool collider;
+            return blockType != 0 && (hasCollider.TryGetValue(blockType, out collider) ? collider : defaultHasCollider);
+        }
+
+        public string GetBlockClass(int blockType)
+        {
+            string blockClass;
+            return blockClasses.TryGetValue(blockType, out blockClass) ? blockClass : string.Empty;
         }
 
         public bool IsNewBlockAnimationOn(int blockType)

@@ -220,6 +220,10 @@ namespace LocalGameServer
             if (!worlds.TryGetValue(worldName, out world))
             {
                 world = new ServerWorld(worldName, csvFiles);
+                if (worldName == TutorialWorldName)
+                {
+                    LayOutTutorialWorld(world);
+                }
                 worlds[worldName] = world;
                 Log("created world " + worldName);
             }
@@ -233,6 +237,7 @@ namespace LocalGameServer
             {
                 return;
             }
+            CancelTradesOf(session.player);
             world.players.Remove(session.player);
             session.player.world = null;
             SendToWorld(world, new BSONObject { ["ID"] = "PlayerLeft", ["UserID"] = session.player.userId }, null);

@@ -28,6 +28,12 @@ namespace LocalGameServer
         public int inventorySlots = 20;
         public int statusIcon;
         public int beltItem;
+        // PlayerData.AdminStatus: 0 none, 1 moderator, 2 admin.
+        public int adminStatus;
+        // The expression belt (null: the game's default one), the expressions bought and those seen.
+        public List<int> expressions;
+        public readonly List<int> boughtExpressions = new List<int>();
+        public List<int> expressionNotifyList = new List<int>();
         public readonly DateTime accountAge = DateTime.UtcNow;
         public readonly Dictionary<int, short> inventory = new Dictionary<int, short>();
         // Hot spot index -> block type, as the player's wearable and weapon changes told.
@@ -36,6 +42,16 @@ namespace LocalGameServer
         public readonly List<string> friendRequestIds = new List<string>();
         public readonly List<string> recentWorlds = new List<string>();
         public readonly List<string> favoriteWorlds = new List<string>();
+        // Inventory item data by inventory key (a familiar's name, level, food), as the item's document;
+        // the quests by id ({phase, phaseState}) and the daily quest slots' holders ({questId, nextTimeSlot, progress}).
+        public readonly Dictionary<int, BSONObject> inventoryData = new Dictionary<int, BSONObject>();
+        public readonly BSONObject quests = new BSONObject();
+        public readonly BSONArray dailyQuests = new BSONArray
+        {
+            new BSONObject { ["questId"] = string.Empty, ["nextTimeSlot"] = 0L },
+            new BSONObject { ["questId"] = string.Empty, ["nextTimeSlot"] = 0L },
+            new BSONObject { ["questId"] = string.Empty, ["nextTimeSlot"] = 0L }
+        };
 
         public ClientSession session;
         // Playing on another device, through another server.
@@ -44,6 +60,8 @@ namespace LocalGameServer
         public double posX;
         public double posY;
         public int animation;
+        // The face expression the player last showed (AnimationNames number).
+        public int faceAnimation;
         public int direction;
         public string location = "#menu";
 
@@ -68,8 +86,23 @@ namespace LocalGameServer
                 ["skin"] = skinColorIndex,
                 ["gender"] = gender,
                 ["countryCode"] = countryCode,
-                ["accountAge"] = accountAge.Ticks
+                ["accountAge"] = accountAge.Ticks,
+                ["playerAdminStatusKey"] = adminStatus,
+                ["boughtExpressions"] = new List<int>(boughtExpressions),
+                ["expressionsNotify"] = new List<int>(expressionNotifyList)
             };
+            if (expressions != null)
+            {
+                bson["expressions"] = new List<int>(expressions);
+            }
+            BSONObject invData = new BSONObject();
+            foreach (KeyValuePair<int, BSONObject> data in inventoryData)
+            {
+                invData[data.Key.ToString()] = data.Value;
+            }
+            bson["invData"] = invData;
+            bson["quests"] = quests;
+            bson["dailyQuests"] = dailyQuests;
             return SimpleBSON.Dump(bson);
         }
 
@@ -150,7 +183,8 @@ namespace LocalGameServer
                 ["CountryCode"] = countryCode,
                 ["IsVIP"] = false,
                 ["inPortal"] = cameFromPortal,
-                ["StatusIcon"] = statusIcon
+                ["StatusIcon"] = statusIcon,
+                ["PlayerAdminStatus"] = adminStatus
             };
         }
     }

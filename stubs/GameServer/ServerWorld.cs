@@ -30,8 +30,10 @@ namespace LocalGameServer
         // Planted seeds by map point (x * Height + y), as SeedData's documents.
         public readonly Dictionary<int, BSONObject> seeds = new Dictionary<int, BSONObject>();
         public readonly List<ServerPlayer> players = new List<ServerPlayer>();
-        public readonly int spawnX;
-        public readonly int spawnY;
+        // The race's results, as World.ScorePair's documents (userId, raceTimeInMilliseconds, deaths).
+        public readonly BSONArray raceScores = new BSONArray();
+        public int spawnX;
+        public int spawnY;
         public int backgroundType;
         public int musicIndex;
         private int nextCollectableId = 1;

@@ -1,7 +1,7 @@
 // Stand-in for the game server's world serialisation: a ServerWorld as the document the client's
 // World.SetWorldFromBSON reads (WorldName, WorldSizeX/Y, the three layers as little-endian int16 block
 // numbers indexed y * WorldSizeX + x, WorldItems with x and y, Collectables, PlantedSeeds,
-// StartPoint, SpawnPoint, musicIndex, BackgroundType).
+// StartPoint, SpawnPoint, musicIndex, BackgroundType, RaceScores).
 using System.Collections.Generic;
 using Kernys.Bson;
 
@@ -44,7 +44,8 @@ namespace LocalGameServer
                 ["StartPoint"] = new BSONObject { ["x"] = world.spawnX, ["y"] = world.spawnY },
                 ["SpawnPoint"] = new BSONObject { ["x"] = world.spawnX, ["y"] = world.spawnY },
                 ["musicIndex"] = world.musicIndex,
-                ["BackgroundType"] = world.backgroundType
+                ["BackgroundType"] = world.backgroundType,
+                ["RaceScores"] = world.raceScores
             };
         }
 

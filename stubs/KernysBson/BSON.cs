@@ -179,6 +179,8 @@ namespace Kernys.Bson
 
         public void Add(BSONValue value) => mList.Add(value);
 
+        public void Clear() => mList.Clear();
+
         public IEnumerator<BSONValue> GetEnumerator() => mList.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
