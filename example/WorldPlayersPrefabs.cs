@@ -1,8 +1,9 @@
 // The world scene's share for the other players and trading, as the scene and prefab files hold it
 // (RootUI finds a menu's prefab by the menu's type name): the trade confirmation, the info card of
 // another player, the own player's info, the list to pick a player of the world from; and in the
-// scene the trade visualization the particle manager copies (the items flying between the traders)
-// and the world controller's player rig that draws the own player in the player info.
+// scene the trade visualization the particle manager copies (the items flying between the traders),
+// the world controller's player rig that draws the own player in the player info, and the trade
+// request's icon and button on the speech bubble prefab.
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -34,6 +35,13 @@ public static class WorldPlayersPrefabs
     {
         GameObject.FindGameObjectWithTag("ParticleManager").GetComponent<ParticleManager>().tradeVisualizationPrefab = TradeVisualization();
         GameObject.FindGameObjectWithTag("WorldController").GetComponent<WorldController>().characterUIWrapper = CharacterCreationPrefabs.PlayerRenderingForUI();
+
+        // The speech bubble prefab is the trade request bubble too (SpeechBubbleManager): the icon
+        // and button in its bubble, and the message background the trade bubble hides.
+        var speech = GameObject.FindGameObjectWithTag("FreeSpaceController").GetComponent<FreeSpaceController>().speechBubblePrefab.transform;
+        WorldUiPrefabs.Ui<Image>(speech, "Bubble/Icon", 64f, 64f);
+        WorldUiPrefabs.ImageButton(speech, "Bubble/Button", 96f, 96f);
+        WorldUiPrefabs.Ui<Image>(speech, "MessageBG", 200f, 40f);
     }
 
     // The traded items flying from each trader to the other: four wrappers a side (block or seed

@@ -270,6 +270,7 @@ public partial class NetworkClient
 				ControllerHelper.worldController.player.WarpPlayer(new Vector3((float)message["PlayerPosX"].doubleValue,
 					(float)message["PlayerPosY"].doubleValue, ControllerHelper.worldController.player.transform.position.z));
 				break;
+			// The answer to an expression bought with gems (ExpressionBuyUI waits for it).
 			case "BuyExpression":
 				if (OnExpressionBuy != null) OnExpressionBuy(message);
 				break;

@@ -47,6 +47,10 @@ public partial class Player : MonoBehaviour {
                                 isHitSuccessful = false;
                                 break; // successful shoot (hit player)
                             }
+                            else if (AIEnemies.HitAIEnemyByButton(hitDelay, lastPlayerDirection, GetPlayerCenterPoint(), ControllerHelper.worldController.ConvertMapPointToWorldPoint(hitPoint), currentPlayerMapPoint, hitPoint, GetTopArmBlockType())) {
+                                isHitSuccessful = false;
+                                break; // successful shoot (hit AI enemy)
+                            }
                             else if (ControllerHelper.worldController.MineBlockWaterWithTool(hitDelay, false, hitPoint, GetTopArmBlockType(), false)) {
                                 isHitSuccessful = false;
                                 break; // successful shoot
@@ -214,6 +218,9 @@ public partial class Player : MonoBehaviour {
 
                                 bool isHitSuccessful = true;
                                 if (ControllerHelper.worldController.MineOtherPlayerWithTool(hitDelay, true, hitPosition, hitPoint, GetTopArmBlockType(), true)) {
+                                    isHitSuccessful = false;
+                                }
+                                else if (AIEnemies.HitAIEnemy(hitDelay, hitPosition, hitPoint, GetTopArmBlockType())) {
                                     isHitSuccessful = false;
                                 }
                                 else if (ControllerHelper.worldController.MineBlockWaterWithTool(hitDelay, true, hitPoint, GetTopArmBlockType(), true)) {

@@ -577,8 +577,7 @@ public class TitleScreenLogic : MonoBehaviour
         }
         public void onClick(AndroidJavaObject obj, int value)
         {
-            instance.isConnectionRetryVisible = false;
-            instance.StartCoroutine(instance.WaitForConnection());
+            instance.RetryConnection();
         }
     }
 

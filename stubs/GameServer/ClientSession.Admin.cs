@@ -29,11 +29,7 @@ namespace LocalGameServer
                     SendReports(m["ReportTime"].int32Value, m["ReportReason"].stringValue);
                     return;
                 case "MarkReportAsResolvedByAdmin":
-                    int key;
-                    if (int.TryParse(m["ReportKey"].stringValue, out key) && key >= 0 && key < server.reports.Count)
-                    {
-                        server.reports[key].resolvedBy = player.name + "*" + DateTime.UtcNow.ToString(ReportTimeFormat, CultureInfo.InvariantCulture);
-                    }
+                    server.reports[int.Parse(m["ReportKey"].stringValue)].resolvedBy = player.name + "*" + DateTime.UtcNow.ToString(ReportTimeFormat, CultureInfo.InvariantCulture);
                     return;
                 case "QueryPlayerLocationByAdmin":
                     ServerPlayer other = server.FindPlayerById(m["UserID"].stringValue) ?? server.FindPlayerByName(m["UserID"].stringValue);

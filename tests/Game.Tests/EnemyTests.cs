@@ -21,10 +21,14 @@ public class EnemyTests
 
     static AIEnemyMonoBehaviourBase TheEnemy() => Controller.aiEnemyMonoBehaviours.Values.FirstOrDefault();
 
-    // A strike where the enemy stands, as a tap on it would make it.
-    static bool Strike(AIEnemyMonoBehaviourBase enemy)
+    // A finger tapping the enemy where the main camera shows it.
+    static void Strike(Start start, AIEnemyMonoBehaviourBase enemy)
     {
-        return AIEnemies.HitAIEnemy(0f, enemy.GetAIEnemyCenterPoint(), enemy.GetCurrentRealMapPoint(), Controller.player.GetTopArmBlockType());
+        Vector3 screen = ControllerHelper.mainCamera.WorldToScreenPoint(enemy.GetAIEnemyCenterPoint());
+        InputHost.Press(0, new Vector2(screen.x, screen.y));
+        start.RunUntil(() => false, 0.1f);
+        InputHost.Release(0);
+        start.RunUntil(() => false, 0.3f);
     }
 
     [Fact]
@@ -56,9 +60,8 @@ public class EnemyTests
             int strikes = 0;
             while (Controller.aiEnemyMonoBehaviours.Count > 0 && enemy.GetAIBase() != null && enemy.GetAIBase().IsAlive() && strikes < 10)
             {
-                Assert.True(Strike(enemy));
+                Strike(start, enemy);
                 strikes++;
-                start.RunUntil(() => false, 0.3f);
             }
             Assert.Equal(server.enemyHitPoints, strikes);
             Assert.True(start.RunUntil(() => Controller.aiEnemyMonoBehaviours.Count == 0, 2f), "dead enemy not gone");
@@ -120,7 +123,7 @@ public class EnemyTests
             Assert.True(start.RunUntil(() => TheEnemy() != null, 3f), "no enemy");
             var blob = TheEnemy();
 
-            Assert.False(Strike(blob));
+            Strike(start, blob);
             var player = Controller.player;
             Assert.False(AIEnemies.HitAIEnemy(0f, player.transform.position, player.GetPlayerMapPoint(), player.GetTopArmBlockType()));
             start.RunUntil(() => false, 0.5f);

@@ -1,7 +1,6 @@
 // Facial and body expressions from the start: shown from the chat drawer's expressions menu (to the
 // server and the others in the world, and the others' to us), put on the expression belt, and
 // bought with gems when locked, each run through the game's own classes as the program joins them.
-using System.Collections.Generic;
 using System.Linq;
 using Prime31;
 using UnityEngine;

@@ -1,5 +1,6 @@
 // Other players in a world, from the start: a second player (a bot the server stand-in plays)
-// comes, moves and leaves; trading with it; reporting it.
+// comes, moves and leaves; the player lists, its card and the own player's info; trading with it
+// (asked or asking, cancelled, refused, illegal); reporting it, and the report time an admin sets.
 using System;
 using System.Linq;
 using Prime31;
@@ -37,10 +38,18 @@ public class PlayersTests
             var other = NetworkPlayers.GetOtherPlayerGameObject(botId);
             Assert.Equal(Bot, NetworkPlayers.GetNameWithId(botId));
             Assert.Equal(new BasicTypes.Vector2i(x + 3, y), Controller.ConvertWorldPointToMapPoint(other.transform.position + ConfigData.convertWorldPointToMapPointPlayerPositionHelper));
+            // Its name over it, after its flag.
+            Assert.EndsWith("name=\"999\">" + Bot, other.transform.Find("UIWrapper/PlayerName").GetComponent<TextMeshPro>().text);
 
+            // It walks over to where the server says, facing the way it goes.
             server.MoveBot(Bot, x + 6, y);
             Assert.True(start.RunUntil(() => other.transform.position.x > (x + 3) * ConfigData.tileSizeX + 0.1f, 2f), "the bot did not move");
             Assert.True(start.RunUntil(() => Math.Abs(other.transform.position.x - (x + 6) * ConfigData.tileSizeX) < 0.05f, 3f), "the bot did not get there");
+            var facing = other.transform.Find(ConfigData.playerWrapperDirectionScale);
+            Assert.Equal(1f, facing.localScale.x);
+            server.MoveBot(Bot, x + 4, y);
+            Assert.True(start.RunUntil(() => Math.Abs(other.transform.position.x - (x + 4) * ConfigData.tileSizeX) < 0.05f, 3f), "the bot did not come back");
+            Assert.Equal(-1f, facing.localScale.x);
 
             server.RemoveBot(Bot);
             Assert.True(start.RunUntil(() => NetworkPlayers.GetNetworkPlayersCount() == 0, 3f), "the bot did not leave");
@@ -87,14 +96,22 @@ public class PlayersTests
         return Menu<ActionPopupUI>(start);
     }
 
-    // The trade slot pressed, then the inventory item, and the amount slid and accepted.
+    // The trade slot pressed, then the inventory item (of more than one, the amount slid and
+    // accepted), and a moment for the offer to come back from the server.
     static void OfferInTrade(Start start, PlayerData.InventoryKey item, int amount)
     {
         Press(start, Inventory.transform, "TradeOverlay/OwnTradeItems/OverlayBG/slot1/Button");
+        bool several = StaticPlayer.playerData.GetCount(item) > 1;
         Inventory.GetTransformWithInventoryKey(item).Find("Button").GetComponent<Button>().Press();
-        var slider = Menu<SliderUI>(start).transform;
-        slider.Find("SliderItems/Slider").GetComponent<Slider>().value = amount;
-        Press(start, slider, "BottomItems/PositiveButton");
+        if (several)
+        {
+            var slider = Menu<SliderUI>(start).transform;
+            slider.Find("SliderItems/Slider").GetComponent<Slider>().value = amount;
+            Press(start, slider, "BottomItems/PositiveButton");
+        }
+        Assert.Equal(item, TradeOverlayUI.myItems[0]);
+        Assert.Equal(amount, TradeOverlayUI.myAmounts[0]);
+        start.RunUntil(() => false, 0.3f);
     }
 
     static readonly PlayerData.InventoryKey Soil = new PlayerData.InventoryKey(World.BlockType.SoilBlock, PlayerData.InventoryItemType.Block);
@@ -124,7 +141,6 @@ public class PlayersTests
 
             // Two soil blocks into the first slot, then accept: the bot locks too and the deal shows.
             OfferInTrade(start, Soil, 2);
-            Assert.Equal(Soil, TradeOverlayUI.myItems[0]);
             Press(start, Inventory.transform, "TradeOverlay/AcceptButton");
             var confirmation = Menu<TradeConfirmationUI>(start);
             Press(start, confirmation.transform, "PositiveButton");
@@ -322,8 +338,7 @@ public class PlayersTests
             Assert.True(start.RunUntil(() => TradeOverlayUI.otherPlayerItems[0] == Sand, 3f), "no trade started");
 
             // The only soil block goes in without asking how many; the trade is done from this side too.
-            Press(start, Inventory.transform, "TradeOverlay/OwnTradeItems/OverlayBG/slot1/Button");
-            Inventory.GetTransformWithInventoryKey(Soil).Find("Button").GetComponent<Button>().Press();
+            OfferInTrade(start, Soil, 1);
             Press(start, Inventory.transform, "TradeOverlay/AcceptButton");
             Press(start, Menu<TradeConfirmationUI>(start).transform, "PositiveButton");
             Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(Sand) == 4, 3f), "trade not completed");
@@ -384,6 +399,46 @@ public class PlayersTests
             Press(start, element, "Button");
             Assert.Equal(botId, picked);
             Assert.True(start.RunUntil(() => menu.GetTweenState() == MenuTweenState.Hidden, 2f));
+        }
+    }
+
+    [Fact]
+    public void TheReportTimeSliderSetsHowFarBackTheReportsAnAdminListsGo()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            string me = Host.ReturningPlayerId;
+            server.SetAdminStatus(me, LocalGameServer.GameServer.AdminStatusAdmin);
+            server.AddBot(WorldName, Bot);
+            server.AddReport(me, "bot-" + Bot, WorldName, "Spamming", "just now");
+            server.AddReport(me, "bot-" + Bot, WorldName, "Spamming", "hours ago");
+            server.GetReports()[1].time = DateTime.UtcNow.AddHours(-3);
+            Assert.True(start.RunUntil(InWorld, 20f), "not in the world");
+
+            // Nothing in the game opens the reports: opened as RootUI would; its time button opens the slider.
+            ControllerHelper.rootUI.OnOrOffMenu(typeof(AdminToolsReportsDisplaySystemUI));
+            var reports = Menu<AdminToolsReportsDisplaySystemUI>(start).transform;
+            Func<int> listed = () => reports.GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith("Element~"));
+
+            // Five minutes at first: the recent report only.
+            Press(start, reports, "SetTimeButton");
+            var slider = Menu<SliderUIForReportTime>(start).transform;
+            Assert.Equal("5", slider.Find("SliderItems/Slider/Handle Slide Area/Handle/FloatingAmountText").GetComponent<TextMeshProUGUI>().text);
+            Press(start, slider, "BottomItems/PositiveButton");
+            Assert.True(start.RunUntil(() => listed() == 1, 3f), "no reports listed");
+            Assert.Equal("Time:\n5 mins", reports.Find("TimeHeaderText").GetComponent<TextMeshProUGUI>().text);
+
+            // In hours (up to 24), one more than the five: the older report too.
+            start.RunUntil(() => false, 0.3f);
+            Press(start, reports, "SetTimeButton");
+            slider = Menu<SliderUIForReportTime>(start).transform;
+            Press(start, slider, "SliderItems/HoursButton");
+            Assert.Equal("24", slider.Find("SliderItems/MaxAmountText").GetComponent<TextMeshProUGUI>().text);
+            Press(start, slider, "SliderItems/NextButton");
+            Press(start, slider, "BottomItems/PositiveButton");
+            Assert.True(start.RunUntil(() => listed() == 2, 3f), "the older report not listed");
+            Assert.Equal("Time:\n6 hours", reports.Find("TimeHeaderText").GetComponent<TextMeshProUGUI>().text);
         }
     }
 }

@@ -13,6 +13,11 @@ public class StartTests
             Assert.True(start.RunUntil(() => SceneManager.GetSceneByName("CharacterCreation").isLoaded));
             Assert.Equal(PlayerData.TutorialState.CharacterCreation, StaticPlayer.playerData.GetTutorialState());
             Assert.True(ConfigData.GetHitsRequired(World.BlockType.SoilBlock) > 0);
+
+            // The server gone mid-run: the connection-lost path starts the game again from the title.
+            start.Host.GameServer.Stop();
+            Assert.True(start.RunUntil(() => !SceneManager.GetSceneByName("CharacterCreation").isLoaded));
+            Assert.True(SceneManager.GetSceneByName(SceneLoader.titleSceneName).isLoaded);
         }
     }
 
@@ -62,7 +67,7 @@ public class StartTests
 
             start.Host.GameServer.Start();
             AndroidDialog.PressNeutralButton();
-            Assert.True(start.RunUntil(() => StaticPlayer.playerData != null));
+            Assert.True(start.RunUntil(() => SceneManager.GetSceneByName("CharacterCreation").isLoaded));
         }
     }
 }

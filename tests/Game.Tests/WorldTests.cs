@@ -259,7 +259,6 @@ public class WorldTests
             server.PutSeed(WorldName, x - 4, y, (int)World.BlockType.SoilBlock, 2);
             Assert.True(start.RunUntil(InWorld, 20f));
             var world = Controller.world;
-            Press(start, ControllerHelper.gameplayUI.GetInventoryControl().transform.Find("UIDrawerButtonX").gameObject);
 
             // A block: shown at once as a waiting block, set when the server says so.
             SelectItem(start, World.BlockType.SoilBlock, PlayerData.InventoryItemType.Block);
@@ -312,7 +311,6 @@ public class WorldTests
             server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 5);
             Assert.True(start.RunUntil(InWorld, 20f));
             var player = Controller.player;
-            Press(start, ControllerHelper.gameplayUI.GetInventoryControl().transform.Find("UIDrawerButtonX").gameObject);
 
             // A block selected goes on the belt, here and on the server.
             SelectItem(start, World.BlockType.Sand, PlayerData.InventoryItemType.Block);
@@ -379,7 +377,6 @@ public class WorldTests
             var sand = new PlayerData.InventoryKey(World.BlockType.Sand, PlayerData.InventoryItemType.Block);
             server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 5);
             Assert.True(start.RunUntil(InWorld, 20f));
-            Press(start, ControllerHelper.gameplayUI.GetInventoryControl().transform.Find("UIDrawerButtonX").gameObject);
 
             // Dropped items lie in front of the player.
             ItemAction(start, sand, 2);
