@@ -342,6 +342,81 @@ public partial class WorldController: MonoBehaviour
 					}
 				});
 			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.GiftBox)
+			{
+				ItemGiftBoxUI.SetGiftBoxValues(mapPoint, world.worldItemsData[mapPoint.x][mapPoint.y], delegate(bool lockSuccess) {
+					if (lockSuccess) {
+						ControllerHelper.rootUI.OnOrOffMenu (typeof(ItemGiftBoxUI));
+					} else {
+						ControllerHelper.notificationController.MakeNotification(NotificationController.NotificationType.ItemInUse, mapPoint);
+					}
+				});
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.FAMFoodMachine)
+			{
+				FFMUI.SetFFMUIValues(mapPoint, world.worldItemsData[mapPoint.x][mapPoint.y], delegate(bool lockSuccess) {
+					if (lockSuccess) {
+						ControllerHelper.rootUI.OnOrOffMenu (typeof(FFMUI));
+					} else {
+						ControllerHelper.notificationController.MakeNotification(NotificationController.NotificationType.ItemInUse, mapPoint);
+					}
+				});
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.FAMEvolverator)
+			{
+				FAMEvolveratorUI.SetFAMEvolveratorUIValues(mapPoint, world.worldItemsData[mapPoint.x][mapPoint.y], delegate(bool lockSuccess) {
+					if (lockSuccess) {
+						ControllerHelper.rootUI.OnOrOffMenu (typeof(FAMEvolveratorUI));
+					} else {
+						ControllerHelper.notificationController.MakeNotification(NotificationController.NotificationType.ItemInUse, mapPoint);
+					}
+				});
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.DeathCounter)
+			{
+				ItemDeathCounterUI.SetDeathCounterValues(mapPoint, world.GetPlayerMaxDeathsCount());
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemDeathCounterUI));
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.BattleBarrierBasic || world.GetBlockType(mapPoint) == World.BlockType.BattleBarrierBones)
+			{
+				ItemBattleBarrierUI.SetItemBattleBarrierUIValues(world.worldItemsData[mapPoint.x][mapPoint.y], mapPoint, delegate{ChangeBlock(world.GetBlockType(mapPoint), mapPoint, false, true);});
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemBattleBarrierUI));
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.ScoreBoard || world.GetBlockType(mapPoint) == World.BlockType.BattleScoreBoard)
+			{
+				ItemScoreBoardUI.SetScoreBoardValues(world.GetBlockType(mapPoint) == World.BlockType.ScoreBoard ? ItemScoreBoardUI.ScoreBoardType.RaceScore : ItemScoreBoardUI.ScoreBoardType.BattleScore, mapPoint);
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemScoreBoardUI));
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.AmateurRadio)
+			{
+				ItemAmateurRadioUI.SetAmateurRadioUIValues(mapPoint, world.worldItemsData[mapPoint.x][mapPoint.y]);
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemAmateurRadioUI));
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.DemonAltar)
+			{
+				ItemDemonAltarUI.SetItemDemonAltarUIValues(world.GetBlockType(mapPoint));
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemDemonAltarUI));
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.QuestNPC)
+			{
+				ItemQuestNPCUI.SetItemQuestNPCUIValues(world.worldItemsData[mapPoint.x][mapPoint.y], mapPoint, delegate{ChangeBlock(world.GetBlockType(mapPoint), mapPoint, false, true);});
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemQuestNPCUI));
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.RuleBot)
+			{
+				ItemRuleUI.SetItemRuleUIValues(mapPoint, world.worldItemsData[mapPoint.x][mapPoint.y]);
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemRuleUI));
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.AIEnemySpawnerBasic)
+			{
+				AIEnemySpawnerUI.SetAIEnemySpawnerUIValues(mapPoint, world.worldItemsData[mapPoint.x][mapPoint.y]);
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(AIEnemySpawnerUI));
+			}
+			else if (world.GetBlockType(mapPoint) == World.BlockType.TreasureSpawner || world.GetBlockType(mapPoint) == World.BlockType.CheckPointSpawner)
+			{
+				BlockSpawnerUI.SetBlockSpawnerUIValues(mapPoint, world.worldItemsData[mapPoint.x][mapPoint.y]);
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(BlockSpawnerUI));
+			}
 			else if (world.GetBlockType(mapPoint) == World.BlockType.TutorialBot)
 			{
 				ControllerHelper.tutorialBotMenuUI.OpenMenu(world.worldItemsData[mapPoint.x][mapPoint.y], mapPoint);

@@ -1,8 +1,7 @@
 // Familiars from the start: the FAM food machine makes a familiar food, a familiar eats and is named,
 // the Evolverator evolves a familiar of the highest level into its next form, each through the
-// game's own menus and the server stand-in. No block opens these menus in this version: a test opens
-// a machine's menu as the wrench on it would (the menu's values, the item lock, then RootUI), and
-// the familiar's info through RootUI.
+// game's own menus and the server stand-in. The wrench on a machine opens its menu; the familiar's
+// info opens through RootUI.
 using System;
 using Kernys.Bson;
 using UnityEngine;
@@ -61,7 +60,8 @@ public class FamiliarTests
             start.Host.GameServer.SetGems(Host.ReturningPlayerId, 100);
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
 
-            FFMUI.SetFFMUIValues(mapPoint, ControllerHelper.worldController.world.GetWorldItemData(mapPoint), locked => { if (locked) ControllerHelper.rootUI.OnOrOffMenu(typeof(FFMUI)); });
+            WrenchTests.TakeWrench(start);
+            WrenchTests.Tap(start, mapPoint);
             var machine = WorldSteps.Menu<FFMUI>(start);
             const string produce = "PopupBG/MainGroup/BodyBG/ProductionArea/ProduceButton";
             Assert.Equal("FAM Food Basic", WorldSteps.Text(machine.transform, "PopupBG/MainGroup/BodyBG/CraftableTitleBG/CraftableTitleLabel"));
@@ -148,7 +148,8 @@ public class FamiliarTests
             start.Host.GameServer.SetGems(Host.ReturningPlayerId, 1200);
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
 
-            FAMEvolveratorUI.SetFAMEvolveratorUIValues(mapPoint, ControllerHelper.worldController.world.GetWorldItemData(mapPoint), locked => { if (locked) ControllerHelper.rootUI.OnOrOffMenu(typeof(FAMEvolveratorUI)); });
+            WrenchTests.TakeWrench(start);
+            WrenchTests.Tap(start, mapPoint);
             var evolverator = WorldSteps.Menu<FAMEvolveratorUI>(start);
             const string crafting = "PopupBG/MainGroup/BodyBG/ProductionArea/CraftingGroup/";
             Assert.Equal("Familiar Gremlin1 A Evolution", WorldSteps.Text(evolverator.transform, "PopupBG/MainGroup/BodyBG/EvolutionTitleBG/EvolutionTitleLabel"));

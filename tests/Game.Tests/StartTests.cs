@@ -70,4 +70,27 @@ public class StartTests
             Assert.True(start.RunUntil(() => SceneManager.GetSceneByName("CharacterCreation").isLoaded));
         }
     }
+
+    // The start's objects run frame by frame: in the first frame Updater's Awake makes the network
+    // client that TitleScreenLogic's Start then finds, and the loading screen that its Awake made
+    // has named itself; the loading text steps on only after each quarter-second WaitForSeconds.
+    [Fact]
+    public void TheStartsObjectsAwakeStartAndWaitFrameByFrame()
+    {
+        using (var start = new Start())
+        {
+            EngineHost.RunFrames(1);
+            Assert.NotNull(ControllerHelper.networkClient);
+            var screen = LoadingScreenController.GetInstance();
+            Assert.NotNull(screen);
+
+            LoadingScreenController.ShowLoading("Loading");
+            var label = screen.transform.Find("Loading Screen/Label").GetComponent<TMPro.TextMeshProUGUI>();
+            Assert.Equal("Loading.  <size=-44>.", label.text);
+            EngineHost.RunFrames((int)(0.2f / EngineHost.FrameTime));
+            Assert.Equal("Loading.  <size=-44>.", label.text);
+            EngineHost.RunFrames((int)(0.1f / EngineHost.FrameTime));
+            Assert.Equal("Loading.. <size=-44>.", label.text);
+        }
+    }
 }

@@ -25,7 +25,7 @@ public class WrenchTests
     }
 
     // A finger tapping the world at a map point (on the screen where the main camera shows it).
-    static void Tap(Start start, Vector2i mapPoint)
+    internal static void Tap(Start start, Vector2i mapPoint)
     {
         Vector3 screen = ControllerHelper.mainCamera.WorldToScreenPoint(Controller.ConvertMapPointToWorldPoint(mapPoint));
         InputHost.Press(0, new Vector2(screen.x, screen.y));
@@ -46,7 +46,7 @@ public class WrenchTests
     static BeltControl Belt => ControllerHelper.gameplayUI.GetInventoryControl().transform.parent.GetComponentInChildren<BeltControl>();
 
     // The wrench's slot is the belt's second tool slot.
-    static void TakeWrench(Start start)
+    internal static void TakeWrench(Start start)
     {
         Transform wrench = null;
         int tools = 0;
@@ -529,53 +529,58 @@ public class WrenchTests
 
     static void Show(Type menu) => ControllerHelper.rootUI.OnOrOffMenu(menu);
 
-    static void ChangeBlock(Vector2i mapPoint) => Controller.ChangeBlock(Controller.world.GetBlockType(mapPoint), mapPoint, false, true);
+    // Waits until the camera, which follows the player and makes room for the drawers, stands still.
+    static void WaitCameraStill(Start start)
+    {
+        Transform camera = ControllerHelper.mainCamera.transform;
+        Vector3 was;
+        int waits = 0;
+        do
+        {
+            was = camera.position;
+            start.RunUntil(() => false, 0.1f);
+        } while ((camera.position - was).sqrMagnitude > 1e-4f && ++waits < 30);
+    }
 
-    // A world item screen nothing opens in this version: its block, where it stands from the spawn
-    // point and its record's class, how the screen is opened (as the wrench opens the others: values
-    // set, menu shown), what the user does there, and what the server then keeps.
+    // A world item screen: its block, where it stands from the spawn point and its record's class
+    // (the wrench on it opens the screen), or for a screen no block opens in this version how it is
+    // opened (values set, menu shown); what the user does there, and what the server then keeps.
     sealed class ScreenRow
     {
         public Type menu;
         public World.BlockType block;
         public int dx, dy;
         public string className;
-        public Action<Vector2i, WorldItemBase> open;
+        public Action open;
         public Action<Start> edit;
         public Func<Start, Vector2i, bool> saved;
     }
 
     [Fact]
-    public void TheItemScreensNothingOpensInThisVersionSaveTheirSettingsThroughTheirHandlers()
+    public void TheWrenchOpensEachOtherItemScreenAndItSavesItsSettings()
     {
         var rows = new[]
         {
             new ScreenRow { menu = typeof(ItemGiftBoxUI), block = World.BlockType.GiftBox, dx = 1, className = nameof(GiftBoxData),
-                open = (at, item) => ItemGiftBoxUI.SetGiftBoxValues(at, item, locked => { if (locked) Show(typeof(ItemGiftBoxUI)); }),
                 edit = start => { Click<ItemGiftBoxUI>(start, "PopupBG/SetAmountButton"); Slide(start, 3); WaitOpen<ItemGiftBoxUI>(start); Click<ItemGiftBoxUI>(start, "PopupBG/PositiveButton"); },
                 saved = (start, at) => Saved(start, at, "takeAmount")?.int32Value == 3 },
             new ScreenRow { menu = typeof(ItemDeathCounterUI), block = World.BlockType.DeathCounter, dx = 2,
-                open = (at, item) => ItemDeathCounterUI.SetDeathCounterValues(at, Controller.world.GetPlayerMaxDeathsCount()),
                 edit = start => { Click<ItemDeathCounterUI>(start, "AdjustButton"); Slide(start, 5); WaitOpen<ItemDeathCounterUI>(start); Click<ItemDeathCounterUI>(start, "PositiveButton"); },
                 saved = (start, at) => start.Host.GameServer.GetWorldValue(WorldName, "PlayerMaxDeathsCount") == 5 && Controller.world.GetPlayerMaxDeathsCount() == 5 },
             new ScreenRow { menu = typeof(ItemBattleBarrierUI), block = World.BlockType.BattleBarrierBasic, dx = 3, className = nameof(BattleBarrierBasicData),
-                open = (at, item) => ItemBattleBarrierUI.SetItemBattleBarrierUIValues(item, at, () => ChangeBlock(at)),
                 edit = start => { Click<ItemBattleBarrierUI>(start, "OpenToggleButton"); Click<ItemBattleBarrierUI>(start, "PositiveButton"); },
                 saved = (start, at) => Saved(start, at, "isOpen")?.boolValue == true },
             new ScreenRow { menu = typeof(ItemRatingBoardUI),
-                open = (at, item) => ItemRatingBoardUI.SetRatingBoardValues(Controller.world),
+                open = () => ItemRatingBoardUI.SetRatingBoardValues(Controller.world),
                 edit = start => { Click<ItemRatingBoardUI>(start, "RatingGroup/Star4"); Click<ItemRatingBoardUI>(start, "PositiveButton"); },
                 saved = (start, at) => start.Host.GameServer.GetWorldValue(WorldName, "Rating " + StaticPlayer.playerData.playerId) == 4 },
             new ScreenRow { menu = typeof(ItemScoreBoardUI), block = World.BlockType.ScoreBoard, dx = -1,
-                open = (at, item) => ItemScoreBoardUI.SetScoreBoardValues(ItemScoreBoardUI.ScoreBoardType.RaceScore, at),
                 edit = start => { Click<ItemScoreBoardUI>(start, "ResetButton"); WaitOpen<PopupUI>(start); Click<PopupUI>(start, "PositiveButton"); },
                 saved = (start, at) => start.Host.GameServer.GetRaceScoreCount(WorldName) == 0 },
             new ScreenRow { menu = typeof(ItemAmateurRadioUI), block = World.BlockType.AmateurRadio, dx = -2, className = nameof(AmateurRadioData),
-                open = (at, item) => ItemAmateurRadioUI.SetAmateurRadioUIValues(at, item),
                 edit = start => { Click<ItemAmateurRadioUI>(start, "TuneButton"); Slide(start, 900); WaitOpen<ItemAmateurRadioUI>(start); Click<ItemAmateurRadioUI>(start, "NegativeButton"); },
                 saved = (start, at) => Saved(start, at, "frequency")?.int32Value == 900 },
             new ScreenRow { menu = typeof(ItemDemonAltarUI), block = World.BlockType.DemonAltar, dx = -3,
-                open = (at, item) => ItemDemonAltarUI.SetItemDemonAltarUIValues(World.BlockType.DemonAltar),
                 edit = start =>
                 {
                     Assert.Equal(TextManager.GetBlockTypeName(World.BlockType.DemonAltar), Menu<ItemDemonAltarUI>().Find("HeaderText").GetComponent<TextMeshProUGUI>().text);
@@ -583,19 +588,15 @@ public class WrenchTests
                 },
                 saved = (start, at) => true },
             new ScreenRow { menu = typeof(ItemQuestNPCUI), block = World.BlockType.QuestNPC, dx = 1, dy = 2, className = nameof(QuestNPCData),
-                open = (at, item) => ItemQuestNPCUI.SetItemQuestNPCUIValues(item, at, () => ChangeBlock(at)),
                 edit = start => { Click<ItemQuestNPCUI>(start, "QuestNPCScaleGroup/QuestNPCRightButton"); Click<ItemQuestNPCUI>(start, "PositiveButton"); },
                 saved = (start, at) => Saved(start, at, "blockDirection")?.int32Value == (int)BlockDirection.Right },
             new ScreenRow { menu = typeof(ItemRuleUI), block = World.BlockType.RuleBot, dx = 2, dy = 2, className = nameof(RuleBotData),
-                open = (at, item) => ItemRuleUI.SetItemRuleUIValues(at, item),
                 edit = start => { Click<ItemRuleUI>(start, "DoubleJumpToggleButton"); Click<ItemRuleUI>(start, "PositiveButton"); },
                 saved = (start, at) => Saved(start, at, "isDoubleJumpAllowed")?.boolValue == false },
             new ScreenRow { menu = typeof(AIEnemySpawnerUI), block = World.BlockType.AIEnemySpawnerBasic, dx = -1, dy = 2, className = nameof(AIEnemySpawnerBasicData),
-                open = (at, item) => AIEnemySpawnerUI.SetAIEnemySpawnerUIValues(at, item),
                 edit = start => { Type(Field<AIEnemySpawnerUI>("OffsetY/InputField"), "2"); Click<AIEnemySpawnerUI>(start, "PositiveButton"); },
                 saved = (start, at) => Saved(start, at, "offsetY")?.int32Value == 2 },
             new ScreenRow { menu = typeof(BlockSpawnerUI), block = World.BlockType.TreasureSpawner, dx = -2, dy = 2, className = nameof(TreasureSpawnerData),
-                open = (at, item) => BlockSpawnerUI.SetBlockSpawnerUIValues(at, item),
                 edit = start =>
                 {
                     Press(start, Menu<BlockSpawnerUI>().Find("PopupBG/BodyBG/Group/Viewport/Content").GetChild(1).Find("Wrapper/ToggleButton").gameObject);
@@ -603,7 +604,7 @@ public class WrenchTests
                 },
                 saved = (start, at) => Saved(start, at, "possibleBlockTypes")?.int32ListValue.Count > 0 },
             new ScreenRow { menu = typeof(PortalIDPopupUI),
-                open = (at, item) => PortalIDPopupUI.SetID("GATE1"),
+                open = () => PortalIDPopupUI.SetID("GATE1"),
                 edit = start => { Assert.Equal("GATE1", Field<PortalIDPopupUI>("PortalNameInputfield").text); Click<PortalIDPopupUI>(start, "PositiveButton"); },
                 saved = (start, at) => true },
         };
@@ -617,16 +618,26 @@ public class WrenchTests
             }
             // A race result on the score board, five sand blocks in the gift box given one at a time.
             server.AddRaceScore(WorldName, "U999999", 12000, 1);
+            Assert.Equal(1, server.GetRaceScoreCount(WorldName));
             server.SetWorldItemValue(WorldName, x + 1, y, "itemInventoryKeyAsInt", PlayerData.InventoryKey.InventoryKeyToInt(Key(World.BlockType.Sand)));
             server.SetWorldItemValue(WorldName, x + 1, y, "itemAmount", 5);
             server.SetWorldItemValue(WorldName, x + 1, y, "takeAmount", 1);
             Assert.True(start.RunUntil(InWorld, 20f));
+            TakeWrench(start);
 
             foreach (var row in rows)
             {
                 var at = new Vector2i(x + row.dx, y + row.dy);
-                row.open(at, Controller.world.GetWorldItemData(at));
-                Show(row.menu);
+                if (row.open == null)
+                {
+                    WaitCameraStill(start);
+                    Tap(start, at);
+                }
+                else
+                {
+                    row.open();
+                    Show(row.menu);
+                }
                 WaitOpen(start, row.menu);
                 row.edit(start);
                 WaitClosed(start, row.menu);
