@@ -10,13 +10,6 @@ using static WorldUiPrefabs;
 
 public static class WorldMiniGamePrefabs
 {
-    static GameObject Template(string name, float width, float height)
-    {
-        var go = EngineHost.CreatePrefab(name);
-        go.AddComponent<RectTransform>().sizeDelta = new Vector2(width, height);
-        return go;
-    }
-
     [WorldMenu]
     static GameObject ArchaeologyGame()
     {

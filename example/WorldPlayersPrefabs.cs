@@ -8,16 +8,10 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static WorldUiPrefabs;
 
 public static class WorldPlayersPrefabs
 {
-    static GameObject Template(string name, float width, float height)
-    {
-        var go = EngineHost.CreatePrefab(name);
-        go.AddComponent<RectTransform>().sizeDelta = new Vector2(width, height);
-        return go;
-    }
-
     static Button Button(Transform root, string path, UnityAction action, float width = 200f, float height = 60f)
     {
         var button = WorldUiPrefabs.ImageButton(root, path, width, height);

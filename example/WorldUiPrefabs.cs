@@ -74,7 +74,7 @@ public static class WorldUiPrefabs
         return rect.GetComponent<T>() ?? rect.gameObject.AddComponent<T>();
     }
 
-    static GameObject Template(string name, float width = 0f, float height = 0f)
+    internal static GameObject Template(string name, float width = 0f, float height = 0f)
     {
         var go = EngineHost.CreatePrefab(name);
         var rect = go.AddComponent<RectTransform>();
