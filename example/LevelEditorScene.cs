@@ -3,6 +3,9 @@
 // object that puts the game in level editor mode (LevelEditor.useLevelEditor, which the Updater
 // clears on waking, so it wakes after it), and the level editor's buttons that RootUI spawns over
 // the UI, each wired to its handler as the prefab's persistent calls hold them.
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,10 +26,25 @@ public static class LevelEditorScene
         GameObject.Find("CanvasUI").GetComponent<RootUI>().levelEditorButtonsPrefab = Buttons();
     }
 
-    // The worlds service answers a world's id (quoted, as its JSON string).
-    public static void ServeWorldsApi(Host host, string worldId)
+    // The world the level editor makes, as the world controller names it.
+    public const string EditorWorldName = "Local";
+
+    // The worlds service knows the worlds named: asked for one ({"worldName": name}), it answers its
+    // id (quoted, as its JSON string), one for each name, the same each time (W1000, W1001, ...);
+    // a name it doesn't know gets null, which the editor reads as a world it can't find.
+    public static void ServeWorldsApi(Host host, params string[] worldNames)
     {
-        host.NewsServer.Serve(WorldsApiPath, "\"" + worldId + "\"");
+        var ids = new Dictionary<string, string>();
+        host.NewsServer.Serve(WorldsApiPath, request =>
+        {
+            string name = JsonDocument.Parse(request).RootElement.GetProperty("worldName").GetString();
+            if (Array.IndexOf(worldNames, name) < 0) return "null";
+            lock (ids)
+            {
+                if (!ids.TryGetValue(name, out string id)) ids[name] = id = "W" + (1000 + ids.Count);
+                return "\"" + id + "\"";
+            }
+        });
         EngineHost.RedirectWebHost(WorldsApiHost, host.NewsServer.BaseUrl);
     }
 

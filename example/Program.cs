@@ -27,7 +27,7 @@ public static class Program
             host.Start(worldName);
             if (ToolScenes.StartScene != null)
             {
-                LevelEditorScene.ServeWorldsApi(host, "ABC123");
+                LevelEditorScene.ServeWorldsApi(host, LevelEditorScene.EditorWorldName);
                 EngineHost.RunFrames(maxFrames < 0 ? 300 : maxFrames);
                 Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", "
                     + UnityEngine.Object.FindObjectsOfType<GameObject>().Length + " objects");

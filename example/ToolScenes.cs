@@ -4,8 +4,10 @@
 // --scene option): the title's name then loads that scene straight away.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -75,6 +77,11 @@ public static class ToolScenes
         viewer.shadowPrefab = WorldPrefabs.Shadow();
         viewer.frameIndexInputField.text = "0";
         viewer.blockTypeInputField.text = "0";
+        // The trees of the art storage, five growth steps each, picked by number.
+        int trees = UnityEngine.Object.FindObjectOfType<GenericStorage>().treeTops.Length / 5;
+        viewer.treeIndexDropDownList.AddOptions(Enumerable.Range(0, trees).Select(i => i.ToString()).ToList());
+        viewer.treeStepDropDownList.AddOptions(Enumerable.Range(0, 5).Select(i => i.ToString()).ToList());
+        SceneKit.Add<EventSystem>("EventSystem");
 
         viewer.blockTypeDropDownList.onValueChanged.AddListener(value => viewer.BlockDropDownSelected());
         viewer.blockDirectionTypeDropDownList.onValueChanged.AddListener(value => viewer.BlockDirectionDropDownSelected());

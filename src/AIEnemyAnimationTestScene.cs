@@ -48,6 +48,8 @@ public class AIEnemyAnimationTestScene : MonoBehaviour
 				this.aiEnemyGameObject = gameObject2;
 				this.aiEnemyAnimator = this.aiEnemyGameObject.GetComponent<AIEnemyAnimator>();
 				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().AwakeHelper();
+				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().SetAIBase(AIDataFactory.SpawnAIBase(this.aiEnemyType));
+				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().ActivateAIEnemy();
 				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().InitSpriteRenderers();
 				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().SetColorToNormal();
 			}

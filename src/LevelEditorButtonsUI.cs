@@ -73,7 +73,13 @@ public class LevelEditorButtonsUI : MonoBehaviour
 	public void LoadWorldLevelEditorButton()
 	{
 		ControllerHelper.audioManager.PlayButtonClick();
+		if (!System.IO.File.Exists(Application.persistentDataPath + "/save.xml"))
+		{
+			Debug.Log("File not found");
+			return;
+		}
 		ConfigData.loadSceneFromSaveNotNetworkGame = true;
+		ConfigData.loadFromBson = string.Empty;
 		SceneLoader.AllowZestKitAnimationsClear();
 		SceneManager.LoadScene("World");
 	}
@@ -262,5 +268,6 @@ public class LevelEditorButtonsUI : MonoBehaviour
 
 	public void DownloadFile()
 	{
+		StartCoroutine(GetWorldId(ControllerHelper.worldController.world.worldName, false));
 	}
 }

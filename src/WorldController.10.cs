@@ -776,7 +776,13 @@ public partial class WorldController : MonoBehaviour
 	public void LoadWorld()
     {
         string loadPath = Application.persistentDataPath + "/save.xml";
-        if (File.Exists(loadPath))
+        if (ConfigData.loadFromBson != string.Empty)
+        {
+            Redis redis = new Redis("127.0.0.1");
+            world.SetWorldFromBSON(SimpleBSON.Load(LZMAtools.DecompressLZMAByteArrayToByteArray(redis.Get(ConfigData.loadFromBson + "_worldData"))));
+            redis.Dispose();
+        }
+        else if (File.Exists(loadPath))
         {
             byte[] data = System.IO.File.ReadAllBytes(loadPath);            
             world = XmlSerializeHelpers.Deserialize<World>(Encoding.Unicode.GetString(data));

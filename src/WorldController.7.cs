@@ -520,6 +520,11 @@ public partial class WorldController : MonoBehaviour
                     int key = ControllerHelper.waitingBLockController.ShowWaitingBlock(blockType, mapPoint, timeToWait);
                     world.SetIsWaitingForBlock(true, mapPoint, key, blockType == World.BlockType.Tree);
                     OutgoingMessages.SendSetBlockMessage(mapPoint, blockType);
+                    if (isNetworkClientDisabled)
+                    {
+                        world.SetIsWaitingForBlock(false, mapPoint, -1, false);
+                        RemoteSetBlock(blockType, mapPoint);
+                    }
                     return true;
                 }
 

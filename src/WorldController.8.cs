@@ -79,6 +79,8 @@ public partial class WorldController: MonoBehaviour
 		{
 			if (isNetworkClientDisabled && StaticPlayer.playerData.GetTutorialState() == PlayerData.TutorialState.TutorialCompleted)
 			{
+				DestroyBlock(mapPoint, setter, changer, blockType, isLocalPlayer);
+				DoCollectableBlock(world.AddCollectable(blockType, 1, ConfigData.GetBlockTypeInventoryItemType(blockType), mapPoint));
 			}
 			wasBlockDestroyed = true;
 		}

@@ -28,6 +28,7 @@ namespace LocalNewsServer
 
         private readonly object contentLock = new object();
         private readonly Dictionary<string, byte[]> content = new Dictionary<string, byte[]>();
+        private readonly Dictionary<string, Func<string, string>> answers = new Dictionary<string, Func<string, string>>();
         private readonly List<string> requested = new List<string>();
         private HttpListener listener;
         private volatile bool running;
@@ -98,6 +99,15 @@ namespace LocalNewsServer
             }
         }
 
+        // A path whose content is the answer to the request's body (a service rather than a file).
+        public void Serve(string path, Func<string, string> answer)
+        {
+            lock (contentLock)
+            {
+                answers[path] = answer;
+            }
+        }
+
         // The paths asked for so far.
         public List<string> GetRequested()
         {
@@ -144,9 +154,11 @@ namespace LocalNewsServer
                 }
                 string path = context.Request.Url.AbsolutePath;
                 byte[] body;
+                Func<string, string> answer;
                 lock (contentLock)
                 {
                     requested.Add(path);
+                    answers.TryGetValue(path, out answer);
                     if (!content.TryGetValue(path, out body) && (path.EndsWith(".jpg") || path.EndsWith(".png")))
                     {
                         body = picture;
@@ -154,6 +166,13 @@ namespace LocalNewsServer
                 }
                 try
                 {
+                    if (answer != null)
+                    {
+                        using (var reader = new System.IO.StreamReader(context.Request.InputStream, Encoding.UTF8))
+                        {
+                            body = Encoding.UTF8.GetBytes(answer(reader.ReadToEnd()));
+                        }
+                    }
                     if (body == null)
                     {
                         context.Response.StatusCode = 404;

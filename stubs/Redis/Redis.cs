@@ -16,6 +16,12 @@ public class Redis : IDisposable
         connection.GetDatabase().StringSet(key, value);
     }
 
+    // The value stored under the key (null: none).
+    public byte[] Get(string key)
+    {
+        return connection.GetDatabase().StringGet(key);
+    }
+
     public void Dispose()
     {
         connection.Dispose();

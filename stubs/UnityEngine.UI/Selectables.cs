@@ -170,7 +170,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    // A tap opens the list: a "Dropdown List" child with an "Item N: text" toggle for each option; tapping one
+    // picks it and closes the list.
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -203,6 +205,29 @@ namespace UnityEngine.UI
         public void AddOptions(List<OptionData> options) { this.options.AddRange(options); }
         public void AddOptions(List<string> options) { foreach (string s in options) this.options.Add(new OptionData(s, null)); }
         public void ClearOptions() { options.Clear(); m_Value = 0; }
+
+        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) Show(); }
+
+        public void Show()
+        {
+            if (transform.Find("Dropdown List") != null) return;
+            var list = new GameObject("Dropdown List");
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + options[i].text).AddComponent<Toggle>();
+                item.transform.SetParent(list.transform, false);
+                item.SetIsOnWithoutNotify(i == m_Value);
+                item.onValueChanged.AddListener(on => { value = index; Hide(); });
+            }
+        }
+
+        public void Hide()
+        {
+            Transform list = transform.Find("Dropdown List");
+            if (list != null) Destroy(list.gameObject);
+        }
     }
 
     public class InputField : Selectable, ISubmitHandler

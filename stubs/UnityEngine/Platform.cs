@@ -161,15 +161,15 @@ namespace UnityEngine
     }
 
     // Input: the touch screen's fingers as the host puts them down (InputHost); the first finger also
-    // works the left mouse button, as Unity simulates the mouse with touches. No keys are pressed.
+    // works the left mouse button, as Unity simulates the mouse with touches. The keys are the ones the host presses.
     public static class Input
     {
         public static Vector3 mousePosition { get { var t = FirstTouch(); return t.HasValue ? (Vector3)t.Value.position : Vector3.zero; } }
         public static int touchCount => InputHost.Touches().Length;
         public static Touch[] touches => InputHost.Touches();
         public static string inputString => "";
-        public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => InputHost.KeyFrames(key).down == Time.frameCount;
+        public static bool GetKeyUp(KeyCode key) => InputHost.KeyFrames(key).up == Time.frameCount;
         public static bool GetMouseButton(int button) => button == 0 && FirstTouch().HasValue && FirstTouch().Value.phase != TouchPhase.Ended;
         public static bool GetMouseButtonDown(int button) => button == 0 && FirstTouch()?.phase == TouchPhase.Began;
         public static bool GetMouseButtonUp(int button) => button == 0 && FirstTouch()?.phase == TouchPhase.Ended;
@@ -185,8 +185,30 @@ namespace UnityEngine
     // The host's fingers on the touch screen (the start and tests put them down). A finger is Began the frame after
     // it is put down, Stationary while it stays, Ended the frame after it is lifted and gone after that. A finger put on
     // a UI object is over the UI: the event system presses that object instead of the game seeing a tap in the world.
+    // A key is down the frame after it is pressed, held until it is released and up the frame after that.
     public static class InputHost
     {
+        sealed class Key { public KeyCode code; public int down, up = int.MaxValue; }
+        static readonly List<Key> s_Keys = new List<Key>();
+
+        public static void PressKey(KeyCode key)
+        {
+            s_Keys.RemoveAll(k => k.code == key);
+            s_Keys.Add(new Key { code = key, down = Time.frameCount + 1 });
+        }
+
+        public static void ReleaseKey(KeyCode key)
+        {
+            foreach (var k in s_Keys) if (k.code == key && k.up == int.MaxValue) k.up = Math.Max(k.down, Time.frameCount + 1);
+        }
+
+        // The frames the key goes down and up (int.MaxValue: not yet, or never pressed).
+        internal static (int down, int up) KeyFrames(KeyCode key)
+        {
+            foreach (var k in s_Keys) if (k.code == key) return (k.down, k.up);
+            return (int.MaxValue, int.MaxValue);
+        }
+
         sealed class Finger { public int id, down, up = int.MaxValue; public Vector2 position; public GameObject target; }
         static readonly List<Finger> s_Fingers = new List<Finger>();
 
@@ -222,7 +244,7 @@ namespace UnityEngine
             return touches.ToArray();
         }
 
-        internal static void Reset() => s_Fingers.Clear();
+        internal static void Reset() { s_Fingers.Clear(); s_Keys.Clear(); }
     }
 
     public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7, Social = 9, Search = 10 }

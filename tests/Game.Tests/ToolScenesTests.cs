@@ -14,16 +14,16 @@ using Xunit;
 
 public class ToolScenesTests
 {
-    // The start opening a tool scene; the log's exceptions are kept.
+    // The start opening a tool scene; the log is kept, its exceptions apart.
     sealed class ToolStart : IDisposable
     {
         public readonly Start Start;
-        public readonly List<string> Exceptions = new List<string>();
+        public readonly List<string> Exceptions = new List<string>(), Log = new List<string>();
         readonly Action<string, LogType> record;
 
         public ToolStart(string scene)
         {
-            record = (text, type) => { if (type == LogType.Exception || type == LogType.Error) Exceptions.Add(text); };
+            record = (text, type) => { Log.Add(text); if (type == LogType.Exception || type == LogType.Error) Exceptions.Add(text); };
             EngineHost.LogReceived += record;
             ToolScenes.StartScene = scene;
             Start = new Start();
@@ -37,11 +37,27 @@ public class ToolScenesTests
         }
     }
 
-    static void Press(string path) => GameObject.Find(path).GetComponent<Button>().Press();
-
     static void PressEditorButton(string name) => UnityEngine.Object.FindObjectOfType<LevelEditorButtonsUI>().transform.Find(name).GetComponent<Button>().Press();
 
     static BSONObject Decompress(byte[] data) => SimpleBSON.Load(LZMAtools.DecompressLZMAByteArrayToByteArray(data));
+
+    // A finger on a UI object, or on the world at a map point (where the main camera shows it), lifted a moment later.
+    static void Tap(Start start, GameObject target, BasicTypes.Vector2i mapPoint = default)
+    {
+        Vector3 screen = target != null ? new Vector3(640f, 100f) : ControllerHelper.mainCamera.WorldToScreenPoint(ControllerHelper.worldController.ConvertMapPointToWorldPoint(mapPoint));
+        InputHost.Press(0, new Vector2(screen.x, screen.y), target);
+        start.RunUntil(() => false, 0.1f);
+        InputHost.Release(0);
+        start.RunUntil(() => false, 0.2f);
+    }
+
+    static GameObject EditorButton(string name) => UnityEngine.Object.FindObjectOfType<LevelEditorButtonsUI>().transform.Find(name).gameObject;
+
+    static GameObject Slot(World.BlockType blockType) => ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(new PlayerData.InventoryKey(blockType, PlayerData.InventoryItemType.Block)).Find("Button").gameObject;
+
+    static bool EditorOpen() => UnityEngine.Object.FindObjectOfType<LevelEditorButtonsUI>() != null && ControllerHelper.worldController.player != null;
+
+    static bool WorldOpen() => SceneManager.GetActiveScene().name == SceneLoader.worldSceneName && ControllerHelper.worldController != null && ControllerHelper.worldController.player != null;
 
     [Fact]
     public void LevelEditorEditsTheWorldOfflineSavesItToFilesAndRedisAndLoadsItBack()
@@ -50,7 +66,7 @@ public class ToolScenesTests
         using (var tool = new ToolStart(LevelEditorScene.Name))
         {
             var start = tool.Start;
-            Assert.True(start.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelEditorButtonsUI>() != null && ControllerHelper.worldController.player != null, 10f), "no level editor");
+            Assert.True(start.RunUntil(EditorOpen, 10f), "no level editor");
             start.RunUntil(() => false, 0.2f);
             Assert.Equal(LevelEditorScene.Name, SceneManager.GetActiveScene().name);
             var controller = ControllerHelper.worldController;
@@ -61,14 +77,36 @@ public class ToolScenesTests
             int bedrock = Count(world, World.BlockType.Bedrock);
             Assert.True(bedrock > 0);
 
+            // Nothing saved yet: Load stays in the editor.
+            PressEditorButton("LoadButton");
+            start.RunUntil(() => false, 0.1f);
+            Assert.Same(controller, ControllerHelper.worldController);
+
             // A gem dropped in front of the player; the backgrounds hidden by their toggle.
             PressEditorButton("DropGemButton");
             Assert.Single(world.collectables);
             Assert.True(world.collectables[0].isGem);
-            UnityEngine.Object.FindObjectOfType<LevelEditorButtonsUI>().transform.Find("BlockBackgroundToggle").GetComponent<Toggle>().isOn = false;
+            EditorButton("BlockBackgroundToggle").GetComponent<Toggle>().isOn = false;
             var backgrounds = GameObject.FindGameObjectWithTag("BlockBackgroundLayer").transform;
             Assert.True(backgrounds.childCount > 0);
             Assert.All(Enumerable.Range(0, backgrounds.childCount), i => Assert.False(backgrounds.GetChild(i).GetComponent<Renderer>().enabled));
+
+            // Two blocks placed from the drawer on empty points near the player; the fist (LeftControl) breaks the second, which drops itself.
+            var at = controller.player.GetPlayerMapPoint();
+            var empty = Enumerable.Range(-3, 7).Where(dx => Math.Abs(dx) > 1).Select(dx => new BasicTypes.Vector2i(at.x + dx, at.y + 1)).Where(p => world.GetBlockType(p) == World.BlockType.None).ToList();
+            Tap(start, Slot(World.BlockType.Sand));
+            Tap(start, null, empty[0]);
+            Tap(start, Slot(World.BlockType.OrangeBlock));
+            Tap(start, null, empty[1]);
+            Assert.Equal(World.BlockType.Sand, world.GetBlockType(empty[0]));
+            Assert.Equal(World.BlockType.OrangeBlock, world.GetBlockType(empty[1]));
+            InputHost.PressKey(KeyCode.LeftControl);
+            InputHost.ReleaseKey(KeyCode.LeftControl);
+            start.RunUntil(() => false, 0.1f);
+            Assert.Equal(WorldController.SelectedTool.Fist, controller.selectedTool);
+            for (int hits = 0; hits < 10 && world.GetBlockType(empty[1]) != World.BlockType.None; hits++) Tap(start, null, empty[1]);
+            Assert.Equal(World.BlockType.None, world.GetBlockType(empty[1]));
+            Assert.Contains(world.collectables, c => c.blockType == World.BlockType.OrangeBlock);
 
             // Saved: the world as XML and as compressed BSON in the data folder.
             PressEditorButton("SaveButton");
@@ -78,27 +116,41 @@ public class ToolScenesTests
             Assert.Equal(world.worldName, fromXml["WorldName"].stringValue);
             Assert.Equal(saved["BlockLayer"].binaryValue, fromXml["BlockLayer"].binaryValue);
 
+            // A world the worlds service doesn't know can't be downloaded.
+            LevelEditorScene.ServeWorldsApi(start.Host);
+            PressEditorButton("DownloadButton");
+            Assert.True(start.RunUntil(() => tool.Log.Contains("Cannot find world name: " + world.worldName), 5f), "not refused");
+
             // Uploaded: the worlds service names the world's id, the world goes to Redis under it.
-            LevelEditorScene.ServeWorldsApi(start.Host, "LVL42");
+            LevelEditorScene.ServeWorldsApi(start.Host, LevelEditorScene.EditorWorldName);
             Environment.SetEnvironmentVariable("REDIS_ADDRESS", redisAddress);
             using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect(redisAddress))
             {
                 var db = redis.GetDatabase();
-                db.KeyDelete("LVL42_worldData");
+                db.KeyDelete("W1000_worldData");
                 PressEditorButton("UploadButton");
-                Assert.True(start.RunUntil(() => db.KeyExists("LVL42_worldData"), 10f), "nothing in Redis");
-                BSONObject uploaded = Decompress((byte[])db.StringGet("LVL42_worldData"));
+                Assert.True(start.RunUntil(() => db.KeyExists("W1000_worldData"), 10f), "nothing in Redis");
+                BSONObject uploaded = Decompress((byte[])db.StringGet("W1000_worldData"));
                 Assert.Equal(saved["BlockLayer"].binaryValue, uploaded["BlockLayer"].binaryValue);
             }
 
-            // Loaded: the world scene, offline, with the saved world.
-            PressEditorButton("LoadButton");
-            Assert.True(start.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.worldSceneName
-                && ControllerHelper.worldController != null && ControllerHelper.worldController.player != null, 10f), "not loaded");
-            var loaded = ControllerHelper.worldController.world;
-            Assert.False(LevelEditor.useLevelEditor);
-            Assert.Equal(bedrock, Count(loaded, World.BlockType.Bedrock));
-            Assert.Single(loaded.collectables);
+            // Downloaded, then (the editor opened again) loaded: the world scene, offline, with the same world.
+            foreach (string button in new[] { "DownloadButton", "LoadButton" })
+            {
+                if (button == "LoadButton")
+                {
+                    SceneManager.LoadScene(LevelEditorScene.Name);
+                    Assert.True(start.RunUntil(EditorOpen, 10f), "editor not open again");
+                }
+                PressEditorButton(button);
+                Assert.True(start.RunUntil(WorldOpen, 10f), button + " did not load");
+                var loaded = ControllerHelper.worldController.world;
+                Assert.False(LevelEditor.useLevelEditor);
+                Assert.Equal(bedrock, Count(loaded, World.BlockType.Bedrock));
+                Assert.Equal(World.BlockType.Sand, loaded.GetBlockType(empty[0]));
+                Assert.Equal(World.BlockType.None, loaded.GetBlockType(empty[1]));
+                Assert.Equal(2, loaded.collectables.Count);
+            }
             Assert.Empty(tool.Exceptions);
         }
     }
@@ -113,11 +165,12 @@ public class ToolScenesTests
     }
 
     [Fact]
-    public void BlockViewerStepsThroughTheBlocksWithTheirArt()
+    public void BlockViewerStepsThroughTheBlocksAndTreesWithTheirArt()
     {
         using (var tool = new ToolStart("BlockViewer"))
         {
-            tool.Start.RunUntil(() => false, 0.2f);
+            var start = tool.Start;
+            start.RunUntil(() => false, 0.2f);
             var viewer = UnityEngine.Object.FindObjectOfType<BlockViewerShadow>();
             var block = viewer.block.GetComponent<SpriteRenderer>();
             var list = viewer.blockTypeDropDownList;
@@ -130,16 +183,29 @@ public class ToolScenesTests
             Assert.NotNull(block.sprite);
             Assert.Same(ControllerHelper.genericStorage.GetBlockSprite(World.BlockType.SoilBlock, BlockDirection.None, 0), block.sprite);
 
-            // The next one, and back.
+            // The next one by finger, and back.
             int at = list.value;
-            Press("BlockViewer/NextButton");
+            Tap(start, GameObject.Find("BlockViewer/NextButton"));
             Assert.Equal(at + 1, list.value);
             var next = (World.BlockType)int.Parse(viewer.blockTypeInputField.text);
             Assert.Equal(next.ToString(), list.options[list.value].text);
             Assert.Same(ControllerHelper.genericStorage.GetBlockSprite(next, BlockDirection.None, 0), block.sprite);
-            Press("BlockViewer/PreviousButton");
+            Tap(start, GameObject.Find("BlockViewer/PreviousButton"));
             Assert.Equal(at, list.value);
             Assert.Equal(((int)World.BlockType.SoilBlock).ToString(), viewer.blockTypeInputField.text);
+
+            // A block, a tree and its growth step picked from their lists by finger.
+            Tap(start, list.gameObject);
+            Tap(start, list.transform.Find("Dropdown List").GetChild(at + 2).gameObject);
+            Assert.Equal(at + 2, list.value);
+            var picked = (World.BlockType)int.Parse(viewer.blockTypeInputField.text);
+            Assert.Equal(picked.ToString(), list.options[at + 2].text);
+            Assert.Same(ControllerHelper.genericStorage.GetBlockSprite(picked, BlockDirection.None, 0), block.sprite);
+            Tap(start, viewer.treeIndexDropDownList.gameObject);
+            Tap(start, viewer.treeIndexDropDownList.transform.Find("Dropdown List/Item 3: 3").gameObject);
+            Tap(start, viewer.treeStepDropDownList.gameObject);
+            Tap(start, viewer.treeStepDropDownList.transform.Find("Dropdown List/Item 2: 2").gameObject);
+            Assert.Same(ControllerHelper.genericStorage.GetTreeTop(3, 2), viewer.tree.Find(ConfigData.treeChildSpriteTopName).GetComponent<SpriteRenderer>().sprite);
             Assert.Empty(tool.Exceptions);
         }
     }
@@ -172,6 +238,8 @@ public class ToolScenesTests
                     enemyTest.PlayAnimation(AIEnemyAnimationAnimationNames.Walk, 2);
                     Assert.NotNull(enemyTest.aiEnemyGameObject);
                     Assert.Equal(4, enemyTest.GetCurrentAnimationFrameCount());
+                    EngineHost.RunFrames(300);
+                    Assert.True(enemyTest.aiEnemyGameObject.activeInHierarchy);
                     enemyTest.DestroyALlAIEnemies();
                     Assert.Empty(GameObject.FindGameObjectsWithTag("AIEnemy"));
                     break;
@@ -191,6 +259,8 @@ public class ToolScenesTests
                     Assert.True(farthest > 10f, "did not walk to the turning point");
                     Assert.True(box.position.x < farthest, "did not turn back");
                     Assert.True(box.GetComponent<Prime31.CharacterController2D>().isGrounded);
+                    // The Up arrow, pressed through the host, jumps.
+                    Assert.True(start.RunUntil(() => { InputHost.PressKey(KeyCode.UpArrow); InputHost.ReleaseKey(KeyCode.UpArrow); return box.position.y > 1f; }, 1f), "no jump");
                     break;
                 case "AnimationFPSTest":
                     Assert.Equal(51, GameObject.FindGameObjectsWithTag("Player").Length);
