@@ -483,7 +483,9 @@ public static partial class ConfigData
 	public static float GetWindForceDown(World.BlockType blockType) { return IsBlockWind(blockType) ? windForceY : 0f; }
 
 	/// <summary>
-	/// The first and the last frames of a trap's animation do no damage.
+	/// The first and the last frames of a trap's animation do no damage. The same for every trap:
+	/// neither the blocks file's columns nor the traps' data (ITrap, SpriteAnimation) give a trap
+	/// its own damage frames.
 	/// </summary>
 	public static int GetTrapStartDamageFrame(World.BlockType blockType) { return 1; }
 	public static int GetTrapEndDamageFrame(World.BlockType blockType) { return 1; }
@@ -518,13 +520,20 @@ public static partial class ConfigData
 		return ShardRarity.Legendary;
 	}
 
+	/// <summary>
+	/// An item converts into the shard of its rarity class (the lowest-numbered, if it holds several);
+	/// none when the data has no shard of that rarity.
+	/// </summary>
 	public static PlayerData.InventoryKey GetConversionResultBySourceType(World.BlockType blockType)
 	{
-		return new PlayerData.InventoryKey(World.BlockType.ShardMagic, PlayerData.InventoryItemType.Shard);
+		var shards = Blueprints.GetShardsInRarityClass(GetShardRarity(blockType));
+		return shards == null ? PlayerData.InventoryKey.GetNoneBlockKey() : new PlayerData.InventoryKey(shards[0], PlayerData.InventoryItemType.Shard);
 	}
 
 	/// <summary>
-	/// Armour and elemental resistances of wearables: the data files give none, so they are 0.
+	/// Armour and elemental resistances of wearables: nothing the project holds gives them (the
+	/// blocks file has no such columns, the wearables' data only their hot spots), so they are 0
+	/// for every block.
 	/// </summary>
 	public static int GetArmor(World.BlockType blockType) { return 0; }
 	public static int GetFireElement(World.BlockType blockType) { return 0; }

@@ -123,6 +123,14 @@ public static class oCsvParser {
 			(SetConfigDataValue)ConfigData.SetBlockSkinColorIndex
 		};
 		ParseSomeCSV(inputString, dataSetters, ParseWorldBlockItemNumber);
+
+		//the shards, in the rarity class their complexity gives
+		Blueprints.ClearShardRarityClasses();
+		for (World.BlockType blockType = World.BlockType.None; blockType < World.BlockType.END_OF_THE_ENUM; blockType++) {
+			if (ConfigData.GetBlockTypeInventoryItemType(blockType) == PlayerData.InventoryItemType.Shard) {
+				Blueprints.AddShardToRarityClass(ConfigData.GetShardRarity(blockType), blockType);
+			}
+		}
 	}
 
 	//Parse Common values

@@ -1,6 +1,6 @@
 // Stand-in for the game server's crafting and conversion: the replicator turns a blueprint and its
-// shards into the blueprint's result; items convert, shardConversionRate at a time, into a magic
-// shard, and shards fuse into a random shard of the next rarity; an item's data is sent when asked.
+// shards into the blueprint's result; items convert, shardConversionRate at a time, into the shard
+// of their rarity, and shards fuse into a random shard of the next rarity; an item's data is sent when asked.
 using System;
 using Kernys.Bson;
 
@@ -55,7 +55,8 @@ namespace LocalGameServer
         {
             if ((key >> 24) != CraftingData.ShardItemType)
             {
-                return server.Crafting.ItemKey(BlockNumberOf("ShardMagic"));
+                int shard = server.Crafting.ConversionShard(key & 0xFFFFFF);
+                return shard == 0 ? 0 : server.Crafting.ItemKey(shard);
             }
             foreach (var rarity in server.Crafting.shardsByRarity)
             {
@@ -66,11 +67,6 @@ namespace LocalGameServer
                 }
             }
             return 0;
-        }
-
-        private int BlockNumberOf(string name)
-        {
-            return server.csvFiles.GetBlockNumber(name, 0);
         }
 
         private void HandleGetInventoryData(BSONObject m)

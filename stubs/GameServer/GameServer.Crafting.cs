@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Kernys.Bson;
 
 namespace LocalGameServer
@@ -163,6 +164,9 @@ namespace LocalGameServer
         public readonly List<(string id, int weight)> dailyQuests = new List<(string, int)>();
         // Shard block types by ShardRarity (by complexity: up to 20 common, 40 uncommon, 60 rare, 80 ultra rare).
         public readonly Dictionary<int, List<int>> shardsByRarity = new Dictionary<int, List<int>>();
+        // Every block's ShardRarity by its complexity; a block the blocks file gives none takes the defaults line's.
+        private readonly Dictionary<int, int> rarities = new Dictionary<int, int>();
+        private int defaultRarity;
         private readonly Dictionary<int, string> blockNames = new Dictionary<int, string>();
         private readonly CsvFiles csvFiles;
 
@@ -178,16 +182,27 @@ namespace LocalGameServer
         public CraftingData(string folder, CsvFiles csvFiles)
         {
             this.csvFiles = csvFiles;
+            int complexity;
+            foreach (string[] items in Read(folder, "defaultsforblocks"))
+            {
+                if (items.Length > 72 && int.TryParse(items[72], out complexity))
+                {
+                    defaultRarity = Rarity(complexity);
+                }
+            }
             foreach (string[] items in Read(folder, "blocks"))
             {
                 int number;
                 if (items.Length > 72 && int.TryParse(items[1], out number))
                 {
                     blockNames[number] = items[0];
-                    int complexity;
-                    if (items[2] == "Shard" && int.TryParse(items[72], out complexity))
+                    if (int.TryParse(items[72], out complexity))
                     {
-                        int rarity = complexity <= 20 ? 0 : complexity <= 40 ? 1 : complexity <= 60 ? 2 : complexity <= 80 ? 3 : 4;
+                        rarities[number] = Rarity(complexity);
+                    }
+                    if (items[2] == "Shard")
+                    {
+                        int rarity = RarityOf(number);
                         if (!shardsByRarity.ContainsKey(rarity))
                         {
                             shardsByRarity[rarity] = new List<int>();
@@ -253,6 +268,24 @@ namespace LocalGameServer
                     dailyQuests.Add((items[1], int.Parse(items[18])));
                 }
             }
+        }
+
+        private static int Rarity(int complexity)
+        {
+            return complexity <= 20 ? 0 : complexity <= 40 ? 1 : complexity <= 60 ? 2 : complexity <= 80 ? 3 : 4;
+        }
+
+        private int RarityOf(int blockType)
+        {
+            int rarity;
+            return rarities.TryGetValue(blockType, out rarity) ? rarity : defaultRarity;
+        }
+
+        // The shard a block converts into: the lowest-numbered of its rarity (0 when there is none).
+        public int ConversionShard(int blockType)
+        {
+            List<int> shards;
+            return shardsByRarity.TryGetValue(RarityOf(blockType), out shards) ? shards.Min() : 0;
         }
 
         private static IEnumerable<string[]> Read(string folder, string type)

@@ -1,7 +1,7 @@
 // Crafting and conversion from the start: the replicator makes a blueprint's item from the blueprint
 // and its shards, items convert into a shard and shards fuse into a rarer one, each through the
-// game's own menus and the server stand-in. No block opens these menus in this version: a test
-// opens a menu through RootUI, as the wrench on the machine would.
+// game's own menus and the server stand-in. Nothing opens these menus in this version (README,
+// "Parts this version doesn't join"): a test opens a menu through RootUI.
 using System;
 using Xunit;
 
@@ -16,6 +16,7 @@ public class CraftingTests
     static readonly PlayerData.InventoryKey fireShard = Key(World.BlockType.ShardFire, PlayerData.InventoryItemType.Shard);
     static readonly PlayerData.InventoryKey toilet = Key(World.BlockType.GoldenToilet, PlayerData.InventoryItemType.Block);
     static readonly PlayerData.InventoryKey sand = Key(World.BlockType.Sand, PlayerData.InventoryItemType.Block);
+    static readonly PlayerData.InventoryKey largeLock = Key(World.BlockType.LockLarge, PlayerData.InventoryItemType.Block);
 
     static void Give(Start start, PlayerData.InventoryKey key, int amount)
     {
@@ -93,14 +94,16 @@ public class CraftingTests
         }
     }
 
-    // Items convert, the conversion rate at a time, into a magic shard; magic shards (common) fuse
-    // into a random shard of the next rarity; too few are not fused.
+    // Items convert, the conversion rate at a time, into the shard of the rarity their complexity
+    // gives (sand: common, the magic shard; a large lock: uncommon, the fire shard); magic shards
+    // (common) fuse into a random shard of the next rarity; too few are not fused.
     [Fact]
-    public void ItemsConvertIntoAShardAndShardsFuseIntoARarerOne()
+    public void ItemsConvertIntoTheShardOfTheirRarityAndShardsFuseIntoARarerOne()
     {
         using (var start = new Start(WorldName))
         {
             Give(start, sand, ConfigData.shardConversionRate + 1);
+            Give(start, largeLock, ConfigData.shardConversionRate);
             Give(start, magicShard, ConfigData.shardConversionRate - 1);
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
 
@@ -117,6 +120,18 @@ public class CraftingTests
             Assert.Equal("Shard Magic Created!", claim.headerLabel.text);
             Assert.True(start.RunUntil(() => { WorldSteps.Press(claim.transform, "ClaimButton"); return !WorldSteps.Visible(claim); }, 5f), "not claimed");
             WorldSteps.Press(convert.transform, "CloseButton");
+            Assert.True(start.RunUntil(() => !convert.gameObject.activeSelf, 2f), "not closed");
+
+            ConvertItemsUI.SetShardConversionUIValues(largeLock, ConfigData.shardConversionRate);
+            ControllerHelper.rootUI.OnOrOffMenu(typeof(ConvertItemsUI));
+            Assert.EndsWith("into 1 Shard Fire:", WorldSteps.Menu<ConvertItemsUI>(start).descriptionTextMesh.text);
+            WorldSteps.Press(convert.transform, "ConvertButton");
+            claim = WorldSteps.Menu<ConvertItemsClaimUI>(start);
+            Assert.Equal("Shard Fire Created!", claim.headerLabel.text);
+            Assert.Equal(0, ServerCount(start, largeLock));
+            Assert.Equal(1, ServerCount(start, fireShard));
+            Assert.True(start.RunUntil(() => { WorldSteps.Press(claim.transform, "ClaimButton"); return !WorldSteps.Visible(claim); }, 5f), "not claimed");
+            WorldSteps.Press(convert.transform, "CloseButton");
 
             ConvertShardsUI.SetShardConversionUIValues(magicShard);
             ControllerHelper.rootUI.OnOrOffMenu(typeof(ConvertShardsUI));
@@ -125,8 +140,8 @@ public class CraftingTests
             WorldSteps.Press(fuse.transform, "ConvertButton");
             WorldSteps.Menu<ConvertShardsClaimUI>(start);
             Assert.Equal(0, StaticPlayer.playerData.GetCount(magicShard));
-            Assert.Equal(1, StaticPlayer.playerData.GetCount(fireShard));
-            Assert.Equal(1, ServerCount(start, fireShard));
+            Assert.Equal(2, StaticPlayer.playerData.GetCount(fireShard));
+            Assert.Equal(2, ServerCount(start, fireShard));
 
             // With no magic shards left: a popup tells how many are needed.
             ControllerHelper.rootUI.OnOrOffMenu(typeof(ConvertShardsClaimUI));
@@ -134,7 +149,7 @@ public class CraftingTests
             WorldSteps.Press(fuse.transform, "ConvertButton");
             var popup = WorldSteps.Menu<BluePopupUI>(start);
             Assert.Equal("Not Enough Shards", WorldSteps.Text(popup.transform, "HeaderText"));
-            Assert.Equal(1, ServerCount(start, fireShard));
+            Assert.Equal(2, ServerCount(start, fireShard));
         }
     }
 }

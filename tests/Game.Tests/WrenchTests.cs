@@ -389,7 +389,7 @@ public class WrenchTests
         return start.Host.GameServer.GetItemCount(Me, (int)key.blockType, (int)key.itemType);
     }
 
-    // The conversion screen for the lock, opened as the lock's inventory action would open it.
+    // The conversion screen for the lock, opened by code: nothing opens it in this version (README).
     static void OpenConversion(Start start, World.BlockType lockType, bool compress)
     {
         CompressWorldLockUI.SetCompressWorldLockUIValues(Key(lockType), compress);
