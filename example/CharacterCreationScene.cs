@@ -26,7 +26,7 @@ public static class CharacterCreationScene
 
         var canvas = SceneKit.Add<Canvas>("Canvas").transform;
         var menu = Menu(canvas);
-        menu.flagSelectionMenu = CountryMenu(canvas);
+        menu.flagSelectionMenu = CountryMenu(SceneKit.Object("CountrySelection", canvas));
         menu.legalTextPopup = LegalTextPopup(canvas);
         menu.blackVeil = SceneKit.Path<Image>(canvas, "BlackVeil");
 
@@ -70,9 +70,10 @@ public static class CharacterCreationScene
         return button;
     }
 
-    static CountrySelectionUI CountryMenu(Transform canvas)
+    // The flags' grid and its highlight; the world's player info opens it as a menu too.
+    internal static CountrySelectionUI CountryMenu(GameObject go)
     {
-        var menu = SceneKit.Object("CountrySelection", canvas).AddComponent<CountrySelectionUI>();
+        var menu = go.AddComponent<CountrySelectionUI>();
         SceneKit.Path<Button>(menu.transform, "BackButton");
         SceneKit.Path<TextMeshProUGUI>(menu.transform, "BackButtonText");
         menu.grid = SceneKit.Path<GridLayoutGroup>(menu.transform, "Flags/Grid");

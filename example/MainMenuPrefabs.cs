@@ -169,7 +169,10 @@ public static class MainMenuPrefabs
     {
         var go = EngineHost.CreatePrefab("PopupChangePasswordUI");
         go.AddComponent<RectTransform>();
-        var ui = SceneKit.Wire(go.AddComponent<PopupChangePasswordUI>());
+        var ui = go.AddComponent<PopupChangePasswordUI>();
+        ui.newPasswordIndicator = At<MainMenuIndicator>(go.transform, "New Password Indicator");
+        ui.reEnterPasswordIndicator = At<MainMenuIndicator>(go.transform, "Re-enter Password Indicator");
+        SceneKit.Wire(ui);
         Indicator(ui.newPasswordIndicator.transform);
         Indicator(ui.reEnterPasswordIndicator.transform);
         return ui;

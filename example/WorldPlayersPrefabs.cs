@@ -110,7 +110,8 @@ public static class WorldPlayersPrefabs
     }
 
     // The own player's info from the options menu: statistics, XP, VIP, gender, skin colour and
-    // country, the achievements' progress and the character drawn by the player rig.
+    // country (their pictures are buttons that change them), the achievements' progress and the
+    // character drawn by the player rig.
     [WorldMenu]
     static GameObject PlayerInfo()
     {
@@ -125,6 +126,8 @@ public static class WorldPlayersPrefabs
         Button(root, "CloseButton", ui.Close, 60f, 60f);
         Button(root, "AchievementsButton", ui.AchievementsButtonPressed);
         ui.genderButtonTargetImage.gameObject.AddComponent<Button>().onClick.AddListener(ui.ChangeGender);
+        ui.skinColorImage.gameObject.AddComponent<Button>().onClick.AddListener(ui.OpenColorSelection);
+        ui.flagImage.gameObject.AddComponent<Button>().onClick.AddListener(ui.OpenCountrySelection);
         return go;
     }
 

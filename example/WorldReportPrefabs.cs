@@ -22,7 +22,8 @@ public static class WorldReportPrefabs
         return WorldUiPrefabs.Ui<TextMeshProUGUI>(root, path, width, 40f);
     }
 
-    // The reasons, a button each, copied from the cloneable element; a button passes its own text.
+    // The reasons, a button each on the element's background, copied from the cloneable element; a
+    // button is drawn by its text and passes it.
     [WorldMenu]
     static GameObject ReportReasons()
     {
@@ -40,8 +41,10 @@ public static class WorldReportPrefabs
         var element = WorldUiPrefabs.Ui<Image>(root, "BodyBG/ReportReasonsList/Scroll View/Viewport/Content/CloneableElement", 640f, 80f).transform;
         var call = element.gameObject.AddComponent<ReportReasonCall>();
         call.menu = ui;
-        call.reason = Text(element, "Button/Text", 600f);
-        Button(element, "Button", call.Click, 640f, 80f);
+        call.reason = Text(element, "Button", 600f);
+        var button = WorldUiPrefabs.Ui<Button>(element, "Button");
+        button.targetGraphic = call.reason;
+        button.onClick.AddListener(call.Click);
         return go;
     }
 

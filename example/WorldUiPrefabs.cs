@@ -451,11 +451,13 @@ public static class WorldUiPrefabs
         return go;
     });
 
-    // A button floating over a block the player can use (exit, wrench, trade, lock).
+    // A button floating over a block the player can use (exit, wrench, trade, lock): the bubble, the
+    // button in it (the tutorial highlights it) and its icon.
     public static GameObject WorldButton() => Once("WorldButton", () =>
     {
         var go = Template("WorldButton", 96f, 96f);
-        ImageButton(go.transform, "Bubble", 96f, 96f);
+        Ui<Image>(go.transform, "Bubble", 96f, 96f);
+        ImageButton(go.transform, "Bubble/Button", 96f, 96f);
         Ui<Image>(go.transform, "Bubble/Icon", 64f, 64f);
         Ui<Image>(go.transform, "Arrow", 24f, 24f);
         Ui<Image>(go.transform, "MessageBG", 200f, 40f);
@@ -473,6 +475,34 @@ public static class WorldUiPrefabs
         Ui<Image>(go.transform, "Arrow", 24f, 24f);
         return go;
     });
+
+    #endregion
+
+    #region Selection menus
+
+    // The skin colours and the countries to pick from, opened from the player info; each closes
+    // by its back button.
+    [WorldMenu]
+    static GameObject CharacterColorSelection()
+    {
+        var go = Template("CharacterColorSelectionUI", 1000f, 600f);
+        var menu = go.AddComponent<CharacterColorSelectionUI>();
+        menu.grid = Ui<GridLayoutGroup>(go.transform, "Colors/Grid", 1000f, 500f);
+        menu.skintoneGraphic = new Sprite();
+        menu.skintoneMaterial = new Material(Shader.Find("UI/HueSaturationBrightnessTint"));
+        menu.selectionImage = Ui<Image>(go.transform, "SelectionImage", 100f, 100f);
+        ImageButton(go.transform, "BackButton", 200f, 60f).onClick.AddListener(menu.Close);
+        Ui<TextMeshProUGUI>(go.transform, "BackButtonText", 200f, 60f);
+        return go;
+    }
+
+    [WorldMenu]
+    static GameObject CountrySelection()
+    {
+        var menu = CharacterCreationScene.CountryMenu(Template("CountrySelectionUI", 1000f, 700f));
+        menu.transform.Find("BackButton").GetComponent<Button>().onClick.AddListener(menu.Close);
+        return menu.gameObject;
+    }
 
     #endregion
 }

@@ -11,7 +11,9 @@ namespace LocalGameServer
         private const int JoinOk = 0;
         private const int JoinNotValidWorldName = 4;
         private const int NameValidityReservedName = 7;
+        private const int GlobalMessageNoGems = 6;
         private const int GlobalMessageSuccess = 7;
+        private const int GlobalMessageCost = 1000;
         // FriendRequestResult and FriendConfirmResult numbers.
         private const int FriendRequestUnknownFailure = 0;
         private const int FriendRequestAlreadyFriends = 1;
@@ -115,7 +117,15 @@ namespace LocalGameServer
                     }
                     break;
                 case "GlobalMessage":
-                    // The chat line (base64 of the ChatMessage's BSON) goes to every other player online.
+                    // The chat line (base64 of the ChatMessage's BSON) goes to every other player online,
+                    // for the gems it costs.
+                    if (player.gems < GlobalMessageCost)
+                    {
+                        Send(new BSONObject { ["ID"] = id, ["GlobMsgResult"] = GlobalMessageNoGems });
+                        break;
+                    }
+                    player.gems -= GlobalMessageCost;
+                    Send(new BSONObject { ["ID"] = "RemoveGems", ["Amount"] = GlobalMessageCost });
                     Send(new BSONObject { ["ID"] = id, ["GlobMsgResult"] = GlobalMessageSuccess });
                     foreach (ClientSession other in server.sessions)
                     {
@@ -428,7 +438,7 @@ namespace LocalGameServer
                 ["UserID"] = player.userId,
                 ["Username"] = player.name,
                 ["RealUsername"] = player.realName,
-                ["Email"] = player.email
+                ["Email"] = SignIn.SignInService.GetEmail(player.cognitoId)
             });
             GameServer.Log(player.name + " (" + player.userId + ") connected, tutorial state " + player.tutorialState);
         }
@@ -443,6 +453,7 @@ namespace LocalGameServer
             }
             player.name = newName;
             player.realName = newName;
+            player.nameChangeCount++;
             Send(new BSONObject { ["ID"] = "RenamePlayer", ["Success"] = true, ["Username"] = newName });
         }
 
@@ -495,7 +506,7 @@ namespace LocalGameServer
             {
                 ServerPlayer other = server.FindPlayerById(friendId);
                 friendNames.Add(other != null ? other.name : friendId);
-                locations.Add(other != null && (other.session != null || other.connectedElsewhere) ? other.location : "#none");
+                locations.Add(other != null && (other.session != null || other.connectedElsewhere || other.world != null) ? other.location : "#none");
             }
             Send(new BSONObject
             {

@@ -2,7 +2,7 @@
 // completed and the rewards claimed (the client reports the achievements it triggers itself, the
 // Instagram and Youtube visits; a claim is paid when its level is done and the one before it paid),
 // and the daily bonus roll (a weighted draw from the regular or VIP rows of the daily bonus file, or
-// the roll a check set).
+// the roll a check set), once a day each: an earlier roll is refused.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,6 +66,12 @@ namespace LocalGameServer
         // 5 amount, 6 chance; a row of block type 0 gives gems.
         private void HandleRollDailyBonus(bool regularRoll)
         {
+            DateTime now = DateTime.UtcNow;
+            if (now < (regularRoll ? player.nextNormalDailyBonus : player.nextVIPDailyBonus))
+            {
+                GameServer.Log(player.name + " rolled the daily bonus again before the next day: refused");
+                return;
+            }
             string path = Path.Combine(server.csvFolder, "ocsvcache_dailybonuses.txt");
             List<string[]> rows = new List<string[]>();
             int total = 0;
@@ -87,6 +93,14 @@ namespace LocalGameServer
                     continue;
                 }
                 server.nextDailyBonusRoll = -1;
+                if (regularRoll)
+                {
+                    player.nextNormalDailyBonus = now.Date.AddDays(1);
+                }
+                else
+                {
+                    player.nextVIPDailyBonus = now.Date.AddDays(1);
+                }
                 int blockType = int.Parse(row[3]);
                 int amount = int.Parse(row[5]);
                 if (blockType == 0)

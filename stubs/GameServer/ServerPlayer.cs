@@ -17,7 +17,7 @@ namespace LocalGameServer
         public readonly string userId;
         public string name;
         public string realName = string.Empty;
-        public string email = string.Empty;
+        public int nameChangeCount;
         public int tutorialState = TutorialCharacterCreation;
         public int gender;
         public int countryCode = 999;
@@ -35,6 +35,9 @@ namespace LocalGameServer
         public readonly List<int> boughtExpressions = new List<int>();
         public List<int> expressionNotifyList = new List<int>();
         public readonly DateTime accountAge = DateTime.UtcNow;
+        // When the regular and the VIP daily bonus can be rolled again.
+        public DateTime nextNormalDailyBonus = DateTime.MinValue;
+        public DateTime nextVIPDailyBonus = DateTime.MinValue;
         public readonly Dictionary<int, short> inventory = new Dictionary<int, short>();
         // Hot spot index -> block type, as the player's wearable and weapon changes told.
         public readonly Dictionary<int, int> hotSpots = new Dictionary<int, int>();
@@ -87,6 +90,9 @@ namespace LocalGameServer
                 ["gender"] = gender,
                 ["countryCode"] = countryCode,
                 ["accountAge"] = accountAge.Ticks,
+                ["nameChangeCounter"] = nameChangeCount,
+                ["nextNormalDailyBonusClaimKey"] = nextNormalDailyBonus.Ticks,
+                ["nextVIPDailyBonusClaimKey"] = nextVIPDailyBonus.Ticks,
                 ["playerAdminStatusKey"] = adminStatus,
                 ["boughtExpressions"] = new List<int>(boughtExpressions),
                 ["expressionsNotify"] = new List<int>(expressionNotifyList)

@@ -77,6 +77,22 @@ namespace SignIn
             done(true, email);
         }
 
+        // The e-mail of the account the identity registered (empty: none).
+        public static string GetEmail(string identityId)
+        {
+            lock (accountsLock)
+            {
+                foreach (Account account in accountsByName.Values)
+                {
+                    if (account.identityId == identityId)
+                    {
+                        return account.email;
+                    }
+                }
+            }
+            return string.Empty;
+        }
+
         // Sends the account's user name and a reset link to the e-mail (here: writes it to the log).
         public static void Recover(string email, Action<bool, string> done)
         {

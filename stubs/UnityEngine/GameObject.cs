@@ -109,12 +109,13 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => ComponentsInChildren(type, includeInactive).ToArray();
 
-        internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
+        // As in Unity, the object asked is always searched, active or not; its inactive children only with includeInactive.
+        internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive, bool self = true)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            if (!self && !includeInactive && !activeInHierarchy) yield break;
             foreach (var c in m_Components.ToArray()) if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
             foreach (var child in m_Transform.m_Children.ToArray())
-                foreach (var c in child.m_GameObject.ComponentsInChildren(type, includeInactive)) yield return c;
+                foreach (var c in child.m_GameObject.ComponentsInChildren(type, includeInactive, false)) yield return c;
         }
 
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T), false);

@@ -116,6 +116,9 @@ public class AccountTests
             Assert.True(start.RunUntil(() => Logic != null && GameObject.Find("TitleScreenLogic") == null && StaticPlayer.playerData != null));
             Assert.Equal(Host.ReturningPlayerId, UserIdent.GetCognitoId());
             Assert.Equal(name, StaticPlayer.playerName);
+            // The rename and the recovery e-mail are remembered: no second rename, the e-mail shown.
+            Assert.Equal(1, StaticPlayer.playerData.nameChangeCounter);
+            Assert.Equal(email, StaticPlayer.email);
         }
     }
 
@@ -163,6 +166,13 @@ public class AccountTests
 
             var change = Logic.GetUIElementOfType<PopupChangePasswordUI>();
             var message = Logic.GetUIElementOfType<BluePopupUI>();
+            // A too short new password, then a re-entered one that differs, each tell why.
+            change.ShowMenu();
+            Assert.True(start.RunUntil(() => Visible(change)));
+            Type(change.gameObject, change.newPasswordInput.name, "ab");
+            Assert.Contains(PasswordChecker.GetErrorMessage(PasswordChecker.Validate("ab")), Bubbles());
+            Type(change.gameObject, change.reEnterPasswordInput.name, "other" + Password);
+            Assert.Contains("Passwords do not match", Bubbles());
             Func<string, string> changePassword = oldPassword =>
             {
                 change.ShowMenu();

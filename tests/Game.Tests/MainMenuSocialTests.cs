@@ -129,6 +129,14 @@ public class MainMenuSocialTests
 
             Press(bonus.transform, "ActionButton");
             Assert.True(start.RunUntil(() => !bonus.gameObject.activeSelf, 5f));
+
+            // A second box the same day gives nothing.
+            DailyBonusUI.SetDailyBonusUIValues(true);
+            ControllerHelper.rootUI.OnOrOffMenu(typeof(DailyBonusUI));
+            Press(Menu<DailyBonusUI>(start).transform, "ActionButton");
+            start.RunUntil(() => false, 1f);
+            Assert.Equal("Open", Text(bonus.transform, "ActionButton/ActionButtonText"));
+            Assert.Equal(before + 10, server.GetItemCount(Host.ReturningPlayerId, (int)prize.blockType, (int)prize.itemType));
         }
     }
 
@@ -286,6 +294,11 @@ public class MainMenuSocialTests
             server.AcceptFriendRequest("visitor-PAL", ourId);
             Assert.True(start.RunUntil(() => FriendsUI.IsFriend(palId), 5f));
             Assert.Contains(palId, server.GetFriendIds(Host.ReturningPlayerId));
+
+            // Standing in the world, PAL is online there.
+            Press(lists.transform, "PopupBG/FriendsTabHeaderBG");
+            Assert.True(start.RunUntil(() => (slot = Slot(lists.transform.Find("PopupBG/FriendsTab/Viewport/Content"), "PAL")) != null
+                && Text(slot, "StatusContainer/WorldNameText") == "MEETING", 5f), "PAL is not online in MEETING");
         }
     }
 

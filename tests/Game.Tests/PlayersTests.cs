@@ -210,7 +210,8 @@ public class PlayersTests
             var server = start.Host.GameServer;
             string botId = server.AddBot(WorldName, Bot);
             Assert.True(start.RunUntil(InWorld, 20f), "not in the world");
-            PlayerSlot(start, PlayerList(start), Bot).GetComponent<Button>().Press();
+            var list = PlayerList(start);
+            PlayerSlot(start, list, Bot).GetComponent<Button>().Press();
             Press(start, Menu<ActionPopupUI>(start).transform, "Button5");
 
             // A reason picked from the list opens the report of that player.
@@ -237,6 +238,21 @@ public class PlayersTests
             Assert.Equal("Sells gems for money", sent.additionalInfo);
             Assert.Equal(string.Empty, sent.message);
             Assert.False(ChatUI.IsMuted(botId));
+
+            // From the list still open, the reasons again, backed out of with none taken; and again,
+            // where one opens a second report.
+            Func<Transform> reasonsAgain = () =>
+            {
+                PlayerSlot(start, list, Bot).GetComponent<Button>().Press();
+                Press(start, Menu<ActionPopupUI>(start).transform, "Button5");
+                return Menu<ReportPopupReasonsUI>(start).transform;
+            };
+            Press(start, reasonsAgain(), "BackButton");
+            Assert.True(start.RunUntil(() => !reasons.gameObject.activeSelf, 2f), "the reasons stay");
+            reasons = reasonsAgain();
+            reasons.GetComponentsInChildren<ReportReasonCall>().Single(r => r.reason.text == "Gambling").GetComponentInChildren<Button>().Press();
+            report = Menu<ReportPopupUI>(start).transform;
+            Assert.Equal(Bot, report.Find("ReportInnerBG/PlayerBG/PlayerBGInner/ReportedPlayerLabel").GetComponent<Text>().text);
         }
     }
 
@@ -349,7 +365,7 @@ public class PlayersTests
     }
 
     [Fact]
-    public void TheOwnPlayerInfoFromTheOptionsChangesTheGenderOnTheServer()
+    public void TheOwnPlayerInfoFromTheOptionsChangesGenderSkinAndCountryOnTheServer()
     {
         using (var start = new Start(WorldName))
         {
@@ -365,9 +381,27 @@ public class PlayersTests
             info.genderButtonTargetImage.GetComponent<Button>().Press();
             Assert.Equal("Female", info.genderText.text);
             Assert.Equal(PlayerData.Gender.Female, StaticPlayer.playerData.gender);
+
+            // The skin colour and the flag open their pickers; what is picked there shows here.
+            info.skinColorImage.GetComponent<Button>().Press();
+            var colors = Menu<CharacterColorSelectionUI>(start);
+            var skin = ConfigData.skinHueSatBrightValues[2];
+            Press(start, colors.grid.transform, "skincolor" + skin.hue);
+            Press(start, colors.transform, "BackButton");
+            Assert.Equal(ConfigData.GetSkinColorIndex(skin), StaticPlayer.playerData.skinColorIndex);
+            Assert.Equal(Functions.HSLToColor(skin.hue, skin.saturation, skin.brightness), info.skinColorImage.color);
+            Menu<PlayerInfoUI>(start);
+            info.flagImage.GetComponent<Button>().Press();
+            Press(start, Menu<CountrySelectionUI>(start).transform, "Flags/Grid/Flag_246");
+            Press(start, Menu<CountrySelectionUI>(start).transform, "BackButton");
+            Assert.Equal(ControllerHelper.uiSpriteStorage.GetCountryName(246).ToUpperInvariant(), info.countryNameText.text);
+            Menu<PlayerInfoUI>(start);
+
             Press(start, info.transform, "CloseButton");
             Menu<OptionsMenuUI>(start);
             Assert.True(start.RunUntil(() => server.GetPlayer(Host.ReturningPlayerId).gender == (int)PlayerData.Gender.Female, 3f), "not on the server");
+            Assert.Equal(246, server.GetPlayer(Host.ReturningPlayerId).countryCode);
+            Assert.Equal(ConfigData.GetSkinColorIndex(skin), server.GetPlayer(Host.ReturningPlayerId).skinColorIndex);
         }
     }
 

@@ -45,7 +45,7 @@ public class TravelTests
     static GameObject DoorButton()
     {
         var shown = ControllerHelper.worldButtonsUI.GetComponentsInChildren<TextMeshProUGUI>().FirstOrDefault(text => text.text == DoorName);
-        return shown != null ? shown.transform.parent.parent.Find("Bubble").gameObject : null;
+        return shown != null ? shown.transform.parent.parent.Find("Bubble/Button").gameObject : null;
     }
 
     [Fact]

@@ -121,7 +121,9 @@ public class TutorialTests
             Transform doorButton = null;
             Assert.True(start.RunUntil(() => (doorButton = VisibleWorldButton()) != null, 2f), "no door button");
             Assert.Equal("Start playing", doorButton.GetComponentInChildren<TextMeshProUGUI>().text);
-            doorButton.Find("Bubble").GetComponent<Button>().Press();
+            // The door's button is highlighted, the tutorial's last pointer.
+            Assert.True(start.RunUntil(() => doorButton.Find("Bubble/Button/TutorialHighlight0") != null, 2f), "the door's button is not highlighted");
+            doorButton.Find("Bubble/Button").GetComponent<Button>().Press();
 
             // The tutorial is complete, here and on the server, and the player goes to the main menu.
             Assert.Equal(PlayerData.TutorialState.TutorialCompleted, StaticPlayer.playerData.GetTutorialState());

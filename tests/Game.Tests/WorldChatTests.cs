@@ -136,6 +136,9 @@ public class WorldChatTests
             Assert.True(start.RunUntil(() => ChatText.Contains("hello everyone"), 5f));
             Assert.Empty(Bubbles());
             Assert.Equal(string.Empty, Field.text);
+            // The server took the line's gems.
+            Assert.Equal(500, StaticPlayer.playerData.GetGemAmount());
+            Assert.Equal(500, start.Host.GameServer.GetGems(Host.ReturningPlayerId));
         }
     }
 
