@@ -311,6 +311,14 @@ public static class WorldPrefabs
         return go;
     });
 
+    // A dark tile that DarkController lays over a map point: black, its alpha set by the light.
+    public static GameObject Dark() => Once("Dark", () =>
+    {
+        var dark = Prefab<SpriteRenderer>("Dark");
+        dark.color = Color.black;
+        return dark.gameObject;
+    });
+
     public static GameObject EntrancePortalBackground() => Once("EntrancePortalBackground", () => Prefab<SpriteRenderer>("EntrancePortalBackground").gameObject);
 
     // A planted tree: top and bottom sprites (first, under Sprites), its four shadow pieces and the

@@ -1,7 +1,7 @@
 // The world scene as its scene file holds it: the Updater (which runs ControllerHelper.Init), the
 // camera rig (JalvovikCamera with the main and background cameras), the world controller with the
 // layers it lays the blocks out in, the controllers and storages ControllerHelper finds by tag, the
-// chat client and the UI canvas (RootUI) with its menu prefabs. Each part has its own method, so the
+// world's edges, the darkness, the chat client and the UI canvas (RootUI) with its menu prefabs. Each part has its own method, so the
 // scene can grow part by part.
 using System;
 using UnityEngine;
@@ -21,6 +21,8 @@ public static class WorldScene
         Cameras();
         WorldLayers();
         Controllers();
+        WorldEdges();
+        Darkness();
         Storages();
         Ui();
         foreach (var part in WorldScenePartAttribute.Builders()) part.Invoke(null, null);
@@ -123,6 +125,47 @@ public static class WorldScene
         var particles = WorldPrefabs.Add<ParticleManager>("ParticleManager", tag: "ParticleManager");
         particles.treeLeafsPrefab = WorldPrefabs.TreeLeafs();
         WorldPrefabs.Add<ChatClient>("ChatClient");
+    }
+
+    // The world's edges: colliders on the block layer just outside the map on its four sides, which
+    // keep the player in it. The map is the server's worlds' size (World's default) in tiles, each
+    // tile centred on its map point's world point.
+    static void WorldEdges()
+    {
+        var edges = SceneKit.Object("WorldEdges");
+        float width = World.defaultWorldSizeX * ConfigData.tileSizeX, height = World.defaultWorldSizeY * ConfigData.tileSizeY;
+        var corner = new Vector2(-ConfigData.tileSizeX * 0.5f, -ConfigData.tileSizeY * 0.5f);
+        foreach (var (name, centre, size) in new[]
+        {
+            ("Left", new Vector2(-0.5f, height / 2f), new Vector2(1f, height + 2f)),
+            ("Right", new Vector2(width + 0.5f, height / 2f), new Vector2(1f, height + 2f)),
+            ("Top", new Vector2(width / 2f, height + 0.5f), new Vector2(width + 2f, 1f)),
+            ("Bottom", new Vector2(width / 2f, -0.5f), new Vector2(width + 2f, 1f))
+        })
+        {
+            var edge = SceneKit.Object(name, edges.transform);
+            edge.layer = LayerMask.NameToLayer("Block");
+            edge.transform.position = corner + centre;
+            edge.AddComponent<BoxCollider2D>().size = size;
+        }
+    }
+
+    // The darkness of a dark world: DarkController (found by its tag) lays its dark tiles around the
+    // player when the world controller finds the world dark. The fog of war (its mesh a vertex a map
+    // point, the camera that follows the main camera, the light that follows the player) is held
+    // switched off: nothing in this version turns it on (see the README).
+    static void Darkness()
+    {
+        WorldPrefabs.Add<DarkController>("DarkController", tag: "DarkController").darkPrefab = WorldPrefabs.Dark();
+        var fog = SceneKit.Object("FogOfWar");
+        fog.SetActive(false);
+        var vertices = new Vector3[World.defaultWorldSizeX * World.defaultWorldSizeY];
+        for (int i = 0; i < vertices.Length; i++) vertices[i] = new Vector3(i % World.defaultWorldSizeX * ConfigData.tileSizeX, i / World.defaultWorldSizeX * ConfigData.tileSizeY, 0f);
+        fog.AddComponent<MeshFilter>().mesh = new Mesh { vertices = vertices };
+        fog.AddComponent<MeshRenderer>();
+        fog.AddComponent<FogOfWar>();
+        WorldPrefabs.Child<Camera>(fog.transform, "FogOfWarCamera").gameObject.AddComponent<FogOfWarCamera>();
+        WorldPrefabs.Child<SpriteRenderer>(fog.transform, "FogOfWarPlayerLight").gameObject.AddComponent<FogOfWarPlayerLight>();
     }
 
     // The teleport effect: a camera draws a copy of the player (PlayerForTeleport, far from the

@@ -39,7 +39,7 @@ public static partial class ConfigData
 	public static float groundDamping = 20f;
 	public static float inAirDamping = 5f;
 	public static float jumpNormalHeight = 1.1f;
-	public static float jumpMinHeight = 0.4f;
+	public static float jumpMinHeight = 0f;
 	public static float jumpMinHeightRocket = 0.2f;
 	/// <summary>
 	/// How fast a held jump loses height, for each PlayerJumpMode.

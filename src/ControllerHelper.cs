@@ -122,6 +122,13 @@ public static class ControllerHelper
             freeSpaceController = freeSpaceControllerObj.GetComponent<FreeSpaceController>();
         }
 
+        // Dark controller
+        GameObject darkControllerObj = GameObject.FindGameObjectWithTag("DarkController");
+        if (darkControllerObj != null)
+        {
+            darkController = darkControllerObj.GetComponent<DarkController>();
+        }
+
         // Damage controller
         GameObject damageControllerObj = GameObject.FindGameObjectWithTag("DamageController");
         if (damageControllerObj != null)

@@ -658,6 +658,12 @@ public partial class WorldController : MonoBehaviour
         SetBackground(world.GetBackgroundType());
         PlayMusic(ControllerHelper.worldController.world.musicIndex);
 
+        // A dark world (its world lock a dark one) is dark around the player.
+        if (world.GetLockWorldHelper() is LockWorldDarkData)
+        {
+            ControllerHelper.darkController.Init();
+        }
+
         InstantiatePerformanceTestBots();
 
         Vector3 oldPlayerPosition = player.transform.position;

@@ -40,7 +40,8 @@ namespace LocalGameServer
         private readonly System.Random random = new System.Random();
 
         // What a broken block leaves: a grown tree some blocks of its seed and maybe a seed back, a
-        // tree still growing nothing, any other block itself.
+        // tree still growing nothing, any other block what its row of the blocks file rolls (maybe
+        // its seed, maybe itself, gems).
         private void DropBrokenBlock(ServerWorld world, bool mainLayer, int x, int y, int blockType)
         {
             int cell = x * ServerWorld.Height + y;
@@ -55,7 +56,16 @@ namespace LocalGameServer
             }
             if (seed == null)
             {
-                Drop(world, blockType, 1, server.csvFiles.GetInventoryItemType(blockType), x, y);
+                if (random.Next(100) < server.csvFiles.GetBlockDropSeedPercentage(blockType))
+                {
+                    Drop(world, blockType, 1, SeedInventoryItemType, x, y);
+                }
+                if (random.Next(100) < server.csvFiles.GetBlockDropBlockPercentage(blockType))
+                {
+                    Drop(world, blockType, 1, server.csvFiles.GetInventoryItemType(blockType), x, y);
+                }
+                int[] gems = server.csvFiles.GetBlockDropGemRangeOrPercentage(blockType);
+                Drop(world, 0, gems.Length > 1 ? random.Next(gems[0], gems[gems.Length - 1] + 1) : random.Next(100) < gems[0] ? 1 : 0, 0, x, y, true);
                 return;
             }
             if (seed["growthEndTime"].dateTimeValue > System.DateTime.UtcNow)
@@ -71,13 +81,15 @@ namespace LocalGameServer
             }
         }
 
-        private void Drop(ServerWorld world, int blockType, int amount, int inventoryItemType, int x, int y)
+        // Gems: amount of the smallest gem.
+        private void Drop(ServerWorld world, int blockType, int amount, int inventoryItemType, int x, int y, bool gems = false)
         {
             if (amount <= 0)
             {
                 return;
             }
             Kernys.Bson.BSONObject drop = world.AddCollectable(blockType, amount, inventoryItemType, x + 0.5, y + 0.25);
+            drop["IsGemKey"] = gems;
             Kernys.Bson.BSONObject newCollectable = new Kernys.Bson.BSONObject { ["ID"] = "NewCollectable" };
             foreach (System.Collections.Generic.KeyValuePair<string, Kernys.Bson.BSONValue> field in drop)
             {

@@ -32,6 +32,15 @@ namespace LocalGameServer
         private readonly Dictionary<int, string> treeDropSeedPercentages = new Dictionary<int, string>();
         private readonly Dictionary<int, string> treeDropBlockRanges = new Dictionary<int, string>();
         private readonly Dictionary<int, int> growthSeconds = new Dictionary<int, int>();
+        // Columns 12, 13 and 14: the chance (%) a broken block gives a seed, the chance it gives itself,
+        // and its gems ("min max": that many; one number: the chance (%) of one); column 39: the block
+        // has a seed (1).
+        private string defaultBlockDropSeedPercentage = "0", defaultBlockDropBlockPercentage = "0", defaultBlockDropGems = "0";
+        private readonly Dictionary<int, string> blockDropSeedPercentages = new Dictionary<int, string>();
+        private readonly Dictionary<int, string> blockDropBlockPercentages = new Dictionary<int, string>();
+        private readonly Dictionary<int, string> blockDropGems = new Dictionary<int, string>();
+        private bool defaultIsSeed;
+        private readonly Dictionary<int, bool> isSeed = new Dictionary<int, bool>();
         private readonly List<(string first, string second, int result)> crossBreedings = new List<(string, string, int)>();
         // Column 60: a new block of the type starts with its animation on.
         private readonly HashSet<int> newBlockAnimationOn = new HashSet<int>();
@@ -66,6 +75,10 @@ namespace LocalGameServer
                     int.TryParse(items[42], out defaultGrowthSeconds);
                     defaultTreeDropSeedPercentage = items[9];
                     defaultTreeDropBlockRange = items[10];
+                    defaultBlockDropSeedPercentage = items[12];
+                    defaultBlockDropBlockPercentage = items[13];
+                    defaultBlockDropGems = items[14];
+                    defaultIsSeed = items[39].Trim() == "1";
                 }
             }
             if (blocksPath != null)
@@ -116,6 +129,13 @@ namespace LocalGameServer
                 {
                     treeDropBlockRanges[blockType] = items[10];
                 }
+                ReadCell(items, 12, blockType, blockDropSeedPercentages);
+                ReadCell(items, 13, blockType, blockDropBlockPercentages);
+                ReadCell(items, 14, blockType, blockDropGems);
+                if (items.Length > 39 && items[39].Trim().Length > 0)
+                {
+                    isSeed[blockType] = items[39].Trim() == "1";
+                }
                 int growth;
                 if (items.Length > 42 && int.TryParse(items[42], out growth))
                 {
@@ -137,6 +157,14 @@ namespace LocalGameServer
                 {
                     hasCollider[blockType] = items[6].Trim() != "0";
                 }
+            }
+        }
+
+        private static void ReadCell(string[] items, int column, int blockType, Dictionary<int, string> cells)
+        {
+            if (items.Length > column && items[column].Trim().Length > 0)
+            {
+                cells[blockType] = items[column];
             }
         }
 
@@ -178,6 +206,37 @@ namespace LocalGameServer
                 max = min;
             }
             return (min, Math.Max(min, max));
+        }
+
+        // A broken block's drops: the chance (%) of its seed (none for a block without a seed), the
+        // chance of itself, and its gems ("min max" or a chance, see above).
+        public int GetBlockDropSeedPercentage(int blockType)
+        {
+            bool seed;
+            return (isSeed.TryGetValue(blockType, out seed) ? seed : defaultIsSeed) ? Numbers(blockDropSeedPercentages, blockType, defaultBlockDropSeedPercentage)[0] : 0;
+        }
+
+        public int GetBlockDropBlockPercentage(int blockType)
+        {
+            return Numbers(blockDropBlockPercentages, blockType, defaultBlockDropBlockPercentage)[0];
+        }
+
+        public int[] GetBlockDropGemRangeOrPercentage(int blockType)
+        {
+            return Numbers(blockDropGems, blockType, defaultBlockDropGems);
+        }
+
+        // A cell's numbers, space separated, or the default's.
+        private static int[] Numbers(Dictionary<int, string> cells, int blockType, string fallback)
+        {
+            string value;
+            string[] parts = (cells.TryGetValue(blockType, out value) ? value : fallback).Trim().Split(' ');
+            int[] numbers = new int[parts.Length];
+            for (int i = 0; i < parts.Length; i++)
+            {
+                int.TryParse(parts[i], out numbers[i]);
+            }
+            return numbers;
         }
 
         // The seed two seeds planted on one spot give (in either order), or 0.

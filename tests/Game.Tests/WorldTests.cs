@@ -47,6 +47,72 @@ public class WorldTests
             Assert.True(player.GetComponent<CharacterController2D>().isGrounded);
             Assert.Equal(world.GetPlayerStartPosition(), player.GetPlayerMapPoint());
             Assert.Same(player.transform, ControllerHelper.jalvovikCamera.targetTransform);
+            Assert.Equal(0, ControllerHelper.darkController.transform.childCount);
+        }
+    }
+
+    [Fact]
+    public void TheWorldsEdgesStopThePlayer()
+    {
+        using (var start = new Start(WorldName))
+        {
+            // A column of water from the ground to the top of the world at its left edge.
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            for (int dy = y; dy < LocalGameServer.GameServer.WorldHeight; dy++)
+                for (int dx = 0; dx < 2; dx++)
+                    server.PutWater(WorldName, dx, dy, (int)World.BlockType.Water);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            var player = Controller.player;
+            var box = player.GetComponent<BoxCollider2D>();
+
+            // Walked left into the edge: stopped at it, in the water.
+            var left = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + LeftButton).gameObject;
+            InputHost.Press(0, new Vector2(100f, 100f), left);
+            start.RunUntil(() => false, x * ConfigData.tileSizeX / ConfigData.runSpeed + 1f);
+            InputHost.Release(0);
+            Assert.InRange(box.bounds.min.x, -ConfigData.tileSizeX / 2f - 0.01f, -ConfigData.tileSizeX / 2f + 0.03f);
+
+            // Held jump swims up the water to the top edge, and stops there.
+            var jump = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + JumpButton).gameObject;
+            InputHost.Press(0, new Vector2(1200f, 100f), jump);
+            float topEdge = World.defaultWorldSizeY * ConfigData.tileSizeY - ConfigData.tileSizeY / 2f;
+            Assert.True(start.RunUntil(() => box.bounds.max.y > topEdge - 0.05f, 10f), "did not swim up to the top");
+            start.RunUntil(() => false, 0.5f);
+            InputHost.Release(0);
+            Assert.InRange(box.bounds.max.y, topEdge - 0.05f, topEdge + 0.01f);
+        }
+    }
+
+    [Fact]
+    public void ADarkWorldIsDarkAroundThePlayer()
+    {
+        using (var start = new Start(WorldName))
+        {
+            // The world's lock is a dark one.
+            var (x, y) = start.Host.GameServer.GetSpawnPoint(WorldName);
+            start.Host.GameServer.PutWorldItem(WorldName, x - 5, y, (int)World.BlockType.LockWorldDark, "LockWorldDarkData");
+            Assert.True(start.RunUntil(InWorld, 20f));
+
+            // Dark tiles over the world around the player: its blocks lit where it stands, darker away
+            // from it.
+            var tiles = ControllerHelper.darkController.transform;
+            Func<int, int, float> alpha = (dx, dy) =>
+            {
+                var at = Controller.player.GetPlayerMapPoint();
+                for (int i = 0; i < tiles.childCount; i++)
+                    if (Controller.ConvertWorldPointToMapPoint(tiles.GetChild(i).position) == new BasicTypes.Vector2i(at.x + dx, at.y + dy))
+                        return tiles.GetChild(i).GetComponent<SpriteRenderer>().color.a;
+                return -1f;
+            };
+            Assert.True(start.RunUntil(() => tiles.childCount > 0, 2f), "no darkness");
+            Assert.InRange(alpha(0, 0), 0.15f, 0.25f);
+            Assert.InRange(alpha(3, -1), 0.4f, 0.6f);
+            Assert.InRange(alpha(10, -1), 0.75f, 0.8f);
+
+            // The darkness follows the player.
+            Assert.True(HeldDistance(start, RightButton, 0.5f) > ConfigData.tileSizeX * 3f);
+            Assert.InRange(alpha(0, -1), 0.25f, 0.35f);
         }
     }
 
@@ -96,12 +162,12 @@ public class WorldTests
             Assert.InRange(HeldDistance(start, RightButton, 1f), 2.5f, 3.3f);
             Assert.True(HeldDistance(start, LeftButton, 0.5f) < 0f);
 
+            // A held jump rises and lands while the button is still held.
             float ground = player.transform.position.y, top = ground;
             var jump = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + JumpButton).gameObject;
             InputHost.Press(0, new Vector2(1200f, 100f), jump);
-            start.RunUntil(() => { top = Math.Max(top, player.transform.position.y); return false; }, 0.2f);
+            Assert.True(start.RunUntil(() => { top = Math.Max(top, player.transform.position.y); return top > ground && controller.isGrounded; }, 3f), "a held jump did not land");
             InputHost.Release(0);
-            Assert.True(start.RunUntil(() => { top = Math.Max(top, player.transform.position.y); return top > ground && controller.isGrounded; }, 3f));
             Assert.True(top - ground > 0.32f, "jumped less than a block");
             Assert.Equal(ground, player.transform.position.y, 2);
         }
@@ -174,51 +240,62 @@ public class WorldTests
         Assert.Equal(typeof(GameplayUI), ControllerHelper.rootUI.GetTopMostMenuItem());
     }
 
+    // Punches the block at a map point until it breaks; the punches it took.
+    static int Break(Start start, BasicTypes.Vector2i mapPoint)
+    {
+        int punches = 0;
+        while (Controller.world.GetBlockType(mapPoint) != World.BlockType.None && punches < 10)
+        {
+            Tap(start, mapPoint);
+            punches++;
+        }
+        return punches;
+    }
+
     [Fact]
-    public void PunchABlockToPiecesAndCollectWhatItDrops()
+    public void PunchBlocksToPiecesAndCollectWhatTheyDrop()
     {
         using (var start = new Start(WorldName))
         {
             var server = start.Host.GameServer;
             var (x, y) = server.GetSpawnPoint(WorldName);
-            server.PutGems(WorldName, x - 2, y, (int)World.GemType.Gem2, 1);
+            var tree = new BasicTypes.Vector2i(x + 1, y);
+            server.PutSeed(WorldName, tree.x, tree.y, (int)World.BlockType.SoilBlock, -1);
             Assert.True(start.RunUntil(InWorld, 20f));
             var world = Controller.world;
-            var soil = new BasicTypes.Vector2i(x + 1, y - 1);
-            Assert.Equal(World.BlockType.SoilBlock, world.GetBlockType(soil));
 
-            // Each punch takes a hit off the block; the last breaks it, here and on the server.
-            int punches = 0;
-            while (world.GetBlockType(soil) != World.BlockType.None && punches < 10)
-            {
-                Tap(start, soil);
-                punches++;
-            }
-            Assert.Equal(ConfigData.GetHitsRequired(World.BlockType.SoilBlock), punches);
-            Assert.True(start.RunUntil(() => server.GetBlock(WorldName, soil.x, soil.y) == 0 && world.collectables.Count == 2, 3f), "no drop");
+            // Each punch takes a hit off the grown tree; the last breaks it, here and on the server.
+            Assert.Equal(ConfigData.GetHitsRequired(World.BlockType.Tree), Break(start, tree));
+            Assert.True(start.RunUntil(() => server.GetBlock(WorldName, tree.x, tree.y) == 0 && world.collectables.Count > 0, 3f), "no drop");
 
-            // Walking over the drop picks it up: the server moves it into the inventory.
+            // Walking over the drops picks them up: the server moves the tree's blocks into the inventory.
             var soilKey = new PlayerData.InventoryKey(World.BlockType.SoilBlock, PlayerData.InventoryItemType.Block);
             var button = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + RightButton).gameObject;
             InputHost.Press(0, new Vector2(200f, 100f), button);
-            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(soilKey) == 1, 3f), "drop not collected");
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(soilKey) > 0, 3f), "drop not collected");
             InputHost.Release(0);
-            Assert.Equal(1, server.GetItemCount(Host.ReturningPlayerId, (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block));
+            Assert.Equal(StaticPlayer.playerData.GetCount(soilKey), server.GetItemCount(Host.ReturningPlayerId, (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block));
 
             // The first item picked up brings a tip, which a tap closes.
             Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(InstructionPopupUI), 2f), "no tip");
             CloseTip(start);
 
-            // The gems lying to the left go to the gem count.
+            // Soil blocks drop what their row of the blocks file rolls (their seed, themselves, half of
+            // them a gem): four at a time broken on the right and walked over, until gems are picked up,
+            // here and on the server.
             int gems = StaticPlayer.playerData.GetGemAmount();
-            Hold(start, JumpButton, 0.3f);
-            button = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/" + LeftButton).gameObject;
-            InputHost.Press(0, new Vector2(100f, 100f), button);
-            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetGemAmount() > gems, 5f), "gems not collected");
-            InputHost.Release(0);
-            Assert.Equal(gems + ConfigData.GetGemValue(World.GemType.Gem2), StaticPlayer.playerData.GetGemAmount());
+            for (int i = 0; i < 3 && StaticPlayer.playerData.GetGemAmount() == gems; i++)
+            {
+                int from = Controller.player.GetPlayerMapPoint().x;
+                for (int dx = 1; dx <= 4; dx++) Break(start, new BasicTypes.Vector2i(from + dx, y - 1));
+                start.RunUntil(() => false, 0.3f);
+                Assert.All(world.collectables, c => Assert.True(c.isGem || c.blockType == World.BlockType.SoilBlock));
+                InputHost.Press(0, new Vector2(200f, 100f), button);
+                start.RunUntil(() => false, 1.5f);
+                InputHost.Release(0);
+            }
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetGemAmount() > gems, 1f), "no gems picked up");
             Assert.Equal(StaticPlayer.playerData.GetGemAmount(), server.GetGems(Host.ReturningPlayerId));
-            Assert.Empty(world.collectables);
         }
     }
 
