@@ -128,26 +128,17 @@ public static class WorldScene
     }
 
     // The world's edges: colliders on the block layer just outside the map on its four sides, which
-    // keep the player in it. The map is the server's worlds' size (World's default) in tiles, each
-    // tile centred on its map point's world point.
+    // keep the player in it. They are laid out for the world that has arrived (WorldEdges).
     static void WorldEdges()
     {
         var edges = SceneKit.Object("WorldEdges");
-        float width = World.defaultWorldSizeX * ConfigData.tileSizeX, height = World.defaultWorldSizeY * ConfigData.tileSizeY;
-        var corner = new Vector2(-ConfigData.tileSizeX * 0.5f, -ConfigData.tileSizeY * 0.5f);
-        foreach (var (name, centre, size) in new[]
-        {
-            ("Left", new Vector2(-0.5f, height / 2f), new Vector2(1f, height + 2f)),
-            ("Right", new Vector2(width + 0.5f, height / 2f), new Vector2(1f, height + 2f)),
-            ("Top", new Vector2(width / 2f, height + 0.5f), new Vector2(width + 2f, 1f)),
-            ("Bottom", new Vector2(width / 2f, -0.5f), new Vector2(width + 2f, 1f))
-        })
+        foreach (var name in new[] { "Left", "Right", "Top", "Bottom" })
         {
             var edge = SceneKit.Object(name, edges.transform);
             edge.layer = LayerMask.NameToLayer("Block");
-            edge.transform.position = corner + centre;
-            edge.AddComponent<BoxCollider2D>().size = size;
+            edge.AddComponent<BoxCollider2D>();
         }
+        edges.AddComponent<WorldEdges>();
     }
 
     // The darkness of a dark world: DarkController (found by its tag) lays its dark tiles around the
@@ -324,5 +315,33 @@ public static class WorldScene
         root.worldUIButtonsPrefab = worldButtons.gameObject;
 
         SceneKit.Object("UIScript", tag: "UIScript");
+    }
+}
+
+// Lays the world's edges out around the world the world controller holds, whenever its size in
+// tiles changes: each tile is centred on its map point's world point.
+public sealed class WorldEdges : MonoBehaviour
+{
+    int sizeX = -1, sizeY = -1;
+
+    void LateUpdate()
+    {
+        var world = ControllerHelper.worldController != null ? ControllerHelper.worldController.world : null;
+        if (world == null || (world.worldSizeX == sizeX && world.worldSizeY == sizeY)) return;
+        sizeX = world.worldSizeX;
+        sizeY = world.worldSizeY;
+        float width = sizeX * ConfigData.tileSizeX, height = sizeY * ConfigData.tileSizeY;
+        var corner = new Vector2(-ConfigData.tileSizeX * 0.5f, -ConfigData.tileSizeY * 0.5f);
+        Place("Left", corner + new Vector2(-0.5f, height / 2f), new Vector2(1f, height + 2f));
+        Place("Right", corner + new Vector2(width + 0.5f, height / 2f), new Vector2(1f, height + 2f));
+        Place("Top", corner + new Vector2(width / 2f, height + 0.5f), new Vector2(width + 2f, 1f));
+        Place("Bottom", corner + new Vector2(width / 2f, -0.5f), new Vector2(width + 2f, 1f));
+    }
+
+    void Place(string name, Vector2 centre, Vector2 size)
+    {
+        var edge = transform.Find(name);
+        edge.position = centre;
+        edge.GetComponent<BoxCollider2D>().size = size;
     }
 }
