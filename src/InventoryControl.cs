@@ -319,7 +319,7 @@ public class InventoryControl : UIDrawer
             EventTrigger mEventTrigger = itemSlotButton.gameObject.AddComponent<EventTrigger>();
 
             EventTrigger.Entry onHoldDown = new EventTrigger.Entry();
-            onHoldDown.eventID = EventTriggerType.PointerClick;
+            onHoldDown.eventID = EventTriggerType.PointerDown;
 
             EventTrigger.TriggerEvent mTriggerEvent;
             onHoldDown.callback = mTriggerEvent = new EventTrigger.TriggerEvent();

@@ -473,10 +473,9 @@ public class WorldTests
             Assert.True(start.RunUntil(() => server.GetItemCount(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block) == 2, 2f), "not trashed on the server");
             Assert.Single(Controller.world.collectables);
 
-            // The information on the item shows until closed.
-            SelectItem(start, sand.blockType, sand.itemType);
-            var belt = ControllerHelper.gameplayUI.GetInventoryControl().transform.parent.GetComponentInChildren<BeltControl>();
-            InputHost.Press(0, new Vector2(640f, 100f), belt.transform.Find("Belt3/Button").gameObject);
+            // A finger held on the item's inventory slot opens its actions; the information on the item shows until closed.
+            var slot = ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(sand).Find("Button").gameObject;
+            InputHost.Press(0, new Vector2(640f, 300f), slot);
             Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(ActionPopupUI), 2f), "no action popup");
             InputHost.Release(0);
             start.RunUntil(() => false, 0.4f);
