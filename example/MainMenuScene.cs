@@ -27,7 +27,7 @@ public static class MainMenuScene
         logic.mainMenuBottomBar = BottomBar(content.transform);
         logic.transformPopups = MainMenuPrefabs.At<RectTransform>(canvas, "Popups");
         logic.transformHelperBubbles = MainMenuPrefabs.At<RectTransform>(canvas, "HelperBubbles");
-        logic.accountInfoBar = AccountInfoBar(canvas);
+        logic.accountInfoBar = AccountInfoBar(MainMenuPrefabs.At(canvas, "AccountInfoBar"));
         logic.backButton = MainMenuPrefabs.At<Button>(canvas, "BackButton").gameObject;
         logic.backButton.GetComponent<Button>().onClick.AddListener(logic.BackButtonClicked);
         logic.blackVeilPrefab = MainMenuPrefabs.BlackVeil();
@@ -43,7 +43,7 @@ public static class MainMenuScene
         logic.mainMenuWorldsSubMenuWorldOfTheWeek = WorldOfTheWeek(content.transform);
         logic.mainMenuWorldsSubMenuHelp = Help(content.transform);
         logic.mainMenuSocial = Social(content.transform);
-        logic.mainMenuShop = Shop(canvas);
+        logic.mainMenuShop = Shop(MainMenuPrefabs.At(canvas, "Shop"));
         logic.mainMenuShop.accountInfo = logic.accountInfoBar;
         logic.mainMenuShopLogic = logic.mainMenuShop.GetComponent<MainMenuShopLogic>();
 
@@ -74,10 +74,11 @@ public static class MainMenuScene
         return bar;
     }
 
-    // The account bar over the pages (name, gems, inventory), shown by the shop too.
-    static GameObject AccountInfoBar(Transform canvas)
+    // The account bar over the pages (name, gems, inventory), shown by the shop too (the world's
+    // canvas holds one for its shop).
+    internal static GameObject AccountInfoBar(GameObject go)
     {
-        var bar = MainMenuPrefabs.At<AccountInfoLabel>(canvas, "AccountInfoBar");
+        var bar = SceneKit.Wire(go.AddComponent<AccountInfoLabel>());
         bar.accountInfoText = MainMenuPrefabs.At<TextMeshProUGUI>(bar.transform, "Background/Text Account Details");
         bar.diamondsCountText = MainMenuPrefabs.At<TextMeshProUGUI>(bar.transform, "Background/Text Diamond Count");
         bar.inventoryCountInfoText = MainMenuPrefabs.At<TextMeshProUGUI>(bar.transform, "Background/Text Inventory");
@@ -186,10 +187,9 @@ public static class MainMenuScene
         return social;
     }
 
-    // The shop page carries the shop's logic too.
-    static MainMenuShop Shop(Transform canvas)
+    // The shop page carries the shop's logic too (the world's shop menu is the same).
+    internal static MainMenuShop Shop(GameObject go)
     {
-        var go = MainMenuPrefabs.At(canvas, "Shop");
         MainMenuPrefabs.At<RectTransform>(go.transform, "Contents/Foreground");
         var shop = go.AddComponent<MainMenuShop>();
         shop.title = MainMenuPrefabs.At(go.transform, "Title");
@@ -248,10 +248,23 @@ public static class MainMenuScene
 
     static void PoolManager()
     {
-        var pool = SceneKit.Object("MainMenuPoolManager").AddComponent<MainMenuPoolManager>();
+        var pool = ShopPool();
         pool.prefabButtonSmallPlanet = MainMenuPrefabs.PlanetButton("ButtonPlanetSmall");
         pool.prefabButtonMediumPlanet = MainMenuPrefabs.PlanetButton("ButtonPlanetMedium");
         pool.prefabButtonLargePlanet = MainMenuPrefabs.PlanetButton("ButtonPlanetLarge");
+        pool.prefabPopupWithTwoButtonsAndAccept = MainMenuPrefabs.Popup("PopupWithTwoButtonsAndAccept");
+        pool.prefabPopupAccount = MainMenuPrefabs.AccountPopup();
+        pool.prefabHelperBubble = MainMenuPrefabs.HelperBubble();
+        pool.prefabButtonNewsItem1x3 = MainMenuPrefabs.NewsItem(1);
+        pool.prefabButtonNewsItem2x3 = MainMenuPrefabs.NewsItem(2);
+        pool.prefabButtonNewsItem3x3 = MainMenuPrefabs.NewsItem(3);
+    }
+
+    // The pool manager with the shop's buttons, pack slots, opened items and the popups its windows
+    // go back to (the world's shop uses it too).
+    internal static MainMenuPoolManager ShopPool()
+    {
+        var pool = SceneKit.Object("MainMenuPoolManager").AddComponent<MainMenuPoolManager>();
         pool.prefabButtonShopMainCategory = MainMenuPrefabs.ShopButton("ButtonShopMainCategory");
         pool.prefabButtonShopItem = MainMenuPrefabs.ShopButton("ButtonShopItem");
         pool.prefabButtonShopItemHighlighted = MainMenuPrefabs.ShopButton("ButtonShopItemHighlighted");
@@ -262,12 +275,7 @@ public static class MainMenuScene
         pool.prefabPopupWithScrollGroup = MainMenuPrefabs.Popup("PopupWithScrollGroup");
         pool.prefabPopupWithRandomBoxes = MainMenuPrefabs.Popup("PopupWithRandomBoxes");
         pool.prefabPopupWithDescriptionAndClose = MainMenuPrefabs.Popup("PopupWithDescriptionAndClose");
-        pool.prefabPopupWithTwoButtonsAndAccept = MainMenuPrefabs.Popup("PopupWithTwoButtonsAndAccept");
-        pool.prefabPopupAccount = MainMenuPrefabs.AccountPopup();
-        pool.prefabHelperBubble = MainMenuPrefabs.HelperBubble();
-        pool.prefabButtonNewsItem1x3 = MainMenuPrefabs.NewsItem(1);
-        pool.prefabButtonNewsItem2x3 = MainMenuPrefabs.NewsItem(2);
-        pool.prefabButtonNewsItem3x3 = MainMenuPrefabs.NewsItem(3);
+        return pool;
     }
 
     // The art of the items the shop sells and its packs give (placeholders): a sprite for each

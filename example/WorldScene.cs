@@ -272,7 +272,7 @@ public static class WorldScene
         root.blackVeilPrefab = WorldUiPrefabs.BlackVeil();
         root.tapAndHoldPrefab = WorldUiPrefabs.TapAndHold();
         root.worldItemTextParentPrefab = WorldUiPrefabs.WorldItemTextParent();
-        root.accountInfoLabel = null;
+        root.accountInfoLabel = WorldShopPrefabs.AccountInfoBar();
         // The world buttons come with the UI: RootUI spawns them when the world is in.
         var buttons = EngineHost.CreatePrefab("WorldUIButtons");
         buttons.AddComponent<RectTransform>();

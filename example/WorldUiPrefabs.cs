@@ -118,6 +118,8 @@ public static class WorldUiPrefabs
     {
         var menus = new List<GameObject> { GameplayUI(), ShowOverUI(), InstructionPopupUI(), ActionPopupUI(), SliderUI(), PopupUI(), ItemInfoUI(),
             OptionsPrefabs.OptionsMenu(), OptionsPrefabs.Settings(), MainMenuPrefabs.BluePopup().gameObject };
+        // The shop in the world: the shop, inventory space for gems, the not-enough-gems popup.
+        menus.AddRange(new[] { WorldShopPrefabs.Shop(), WorldShopPrefabs.InventoryShop(), WorldShopPrefabs.BuyMoreGems() });
         foreach (var builder in WorldMenuAttribute.Builders()) menus.Add((GameObject)builder.Invoke(null, null));
         return menus.ToArray();
     }

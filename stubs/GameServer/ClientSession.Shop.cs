@@ -92,7 +92,8 @@ namespace LocalGameServer
             return (itemType << 24) | drop.blockType;
         }
 
-        // The next tier of the inventory space file ("slots,price" a line) above the player's slots.
+        // The next tier of the inventory space file ("slots,price" a line) above the player's slots;
+        // a success says "PaymentSuccessfull" (the world's InventoryShopUI reads it).
         private void HandleBuyInventorySlots()
         {
             string path = Path.Combine(server.csvFolder, "ocsvcache_inventoryspace.txt");
@@ -111,7 +112,7 @@ namespace LocalGameServer
                 }
                 player.gems -= price;
                 player.inventorySlots = slots;
-                Send(new BSONObject { ["ID"] = "BuyInventorySlots", ["Success"] = true, ["Amount"] = slots, ["RemoveGems"] = price });
+                Send(new BSONObject { ["ID"] = "BuyInventorySlots", ["Success"] = "PaymentSuccessfull", ["Amount"] = slots, ["RemoveGems"] = price });
                 return;
             }
             Send(new BSONObject { ["ID"] = "BuyInventorySlots", ["ErrorReason"] = "InvalidAmount" });

@@ -17,7 +17,7 @@ namespace LocalGameServer
     public sealed class PlayerView
     {
         public readonly string name;
-        public readonly int tutorialState, gender, countryCode, skinColorIndex;
+        public readonly int tutorialState, gender, countryCode, skinColorIndex, inventorySlots;
 
         internal PlayerView(ServerPlayer player)
         {
@@ -26,6 +26,7 @@ namespace LocalGameServer
             gender = player.gender;
             countryCode = player.countryCode;
             skinColorIndex = player.skinColorIndex;
+            inventorySlots = player.inventorySlots;
         }
     }
 }

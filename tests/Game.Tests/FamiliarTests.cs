@@ -91,6 +91,19 @@ public class FamiliarTests
             Assert.Equal("FAM Food Basic Produced!", WorldSteps.Text(claim.transform, "HeaderText"));
             WorldSteps.Press(claim.transform, "ActionButton");
             Assert.True(start.RunUntil(() => !WorldSteps.Visible(claim), 2f));
+
+            // Another bought outright costs more than the 40 gems left: the popup about it leads to
+            // the gem shop.
+            Assert.True(start.RunUntil(() => WorldSteps.Visible(machine), 2f));
+            WorldSteps.Press(machine.transform, "PopupBG/MainGroup/BodyBG/CraftableIconArea/BuyNowButton");
+            var noGems = WorldSteps.Menu<PopupBuyMoreGems>(start);
+            Assert.Equal("Not Enough Gems!", noGems.titleText.text);
+            noGems.buyButton.Press();
+            WorldSteps.Menu<MainMenuShop>(start);
+            var grid = MainMenuShopLogic.GetInstance().transformShopGrid;
+            Assert.True(start.RunUntil(() => grid.childCount == IapItems.GetIAPCategoryList("Gems").Count, 2f), "not the gems");
+            Assert.Equal(1, StaticPlayer.playerData.GetCount(food));
+            Assert.Equal(40, start.Host.GameServer.GetGems(Host.ReturningPlayerId));
         }
     }
 

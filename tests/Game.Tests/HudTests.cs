@@ -1,6 +1,6 @@
 // Jobs 31 and 32 in the world: the HUD's drawers and buttons, a menu over the HUD, the keyboard
-// that types a private line, the world's notifications, the maintenance break banner and the world
-// button over the entrance.
+// that types a private line, the world's notifications, the maintenance break banner, the world
+// button over the entrance and the shop the shop button opens.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -218,6 +218,53 @@ public class HudTests
             string received = buddyChat.incomingChatMessages.Dequeue().message;
             Assert.Equal(ConfigData.chatCharacterLimit, received.Length);
             Assert.StartsWith("hello x", received);
+        }
+    }
+
+    // The shop's grid once the buttons that replace its ones are shown.
+    static bool ShopShows(Start start, Transform before, int count)
+    {
+        var grid = MainMenuShopLogic.GetInstance().transformShopGrid;
+        return start.RunUntil(() => grid.childCount == count && grid.GetChild(0) != before && grid.GetChild(count - 1).localScale == Vector3.one, 5f);
+    }
+
+    [Fact]
+    public void ShopButtonOpensTheShopInTheWorldWhereAPackIsBoughtAndOpened()
+    {
+        using (var start = World(server => server.SetGems(Host.ReturningPlayerId, 1000)))
+        {
+            // (The player has had the tips about gems and a first item, which would come over the game.)
+            StaticPlayer.playerData.instructionState.CompleteEvent(PlayerData.InstructionEventsCompleted.GotFiftyGems);
+            StaticPlayer.playerData.instructionState.CompleteEvent(PlayerData.InstructionEventsCompleted.GotFirstInventoryItem);
+            Press(Hud.transform, "-- Left Buttons --/ShopAndGemsButtonX");
+            var shop = ControllerHelper.rootUI.GetUIElementOfType<MainMenuShop>();
+            Assert.True(start.RunUntil(() => Visible(shop), 5f), "no shop");
+            var logic = MainMenuShopLogic.GetInstance();
+            var grid = logic.transformShopGrid;
+            Assert.True(ShopShows(start, null, 3), "no categories");
+
+            // Item packs → the first category → its first pack, bought with gems and opened.
+            var category = ItemPacks.GetCategoryIDs()[0];
+            var pack = ItemPacks.GetItemPacksList(category)[0];
+            Transform before = grid.GetChild(0);
+            grid.GetChild(2).GetComponent<Button>().Press();
+            Assert.True(ShopShows(start, before, ItemPacks.GetCategoryIDs().Count), "no pack categories");
+            before = grid.GetChild(0);
+            grid.GetChild(0).GetComponent<Button>().Press();
+            Assert.True(ShopShows(start, before, ItemPacks.GetItemPacksList(category).Count), "no packs");
+            grid.GetChild(0).GetComponent<Button>().Press();
+            Assert.True(start.RunUntil(() => Visible(logic.itempackBuyWindow), 5f), "no pack window");
+            logic.itempackBuyWindow.buttonPositive.GetComponent<Button>().Press();
+            Assert.True(start.RunUntil(() => Visible(logic.itemPackContentWindow), 5f), "pack not opened");
+            Assert.Equal(1000 - pack.priceInGems, StaticPlayer.playerData.GetGemAmount());
+            Assert.Equal(1000 - pack.priceInGems, start.Host.GameServer.GetGems(Host.ReturningPlayerId));
+            var item = pack.sureDrops[0];
+            Assert.Equal(pack.sureDropAmounts[0], StaticPlayer.playerData.GetCount(item));
+            Assert.Equal(pack.sureDropAmounts[0], start.Host.GameServer.GetItemCount(Host.ReturningPlayerId, (int)item.blockType, (int)item.itemType));
+
+            // Closed, the shop gives the HUD back.
+            Press(shop.transform, "CloseButton");
+            Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(GameplayUI) && !Visible(shop), 5f), "the shop stays");
         }
     }
 }

@@ -411,4 +411,52 @@ public class WorldTests
             Assert.Equal(typeof(GameplayUI), ControllerHelper.rootUI.GetTopMostMenuItem());
         }
     }
+
+    static T Menu<T>() where T : BaseMenuUI => ControllerHelper.rootUI.GetUIElementOfType<T>();
+
+    static bool Shown<T>() where T : BaseMenuUI => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(T) && Menu<T>().GetTweenState() == MenuTweenState.Visible;
+
+    [Fact]
+    public void AnEmptyInventorySlotSellsMoreSlotsForGemsAndLeadsToTheGemShopWhenShort()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            string me = Host.ReturningPlayerId;
+            server.SetGems(me, 150);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            // (The player has had the tip about the gems it holds, which would come over the game.)
+            StaticPlayer.playerData.instructionState.CompleteEvent(PlayerData.InstructionEventsCompleted.GotFiftyGems);
+            var slots = ControllerHelper.gameplayUI.GetInventoryControl().transform.Find("FullInventory/Scroll View/Viewport/Content");
+            int shown = slots.childCount;
+
+            // The slot after the last (20) offers ten more for 100 gems: bought, here and on the server.
+            Press(start, slots.GetChild(slots.childCount - 1).Find("Button").gameObject);
+            Assert.True(start.RunUntil(Shown<InventoryShopUI>, 2f), "no inventory space offer");
+            Assert.Equal("100", Menu<InventoryShopUI>().priceText.text);
+            Press(start, Menu<InventoryShopUI>().transform.Find("PopupBG/BuyButton").gameObject);
+            Assert.True(start.RunUntil(() => slots.childCount == shown + 10, 3f), "no new slots");
+            Assert.Equal(30, StaticPlayer.playerData.GetCurrentSlotsCount());
+            Assert.Equal(30, server.GetPlayer(me).inventorySlots);
+            Assert.Equal(50, StaticPlayer.playerData.GetGemAmount());
+            Assert.Equal(50, server.GetGems(me));
+            Assert.True(start.RunUntil(Shown<BluePopupUI>, 2f), "no payment popup");
+            Press(start, Menu<BluePopupUI>().transform.Find("ActionButton").gameObject);
+            Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(GameplayUI), 2f));
+
+            // The next ten cost 200: too few gems, and the popup about it leads to the gem shop.
+            Press(start, slots.GetChild(slots.childCount - 1).Find("Button").gameObject);
+            Assert.True(start.RunUntil(Shown<InventoryShopUI>, 2f), "no inventory space offer");
+            Assert.Equal("200", Menu<InventoryShopUI>().priceText.text);
+            Press(start, Menu<InventoryShopUI>().transform.Find("PopupBG/BuyButton").gameObject);
+            Assert.True(start.RunUntil(Shown<PopupUI>, 2f), "no not-enough-gems popup");
+            Assert.Equal("Not enough gems!", Menu<PopupUI>().transform.Find("HeaderText").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Press(start, Menu<PopupUI>().transform.Find("PositiveButton").gameObject);
+            Assert.True(start.RunUntil(Shown<MainMenuShop>, 2f), "no gem shop");
+            var grid = MainMenuShopLogic.GetInstance().transformShopGrid;
+            Assert.True(start.RunUntil(() => grid.childCount == IapItems.GetIAPCategoryList("Gems").Count, 2f), "not the gems");
+            Assert.Equal(30, server.GetPlayer(me).inventorySlots);
+            Assert.Equal(50, server.GetGems(me));
+        }
+    }
 }
