@@ -1444,8 +1444,17 @@ public class InventoryControl : UIDrawer
         if (currentTapAndHoldSelectionNumber < currentInventoryItems.Length)
         {
             PlayerData.InventoryKey ik = currentInventoryItems[currentTapAndHoldSelectionNumber]; //Item slots start from index 0
-            ItemInfoUI.SetItemInfoValues(ik, null);
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemInfoUI));
+            if (ik.itemType == PlayerData.InventoryItemType.Familiar)
+            {
+                // A familiar's info is its own screen: level, food, name.
+                FamiliarInfoUI.SetFamiliarInfoUIValues(ik, StaticPlayer.playerData.GetInventoryData(ik));
+                ControllerHelper.rootUI.OnOrOffMenu(typeof(FamiliarInfoUI));
+            }
+            else
+            {
+                ItemInfoUI.SetItemInfoValues(ik, null);
+                ControllerHelper.rootUI.OnOrOffMenu(typeof(ItemInfoUI));
+            }
             currentTapAndHoldSelectionNumber = 0;
         }
     }

@@ -1,7 +1,7 @@
 // Familiars from the start: the FAM food machine makes a familiar food, a familiar eats and is named,
 // the Evolverator evolves a familiar of the highest level into its next form, each through the
 // game's own menus and the server stand-in. The wrench on a machine opens its menu; the familiar's
-// info opens through RootUI.
+// item in the inventory opens its info.
 using System;
 using Kernys.Bson;
 using UnityEngine;
@@ -116,8 +116,11 @@ public class FamiliarTests
             Give(start, soilSeed, 2);
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
 
-            FamiliarInfoUI.SetFamiliarInfoUIValues(gremlin, StaticPlayer.playerData.GetInventoryData(gremlin));
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(FamiliarInfoUI));
+            // The familiar's info, from its item's actions: those a finger held on its inventory
+            // slot pops up (the gesture's action, TapAndHoldAction), then Info.
+            var inventory = ControllerHelper.gameplayUI.GetInventoryControl();
+            inventory.TapAndHoldAction(inventory.GetIndexWithInventoryKey(gremlin));
+            WorldSteps.Press(WorldSteps.Menu<ActionPopupUI>(start).transform, "Button3");
             var info = WorldSteps.Menu<FamiliarInfoUI>(start);
             Assert.Equal("Race:   Familiar Gremlin1 A", WorldSteps.Text(info.transform, "RaceLabel"));
             Assert.Equal("Eats: Soil Block", WorldSteps.Text(info.transform, "EatsLabel"));
