@@ -1,7 +1,7 @@
 // Familiars from the start: the FAM food machine makes a familiar food, a familiar eats and is named,
 // the Evolverator evolves a familiar of the highest level into its next form, each through the
 // game's own menus and the server stand-in. The wrench on a machine opens its menu; the familiar's
-// info opens through RootUI.
+// item in the inventory opens its info.
 using System;
 using Kernys.Bson;
 using UnityEngine;
@@ -91,6 +91,19 @@ public class FamiliarTests
             Assert.Equal("FAM Food Basic Produced!", WorldSteps.Text(claim.transform, "HeaderText"));
             WorldSteps.Press(claim.transform, "ActionButton");
             Assert.True(start.RunUntil(() => !WorldSteps.Visible(claim), 2f));
+
+            // Another bought outright costs more than the 40 gems left: the popup about it leads to
+            // the gem shop.
+            Assert.True(start.RunUntil(() => WorldSteps.Visible(machine), 2f));
+            WorldSteps.Press(machine.transform, "PopupBG/MainGroup/BodyBG/CraftableIconArea/BuyNowButton");
+            var noGems = WorldSteps.Menu<PopupBuyMoreGems>(start);
+            Assert.Equal("Not Enough Gems!", noGems.titleText.text);
+            noGems.buyButton.Press();
+            WorldSteps.Menu<MainMenuShop>(start);
+            var grid = MainMenuShopLogic.GetInstance().transformShopGrid;
+            Assert.True(start.RunUntil(() => grid.childCount == IapItems.GetIAPCategoryList("Gems").Count, 2f), "not the gems");
+            Assert.Equal(1, StaticPlayer.playerData.GetCount(food));
+            Assert.Equal(40, start.Host.GameServer.GetGems(Host.ReturningPlayerId));
         }
     }
 
@@ -103,8 +116,11 @@ public class FamiliarTests
             Give(start, soilSeed, 2);
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
 
-            FamiliarInfoUI.SetFamiliarInfoUIValues(gremlin, StaticPlayer.playerData.GetInventoryData(gremlin));
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(FamiliarInfoUI));
+            // The familiar's info, from its item's actions: those a finger held on its inventory
+            // slot pops up (the gesture's action, TapAndHoldAction), then Info.
+            var inventory = ControllerHelper.gameplayUI.GetInventoryControl();
+            inventory.TapAndHoldAction(inventory.GetIndexWithInventoryKey(gremlin));
+            WorldSteps.Press(WorldSteps.Menu<ActionPopupUI>(start).transform, "Button3");
             var info = WorldSteps.Menu<FamiliarInfoUI>(start);
             Assert.Equal("Race:   Familiar Gremlin1 A", WorldSteps.Text(info.transform, "RaceLabel"));
             Assert.Equal("Eats: Soil Block", WorldSteps.Text(info.transform, "EatsLabel"));
