@@ -378,6 +378,16 @@ public static class WorldPrefabs
         return go;
     });
 
+    // A world random event's spirit: the parent flies, the spirit's frames in its child.
+    public static GameObject Spirit() => Once("Spirit", () =>
+    {
+        var go = EngineHost.CreatePrefab("Spirit");
+        var spirit = SceneKit.Path(go.transform, "Spirit").AddComponent<Spirit>();
+        spirit.gameObject.AddComponent<SpriteRenderer>();
+        spirit.sprites = Arts(4);
+        return go;
+    });
+
     // Block debris: a few small sprites with bodies that fly off.
     public static GameObject Particles(string name) => Once(name, () =>
     {

@@ -76,6 +76,7 @@ public static class WorldScene
         controller.quadAlternativePrefab = WorldPrefabs.Quad("QuadAlternative");
         controller.entrancePortalBackgroundPrefab = WorldPrefabs.EntrancePortalBackground();
         controller.treePrefab = WorldPrefabs.Tree();
+        controller.spiritPrefab = WorldPrefabs.Spirit();
         controller.collectableBlockPrefab = WorldPrefabs.Collectable("CollectableBlock");
         controller.collectableSeedPrefab = WorldPrefabs.Collectable("CollectableSeed");
         controller.collectableGemPrefab = WorldPrefabs.Collectable("CollectableGem");

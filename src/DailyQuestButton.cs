@@ -38,6 +38,9 @@ public class DailyQuestButton : MonoBehaviour
 
         GetComponent<Button>().onClick.AddListener(ShowDetailedInfo);
         completeQuestButton.GetComponent<Button>().onClick.AddListener(CompleteQuestPhase);
+
+        // The board shows each slot's daily quest, the slot's index its place on the board.
+        SetupQuestSlot(transform.GetSiblingIndex());
     }
 
     void CompleteQuestPhase(){

@@ -67,6 +67,9 @@ public class GameplayUI : BaseMenuUI {
     /// </summary>
     public WorldRandomEventClientCustomData worldRandomEventClientCustomData;
 
+    // Client data of the world's challenge round (the nether world's counters), set when the round's data arrives.
+    public WorldClientSpecialData worldClientSpecialData;
+
     private const float showResultsUIDelay = 1f;
 
     // Veil

@@ -243,9 +243,22 @@ public partial class NetworkClient
 				NetworkPlayers.AdminGoThroughDoorsModeChanged(GetUserId(message), message[NetStrings.AdminSetGoThroughDoorsModeValue].boolValue);
 				break;
 			case NetStrings.HitOtherPlayer:
-				// Someone punched someone else: show the swing and the one taking the hit.
+				// Someone punched someone: show the swing and the one taking the hit (ours takes it itself).
 				NetworkPlayers.DoHitAnimation(GetUserId(message), Vector2i.GetFromBSON(message));
-				NetworkPlayers.DoTakeHitFromOtherPlayer(message[NetStrings.TargetUserID].stringValue, GetUserId(message), true);
+				if (message[NetStrings.TargetUserID].stringValue == StaticPlayer.playerData.playerId)
+				{
+					HandleHitOnLocalPlayer(GetUserId(message));
+				}
+				else
+				{
+					NetworkPlayers.DoTakeHitFromOtherPlayer(message[NetStrings.TargetUserID].stringValue, GetUserId(message), true);
+				}
+				break;
+			case NetStrings.GotHitOtherPlayer:
+				NetworkPlayers.DoGotHitFromOtherPlayer(GetUserId(message));
+				break;
+			case NetStrings.UserDead:
+				HandleUserDead(message);
 				break;
 			case NetStrings.RespawnPlayer:
 				// Our player died: the server says where it comes back.
@@ -409,6 +422,33 @@ public partial class NetworkClient
 				}
 				break;
 
+			// World random events, challenges and races (NetworkClient.Events.cs)
+			case "WorldRandomEvent":
+				HandleWorldRandomEvent(message);
+				break;
+			case "EventGiftBoxAccessed":
+				HandleEventGiftBoxAccessed(message);
+				break;
+			case "HalloweenTowerNotification":
+			case "NetherWorldNotification":
+				HandleChallengeNotification(messageId, message);
+				break;
+			case "NetherWorldData":
+				HandleNetherWorldData(message);
+				break;
+			case "NetherWorldEvent":
+				HandleNetherWorldEvent(message);
+				break;
+			case "NetherWorldEnd":
+				HandleNetherWorldEnd(message);
+				break;
+			case "RaceFinished":
+				HandleRaceFinished(message);
+				break;
+			case "ShowTimedSignMessage":
+				HandleTimedSignMessage(message);
+				break;
+
 			default:
 				Debug.Log("Unhandled message from server: " + messageId);
 				break;
@@ -545,6 +585,10 @@ public partial class NetworkClient
 		worldController.world.SetWorldFromBSON(worldBson);
 		currentWorld = worldController.world.worldName;
 		AsynchronousClient.serverReconnectAddress = null;
+		// The world's events are told as it is entered.
+		worldRandomEvents.Clear();
+		spirits.Clear();
+		WorldRandomEventData.ForceAnyEventsRunningStatus(false);
 
 		GameObject chatClientObject = GameObject.Find("ChatClient");
 		if (chatClientObject != null)
@@ -703,7 +747,12 @@ public partial class NetworkClient
 		WorldItemBase worldItemBase = ControllerHelper.worldController.world.GetWorldItemData(mapPoint);
 		if (worldItemBase != null)
 		{
+			bool wasBattleOn = ControllerHelper.worldController.world.IsBattleOn(mapPoint);
 			worldItemBase.SetViaBSON(worldItemBson);
+			if (ControllerHelper.worldController.world.IsBattleOn(mapPoint) != wasBattleOn)
+			{
+				BattleTurned(!wasBattleOn);
+			}
 		}
 	}
 

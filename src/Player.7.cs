@@ -612,6 +612,10 @@ public partial class Player : MonoBehaviour
     {
         isDead = true;
         if (isLocalPlayer) myPlayerData.IncreaseDeathCounter();
+        if (isLocalPlayer && ControllerHelper.gameplayUI != null && ControllerHelper.gameplayUI.worldRandomEventClientCustomData != null)
+        {
+            ControllerHelper.gameplayUI.worldRandomEventClientCustomData.EventPlayerDied(currentPlayerMapPoint);
+        }
         isDeadTimeCounter = 0.0f;
         isResetDoneAfterDyingAnimation = false;
         ControllerHelper.freeSpaceController.ForceUpdate();

@@ -54,6 +54,8 @@ public partial class WorldController : MonoBehaviour
     public Sprite lockBordersCornerOutGreenSprite;
 
     public GameObject treePrefab;
+    // A world random event's spirit: a parent that flies and the Spirit with its sprite in it.
+    public GameObject spiritPrefab;
 
     public GameObject characterUIWrapper;
     public GameObject familiarUIWrapper;

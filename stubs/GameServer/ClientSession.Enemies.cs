@@ -23,7 +23,12 @@ namespace LocalGameServer
             player.hotSpots.TryGetValue(TopArmItemHotSpot, out topArm);
             m["TopArmBlockType"] = topArm;
             PassOn(m);
-            if (server.HitEnemy(world, enemy) && server.enemyGemDrop > 0)
+            bool killed = server.HitEnemy(world, enemy);
+            if (killed && server.netherRounds.ContainsKey(world))
+            {
+                server.TellNetherEvent(world, GameServer.NetherKill, player, server.enemyGemDrop, 0);
+            }
+            if (killed && server.enemyGemDrop > 0)
             {
                 BSONObject gems = world.AddCollectable(0, server.enemyGemDrop, 0, System.Math.Round(enemy.x), System.Math.Round(enemy.y));
                 gems["IsGemKey"] = true;

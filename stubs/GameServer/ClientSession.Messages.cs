@@ -168,6 +168,7 @@ namespace LocalGameServer
                 case "ReadyToPlay":
                     server.SendToWorld(player.world, player.GetAsNetworkPlayer(true), player);
                     server.EnemiesForNewPlayer(player.world, this);
+                    ArrivedInWorld();
                     break;
                 case "LeaveWorld":
                     server.LeaveWorld(this);
@@ -178,6 +179,7 @@ namespace LocalGameServer
                     if (m.ContainsKey("anim")) player.animation = m["anim"].int32Value;
                     if (m.ContainsKey("direction")) player.direction = m["direction"].int32Value;
                     PassOn(m);
+                    RaceStep();
                     break;
                 case "WearableChange":
                 case "WeaponChange":
@@ -200,14 +202,23 @@ namespace LocalGameServer
                 case "PlayerActivateOutPortal":
                 case "PlayerActivateInPortal":
                 case "Resurrect":
-                case "HitOtherPlayer":
                     PassOn(m);
+                    break;
+                case "HitOtherPlayer":
+                    HandleHitOtherPlayer(m);
+                    break;
+                case "GotHitOtherPlayer":
+                    HandleGotHitOtherPlayer(m);
                     break;
                 case "PlayerDeathByCollider":
                     PassOn(m);
+                    PlayerDied();
                     AllowRespawn();
                     break;
                 case "ForceKillPlayerByBlockHit":
+                    PlayerDied();
+                    AllowRespawn();
+                    break;
                 case "RespawnPlayer":
                     AllowRespawn();
                     break;
@@ -691,7 +702,7 @@ namespace LocalGameServer
             int[,] layer = id == "HitBlockBackground" ? world.backgrounds : id == "HitBlockWater" ? world.water : world.blocks;
             int[,] hitsLeft = id == "HitBlockBackground" ? world.backgroundHitsLeft : id == "HitBlockWater" ? world.waterHitsLeft : world.blockHitsLeft;
             int blockType = layer[x, y];
-            if (blockType == ServerWorld.None || server.csvFiles.GetHitsRequired(blockType) < 0)
+            if (blockType == ServerWorld.None || server.csvFiles.GetHitsRequired(blockType) < 0 || (layer == world.blocks && OpenEventGiftBox(world, x, y)))
             {
                 return;
             }
@@ -732,6 +743,7 @@ namespace LocalGameServer
             {
                 player.gems += collectable["AmountKey"].int32Value * server.csvFiles.GetGemValue(collectable["GemType"].int32Value);
             }
+            NetherCollected(world, collectable);
 
             BSONObject collected = new BSONObject { ["ID"] = "CollectedCollectable", ["UserID"] = player.userId };
             foreach (KeyValuePair<string, BSONValue> field in collectable)

@@ -113,7 +113,7 @@ namespace LocalGameServer
         }
 
         // The player died: they may come back, at this map point.
-        private void AllowRespawn()
+        internal void AllowRespawn()
         {
             ServerWorld world = player.world;
             if (world == null)

@@ -38,19 +38,5 @@ namespace LocalGameServer
                 });
             }
         }
-
-        public void SetBattleScore(string worldName, string userId, int kills, int deaths)
-        {
-            lock (stateLock)
-            {
-                ServerWorld world = GetOrCreateWorld(worldName.ToUpperInvariant());
-                Dictionary<string, (int kills, int deaths)> scores;
-                if (!battleScores.TryGetValue(world, out scores))
-                {
-                    battleScores[world] = scores = new Dictionary<string, (int kills, int deaths)>();
-                }
-                scores[userId] = (kills, deaths);
-            }
-        }
     }
 }

@@ -28,7 +28,7 @@ namespace LocalGameServer
 
     public partial class GameServer
     {
-        private const float TileSize = 0.32f;
+        internal const float TileSize = 0.32f;
         // Player.Direction and AnimationNames numbers.
         private const int DirectionRight = 3;
         private const int DirectionLeft = 7;

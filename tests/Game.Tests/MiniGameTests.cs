@@ -1,8 +1,8 @@
-// Mini-games and score boards from the start. Nothing in this version of the game opens these
-// screens (no item or world button leads to them), so each is opened as RootUI opens a menu, with
-// the values its opener would set; from there the screen's own buttons and the server's answers
-// run it: the fossil puzzle played to its prize, given up or out of time; the race and battle
-// results of the world; the battle notifications on the HUD.
+// Mini-games, races and battles from the start. Nothing in this version of the game opens the fossil
+// puzzle (no item or world button leads to it), so it is opened as RootUI opens a menu, with the
+// values its opener would set; from there its own buttons and the server's answers run it: played
+// to its prize, given up or out of time. A race run in the world shows its score board, a battle
+// its kills on the HUD and its results at its end.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -156,65 +156,98 @@ public class MiniGameTests
         }
     }
 
+    static string Text(Transform root, string path) => root.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+
+    // A finger on a movement button until the player stands at the map point's x.
+    static void WalkTo(Start start, int x)
+    {
+        var player = Controller.player;
+        string button = x > player.GetPlayerMapPoint().x ? "RightMoveButtonX" : "LeftMoveButtonX";
+        InputHost.Press(0, new Vector2(200f, 100f), ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/-- Movement Buttons --/" + button).gameObject);
+        Assert.True(start.RunUntil(() => player.GetPlayerMapPoint().x == x, 5f), "not at " + x);
+        InputHost.Release(0);
+        start.RunUntil(() => false, 0.3f);
+    }
+
     [Fact]
-    public void TheScoreBoardsShowTheWorldsRaceAndBattleResults()
+    public void ARaceRunTwiceFromTheStartToTheCheckPointGivesTwoTimesInOrder()
     {
         using (var start = new Start(WorldName))
         {
             var server = start.Host.GameServer;
-            server.AddReturningPlayer("racer", "RACER");
-            string racer = server.GetUserId("racer"), me = server.GetUserId(Host.ReturningPlayerId);
-            server.AddRaceScore(WorldName, racer, 61500, 2);
-            server.AddRaceScore(WorldName, me, 75000, 0);
-            server.SetBattleScore(WorldName, me, 3, 2);
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            server.PutWorldItem(WorldName, x - 3, y + 3, (int)World.BlockType.ScoreBoard);
+            server.PutBlock(WorldName, x + 3, y, (int)World.BlockType.CheckPoint);
             Assert.True(start.RunUntil(InWorld, 20f));
 
-            // The race: the racers' names with their times and deaths, in the board's order.
-            ScoreBoardResultsUI.SetScoreBoardResultsUIValues(new BasicTypes.Vector2i(1, 1));
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(ScoreBoardResultsUI));
-            var content = Menu<ScoreBoardResultsUI>().Find("PopupBG/BodyBG/ScoresGroup/Viewport/Content");
-            Assert.True(start.RunUntil(() => content.childCount == 2, 3f), "no race results");
-            string Text(Transform slot, string label) => slot.Find(label).GetComponent<TMPro.TextMeshProUGUI>().text;
-            Assert.Equal("RACER", Text(content.GetChild(0), "PlayerNameAndClan"));
-            Assert.Equal(TextManager.GetTimerStringFromMilliseconds(61500), Text(content.GetChild(0), "TimeLabel"));
-            Assert.Equal("2", Text(content.GetChild(0), "DeathsLabel"));
-            Assert.Equal("EXAMPLE", Text(content.GetChild(1), "PlayerNameAndClan"));
-            Assert.False(Menu<ScoreBoardResultsUI>().Find("PopupBG/BodyBG/ScoresGroup/NoScoresLabel").gameObject.activeSelf);
+            // From the start to the checkpoint: the board shows the time the server measured.
+            WalkTo(start, x + 3);
+            var board = Menu<ScoreBoardResultsUI>();
+            var content = board.Find("PopupBG/BodyBG/ScoresGroup/Viewport/Content");
+            Assert.True(start.RunUntil(() => content.childCount == 1 && Text(content.GetChild(0), "PlayerNameAndClan") == "EXAMPLE", 3f), "no race result");
+            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)server.GetRaceTimes(WorldName)[0]), Text(content.GetChild(0), "TimeLabel"));
             start.RunUntil(() => false, 0.3f);
-            Press(start, Menu<ScoreBoardResultsUI>(), "PositiveButton");
-            start.RunUntil(() => false, 0.3f);
+            Press(start, board, "PositiveButton");
 
-            // The battle: kills, deaths and their ratio.
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(BattleScoreBoardResultsUI));
-            content = Menu<BattleScoreBoardResultsUI>().Find("PopupBG/BodyBG/ScoresGroup/Viewport/Content");
-            Assert.True(start.RunUntil(() => content.childCount == 1, 3f), "no battle results");
-            Assert.Equal("kills\n<size=40>3", Text(content.GetChild(0), "PvpKillsLabel"));
-            Assert.Equal("K/D\n<size=40>1.5", Text(content.GetChild(0), "PvpKDLabel"));
+            // Back to the start, a wait there, and again: both times, the best first.
+            WalkTo(start, x);
+            start.RunUntil(() => false, 0.5f);
+            WalkTo(start, x + 3);
+            Assert.True(start.RunUntil(() => content.childCount == 2 && content.GetChild(1).gameObject.activeSelf, 3f), "no second result");
+            var times = server.GetRaceTimes(WorldName);
+            Assert.Equal(2, times.Count);
+            Assert.True(times[0] <= times[1]);
+            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[0]), Text(content.GetChild(0), "TimeLabel"));
+            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[1]), Text(content.GetChild(1), "TimeLabel"));
         }
     }
 
     [Fact]
-    public void TheHudShowsBattleKillsAndTheBattleGoingOnAndOff()
+    public void ABattleKillShowsOnTheHudAndOnTheBattlesScoreBoard()
     {
         using (var start = new Start(WorldName))
         {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            string me = Host.ReturningPlayerId;
+            server.PutLock(WorldName, x - 4, y, (int)World.BlockType.LockWorld, me);
+            server.AddBot(WorldName, "FOE", x + 1, y);
             Assert.True(start.RunUntil(InWorld, 20f));
             var hud = ControllerHelper.gameplayUI.transform;
-            var kill = hud.GetComponentInChildren<BattleKillNotification>(true);
-            kill.Setup();
-            kill.ShowWhenPossible(new BattleKillNotification.KillInfo(true, "RACER", new PlayerData(), 5, 10));
-            Assert.True(kill.gameObject.activeSelf);
-            Assert.Equal("RACER", kill.transform.Find("PlayerNameText").GetComponent<TMPro.TextMeshProUGUI>().text);
-            Assert.Equal("+5", kill.transform.Find("RewardContainer/GemAmountLabel").GetComponent<TMPro.TextMeshProUGUI>().text);
-            Assert.True(start.RunUntil(() => kill.GetTweenState() == MenuTweenState.Visible, 1f));
-            // It goes away by itself.
-            Assert.True(start.RunUntil(() => kill.GetTweenState() == MenuTweenState.Hidden, 4f), "kill notification stays");
 
-            var battle = hud.GetComponentInChildren<BattleOnOffNotification>(true);
-            battle.Setup();
-            battle.ShowWhenPossible(false);
-            Assert.True(battle.transform.Find("BattleOnOffNotification/TextOff").gameObject.activeSelf);
-            Assert.False(battle.transform.Find("BattleOnOffNotification/TextOn").gameObject.activeSelf);
+            // The battle goes on.
+            server.SetBattleOn(WorldName, true);
+            var battle = hud.GetComponentInChildren<BattleOnOffNotification>(true).transform;
+            Assert.True(start.RunUntil(() => battle.Find("BattleOnOffNotification/TextOn").gameObject.activeSelf, 2f), "no battle on");
+
+            // The other's hits take our player's hit points: killed by it.
+            var player = Controller.player;
+            var kill = hud.GetComponentInChildren<BattleKillNotification>(true);
+            for (int i = 0; i < server.playerHitPoints; i++)
+            {
+                server.BotHits("FOE", me);
+                start.RunUntil(() => false, 0.3f);
+            }
+            Assert.True(start.RunUntil(() => player.IsPlayerDead() && kill.GetTweenState() == MenuTweenState.Visible, 2f), "not killed");
+            Assert.Equal("FOE", Text(kill.transform, "PlayerNameText"));
+            Assert.Contains("Killed by:", Text(kill.transform, "TopText"));
+            Assert.True(start.RunUntil(() => !player.IsPlayerDead() && kill.GetTweenState() == MenuTweenState.Hidden, 10f), "not back alive");
+
+            // Our hits on it: our kill.
+            for (int i = 0; i < server.playerHitPoints; i++)
+            {
+                WorldTests.Tap(start, new BasicTypes.Vector2i(x + 1, y));
+            }
+            Assert.True(start.RunUntil(() => kill.GetTweenState() == MenuTweenState.Visible, 2f), "no kill");
+            Assert.Contains("You Killed:", Text(kill.transform, "TopText"));
+
+            // The battle's end: off, and its score board with a kill and a death each.
+            server.SetBattleOn(WorldName, false);
+            Assert.True(start.RunUntil(() => battle.Find("BattleOnOffNotification/TextOff").gameObject.activeSelf, 2f), "no battle off");
+            var content = Menu<BattleScoreBoardResultsUI>().Find("PopupBG/BodyBG/ScoresGroup/Viewport/Content");
+            Assert.True(start.RunUntil(() => content.childCount == 2, 3f), "no battle results");
+            Assert.Equal("kills\n<size=40>1", Text(content.GetChild(0), "PvpKillsLabel"));
+            Assert.Equal("kills\n<size=40>1", Text(content.GetChild(1), "PvpKillsLabel"));
         }
     }
 }

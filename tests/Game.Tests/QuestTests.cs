@@ -121,15 +121,16 @@ public class QuestTests
         using (var start = new Start(WorldName))
         {
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
-            var slot = Slot(0);
-            slot.SetupQuestSlot(0);
+            // The board's slots show as the world comes, each for its own daily quest.
+            var slot = Slot(1);
             Assert.Equal("Quest Available", slot.questTitleLabel.text);
 
             // A new quest: one of the daily quests, the same here and on the server.
             slot.startNewQuestButton.Press();
-            PlayerData.DailyQuestHolder holder = StaticPlayer.playerData.GetDailyQuestHolder(0);
+            PlayerData.DailyQuestHolder holder = StaticPlayer.playerData.GetDailyQuestHolder(1);
             Assert.True(start.RunUntil(() => holder.currentQuest != null, 3f), "no quest");
-            Assert.Equal(start.Host.GameServer.GetDailyQuest(Host.ReturningPlayerId, 0), holder.currentQuest.GetID());
+            Assert.Equal(start.Host.GameServer.GetDailyQuest(Host.ReturningPlayerId, 1), holder.currentQuest.GetID());
+            Assert.Equal(string.Empty, start.Host.GameServer.GetDailyQuest(Host.ReturningPlayerId, 0));
             Assert.Equal(holder.currentQuest.GetTitle(), slot.questTitleLabel.text);
             Assert.True(slot.discardQuestButton.gameObject.activeSelf);
 
@@ -144,7 +145,7 @@ public class QuestTests
             slot.discardQuestButton.Press();
             WorldSteps.Press(WorldSteps.Menu<BluePopupUI>(start).transform, "PositiveButton");
             Assert.True(start.RunUntil(() => holder.currentQuest == null, 3f), "not discarded");
-            Assert.Equal(string.Empty, start.Host.GameServer.GetDailyQuest(Host.ReturningPlayerId, 0));
+            Assert.Equal(string.Empty, start.Host.GameServer.GetDailyQuest(Host.ReturningPlayerId, 1));
             Assert.True(slot.waitForNextQuestLayer.activeSelf);
             Assert.InRange((holder.nextTimeSlotIsAvailable - JalvovikTime.Get()).TotalHours, 7.9, 8.0);
         }

@@ -1,8 +1,6 @@
-// World random events and special worlds from the start. The world asks the server which events
-// run; the rest has no opener in this version of the game (no message starts an event's screens,
-// nothing feeds the halloween tower's data or the nether round's analytics), so each is run by the
-// handler its opener would call, as RootUI opens a menu: the event's message and reward popup, the
-// challenge countdowns, the tower's results, the nether notification and analytics.
+// World random events and special worlds from the start: the server runs an event or a nether round
+// in the world, and the player sees its message, its countdown, its spirits, what happens in it and,
+// at its end, their results.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,78 +13,88 @@ public class RandomEventTests
 
     static WorldController Controller => ControllerHelper.worldController;
 
-    static bool InWorld()
-    {
-        return ControllerHelper.networkClient != null && ControllerHelper.networkClient.playerConnectionStatus == PlayerConnectionStatus.InRoom
-            && Controller != null && Controller.player != null && Controller.player.gameObject.activeInHierarchy;
-    }
-
     static Transform Menu<T>() => ControllerHelper.rootUI.GetMenufromCache(typeof(T)).transform;
 
     static string Text(Transform menu, string path) => menu.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
 
-    [Fact]
-    public void TheWorldKnowsTheRunningEventsAndShowsTheirMessageAndReward()
+    static bool Shown<T>() where T : BaseMenuUI => WorldSteps.Visible(ControllerHelper.rootUI.GetUIElementOfType<T>());
+
+    static readonly PlayerData.InventoryKey Soil = new PlayerData.InventoryKey(World.BlockType.SoilBlock, PlayerData.InventoryItemType.Block);
+    static readonly PlayerData.InventoryKey Sand = new PlayerData.InventoryKey(World.BlockType.Sand, PlayerData.InventoryItemType.Block);
+
+    // In the world, the player has had the tip about the first item picked up (which would come over the game).
+    static void InWorld(Start start)
     {
-        using (var start = new Start(WorldName))
-        {
-            start.Host.GameServer.SetActiveWorldRandomEvents((int)WorldRandomEventType.StPatricks);
-            Assert.True(start.RunUntil(InWorld, 20f));
-
-            // The HUD asked the server which events run.
-            Assert.True(start.RunUntil(() => ControllerHelper.gameplayUI.IsWorldRandomEventActive(WorldRandomEventType.StPatricks), 2f), "event not known");
-            Assert.False(ControllerHelper.gameplayUI.IsWorldRandomEventActive(WorldRandomEventType.Summer));
-
-            // The event's message: its start animation's frames and text, gone by itself after a while.
-            WorldRandomEventMessageUI.SetupWorldRandomEventMessageUI(WorldRandomEventType.StPatricks, null, "St. Patrick's event started!",
-                WorldRandomEventSpriteLoader.LoadEventStartSprites(WorldRandomEventType.StPatricks));
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(WorldRandomEventMessageUI));
-            var message = Menu<WorldRandomEventMessageUI>();
-            var image = message.Find("TopItems/MainImage").GetComponent<Image>();
-            Assert.Equal("St. Patrick's event started!", Text(message, "TopItems/BodyText"));
-            var frame = image.sprite;
-            Assert.True(start.RunUntil(() => image.sprite != frame, 2f), "message not animated");
-            Assert.True(start.RunUntil(() => !message.gameObject.activeSelf, 8f), "message stays");
-
-            // The reward popup: the reward's texts; its button runs the event's action and closes it.
-            bool claimed = false;
-            var clover = new PlayerData.InventoryKey(World.BlockType.SoilBlock, PlayerData.InventoryItemType.Block);
-            WorldRandomEventRewardClaimUI.SetupValues(WorldRandomEventRewardClaimUI.ClaimPopupType.Claim, WorldRandomEventType.StPatricks, clover,
-                "Event completed!", "You got", "x3", rewardAmount: 3, actionButtonAction: () => claimed = true, actionButtonText: "Claim");
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(WorldRandomEventRewardClaimUI));
-            var reward = Menu<WorldRandomEventRewardClaimUI>();
-            Assert.Equal("Event completed!", Text(reward, "ResultBG/ResultLabel"));
-            Assert.Equal("x3", Text(reward, "RewardAreaFrame/RewardContainer/RewardAmountText"));
-            Assert.True(reward.Find("AdButton").gameObject.activeSelf);
-            start.RunUntil(() => false, 0.4f);
-            reward.Find("ActionButton").GetComponent<Button>().Press();
-            Assert.True(claimed);
-            Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(GameplayUI), 1f), "reward popup stays");
-        }
+        Assert.True(start.RunUntil(WorldSteps.InWorld, 20f));
+        StaticPlayer.playerData.instructionState.CompleteEvent(PlayerData.InstructionEventsCompleted.GotFirstInventoryItem);
     }
 
     [Fact]
-    public void ChallengeCountdownsCountToGoAndClose()
+    public void AnEventShowsItsMessageAndSpiritsAndItsRewardAtItsEnd()
     {
         using (var start = new Start(WorldName))
         {
-            Assert.True(start.RunUntil(InWorld, 20f));
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            InWorld(start);
 
-            // Waiting for the others: the time left, then just waiting.
-            HalloweenTowerNotificationUI.SetHalloweenNotificationUIValues(HalloweenTowerNotificationUI.ChallengeNotificationType.WaitingForPlayers, 1f);
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(HalloweenTowerNotificationUI));
-            var tower = Menu<HalloweenTowerNotificationUI>();
-            var ui = tower.GetComponent<HalloweenTowerNotificationUI>();
-            start.RunUntil(() => false, 0.1f);
-            Assert.Equal("Estimated wait time: 0s", Text(tower, "TopItems/MainBG/WaitingTimeView/WaitingTimeLabel"));
-            start.RunUntil(() => false, 1f);
-            Assert.Equal("Waiting for players...", Text(tower, "TopItems/MainBG/WaitingTimeView/WaitingTimeLabel"));
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(HalloweenTowerNotificationUI));
+            server.StartWorldRandomEvent(WorldName, (int)WorldRandomEventType.HalloweenSpirits, 3f, new[] { x - 3, y + 3, x + 3, y + 3 },
+                (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block, 3);
+            Assert.True(start.RunUntil(Shown<WorldRandomEventMessageUI>, 2f), "no event message");
+            Assert.Equal("A world event has started!", Text(Menu<WorldRandomEventMessageUI>(), "TopItems/BodyText"));
+            Assert.True(WorldRandomEventData.IsAnyWorldRandomEventRunning());
+            Assert.True(start.RunUntil(() => ControllerHelper.gameplayUI.IsWorldRandomEventActive(WorldRandomEventType.HalloweenSpirits), 2f), "event not known");
+
+            // A spirit flies its path.
+            var spirit = UnityEngine.Object.FindObjectOfType<Spirit>();
+            Assert.NotNull(spirit);
+            Vector3 from = spirit.GetPosition();
             start.RunUntil(() => false, 0.5f);
+            Assert.True(spirit.GetPosition().x > from.x, "the spirit stays");
+
+            // At its end: the reward, here and on the server; the spirit gone, the event next in an hour.
+            Assert.True(start.RunUntil(Shown<WorldRandomEventRewardClaimUI>, 4f), "no reward");
+            var reward = Menu<WorldRandomEventRewardClaimUI>();
+            Assert.Equal("x3", Text(reward, "RewardAreaFrame/RewardContainer/RewardAmountText"));
+            Assert.Equal(3, StaticPlayer.playerData.GetCount(Soil));
+            Assert.Equal(3, server.GetItemCount(Host.ReturningPlayerId, (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Spirit>());
+            Assert.False(WorldRandomEventData.IsAnyWorldRandomEventRunning());
+            Assert.InRange((ControllerHelper.networkClient.worldRandomEvents[0].GetNextEventStartTime() - DateTime.UtcNow).TotalMinutes, 59, 60);
+            start.RunUntil(() => false, 0.4f);
+            reward.Find("ActionButton").GetComponent<Button>().Press();
+            Assert.True(start.RunUntil(() => !reward.gameObject.activeSelf, 1f), "reward popup stays");
+            Assert.True(start.RunUntil(() => !ControllerHelper.gameplayUI.IsWorldRandomEventActive(WorldRandomEventType.HalloweenSpirits), 2f));
+        }
+    }
+
+    // A gift box that holds items.
+    static void PutGiftBox(LocalGameServer.GameServer server, int x, int y, PlayerData.InventoryKey item, int amount)
+    {
+        server.PutWorldItem(WorldName, x, y, (int)World.BlockType.GiftBox);
+        server.SetWorldItemValue(WorldName, x, y, "itemInventoryKeyAsInt", PlayerData.InventoryKey.InventoryKeyToInt(item));
+        server.SetWorldItemValue(WorldName, x, y, "itemAmount", amount);
+        server.SetWorldItemValue(WorldName, x, y, "takeAmount", amount);
+    }
+
+    [Fact]
+    public void TheTowerCountsDownAndItsTopGiftBoxShowsHowFarThePlayerGotAndWhatTheBoxesGave()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            // The tower: up to y + 1, one module of gift boxes from y, two high; the top's box above it.
+            PutGiftBox(server, x - 1, y, Soil, 2);
+            PutGiftBox(server, x - 1, y + 2, Sand, 1);
+            server.PutBlock(WorldName, x + 2, y, (int)World.BlockType.Spikes);
+            InWorld(start);
 
             // Get ready, 3, 2, 1, go, and gone.
-            HalloweenTowerNotificationUI.SetHalloweenNotificationUIValues(HalloweenTowerNotificationUI.ChallengeNotificationType.GetReady, 4.6f);
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(HalloweenTowerNotificationUI));
+            server.StartWorldRandomEvent(WorldName, (int)WorldRandomEventType.HalloweenTower, 60f, new[] { y + 1, y, 2 });
+            Assert.True(start.RunUntil(Shown<HalloweenTowerNotificationUI>, 2f), "no countdown");
+            var tower = Menu<HalloweenTowerNotificationUI>();
+            var ui = tower.GetComponent<HalloweenTowerNotificationUI>();
             var image = tower.Find("TopItems/MainBG/BasicView/BasicViewImage").GetComponent<Image>();
             var shown = new List<Sprite>();
             Assert.True(start.RunUntil(() =>
@@ -96,84 +104,75 @@ public class RandomEventTests
             }, 8f), "countdown stays");
             Assert.Equal(new[] { ui.getReadySprite, ui.timeSprites[2], ui.timeSprites[1], ui.timeSprites[0], ui.gogogoSprite }, shown);
 
-            // The nether world's start banner goes by itself too.
-            NetherWorldNotificationUI.SetNetherWorldNotificationUIValues(HalloweenTowerNotificationUI.ChallengeNotificationType.Start, 1f);
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(NetherWorldNotificationUI));
-            var nether = Menu<NetherWorldNotificationUI>();
-            start.RunUntil(() => false, 0.1f);
-            Assert.Same(nether.GetComponent<NetherWorldNotificationUI>().startSprite, nether.Find("TopItems/MainBG/BasicView/BasicViewImage").GetComponent<Image>().sprite);
-            Assert.True(start.RunUntil(() => !nether.gameObject.activeSelf, 3f), "nether banner stays");
-        }
-    }
+            // Dead in the spikes on the tower's first floor.
+            var player = Controller.player;
+            var right = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/-- Movement Buttons --/RightMoveButtonX").gameObject;
+            InputHost.Press(0, new Vector2(200f, 100f), right);
+            Assert.True(start.RunUntil(() => player.IsPlayerDead(), 3f), "not killed by the spikes");
+            InputHost.Release(0);
+            Assert.True(start.RunUntil(() => !player.IsPlayerDead(), 10f), "not back alive");
 
-    [Fact]
-    public void TheTowersLastGiftBoxShowsTheChallengesResults()
-    {
-        using (var start = new Start(WorldName))
-        {
-            var (x, y) = start.Host.GameServer.GetSpawnPoint(WorldName);
-            start.Host.GameServer.PutBlock(WorldName, x + 2, y + 10, (int)World.BlockType.GiftBox);
-            Assert.True(start.RunUntil(InWorld, 20f));
-
-            // The tower: up to y + 8, one module of gift boxes from y + 2, three high.
-            var tower = new HalloweenTowerClientCustomData();
-            tower.InitializeEventData(new List<int> { y + 8, y + 2, 3 });
-            ControllerHelper.gameplayUI.worldRandomEventClientCustomData = tower;
-            var first = new CollectableData(World.BlockType.SoilBlock, 2, PlayerData.InventoryItemType.Block);
-            tower.EventGiftBoxAccessed(new BasicTypes.Vector2i(x + 1, y + 3), first);
-            tower.EventPlayerDied(new BasicTypes.Vector2i(x, y + 4));
-            Assert.Equal(typeof(GameplayUI), ControllerHelper.rootUI.GetTopMostMenuItem());
-
-            // The gift box at the top is the last: the results come, with how far the player got and what the boxes gave.
-            var last = new CollectableData(World.BlockType.Sand, 1, PlayerData.InventoryItemType.Block);
-            tower.EventGiftBoxAccessed(new BasicTypes.Vector2i(x + 2, y + 10), last);
+            // The module's box, then the top's: the results, with the boxes' items.
+            WorldTests.Tap(start, new BasicTypes.Vector2i(x - 1, y));
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(Soil) == 2, 2f), "nothing from the box");
+            WorldTests.Tap(start, new BasicTypes.Vector2i(x - 1, y + 2));
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(Sand) == 1, 2f), "nothing from the top box");
             Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(ChallengeResultsUI), 3f), "no results");
             var results = Menu<ChallengeResultsUI>();
+            int percentage = ((HalloweenTowerClientCustomData)ControllerHelper.gameplayUI.worldRandomEventClientCustomData).GetPlayerCompletionPercentage();
+            Assert.InRange(percentage, 1, 99);
             Assert.Equal("Challenge Completed", Text(results, "TopGroup/TitleLabel"));
-            Assert.Equal(tower.GetPlayerCompletionPercentage() + "%", Text(results, "MiddleGroup/CompletedPercentageLabel"));
+            Assert.Equal(percentage + "%", Text(results, "MiddleGroup/CompletedPercentageLabel"));
             var prizes = results.Find("MiddleGroup/PrizeGroup");
             Assert.Equal(2, prizes.childCount);
             Assert.Equal(TextManager.GetBlockTypeName(World.BlockType.SoilBlock), Text(prizes.GetChild(0), "ItemNameLabel"));
             Assert.Equal("2", Text(prizes.GetChild(0), "PrizeSlot/AmountText"));
             Assert.Equal(TextManager.GetBlockTypeName(World.BlockType.Sand), Text(prizes.GetChild(1), "ItemNameLabel"));
+            Assert.Equal(1, server.GetItemCount(Host.ReturningPlayerId, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block));
         }
     }
 
     [Fact]
-    public void TheNetherRoundIsRecordedAndItsEventsShowOnTheHud()
+    public void ANetherRoundShowsItsKeysFoundAndIsRecordedFromStartToEnd()
     {
         using (var start = new Start(WorldName))
         {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            server.PutCollectable(WorldName, x + 1.5, y + 0.25, (int)World.BlockType.NetherKey, (int)PlayerData.InventoryItemType.Block, 1);
             var lines = new List<string>();
             Action<string, LogType> record = (text, type) => { if (text.StartsWith("Analytics: nether")) lines.Add(text); };
             EngineHost.LogReceived += record;
             try
             {
-                Assert.True(start.RunUntil(InWorld, 20f));
+                Assert.True(start.RunUntil(WorldSteps.InWorld, 20f));
+                server.StartNetherWorld(WorldName, 4f, 2);
 
-                // Gems are recorded in ranges: the round's with the crystals' on an end, the crystals' alone on a failure.
-                UnityAnalyticsHelper.TrackNetherStart();
-                UnityAnalyticsHelper.TrackNetherEnd(true, 250, 60);
-                UnityAnalyticsHelper.TrackNetherEndSuccess(100, 0);
-                UnityAnalyticsHelper.TrackNetherEndFail(150);
+                // The start's banner; the round's keys and lives.
+                Assert.True(start.RunUntil(Shown<NetherWorldNotificationUI>, 2f), "no banner");
+                var nether = Menu<NetherWorldNotificationUI>();
+                Assert.Same(nether.GetComponent<NetherWorldNotificationUI>().startSprite, nether.Find("TopItems/MainBG/BasicView/BasicViewImage").GetComponent<Image>().sprite);
+                var data = (NetherWorldClientSpecialData)ControllerHelper.gameplayUI.worldClientSpecialData;
+                Assert.Equal(1, data.GetTotalKeys());
+                Assert.Equal(2, data.GetPlayerLivesLeft(StaticPlayer.playerData.playerId));
+
+                // Walking over the key: who found it, and one of one.
+                var right = ControllerHelper.gameplayUI.transform.Find("MoveAndActionButtonsParent/-- Movement Buttons --/RightMoveButtonX").gameObject;
+                InputHost.Press(0, new Vector2(200f, 100f), right);
+                Assert.True(start.RunUntil(() => data.GetTotalKeysCollected() == 1, 3f), "no key found");
+                InputHost.Release(0);
+                var notification = ControllerHelper.gameplayUI.GetComponentInChildren<NetherWorldNotification>(true);
+                Assert.True(start.RunUntil(() => notification.GetTweenState() != MenuTweenState.Hidden, 3f), "no notification");
+                Assert.Equal("EXAMPLE", Text(notification.transform, "PlayerNameText"));
+
+                // The end, survived.
+                Assert.True(start.RunUntil(() => lines.Count == 3, 6f), "the round's end not recorded");
                 Assert.Equal(new[]
                 {
                     "Analytics: netherStart {}",
-                    "Analytics: netherEnd {survivedToEnd=True, totalGems=301-500}",
-                    "Analytics: netherEndSuccess {totalGems=0-100}",
-                    "Analytics: netherEndFail {totalGems=101-200}"
+                    "Analytics: netherEnd {survivedToEnd=True, totalGems=0}",
+                    "Analytics: netherEndSuccess {totalGems=0}"
                 }, lines);
-
-                // A key found shows who found it and how many of the keys there are.
-                var notification = ControllerHelper.gameplayUI.GetComponentInChildren<NetherWorldNotification>(true);
-                notification.Setup();
-                var finder = new PlayerData { playerId = "someone" };
-                var info = new NetherWorldNotification.EventInfo("FINDER", finder);
-                info.SetupAsKeyFound(2, 5);
-                notification.ShowWhenPossible(info);
-                Assert.True(notification.gameObject.activeSelf);
-                Assert.Equal("FINDER", Text(notification.transform, "PlayerNameText"));
-                Assert.True(start.RunUntil(() => notification.GetTweenState() == MenuTweenState.Hidden, 4f), "notification stays");
             }
             finally
             {

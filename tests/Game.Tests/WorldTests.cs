@@ -154,7 +154,7 @@ public class WorldTests
     }
 
     // A finger tapping the world at a map point (on the screen where the main camera shows it).
-    static void Tap(Start start, BasicTypes.Vector2i mapPoint)
+    internal static void Tap(Start start, BasicTypes.Vector2i mapPoint)
     {
         Vector3 screen = ControllerHelper.mainCamera.WorldToScreenPoint(Controller.ConvertMapPointToWorldPoint(mapPoint));
         InputHost.Press(0, new Vector2(screen.x, screen.y));

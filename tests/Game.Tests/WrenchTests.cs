@@ -156,6 +156,21 @@ public class WrenchTests
     }
 
     [Fact]
+    public void AHelloBotGreetsOneWhoComesForAWhile()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            server.PutWorldItem(WorldName, x + 3, y, (int)World.BlockType.HelloBot);
+            server.SetWorldItemValue(WorldName, x + 3, y, "text", "Hello there");
+            Assert.True(start.RunUntil(InWorld, 20f));
+            Assert.True(start.RunUntil(() => SignBubbleText() == "Hello there", 2f), "no greeting");
+            Assert.True(start.RunUntil(() => SignBubbleText() == null, 7f), "the greeting stays");
+        }
+    }
+
+    [Fact]
     public void DoorAndPortalSettingsAreSavedAndAPortalLeadsOnlyToAValidWorldName()
     {
         using (var start = new Start(WorldName))
