@@ -39,8 +39,12 @@ public class DailyQuestButton : MonoBehaviour
         GetComponent<Button>().onClick.AddListener(ShowDetailedInfo);
         completeQuestButton.GetComponent<Button>().onClick.AddListener(CompleteQuestPhase);
 
-        // The board shows each slot's daily quest, the slot's index its place on the board.
-        SetupQuestSlot(transform.GetSiblingIndex());
+        // The board shows each slot's daily quest, the slot's index its place on the board (offline,
+        // the player has no data yet when the board starts).
+        if (StaticPlayer.playerData != null)
+        {
+            SetupQuestSlot(transform.GetSiblingIndex());
+        }
     }
 
     void CompleteQuestPhase(){

@@ -117,10 +117,13 @@ public class FamiliarTests
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
 
             // The familiar's info, from its item's actions: those a finger held on its inventory
-            // slot pops up (the gesture's action, TapAndHoldAction), then Info.
-            var inventory = ControllerHelper.gameplayUI.GetInventoryControl();
-            inventory.TapAndHoldAction(inventory.GetIndexWithInventoryKey(gremlin));
-            WorldSteps.Press(WorldSteps.Menu<ActionPopupUI>(start).transform, "Button3");
+            // slot pops up, then Info.
+            var slot = ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(gremlin).Find("Button").gameObject;
+            InputHost.Press(0, new Vector2(640f, 300f), slot);
+            var actions = WorldSteps.Menu<ActionPopupUI>(start);
+            InputHost.Release(0);
+            start.RunUntil(() => false, 0.4f);
+            WorldSteps.Press(actions.transform, "Button3");
             var info = WorldSteps.Menu<FamiliarInfoUI>(start);
             Assert.Equal("Race:   Familiar Gremlin1 A", WorldSteps.Text(info.transform, "RaceLabel"));
             Assert.Equal("Eats: Soil Block", WorldSteps.Text(info.transform, "EatsLabel"));
