@@ -275,12 +275,7 @@ public partial class NetworkClient
 	// A race ended: the world's score board has the results; the racer sees it.
 	private void HandleRaceFinished(BSONObject message)
 	{
-		World world = ControllerHelper.worldController.world;
-		world.raceScores = new List<World.ScorePair>();
-		foreach (BSONValue score in (BSONArray)message[World.raceScoresKey])
-		{
-			world.raceScores.Add(new World.ScorePair(score[World.ratingUserIdKey].stringValue, score[World.raceTimeKey].doubleValue, score[World.deathsKey].int32Value));
-		}
+		ControllerHelper.worldController.world.SetRaceScoresFromBSON(message);
 		if (!IsFromLocalPlayer(message))
 		{
 			return;

@@ -211,14 +211,7 @@ public partial class World
             }
         }
 
-        raceScores = new List<ScorePair>();
-        if (bson.ContainsKey(raceScoresKey))
-        {
-            foreach (BSONValue value in (BSONArray)bson[raceScoresKey])
-            {
-                raceScores.Add(new ScorePair(value[ratingUserIdKey].stringValue, value[raceTimeKey].doubleValue, value[deathsKey].int32Value));
-            }
-        }
+        SetRaceScoresFromBSON(bson);
 
         if (bson.ContainsKey(playerMaxDeathsCountKey))
         {
@@ -243,6 +236,19 @@ public partial class World
 
         SetLockWorldHelper();
         SetLockSmallHelper();
+    }
+
+    // The score board's race results (none when the BSON holds none), best first as they come.
+    public void SetRaceScoresFromBSON(BSONObject bson)
+    {
+        raceScores = new List<ScorePair>();
+        if (bson.ContainsKey(raceScoresKey))
+        {
+            foreach (BSONValue value in (BSONArray)bson[raceScoresKey])
+            {
+                raceScores.Add(new ScorePair(value[ratingUserIdKey].stringValue, value[raceTimeKey].doubleValue, value[deathsKey].int32Value));
+            }
+        }
     }
 
     public string GetAsXML()

@@ -121,14 +121,8 @@ namespace LocalGameServer
                 {
                     inventoryItemTypes[blockType] = itemType;
                 }
-                if (items.Length > 10 && items[9].Trim().Length > 0)
-                {
-                    treeDropSeedPercentages[blockType] = items[9];
-                }
-                if (items.Length > 10 && items[10].Trim().Length > 0)
-                {
-                    treeDropBlockRanges[blockType] = items[10];
-                }
+                ReadCell(items, 9, blockType, treeDropSeedPercentages);
+                ReadCell(items, 10, blockType, treeDropBlockRanges);
                 ReadCell(items, 12, blockType, blockDropSeedPercentages);
                 ReadCell(items, 13, blockType, blockDropBlockPercentages);
                 ReadCell(items, 14, blockType, blockDropGems);
@@ -197,15 +191,9 @@ namespace LocalGameServer
 
         public (int min, int max) GetTreeDropBlockRange(int blockType)
         {
-            string value;
-            string[] range = (treeDropBlockRanges.TryGetValue(blockType, out value) ? value : defaultTreeDropBlockRange).Trim().Split(' ');
-            int min, max;
-            int.TryParse(range[0], out min);
-            if (range.Length < 2 || !int.TryParse(range[range.Length - 1], out max))
-            {
-                max = min;
-            }
-            return (min, Math.Max(min, max));
+            int[] range = Numbers(treeDropBlockRanges, blockType, defaultTreeDropBlockRange);
+            int min = range[0];
+            return (min, Math.Max(min, range[range.Length - 1]));
         }
 
         // A broken block's drops: the chance (%) of its seed (none for a block without a seed), the

@@ -156,7 +156,6 @@ public class MiniGameTests
         }
     }
 
-    static string Text(Transform root, string path) => root.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
 
     // A finger on a movement button until the player stands at the map point's x.
     static void WalkTo(Start start, int x)
@@ -184,8 +183,8 @@ public class MiniGameTests
             WalkTo(start, x + 3);
             var board = Menu<ScoreBoardResultsUI>();
             var content = board.Find("PopupBG/BodyBG/ScoresGroup/Viewport/Content");
-            Assert.True(start.RunUntil(() => content.childCount == 1 && Text(content.GetChild(0), "PlayerNameAndClan") == "EXAMPLE", 3f), "no race result");
-            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)server.GetRaceTimes(WorldName)[0]), Text(content.GetChild(0), "TimeLabel"));
+            Assert.True(start.RunUntil(() => content.childCount == 1 && WorldSteps.Text(content.GetChild(0), "PlayerNameAndClan") == "EXAMPLE", 3f), "no race result");
+            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)server.GetRaceTimes(WorldName)[0]), WorldSteps.Text(content.GetChild(0), "TimeLabel"));
             start.RunUntil(() => false, 0.3f);
             Press(start, board, "PositiveButton");
 
@@ -197,8 +196,8 @@ public class MiniGameTests
             var times = server.GetRaceTimes(WorldName);
             Assert.Equal(2, times.Count);
             Assert.True(times[0] <= times[1]);
-            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[0]), Text(content.GetChild(0), "TimeLabel"));
-            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[1]), Text(content.GetChild(1), "TimeLabel"));
+            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[0]), WorldSteps.Text(content.GetChild(0), "TimeLabel"));
+            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[1]), WorldSteps.Text(content.GetChild(1), "TimeLabel"));
         }
     }
 
@@ -229,8 +228,8 @@ public class MiniGameTests
                 start.RunUntil(() => false, 0.3f);
             }
             Assert.True(start.RunUntil(() => player.IsPlayerDead() && kill.GetTweenState() == MenuTweenState.Visible, 2f), "not killed");
-            Assert.Equal("FOE", Text(kill.transform, "PlayerNameText"));
-            Assert.Contains("Killed by:", Text(kill.transform, "TopText"));
+            Assert.Equal("FOE", WorldSteps.Text(kill.transform, "PlayerNameText"));
+            Assert.Contains("Killed by:", WorldSteps.Text(kill.transform, "TopText"));
             Assert.True(start.RunUntil(() => !player.IsPlayerDead() && kill.GetTweenState() == MenuTweenState.Hidden, 10f), "not back alive");
 
             // Our hits on it: our kill.
@@ -239,15 +238,15 @@ public class MiniGameTests
                 WorldTests.Tap(start, new BasicTypes.Vector2i(x + 1, y));
             }
             Assert.True(start.RunUntil(() => kill.GetTweenState() == MenuTweenState.Visible, 2f), "no kill");
-            Assert.Contains("You Killed:", Text(kill.transform, "TopText"));
+            Assert.Contains("You Killed:", WorldSteps.Text(kill.transform, "TopText"));
 
             // The battle's end: off, and its score board with a kill and a death each.
             server.SetBattleOn(WorldName, false);
             Assert.True(start.RunUntil(() => battle.Find("BattleOnOffNotification/TextOff").gameObject.activeSelf, 2f), "no battle off");
             var content = Menu<BattleScoreBoardResultsUI>().Find("PopupBG/BodyBG/ScoresGroup/Viewport/Content");
             Assert.True(start.RunUntil(() => content.childCount == 2, 3f), "no battle results");
-            Assert.Equal("kills\n<size=40>1", Text(content.GetChild(0), "PvpKillsLabel"));
-            Assert.Equal("kills\n<size=40>1", Text(content.GetChild(1), "PvpKillsLabel"));
+            Assert.Equal("kills\n<size=40>1", WorldSteps.Text(content.GetChild(0), "PvpKillsLabel"));
+            Assert.Equal("kills\n<size=40>1", WorldSteps.Text(content.GetChild(1), "PvpKillsLabel"));
         }
     }
 }

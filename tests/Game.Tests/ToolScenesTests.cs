@@ -41,16 +41,6 @@ public class ToolScenesTests
 
     static BSONObject Decompress(byte[] data) => SimpleBSON.Load(LZMAtools.DecompressLZMAByteArrayToByteArray(data));
 
-    // A finger on a UI object, or on the world at a map point (where the main camera shows it), lifted a moment later.
-    static void Tap(Start start, GameObject target, BasicTypes.Vector2i mapPoint = default)
-    {
-        Vector3 screen = target != null ? new Vector3(640f, 100f) : ControllerHelper.mainCamera.WorldToScreenPoint(ControllerHelper.worldController.ConvertMapPointToWorldPoint(mapPoint));
-        InputHost.Press(0, new Vector2(screen.x, screen.y), target);
-        start.RunUntil(() => false, 0.1f);
-        InputHost.Release(0);
-        start.RunUntil(() => false, 0.2f);
-    }
-
     static GameObject EditorButton(string name) => UnityEngine.Object.FindObjectOfType<LevelEditorButtonsUI>().transform.Find(name).gameObject;
 
     static GameObject Slot(World.BlockType blockType) => ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(new PlayerData.InventoryKey(blockType, PlayerData.InventoryItemType.Block)).Find("Button").gameObject;
@@ -94,17 +84,17 @@ public class ToolScenesTests
             // Two blocks placed from the drawer on empty points near the player; the fist (LeftControl) breaks the second, which drops itself.
             var at = controller.player.GetPlayerMapPoint();
             var empty = Enumerable.Range(-3, 7).Where(dx => Math.Abs(dx) > 1).Select(dx => new BasicTypes.Vector2i(at.x + dx, at.y + 1)).Where(p => world.GetBlockType(p) == World.BlockType.None).ToList();
-            Tap(start, Slot(World.BlockType.Sand));
-            Tap(start, null, empty[0]);
-            Tap(start, Slot(World.BlockType.OrangeBlock));
-            Tap(start, null, empty[1]);
+            WorldTests.Press(start, Slot(World.BlockType.Sand));
+            WorldTests.Tap(start, empty[0]);
+            WorldTests.Press(start, Slot(World.BlockType.OrangeBlock));
+            WorldTests.Tap(start, empty[1]);
             Assert.Equal(World.BlockType.Sand, world.GetBlockType(empty[0]));
             Assert.Equal(World.BlockType.OrangeBlock, world.GetBlockType(empty[1]));
             InputHost.PressKey(KeyCode.LeftControl);
             InputHost.ReleaseKey(KeyCode.LeftControl);
             start.RunUntil(() => false, 0.1f);
             Assert.Equal(WorldController.SelectedTool.Fist, controller.selectedTool);
-            for (int hits = 0; hits < 10 && world.GetBlockType(empty[1]) != World.BlockType.None; hits++) Tap(start, null, empty[1]);
+            for (int hits = 0; hits < 10 && world.GetBlockType(empty[1]) != World.BlockType.None; hits++) WorldTests.Tap(start, empty[1]);
             Assert.Equal(World.BlockType.None, world.GetBlockType(empty[1]));
             Assert.Contains(world.collectables, c => c.blockType == World.BlockType.OrangeBlock);
 
@@ -185,26 +175,26 @@ public class ToolScenesTests
 
             // The next one by finger, and back.
             int at = list.value;
-            Tap(start, GameObject.Find("BlockViewer/NextButton"));
+            WorldTests.Press(start, GameObject.Find("BlockViewer/NextButton"));
             Assert.Equal(at + 1, list.value);
             var next = (World.BlockType)int.Parse(viewer.blockTypeInputField.text);
             Assert.Equal(next.ToString(), list.options[list.value].text);
             Assert.Same(ControllerHelper.genericStorage.GetBlockSprite(next, BlockDirection.None, 0), block.sprite);
-            Tap(start, GameObject.Find("BlockViewer/PreviousButton"));
+            WorldTests.Press(start, GameObject.Find("BlockViewer/PreviousButton"));
             Assert.Equal(at, list.value);
             Assert.Equal(((int)World.BlockType.SoilBlock).ToString(), viewer.blockTypeInputField.text);
 
             // A block, a tree and its growth step picked from their lists by finger.
-            Tap(start, list.gameObject);
-            Tap(start, list.transform.Find("Dropdown List").GetChild(at + 2).gameObject);
+            WorldTests.Press(start, list.gameObject);
+            WorldTests.Press(start, list.transform.Find("Dropdown List").GetChild(at + 2).gameObject);
             Assert.Equal(at + 2, list.value);
             var picked = (World.BlockType)int.Parse(viewer.blockTypeInputField.text);
             Assert.Equal(picked.ToString(), list.options[at + 2].text);
             Assert.Same(ControllerHelper.genericStorage.GetBlockSprite(picked, BlockDirection.None, 0), block.sprite);
-            Tap(start, viewer.treeIndexDropDownList.gameObject);
-            Tap(start, viewer.treeIndexDropDownList.transform.Find("Dropdown List/Item 3: 3").gameObject);
-            Tap(start, viewer.treeStepDropDownList.gameObject);
-            Tap(start, viewer.treeStepDropDownList.transform.Find("Dropdown List/Item 2: 2").gameObject);
+            WorldTests.Press(start, viewer.treeIndexDropDownList.gameObject);
+            WorldTests.Press(start, viewer.treeIndexDropDownList.transform.Find("Dropdown List/Item 3: 3").gameObject);
+            WorldTests.Press(start, viewer.treeStepDropDownList.gameObject);
+            WorldTests.Press(start, viewer.treeStepDropDownList.transform.Find("Dropdown List/Item 2: 2").gameObject);
             Assert.Same(ControllerHelper.genericStorage.GetTreeTop(3, 2), viewer.tree.Find(ConfigData.treeChildSpriteTopName).GetComponent<SpriteRenderer>().sprite);
             Assert.Empty(tool.Exceptions);
         }

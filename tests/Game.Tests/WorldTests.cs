@@ -300,7 +300,7 @@ public class WorldTests
     }
 
     // A finger on a UI object (a button, a slot), lifted a moment later.
-    static void Press(Start start, GameObject target)
+    internal static void Press(Start start, GameObject target)
     {
         InputHost.Press(0, new Vector2(640f, 100f), target);
         start.RunUntil(() => false, 0.1f);
