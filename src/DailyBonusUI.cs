@@ -3,7 +3,9 @@
  * or, from a VIP box, a VIP roll (SetDailyBonusUIValues). Its action button asks the server to roll
  * (OutgoingMessages.RequestDailyBonusRoll). The server's answer (HandleRolledBonus) names the rolled
  * slot (RolledBonus, a DailyBonusRollId) and the amount: the prize of that slot in the daily bonus
- * table (RollDailyBonus) is shown and added to the inventory, and the button then closes the popup.
+ * table (RollDailyBonus) is shown and added to the inventory (a slot with no block gives gems), the
+ * next claim is at the next midnight (server time) as on the server, and the button then closes the
+ * popup. A refused roll (the day's roll already taken) comes without RolledBonus and closes the popup.
  * Show and hide scale the popup with a ZestKit tween.
  */
 using System.Collections;
@@ -61,12 +63,35 @@ public class DailyBonusUI : BaseMenuUI
 	/// </summary>
 	public static void HandleRolledBonus(BSONObject message)
 	{
+		DailyBonusUI dailyBonusUI = ControllerHelper.rootUI.GetUIElementOfType<DailyBonusUI>();
+		if (!message.ContainsKey(NetStrings.RolledBonus))
+		{
+			if (dailyBonusUI != null)
+			{
+				ControllerHelper.rootUI.OnOrOffMenu(typeof(DailyBonusUI));
+			}
+			return;
+		}
 		isRolled = true;
 		prize = RollDailyBonus.GetRewardInventoryKey((DailyBonusRollId)(int)message[NetStrings.RolledBonus]);
 		prizeAmount = message[NetStrings.Amount];
-		StaticPlayer.playerData.AddItemToInventory(prize, (short)prizeAmount);
+		if (prize.blockType == World.BlockType.None)
+		{
+			StaticPlayer.playerData.AddGems(prizeAmount);
+		}
+		else
+		{
+			StaticPlayer.playerData.AddItemToInventory(prize, (short)prizeAmount);
+		}
+		if (isRegularRoll)
+		{
+			StaticPlayer.playerData.nextNormalDailyBonusClaimTime = JalvovikTime.Get().Date.AddDays(1);
+		}
+		else
+		{
+			StaticPlayer.playerData.nextVIPDailyBonusClaimTime = JalvovikTime.Get().Date.AddDays(1);
+		}
 
-		DailyBonusUI dailyBonusUI = ControllerHelper.rootUI.GetUIElementOfType<DailyBonusUI>();
 		if (dailyBonusUI != null)
 		{
 			ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.PrizeAcquired);

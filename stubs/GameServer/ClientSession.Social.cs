@@ -2,7 +2,7 @@
 // completed and the rewards claimed (the client reports the achievements it triggers itself, the
 // Instagram and Youtube visits; a claim is paid when its level is done and the one before it paid),
 // and the daily bonus roll (a weighted draw from the regular or VIP rows of the daily bonus file, or
-// the roll a check set), once a day each: an earlier roll is refused.
+// the roll a check set), once a day each: an earlier roll is refused, answered with no roll.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,6 +70,7 @@ namespace LocalGameServer
             if (now < (regularRoll ? player.nextNormalDailyBonus : player.nextVIPDailyBonus))
             {
                 GameServer.Log(player.name + " rolled the daily bonus again before the next day: refused");
+                Send(new BSONObject { ["ID"] = "RollDailyBonus" });
                 return;
             }
             string path = Path.Combine(server.csvFolder, "ocsvcache_dailybonuses.txt");

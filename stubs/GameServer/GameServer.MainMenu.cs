@@ -124,6 +124,11 @@ namespace LocalGameServer
             }
         }
 
+        // The daily bonus world (the main menu's bonus planet) and its bonus box, on the ground this
+        // far right of the entrance.
+        public const string BonusWorldName = "DAILYBONUS";
+        public const int BonusBoxOffsetX = 2;
+
         // The roll (DailyBonusRollId number) the next daily bonus roll gives, instead of a draw.
         internal int nextDailyBonusRoll = -1;
 

@@ -224,6 +224,10 @@ namespace LocalGameServer
                 {
                     LayOutTutorialWorld(world);
                 }
+                else if (worldName == BonusWorldName)
+                {
+                    world.SetBlock(world.spawnX + BonusBoxOffsetX, world.spawnY, csvFiles.GetBlockNumber("BonusBox", 400));
+                }
                 worlds[worldName] = world;
                 Log("created world " + worldName);
             }

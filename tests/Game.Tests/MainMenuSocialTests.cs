@@ -110,33 +110,37 @@ public class MainMenuSocialTests
             Assert.False(worlds.buttonSpecialEvent.gameObject.activeSelf); // no event runs
 
             worlds.buttonDailyBonus.GetComponent<Button>().Press();
-            Assert.True(start.RunUntil(() => start.Host.HasArrived("DAILYBONUS") && Visible(ControllerHelper.rootUI.GetUIElementOfType<GameplayUI>())));
-            Assert.True(StaticPlayer.playerData.isInBonusWorld);
+            Assert.True(start.RunUntil(() => start.Host.HasArrived("DAILYBONUS") && WorldSteps.InWorld()));
+            var (x, y) = server.GetSpawnPoint("DAILYBONUS");
+            var box = new BasicTypes.Vector2i(x + LocalGameServer.GameServer.BonusBoxOffsetX, y);
 
-            // What a bonus box's hit opens (WorldController): the regular roll's popup; its button rolls.
-            server.SetNextDailyBonusRoll((int)DailyBonusRollId.RegularItem1);
-            var prize = RollDailyBonus.GetRewardInventoryKey(DailyBonusRollId.RegularItem1);
-            int before = StaticPlayer.playerData.GetCount(prize);
-            DailyBonusUI.SetDailyBonusUIValues(true);
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(DailyBonusUI));
+            // A hit on the box opens the regular roll's popup; Open rolls 20 gems, here and on the server.
+            server.SetNextDailyBonusRoll((int)DailyBonusRollId.RegularGems2);
+            int gems = StaticPlayer.playerData.GetGemAmount();
+            WorldTests.Tap(start, box);
             var bonus = Menu<DailyBonusUI>(start);
-            Assert.Equal("Open", Text(bonus.transform, "ActionButton/ActionButtonText"));
             Press(bonus.transform, "ActionButton");
             Assert.True(start.RunUntil(() => Text(bonus.transform, "ActionButton/ActionButtonText") == "Accept", 5f));
-            Assert.Equal("10", Text(bonus.transform, "PrizeAmountText"));
-            Assert.Equal(before + 10, StaticPlayer.playerData.GetCount(prize));
-            Assert.Equal(before + 10, server.GetItemCount(Host.ReturningPlayerId, (int)prize.blockType, (int)prize.itemType));
-
+            Assert.Equal("20", Text(bonus.transform, "PrizeAmountText"));
+            Assert.Equal(gems + 20, StaticPlayer.playerData.GetGemAmount());
+            Assert.Equal(gems + 20, server.GetGems(Host.ReturningPlayerId));
             Press(bonus.transform, "ActionButton");
             Assert.True(start.RunUntil(() => !bonus.gameObject.activeSelf, 5f));
 
-            // A second box the same day gives nothing.
-            DailyBonusUI.SetDailyBonusUIValues(true);
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(DailyBonusUI));
+            // A second box the same day gives nothing: the refused roll closes the popup.
+            WorldTests.Tap(start, box);
             Press(Menu<DailyBonusUI>(start).transform, "ActionButton");
-            start.RunUntil(() => false, 1f);
-            Assert.Equal("Open", Text(bonus.transform, "ActionButton/ActionButtonText"));
-            Assert.Equal(before + 10, server.GetItemCount(Host.ReturningPlayerId, (int)prize.blockType, (int)prize.itemType));
+            Assert.True(start.RunUntil(() => !bonus.gameObject.activeSelf, 5f));
+            Assert.Equal(typeof(GameplayUI), ControllerHelper.rootUI.GetTopMostMenuItem());
+            Assert.Equal(gems + 20, server.GetGems(Host.ReturningPlayerId));
+
+            // Back in the main menu the planet shows the time to the next claim.
+            Press(Hud, "-- Left Buttons --/SettingsButtonContainer/SettingsButtonX");
+            Press(Menu<OptionsMenuUI>(start).transform, "MidGroup/ExitWorldButton");
+            Assert.True(start.RunUntil(() => SceneManager.GetActiveScene().name == SceneLoader.mainMenuSceneName && Logic != null && Settled(() => Logic.mainMenuWorlds)));
+            planet = Logic.mainMenuWorlds.buttonDailyBonus.GetComponent<MainMenuDailyBonusButton>();
+            Assert.False(planet.glow.activeSelf);
+            Assert.True(planet.timerText.gameObject.activeSelf);
         }
     }
 
