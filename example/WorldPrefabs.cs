@@ -393,6 +393,7 @@ public static class WorldPrefabs
         var spirit = SceneKit.Path(go.transform, "Spirit").AddComponent<Spirit>();
         spirit.gameObject.AddComponent<SpriteRenderer>();
         spirit.sprites = Arts(4);
+        spirit.hitEffectPrefab = HitEffect();
         return go;
     });
 

@@ -372,7 +372,7 @@ public class GameplayUI : BaseMenuUI {
         int progressPercentage = halloweenTowerData != null ? halloweenTowerData.GetPlayerCompletionPercentage() : 100;
         CollectableData[] drops = halloweenTowerData != null ? halloweenTowerData.GetCollectedGiftBoxes() : null;
 
-        ChallengeResultsUI.SetChallengeResultsUIValues(TextManager.GetText(failure ? "Challenge Failed" : "Challenge Completed"), failure, progressPercentage, string.Empty, string.Empty, drops ?? new CollectableData[0]);
+        ChallengeResultsUI.SetChallengeResultsUIValues(TextManager.GetText(failure ? "Challenge Failed" : "Challenge Completed"), failure, progressPercentage, string.Empty, string.Empty, drops ?? new CollectableData[0], () => ControllerHelper.rootUI.OnOrOffMenu(typeof(ChallengeResultsUI)));
         ControllerHelper.rootUI.OnOrOffMenu(typeof(ChallengeResultsUI));
     }
 

@@ -1,8 +1,8 @@
 /*
  * What the server tells of the world's events, challenges, battles and races. A world random event
  * starting shows its message (the halloween tower's data becomes the HUD's event data, the halloween
- * spirits fly their path) and ending shows the player's results: the tower's challenge results, or
- * the event's reward. The halloween tower's and the nether world's banners, the nether round's data,
+ * spirits fly their path, and a punch in the air hits one there) and ending shows the player's
+ * results: the tower's challenge results, or the event's reward. The halloween tower's and the nether world's banners, the nether round's data,
  * what happens in it and its end (counted and recorded); a gift box opened in an event. In a battle a
  * hit on our player is taken and told back, another's hit is shown, and a kill shows on the HUD; a
  * race's end updates the world's score board and shows it to the racer; a timed sign message.
@@ -99,6 +99,19 @@ public partial class NetworkClient
 		spirit.MyStart(eventType);
 		spirit.UpdateTargetPosition(mapPoints);
 		spirits.Add(spirit);
+	}
+
+	// A punch in the air while an event runs (ours too): an event spirit at that map point takes it.
+	private void HandleHitAir(BSONObject message)
+	{
+		Vector2i mapPoint = Vector2i.GetFromBSON(message);
+		foreach (Spirit spirit in spirits)
+		{
+			if (spirit.GetCurrentMapPoint() == mapPoint)
+			{
+				spirit.DoTakeHitEffect(EnumTools.GetTopArmBlockTypeFromBSON(message));
+			}
+		}
 	}
 
 	private static void ShowMenu(System.Type menu)

@@ -429,6 +429,9 @@ public partial class NetworkClient
 			case "EventGiftBoxAccessed":
 				HandleEventGiftBoxAccessed(message);
 				break;
+			case NetStrings.HitAir:
+				HandleHitAir(message);
+				break;
 			case "HalloweenTowerNotification":
 			case "NetherWorldNotification":
 				HandleChallengeNotification(messageId, message);

@@ -491,7 +491,11 @@ public partial class WorldController : MonoBehaviour
             int key = ControllerHelper.waitingBLockController.ShowWaitingBlock(blockBackgroundType, mapPoint, timeToWait);
             world.SetIsWaitingForBackground(true, mapPoint, key);
             OutgoingMessages.SendSetBlockBackgroundMessage(mapPoint, blockBackgroundType);
-            
+            if (isNetworkClientDisabled)
+            {
+                world.SetIsWaitingForBackground(false, mapPoint, -1);
+                RemoteSetBlockBackground(blockBackgroundType, mapPoint);
+            }
             return true;
         }
 
@@ -563,7 +567,11 @@ public partial class WorldController : MonoBehaviour
 
 
             OutgoingMessages.SendSetBlockWaterMessage(mapPoint, blockType);
-
+            if (isNetworkClientDisabled)
+            {
+                world.SetIsWaitingWater(false, mapPoint, -1);
+                RemoteSetBlockWater(blockType, mapPoint);
+            }
             return true;
         }
 

@@ -101,6 +101,7 @@ namespace LocalGameServer
                     server.SendToWorld(world, new BSONObject { ["ID"] = "AdminKillPlayer", ["UserID"] = target.userId }, null);
                     if (target.session != null)
                     {
+                        target.session.PlayerDied();
                         target.session.AllowRespawn();
                     }
                     break;

@@ -1,11 +1,12 @@
 // Stand-in for the game server's side of a player's play in the world's races, battles, events and
 // nether rounds. A race of a world with a score board runs from the world's start point (the clock
-// starts as the player leaves it) to a checkpoint, as the player's positions tell; the time it took
-// and the deaths since the race began, best time first, go to the world. A hit on another player in a battle
-// counts once the one hit tells it (the server tells it for a bot). In an event or a nether round, a
-// punched gift box gives what it holds (its take amount at a time); in a nether round keys,
-// treasures and enemy kills are told to all, and each death costs a life. A hello bot greets a player
-// who comes into the world for a few seconds.
+// starts as the player leaves it) to a checkpoint, as the player's positions tell (not one they come
+// back to after a death); the time it took and the deaths since the race began (battle deaths too),
+// best time first, go to the world. A hit on another player in a battle counts once the one hit
+// tells it (the server tells it for a bot). In an event or a nether round, a punched gift box gives
+// what it holds (its take amount at a time); in a nether round keys, treasures and enemy kills are
+// told to all, and each death costs a life. A hello bot greets a player who comes into the world for
+// a few seconds.
 using System;
 using System.Collections.Generic;
 using Kernys.Bson;
@@ -18,6 +19,8 @@ namespace LocalGameServer
 
         private DateTime? raceStart;
         private int raceDeaths;
+        // The cell the player came back to after a death, until they leave it: no race ends there.
+        private int respawnCell = -1;
 
         private void ArrivedInWorld()
         {
@@ -33,7 +36,7 @@ namespace LocalGameServer
             }
         }
 
-        private void PlayerDied()
+        internal void PlayerDied()
         {
             raceDeaths++;
             NetherRound round;
@@ -54,6 +57,7 @@ namespace LocalGameServer
                 return;
             }
             int x = (int)Math.Round(player.posX / GameServer.TileSize), y = (int)Math.Round(player.posY / GameServer.TileSize + 0.5);
+            respawnCell = respawnCell == x * ServerWorld.Height + y ? respawnCell : -1;
             int scoreBoard = server.csvFiles.GetBlockNumber("ScoreBoard", 520);
             int board = -1;
             foreach (KeyValuePair<int, BSONObject> item in world.worldItems)
@@ -73,7 +77,7 @@ namespace LocalGameServer
                 raceStart = DateTime.UtcNow;
                 return;
             }
-            if (raceStart == null || world.blocks[x, y] != server.csvFiles.GetBlockNumber("CheckPoint", 292))
+            if (raceStart == null || respawnCell >= 0 || world.blocks[x, y] != server.csvFiles.GetBlockNumber("CheckPoint", 292))
             {
                 return;
             }

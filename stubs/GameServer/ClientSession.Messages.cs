@@ -211,8 +211,11 @@ namespace LocalGameServer
                 case "PlayPlayerAudio":
                 case "PlayerActivateOutPortal":
                 case "PlayerActivateInPortal":
+                    PassOn(m);
+                    break;
                 case "Resurrect":
                     PassOn(m);
+                    respawnCell = m["x"].int32Value * ServerWorld.Height + m["y"].int32Value;
                     break;
                 case "HitOtherPlayer":
                     HandleHitOtherPlayer(m);
@@ -254,6 +257,13 @@ namespace LocalGameServer
                 case "HitBlockBackground":
                 case "HitBlockWater":
                     HandleHitBlock(id, m);
+                    break;
+                case "HitAir":
+                    // A punch in the air while a world random event runs: everyone there sees what it hits.
+                    if (player.world != null && server.worldEvents.ContainsKey(player.world))
+                    {
+                        SendToWorldWithSender(m);
+                    }
                     break;
                 case "CollectedCollectable":
                     HandleCollect(m["CollectableIDKey"].int32Value);

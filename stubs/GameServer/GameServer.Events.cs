@@ -324,6 +324,7 @@ namespace LocalGameServer
             SendToWorld(world, new BSONObject { ["ID"] = "UserDead", ["UserID"] = target.userId, ["KillerUserID"] = striker.userId }, null);
             if (target.session != null)
             {
+                target.session.PlayerDied();
                 target.session.AllowRespawn();
             }
         }

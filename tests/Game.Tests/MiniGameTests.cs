@@ -177,6 +177,8 @@ public class MiniGameTests
             var (x, y) = server.GetSpawnPoint(WorldName);
             server.PutWorldItem(WorldName, x - 3, y + 3, (int)World.BlockType.ScoreBoard);
             server.PutBlock(WorldName, x + 3, y, (int)World.BlockType.CheckPoint);
+            server.PutLock(WorldName, x - 4, y, (int)World.BlockType.LockWorld, Host.ReturningPlayerId);
+            server.AddBot(WorldName, "FOE", x + 1, y);
             Assert.True(start.RunUntil(InWorld, 20f));
 
             // From the start to the checkpoint: the board shows the time the server measured.
@@ -188,7 +190,21 @@ public class MiniGameTests
             start.RunUntil(() => false, 0.3f);
             Press(start, board, "PositiveButton");
 
-            // Back to the start, a wait there, and again: both times, the best first.
+            // Killed in a battle at the start, back on the checkpoint: no race run there.
+            WalkTo(start, x);
+            server.SetBattleOn(WorldName, true);
+            var player = Controller.player;
+            for (int i = 0; i < server.playerHitPoints; i++)
+            {
+                server.BotHits("FOE", Host.ReturningPlayerId);
+                start.RunUntil(() => false, 0.3f);
+            }
+            Assert.True(start.RunUntil(() => player.IsPlayerDead(), 2f), "not killed");
+            Assert.True(start.RunUntil(() => !player.IsPlayerDead() && player.GetPlayerMapPoint().x == x + 3, 10f), "not back on the checkpoint");
+            start.RunUntil(() => false, 0.5f);
+            Assert.Single(server.GetRaceTimes(WorldName));
+
+            // Back to the start, a wait there, and again: both times, the best first, the second with its death.
             WalkTo(start, x);
             start.RunUntil(() => false, 0.5f);
             WalkTo(start, x + 3);
@@ -198,6 +214,7 @@ public class MiniGameTests
             Assert.True(times[0] <= times[1]);
             Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[0]), WorldSteps.Text(content.GetChild(0), "TimeLabel"));
             Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[1]), WorldSteps.Text(content.GetChild(1), "TimeLabel"));
+            Assert.Equal(new[] { "0", "1" }, new[] { 0, 1 }.Select(i => WorldSteps.Text(content.GetChild(i), "DeathsLabel")).OrderBy(d => d));
         }
     }
 

@@ -38,7 +38,7 @@ public class RandomEventTests
             var (x, y) = server.GetSpawnPoint(WorldName);
             InWorld(start);
 
-            server.StartWorldRandomEvent(WorldName, (int)WorldRandomEventType.HalloweenSpirits, 3f, new[] { x - 3, y + 3, x + 3, y + 3 },
+            server.StartWorldRandomEvent(WorldName, (int)WorldRandomEventType.HalloweenSpirits, 5f, new[] { x - 3, y + 1, x + 1, y + 1 },
                 (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block, 3);
             Assert.True(start.RunUntil(Shown<WorldRandomEventMessageUI>, 2f), "no event message");
             Assert.Equal("A world event has started!", Text(Menu<WorldRandomEventMessageUI>(), "TopItems/BodyText"));
@@ -51,6 +51,12 @@ public class RandomEventTests
             Vector3 from = spirit.GetPosition();
             start.RunUntil(() => false, 0.5f);
             Assert.True(spirit.GetPosition().x > from.x, "the spirit stays");
+
+            // At its path's end, a tap punches it: it takes the hit.
+            var end = Controller.ConvertMapPointToWorldPoint(new BasicTypes.Vector2i(x + 1, y + 1));
+            Assert.True(start.RunUntil(() => Vector3.Distance(spirit.GetPosition(), end) <= 0.15f, 3f), "the spirit flies on");
+            WorldTests.Tap(start, spirit.GetCurrentMapPoint());
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<HitEffectAnimation>(), hit => Vector3.Distance(hit.transform.position, spirit.transform.position) < 0.3f);
 
             // At its end: the reward, here and on the server; the spirit gone, the event next in an hour.
             Assert.True(start.RunUntil(Shown<WorldRandomEventRewardClaimUI>, 4f), "no reward");
@@ -129,6 +135,11 @@ public class RandomEventTests
             Assert.Equal("2", Text(prizes.GetChild(0), "PrizeSlot/AmountText"));
             Assert.Equal(TextManager.GetBlockTypeName(World.BlockType.Sand), Text(prizes.GetChild(1), "ItemNameLabel"));
             Assert.Equal(1, server.GetItemCount(Host.ReturningPlayerId, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block));
+
+            // Its button closes it.
+            start.RunUntil(() => false, 0.4f);
+            WorldTests.Press(start, results.Find("PositiveButton").gameObject);
+            Assert.True(start.RunUntil(() => !results.gameObject.activeSelf, 1f), "the results stay");
         }
     }
 

@@ -43,7 +43,7 @@ public class ToolScenesTests
 
     static GameObject EditorButton(string name) => UnityEngine.Object.FindObjectOfType<LevelEditorButtonsUI>().transform.Find(name).gameObject;
 
-    static GameObject Slot(World.BlockType blockType) => ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(new PlayerData.InventoryKey(blockType, PlayerData.InventoryItemType.Block)).Find("Button").gameObject;
+    static GameObject Slot(World.BlockType blockType) => ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(new PlayerData.InventoryKey(blockType, ConfigData.GetBlockTypeInventoryItemType(blockType))).Find("Button").gameObject;
 
     static bool EditorOpen() => UnityEngine.Object.FindObjectOfType<LevelEditorButtonsUI>() != null && ControllerHelper.worldController.player != null;
 
@@ -97,6 +97,11 @@ public class ToolScenesTests
             for (int hits = 0; hits < 10 && world.GetBlockType(empty[1]) != World.BlockType.None; hits++) WorldTests.Tap(start, empty[1]);
             Assert.Equal(World.BlockType.None, world.GetBlockType(empty[1]));
             Assert.Contains(world.collectables, c => c.blockType == World.BlockType.OrangeBlock);
+            // A cave wall and water placed from the drawer too.
+            WorldTests.Press(start, Slot(World.BlockType.CaveWall));
+            WorldTests.Tap(start, empty[2]);
+            WorldTests.Press(start, Slot(World.BlockType.Water));
+            WorldTests.Tap(start, empty[3]);
 
             // Saved: the world as XML and as compressed BSON in the data folder.
             PressEditorButton("SaveButton");
@@ -139,6 +144,8 @@ public class ToolScenesTests
                 Assert.Equal(bedrock, Count(loaded, World.BlockType.Bedrock));
                 Assert.Equal(World.BlockType.Sand, loaded.GetBlockType(empty[0]));
                 Assert.Equal(World.BlockType.None, loaded.GetBlockType(empty[1]));
+                Assert.Equal(World.BlockType.CaveWall, loaded.GetBlockBackgroundType(empty[2]));
+                Assert.Equal(World.BlockType.Water, loaded.GetBlockWaterType(empty[3]));
                 Assert.Equal(2, loaded.collectables.Count);
             }
             Assert.Empty(tool.Exceptions);
