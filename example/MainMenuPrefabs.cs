@@ -220,11 +220,14 @@ public static class MainMenuPrefabs
     // The pooled main menu popups (buy pack, not enough gems/space, random items, message, accept).
     public static GameObject Popup(string name) => MenuPopup(EngineHost.CreatePrefab(name)).gameObject;
 
-    // The shop's own windows live in the scene under the shop.
+    // The shop's own windows live in the scene under the shop. The shop sets them up while they are
+    // hidden, so their description is a plain label, with no scroll to fit to it.
     public static MainMenuPopup ShopWindow(Transform shop, string name)
     {
-        var go = SceneKit.Object(name, shop);
-        return MenuPopup(go);
+        var popup = MenuPopup(SceneKit.Object(name, shop));
+        UnityEngine.Object.DestroyImmediate(popup.scrollRectDescription);
+        popup.scrollRectDescription = null;
+        return popup;
     }
 
     static MainMenuPopup MenuPopup(GameObject go)

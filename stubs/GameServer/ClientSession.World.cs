@@ -41,7 +41,8 @@ namespace LocalGameServer
 
         // What a broken block leaves: a grown tree some blocks of its seed and maybe a seed back, a
         // tree still growing nothing, any other block what its row of the blocks file rolls (maybe
-        // its seed, maybe itself, gems).
+        // its seed, maybe itself, gems); a block its row gives back (a lock, a sign) goes itself
+        // into the breaker's inventory, as a drop picked up at once.
         private void DropBrokenBlock(ServerWorld world, bool mainLayer, int x, int y, int blockType)
         {
             int cell = x * ServerWorld.Height + y;
@@ -60,7 +61,11 @@ namespace LocalGameServer
                 {
                     Drop(world, blockType, 1, SeedInventoryItemType, x, y);
                 }
-                if (random.Next(100) < server.csvFiles.GetBlockDropBlockPercentage(blockType))
+                if (server.csvFiles.ShouldGiveBlockBackIntoInventory(blockType))
+                {
+                    HandleCollect(world.AddCollectable(blockType, 1, server.csvFiles.GetInventoryItemType(blockType), x + 0.5, y + 0.25)["CollectableIDKey"].int32Value);
+                }
+                else if (random.Next(100) < server.csvFiles.GetBlockDropBlockPercentage(blockType))
                 {
                     Drop(world, blockType, 1, server.csvFiles.GetInventoryItemType(blockType), x, y);
                 }

@@ -49,6 +49,9 @@ namespace LocalGameServer
         // Column 6: the block has a collider (1) or not (0).
         private bool defaultHasCollider = true;
         private readonly Dictionary<int, bool> hasCollider = new Dictionary<int, bool>();
+        // Column 76: a broken block of the type goes back into the breaker's inventory (1).
+        private bool defaultGivesBlockBack;
+        private readonly Dictionary<int, bool> givesBlockBack = new Dictionary<int, bool>();
 
         public CsvFiles(string folder)
         {
@@ -79,6 +82,10 @@ namespace LocalGameServer
                     defaultBlockDropBlockPercentage = items[13];
                     defaultBlockDropGems = items[14];
                     defaultIsSeed = items[39].Trim() == "1";
+                }
+                if (items.Length > 76)
+                {
+                    defaultGivesBlockBack = items[76].Trim() == "1";
                 }
             }
             if (blocksPath != null)
@@ -150,6 +157,10 @@ namespace LocalGameServer
                 if (items[6].Trim().Length > 0)
                 {
                     hasCollider[blockType] = items[6].Trim() != "0";
+                }
+                if (items.Length > 76 && items[76].Trim().Length > 0)
+                {
+                    givesBlockBack[blockType] = items[76].Trim() == "1";
                 }
             }
         }
@@ -257,6 +268,12 @@ namespace LocalGameServer
         {
             bool collider;
             return blockType != 0 && (hasCollider.TryGetValue(blockType, out collider) ? collider : defaultHasCollider);
+        }
+
+        public bool ShouldGiveBlockBackIntoInventory(int blockType)
+        {
+            bool back;
+            return givesBlockBack.TryGetValue(blockType, out back) ? back : defaultGivesBlockBack;
         }
 
         public string GetBlockClass(int blockType)

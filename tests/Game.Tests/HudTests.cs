@@ -129,8 +129,8 @@ public class HudTests
         using (var start = World(server =>
         {
             var (x, y) = server.GetSpawnPoint(WorldName);
-            server.PutBlock(WorldName, x + 1, y, (int)global::World.BlockType.SoilBlock);
-            server.GiveItem(Host.ReturningPlayerId, (int)global::World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block, 999);
+            server.PutBlock(WorldName, x + 1, y, (int)global::World.BlockType.Sign);
+            server.GiveItem(Host.ReturningPlayerId, (int)global::World.BlockType.Sign, (int)PlayerData.InventoryItemType.Block, 999);
         }))
         {
             var (x, y) = start.Host.GameServer.GetSpawnPoint(WorldName);
@@ -147,7 +147,7 @@ public class HudTests
             }
             Assert.NotNull(notice);
             Assert.Equal(controller.ConvertMapPointToWorldPoint(mapPoint).x, notice.transform.position.x, 2);
-            Assert.Equal(global::World.BlockType.SoilBlock, controller.world.GetBlockType(mapPoint));
+            Assert.Equal(global::World.BlockType.Sign, controller.world.GetBlockType(mapPoint));
         }
     }
 
@@ -221,46 +221,16 @@ public class HudTests
         }
     }
 
-    // The shop's grid once the buttons that replace its ones are shown.
-    static bool ShopShows(Start start, Transform before, int count)
-    {
-        var grid = MainMenuShopLogic.GetInstance().transformShopGrid;
-        return start.RunUntil(() => grid.childCount == count && grid.GetChild(0) != before && grid.GetChild(count - 1).localScale == Vector3.one, 5f);
-    }
-
     [Fact]
-    public void ShopButtonOpensTheShopInTheWorldWhereAPackIsBoughtAndOpened()
+    public void ShopButtonOpensTheShopInTheWorldAndItsCloseGivesTheHudBack()
     {
-        using (var start = World(server => server.SetGems(Host.ReturningPlayerId, 1000)))
+        using (var start = World())
         {
-            // (The player has had the tips about gems and a first item, which would come over the game.)
-            StaticPlayer.playerData.instructionState.CompleteEvent(PlayerData.InstructionEventsCompleted.GotFiftyGems);
-            StaticPlayer.playerData.instructionState.CompleteEvent(PlayerData.InstructionEventsCompleted.GotFirstInventoryItem);
             Press(Hud.transform, "-- Left Buttons --/ShopAndGemsButtonX");
             var shop = ControllerHelper.rootUI.GetUIElementOfType<MainMenuShop>();
             Assert.True(start.RunUntil(() => Visible(shop), 5f), "no shop");
-            var logic = MainMenuShopLogic.GetInstance();
-            var grid = logic.transformShopGrid;
-            Assert.True(ShopShows(start, null, 3), "no categories");
-
-            // Item packs → the first category → its first pack, bought with gems and opened.
-            var category = ItemPacks.GetCategoryIDs()[0];
-            var pack = ItemPacks.GetItemPacksList(category)[0];
-            Transform before = grid.GetChild(0);
-            grid.GetChild(2).GetComponent<Button>().Press();
-            Assert.True(ShopShows(start, before, ItemPacks.GetCategoryIDs().Count), "no pack categories");
-            before = grid.GetChild(0);
-            grid.GetChild(0).GetComponent<Button>().Press();
-            Assert.True(ShopShows(start, before, ItemPacks.GetItemPacksList(category).Count), "no packs");
-            grid.GetChild(0).GetComponent<Button>().Press();
-            Assert.True(start.RunUntil(() => Visible(logic.itempackBuyWindow), 5f), "no pack window");
-            logic.itempackBuyWindow.buttonPositive.GetComponent<Button>().Press();
-            Assert.True(start.RunUntil(() => Visible(logic.itemPackContentWindow), 5f), "pack not opened");
-            Assert.Equal(1000 - pack.priceInGems, StaticPlayer.playerData.GetGemAmount());
-            Assert.Equal(1000 - pack.priceInGems, start.Host.GameServer.GetGems(Host.ReturningPlayerId));
-            var item = pack.sureDrops[0];
-            Assert.Equal(pack.sureDropAmounts[0], StaticPlayer.playerData.GetCount(item));
-            Assert.Equal(pack.sureDropAmounts[0], start.Host.GameServer.GetItemCount(Host.ReturningPlayerId, (int)item.blockType, (int)item.itemType));
+            var grid = MainMenuShopLogic.GetInstance().transformShopGrid;
+            Assert.True(start.RunUntil(() => grid.childCount == 3 && grid.GetChild(2).localScale == Vector3.one, 5f), "no categories");
 
             // Closed, the shop gives the HUD back.
             Press(shop.transform, "CloseButton");

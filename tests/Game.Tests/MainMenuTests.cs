@@ -213,7 +213,10 @@ public class MainMenuTests
         using (var start = Shop(1000))
         {
             var pack = ItemPacks.GetItemPacksList(ItemPacks.GetCategoryIDs()[0])[0];
-            OpenFirstPack(start).buttonPositive.GetComponent<Button>().Press();
+            var errors = PlayersTests.Errors();
+            var window = OpenFirstPack(start);
+            Assert.Equal("Buy Small Lock", window.labelTitle.text);
+            window.buttonPositive.GetComponent<Button>().Press();
 
             var opened = Logic.mainMenuShopLogic.itemPackContentWindow;
             Assert.True(start.RunUntil(() => Visible(opened), 5f));
@@ -223,6 +226,7 @@ public class MainMenuTests
             Assert.Equal(pack.sureDropAmounts[0], start.Host.GameServer.GetItemCount(Host.ReturningPlayerId, (int)item.blockType, (int)item.itemType));
             Assert.Equal(pack.sureDropAmounts[0], StaticPlayer.playerData.GetCount(item));
             Assert.Equal((1000 - pack.priceInGems).ToString(), Text(Logic.accountInfoBar.transform, "Background/Text Diamond Count"));
+            Assert.Empty(errors);
         }
     }
 

@@ -57,7 +57,7 @@ public class PlayersTests
     }
 
     // The errors and exceptions logged from now on.
-    static System.Collections.Generic.List<string> Errors()
+    internal static System.Collections.Generic.List<string> Errors()
     {
         var lines = new System.Collections.Generic.List<string>();
         EngineHost.LogReceived += (text, type) =>

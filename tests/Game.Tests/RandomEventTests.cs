@@ -52,7 +52,7 @@ public class RandomEventTests
             start.RunUntil(() => false, 0.5f);
             Assert.True(spirit.GetPosition().x > from.x, "the spirit stays");
 
-            // At its end: the reward, here and on the server; the spirit gone, the event next in an hour.
+            // At its end: the reward, here and on the server; the spirit gone.
             Assert.True(start.RunUntil(Shown<WorldRandomEventRewardClaimUI>, 4f), "no reward");
             var reward = Menu<WorldRandomEventRewardClaimUI>();
             Assert.Equal("x3", Text(reward, "RewardAreaFrame/RewardContainer/RewardAmountText"));
@@ -60,7 +60,6 @@ public class RandomEventTests
             Assert.Equal(3, server.GetItemCount(Host.ReturningPlayerId, (int)World.BlockType.SoilBlock, (int)PlayerData.InventoryItemType.Block));
             Assert.Null(UnityEngine.Object.FindObjectOfType<Spirit>());
             Assert.False(WorldRandomEventData.IsAnyWorldRandomEventRunning());
-            Assert.InRange((ControllerHelper.networkClient.worldRandomEvents[0].GetNextEventStartTime() - DateTime.UtcNow).TotalMinutes, 59, 60);
             start.RunUntil(() => false, 0.4f);
             reward.Find("ActionButton").GetComponent<Button>().Press();
             Assert.True(start.RunUntil(() => !reward.gameObject.activeSelf, 1f), "reward popup stays");

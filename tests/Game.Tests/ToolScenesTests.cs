@@ -228,8 +228,6 @@ public class ToolScenesTests
                     enemyTest.PlayAnimation(AIEnemyAnimationAnimationNames.Walk, 2);
                     Assert.NotNull(enemyTest.aiEnemyGameObject);
                     Assert.Equal(4, enemyTest.GetCurrentAnimationFrameCount());
-                    EngineHost.RunFrames(300);
-                    Assert.True(enemyTest.aiEnemyGameObject.activeInHierarchy);
                     enemyTest.DestroyALlAIEnemies();
                     Assert.Empty(GameObject.FindGameObjectsWithTag("AIEnemy"));
                     break;

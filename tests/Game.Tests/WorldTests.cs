@@ -299,6 +299,25 @@ public class WorldTests
         }
     }
 
+    [Fact]
+    public void OwnLockBrokenComesBackIntoTheInventory()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            server.PutLock(WorldName, x + 1, y, (int)World.BlockType.LockSmall, Host.ReturningPlayerId);
+            Assert.True(start.RunUntil(InWorld, 20f));
+            var errors = PlayersTests.Errors();
+            var lockKey = new PlayerData.InventoryKey(World.BlockType.LockSmall, PlayerData.InventoryItemType.Block);
+
+            Break(start, new BasicTypes.Vector2i(x + 1, y));
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(lockKey) == 1, 3f), "the lock not given back");
+            Assert.Equal(1, server.GetItemCount(Host.ReturningPlayerId, (int)World.BlockType.LockSmall, (int)PlayerData.InventoryItemType.Block));
+            Assert.Empty(errors);
+        }
+    }
+
     // A finger on a UI object (a button, a slot), lifted a moment later.
     internal static void Press(Start start, GameObject target)
     {
