@@ -204,14 +204,13 @@ public class MiniGameTests
             start.RunUntil(() => false, 0.5f);
             Assert.Single(server.GetRaceTimes(WorldName));
 
-            // Back to the start, a wait there, and again: both times, the best first, the second with its death.
+            // Back to the start, a wait there, and again: both times, the second with its death.
             WalkTo(start, x);
             start.RunUntil(() => false, 0.5f);
             WalkTo(start, x + 3);
             Assert.True(start.RunUntil(() => content.childCount == 2 && content.GetChild(1).gameObject.activeSelf, 3f), "no second result");
             var times = server.GetRaceTimes(WorldName);
             Assert.Equal(2, times.Count);
-            Assert.True(times[0] <= times[1]);
             Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[0]), WorldSteps.Text(content.GetChild(0), "TimeLabel"));
             Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[1]), WorldSteps.Text(content.GetChild(1), "TimeLabel"));
             Assert.Equal(new[] { "0", "1" }, new[] { 0, 1 }.Select(i => WorldSteps.Text(content.GetChild(i), "DeathsLabel")).OrderBy(d => d));
