@@ -10,6 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using Kernys.Bson;
 using BasicTypes;
 
 public partial class World
@@ -321,6 +322,15 @@ public partial class World
         if (blockType != BlockType.None && (int)blockType < 751 && DataFactory.DoesEnumNeedDataClass(blockType))
         {
             item = DataFactory.SpawnDataClassForEnum(blockType, GetNewWorldItemId());
+        }
+        else if (blockType != BlockType.None)
+        {
+            // A type DataFactory doesn't list: its record by the class name each record writes.
+            item = WorldItemBase.CreateFromBSON(new BSONObject { [WorldItemBase.classKey] = blockType + "Data" });
+            if (item != null)
+            {
+                item.itemId = GetNewWorldItemId();
+            }
         }
         if (item != null)
         {

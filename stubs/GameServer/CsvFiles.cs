@@ -169,6 +169,19 @@ namespace LocalGameServer
             return blockNumbers.TryGetValue(blockName, out blockType) ? blockType : fallback;
         }
 
+        // The block's name in the data files (World.BlockType name), else null.
+        public string GetBlockName(int blockType)
+        {
+            foreach (KeyValuePair<string, int> block in blockNumbers)
+            {
+                if (block.Value == blockType)
+                {
+                    return block.Key;
+                }
+            }
+            return null;
+        }
+
         // Negative for a block that cannot be broken.
         public int GetHitsRequired(int blockType)
         {

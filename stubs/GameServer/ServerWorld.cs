@@ -69,7 +69,7 @@ namespace LocalGameServer
         }
 
         // A block on the main layer, with the item record a block of that type may need (the client
-        // makes the record from the block type and keeps what WorldItemUpdate tells).
+        // makes the record from the block type or its class name and keeps what WorldItemUpdate tells).
         public void SetBlock(int x, int y, int blockType)
         {
             blocks[x, y] = blockType;
@@ -80,7 +80,7 @@ namespace LocalGameServer
             }
             if (blockType != None)
             {
-                worldItems[x * Height + y] = new BSONObject { ["itemId"] = nextItemId++, ["blockType"] = blockType, ["animOn"] = csvFiles.IsNewBlockAnimationOn(blockType) };
+                worldItems[x * Height + y] = new BSONObject { ["itemId"] = nextItemId++, ["blockType"] = blockType, ["animOn"] = csvFiles.IsNewBlockAnimationOn(blockType), ["class"] = csvFiles.GetBlockName(blockType) + "Data" };
             }
         }
 

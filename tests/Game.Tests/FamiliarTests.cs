@@ -108,6 +108,26 @@ public class FamiliarTests
     }
 
     [Fact]
+    public void AFoodMachineThePlayerPlacesOpensByTheWrench()
+    {
+        using (var start = new Start(WorldName))
+        {
+            start.Host.GameServer.GiveItem(Host.ReturningPlayerId, (int)World.BlockType.FAMFoodMachine, (int)PlayerData.InventoryItemType.Block, 1);
+            Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
+            var (x, y) = start.Host.GameServer.GetSpawnPoint(WorldName);
+            var mapPoint = new BasicTypes.Vector2i(x + 2, y);
+
+            WorldTests.SelectItem(start, World.BlockType.FAMFoodMachine, PlayerData.InventoryItemType.Block);
+            WorldTests.Tap(start, mapPoint);
+            Assert.True(start.RunUntil(() => ControllerHelper.worldController.world.GetWorldItemData(mapPoint) is FAMFoodMachineData, 2f), "no record");
+            Assert.Equal("FAMFoodMachineData", start.Host.GameServer.GetWorldItem(WorldName, x + 2, y)["class"].stringValue);
+            WrenchTests.TakeWrench(start);
+            WrenchTests.Tap(start, mapPoint);
+            Assert.Equal("FAM Food Basic", WorldSteps.Text(WorldSteps.Menu<FFMUI>(start).transform, "PopupBG/MainGroup/BodyBG/CraftableTitleBG/CraftableTitleLabel"));
+        }
+    }
+
+    [Fact]
     public void AFamiliarEatsItsFoodAndIsNamedOnce()
     {
         using (var start = new Start(WorldName))

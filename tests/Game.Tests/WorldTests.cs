@@ -309,7 +309,7 @@ public class WorldTests
     }
 
     // Selects the item in the inventory drawer: a press on its slot's button.
-    static void SelectItem(Start start, World.BlockType blockType, PlayerData.InventoryItemType itemType)
+    internal static void SelectItem(Start start, World.BlockType blockType, PlayerData.InventoryItemType itemType)
     {
         var slot = ControllerHelper.gameplayUI.GetInventoryControl().GetTransformWithInventoryKey(new PlayerData.InventoryKey(blockType, itemType));
         Press(start, slot.Find("Button").gameObject);
