@@ -156,6 +156,7 @@ public static class WorldQuestPrefabs
         Ui<Image>(root, "QuestIcon", 64f, 64f);
         Texts(root, "TitleText", "SpeechText", "ProgressText", "RewardText");
         Button(root, "CloseButton", null, 60f, 60f);
+        LabeledButton(root, "ClaimButton");
         return go;
     }
 

@@ -30,6 +30,7 @@ public class DailyQuestButton : MonoBehaviour
     public GameObject questAvailableBot;
 
     private int questIndex;
+    private int shownProgress;
 
     void Start()
     {
@@ -38,12 +39,26 @@ public class DailyQuestButton : MonoBehaviour
 
         GetComponent<Button>().onClick.AddListener(ShowDetailedInfo);
         completeQuestButton.GetComponent<Button>().onClick.AddListener(CompleteQuestPhase);
+    }
 
-        // The board shows each slot's daily quest, the slot's index its place on the board (offline,
-        // the player has no data yet when the board starts).
+    // The board shows each slot's daily quest when it is opened, the slot's index its place on the board
+    // (offline, the player has no data yet when the board starts).
+    void OnEnable()
+    {
         if (StaticPlayer.playerData != null)
         {
             SetupQuestSlot(transform.GetSiblingIndex());
+        }
+    }
+
+    // The slot shows its quest again when the quest's progress moves or the quest gets done.
+    void Update()
+    {
+        DailyQuestHolder questHolder = StaticPlayer.playerData != null ? StaticPlayer.playerData.GetDailyQuestHolder(questIndex) : null;
+        if (questHolder != null && questHolder.currentQuest != null
+            && (questHolder.currentQuest.IsQuestCompleted() != completeQuestButton.activeSelf || questHolder.currentQuest.GetProgressCurrentValue() != shownProgress))
+        {
+            SetupQuestSlot(questIndex);
         }
     }
 
@@ -189,6 +204,7 @@ public class DailyQuestButton : MonoBehaviour
 
             questIcon.sprite = questHolder.currentQuest.GetIcon();
             questTitleLabel.text = questHolder.currentQuest.GetTitle();
+            shownProgress = questHolder.currentQuest.GetProgressCurrentValue();
 
             if (questHolder.currentQuest.IsQuestCompleted())
             {

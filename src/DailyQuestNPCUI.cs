@@ -3,7 +3,9 @@
  * tutorial quest): its icon, title, progress and reward, and what the bot says. For a quest whose
  * requirement is met the bot says the quest's complete message, unless the info is asked for
  * (SetForceShowInfo, after a tutorial prize is claimed): then, as for a quest in progress, it tells
- * the quest's description. The close button hides it. Show and hide scale it with a ZestKit tween.
+ * the quest's description. The close button hides it. A completed daily quest's claim button takes
+ * its prize (CompleteAndClaimPrize), tells the server, whose reply frees the quest's slot, and shows the
+ * prize (ClaimPrizeUI). Show and hide scale it with a ZestKit tween.
  */
 using System.Collections;
 using Prime31.ZestKit;
@@ -25,6 +27,7 @@ public class DailyQuestNPCUI : BaseMenuUI
 	private TextMeshProUGUI progressText;
 	private TextMeshProUGUI rewardText;
 	private Button closeButton;
+	private Button claimButton;
 
 	protected override void FindOwnComponents()
 	{
@@ -34,11 +37,13 @@ public class DailyQuestNPCUI : BaseMenuUI
 		progressText = FindComponent<TextMeshProUGUI>("ProgressText");
 		rewardText = FindComponent<TextMeshProUGUI>("RewardText");
 		closeButton = FindComponent<Button>("CloseButton");
+		claimButton = FindComponent<Button>("ClaimButton");
 	}
 
 	public override void RegisterListeners()
 	{
 		closeButton.onClick.AddListener(CloseButtonClicked);
+		claimButton.onClick.AddListener(ClaimButtonClicked);
 	}
 
 	protected override void SetupMenu(int width, int height)
@@ -74,14 +79,40 @@ public class DailyQuestNPCUI : BaseMenuUI
 		rewardText.text = TextManager.GetText("Reward: ") + (prizeAmount == 0 ? string.Empty : TextManager.SeparateThousandsWithSpaces(prizeAmount));
 
 		string[] completeMessage = quest.GetCompleteMessage();
+		claimButton.gameObject.SetActive(false);
 		if (quest.IsQuestCompleted() && !forceShowInfo && completeMessage != null)
 		{
 			speechText.text = string.Join("\n", completeMessage);
+			claimButton.gameObject.SetActive(!quest.isTutorialQuest);
 		}
 		else
 		{
 			speechText.text = quest.GetDescription();
 		}
+	}
+
+	public void ClaimButtonClicked()
+	{
+		if (!ShouldWeHandleButtonPress())
+		{
+			return;
+		}
+		ControllerHelper.audioManager.PlayButtonClick();
+		targetQuest.CompleteAndClaimPrize(StaticPlayer.playerData);
+		OutgoingMessages.CompleteQuestPhase(targetQuest.GetID(), (short)targetQuest.GetCurrentStep());
+
+		DailyQuest.PrizeType prizeType = targetQuest.GetPrizeType();
+		if (prizeType == DailyQuest.PrizeType.InventoryItem)
+		{
+			World.BlockType prizeBlock = (World.BlockType)EnumTools.TurnBlockTypeStringToInt(targetQuest.GetPrizeItemName());
+			ClaimPrizeUI.SetPrizeItem(QuestItemUI.RewardImageType.Item, targetQuest.GetPrizeItemName(), ConfigData.GetBlockTypeInventoryItemType(prizeBlock), targetQuest.GetPrizeAmount());
+		}
+		else
+		{
+			ClaimPrizeUI.SetPrizeItem(prizeType == DailyQuest.PrizeType.XP ? QuestItemUI.RewardImageType.XP : prizeType == DailyQuest.PrizeType.VIP ? QuestItemUI.RewardImageType.VIP : QuestItemUI.RewardImageType.GEM, targetQuest.GetPrizeAmount());
+		}
+		ControllerHelper.rootUI.OnOrOffMenu(typeof(DailyQuestNPCUI));
+		ControllerHelper.rootUI.OnOrOffMenu(typeof(ClaimPrizeUI));
 	}
 
 	public void CloseButtonClicked()

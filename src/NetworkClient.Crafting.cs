@@ -37,9 +37,15 @@ public partial class NetworkClient
 		return inventoryItemBase;
 	}
 
-	// The last phase done ends the quest; the quest giver's screen then shows its end.
+	// The last phase done ends the quest; the quest giver's screen then shows its end. A daily quest's
+	// claim comes back with its slot's holder.
 	private void HandleQuestPhaseCompleted(BSONObject message)
 	{
+		if (message.ContainsKey(dailyQuestIndexKey))
+		{
+			HandleDailyQuestSlot(message);
+			return;
+		}
 		if (message.ContainsKey(NetStrings.QuestPhaseKey) && (PlayerData.Quest.PhaseState)message[NetStrings.QuestPhaseKey].int32Value == PlayerData.Quest.PhaseState.Ended)
 		{
 			StaticPlayer.playerData.StartQuestNextPhase(message[questIdKey].stringValue);
@@ -50,8 +56,8 @@ public partial class NetworkClient
 		}
 	}
 
-	// A daily quest slot got a new quest or was emptied: its holder reads the server's, and the
-	// slot's button (the index-th of the quest buttons) shows it.
+	// A daily quest slot got a new quest or was emptied (discarded or claimed): its holder reads the
+	// server's, and the slot's button (the index-th of the quest buttons) shows it.
 	private void HandleDailyQuestSlot(BSONObject message)
 	{
 		int index = message[dailyQuestIndexKey].int32Value;

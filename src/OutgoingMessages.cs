@@ -1260,6 +1260,18 @@ public static class OutgoingMessages
 		m[ "DailyQuestIndex" ] = questIndex;
 		AddOneMessageToList( m );
 	}
+
+	// A daily or tutorial quest's progress (its SaveToBson fields), which the server keeps with the quest.
+	public static void SaveDailyQuestProgress( DailyQuest quest )
+	{
+		BSONObject m = new BSONObject();
+		m[ "ID" ] = "SaveDailyQuestProgress";
+		m[ "QuestID" ] = quest.GetID();
+		BSONObject progress = new BSONObject();
+		quest.SaveToBson( progress );
+		m[ "DailyQuest" ] = progress;
+		AddOneMessageToList( m );
+	}
 	#endregion
 
 	#region Expressions

@@ -232,6 +232,7 @@ public partial class Player : MonoBehaviour {
 				ControllerHelper.worldController.DoCollectableBlock (addCollectableData);
 			}
 		}
+		myPlayerData.UpdateQuestTracking (DailyQuest.ExtraArgsType.Collect, collectableData);
 	}
 
 	public void SetPlayerRenderOrder (int level) {

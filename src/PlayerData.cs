@@ -1140,6 +1140,21 @@ public class PlayerData {
     public DailyQuest GetOnGoingTutorialQuest() {
         return tutorialQuestHolder.currentQuest;
     }
+
+    /// An event of the player's (a block broken, an item collected, a world entered) for the daily quests
+    /// and the tutorial quest; a quest it moves on is told to the server, which keeps it.
+    public void UpdateQuestTracking(DailyQuest.ExtraArgsType extraArgs, params object[] args) {
+        List<DailyQuestHolder> holders = new List<DailyQuestHolder>(dailyQuestHolders ?? new DailyQuestHolder[0]) { tutorialQuestHolder };
+        foreach (DailyQuestHolder holder in holders) {
+            if (holder.currentQuest != null) {
+                int progress = holder.currentQuest.GetProgressCurrentValue();
+                holder.currentQuest.UpdateTracking(extraArgs, args);
+                if (holder.currentQuest.GetProgressCurrentValue() != progress) {
+                    OutgoingMessages.SaveDailyQuestProgress(holder.currentQuest);
+                }
+            }
+        }
+    }
     #endregion
 
     #region Death counter, one-time items, limited offers and daily ads

@@ -183,6 +183,8 @@ public partial class WorldController: MonoBehaviour
 
 		setter(World.BlockType.None, mapPoint, string.Empty, string.Empty, false);
 		changer(World.BlockType.None, mapPoint, true, isLocalPlayer, 0);
+		if (isLocalPlayer)
+			StaticPlayer.playerData.UpdateQuestTracking(DailyQuest.ExtraArgsType.Break, blockType);
 		if(blockType == World.BlockType.Tree)
 		{
 			DestroyBlockEffect(mapPoint, ConfigData.GetBlockParticleColor(treePlantedBlockType), blockType, isLocalPlayer);

@@ -712,6 +712,7 @@ public partial class WorldController : MonoBehaviour
         {
             StaticPlayer.playerData.isInBonusWorld = false;
             OutgoingMessages.SendLocationStatusUpdate(ControllerHelper.worldController.world.worldName);
+            StaticPlayer.playerData.UpdateQuestTracking(DailyQuest.ExtraArgsType.None, world.worldName);
         }
     }
 

@@ -317,6 +317,9 @@ namespace LocalGameServer
                 case "DiscardDailyQuest":
                     HandleDiscardDailyQuest(m);
                     break;
+                case "SaveDailyQuestProgress":
+                    HandleSaveDailyQuestProgress(m);
+                    break;
 
                 // World item settings and locks (ClientSession.Wrench.cs)
                 case "AdjustStorageAndInventory":

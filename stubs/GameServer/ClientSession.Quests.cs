@@ -1,9 +1,12 @@
 // Stand-in for the game server's quests. A quest giver's line is done a phase at a time: the phase's
 // requirements are taken (all of them, or the first one met when they are alternatives) and its prize
 // given; after the last phase the quest has ended. A daily quest slot takes a quest of the daily
-// quests file at random (by weight) when it is free; a discarded quest frees it again in 8 hours.
+// quests file at random (by weight) when it is free; a discarded or claimed quest frees it again in
+// 8 hours. The daily and tutorial quests' progress is kept as the client tells it; a daily quest's
+// prize is claimed with CompleteQuestPhase once the quest is done as its kind says.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Kernys.Bson;
 
 namespace LocalGameServer
@@ -47,6 +50,10 @@ namespace LocalGameServer
         private void HandleCompleteQuestPhase(BSONObject m)
         {
             string questId = m["QuestID"].stringValue;
+            if (ClaimDailyQuest(questId))
+            {
+                return;
+            }
             int phaseIndex = m["QuestPhase"].int32Value;
             List<CraftingData.QuestPhase> line;
             BSONObject reply = new BSONObject { ["ID"] = "CompleteQuestPhase", ["QuestID"] = questId, ["Success"] = false };
@@ -137,6 +144,69 @@ namespace LocalGameServer
             BSONObject holder = new BSONObject { ["questId"] = string.Empty, ["nextTimeSlot"] = DateTime.UtcNow.Add(dailyQuestSlotWait).Ticks };
             player.dailyQuests[index] = holder;
             Send(new BSONObject { ["ID"] = "DiscardDailyQuest", ["DailyQuestIndex"] = index, ["DailyQuest"] = holder });
+        }
+
+        // The quest's fields (DailyQuest.SaveToBson's, named after the quest) go into its holder.
+        private void HandleSaveDailyQuestProgress(BSONObject m)
+        {
+            foreach (BSONValue holder in player.dailyQuests.Append(player.tutorialQuest))
+            {
+                if (holder["questId"].stringValue == m["QuestID"].stringValue)
+                {
+                    foreach (KeyValuePair<string, BSONValue> field in (BSONObject)m["DailyQuest"])
+                    {
+                        holder[field.Key] = field.Value;
+                    }
+                }
+            }
+        }
+
+        // A daily quest in a slot is done when the player holds its requirement items, when the
+        // inventory has its size, or else when its last step's progress reaches its amount. Its items are
+        // taken and its prize (one of them, by weight) given; the reply holds the slot's holder.
+        private bool ClaimDailyQuest(string questId)
+        {
+            int index = player.dailyQuests.ToList().FindIndex(h => h["questId"].stringValue == questId);
+            string[] quest;
+            if (index < 0 || !server.Crafting.dailyQuestRows.TryGetValue(questId, out quest))
+            {
+                return false;
+            }
+            BSONObject holder = (BSONObject)player.dailyQuests[index];
+            int amount = int.Parse(quest[11]);
+            int requirement = quest[9] == "InventoryItem" ? server.Crafting.DailyQuestItemKey(quest[10], quest[12]) : 0;
+            string progressKey = questId + "trackQuestStepProgress";
+            List<int> progress = holder.ContainsKey(progressKey) ? holder[progressKey].int32ListValue : new List<int> { 0 };
+            int done = requirement != 0 ? Count(requirement) : quest[0] == "InventorySizeQuest" ? player.inventorySlots : progress[progress.Count - 1];
+            BSONObject reply = new BSONObject { ["ID"] = "CompleteQuestPhase", ["QuestID"] = questId, ["Success"] = done >= amount, ["DailyQuestIndex"] = index };
+            if (done >= amount)
+            {
+                if (requirement != 0)
+                {
+                    player.AddItem(requirement, -amount);
+                }
+                string[] names = quest[15].Split(' ');
+                int[] weights = Array.ConvertAll(quest[17].Split(' '), int.Parse);
+                int pick = 0;
+                for (int roll = random.Next(Math.Max(1, weights.Sum())); pick + 1 < weights.Length && roll >= weights[pick]; pick++)
+                {
+                    roll -= weights[pick];
+                }
+                int prize = int.Parse(quest[16].Split(' ')[pick]);
+                if (quest[13] == "GEM")
+                {
+                    player.gems += prize;
+                }
+                else if (quest[13] == "InventoryItem")
+                {
+                    player.AddItem(server.Crafting.DailyQuestItemKey(names[pick], quest[14]), prize);
+                }
+                holder = new BSONObject { ["questId"] = string.Empty, ["nextTimeSlot"] = DateTime.UtcNow.Add(dailyQuestSlotWait).Ticks };
+                player.dailyQuests[index] = holder;
+            }
+            reply["DailyQuest"] = holder;
+            Send(reply);
+            return true;
         }
     }
 }

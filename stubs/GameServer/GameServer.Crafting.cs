@@ -160,8 +160,11 @@ namespace LocalGameServer
         public readonly Dictionary<int, Familiar> familiars = new Dictionary<int, Familiar>();
         public readonly Dictionary<int, Food> foods = new Dictionary<int, Food>();
         public readonly Dictionary<string, List<QuestPhase>> quests = new Dictionary<string, List<QuestPhase>>();
-        // Daily quests that are not tutorial quests, with their weights.
+        // Daily quests that are not tutorial quests, with their weights; the tutorial quests in order; every
+        // daily quest's row of the file by its id.
         public readonly List<(string id, int weight)> dailyQuests = new List<(string, int)>();
+        public readonly List<string> tutorialQuests = new List<string>();
+        public readonly Dictionary<string, string[]> dailyQuestRows = new Dictionary<string, string[]>();
         // Shard block types by ShardRarity (by complexity: up to 20 common, 40 uncommon, 60 rare, 80 ultra rare).
         public readonly Dictionary<int, List<int>> shardsByRarity = new Dictionary<int, List<int>>();
         // Every block's ShardRarity by its complexity; a block the blocks file gives none takes the defaults line's.
@@ -263,9 +266,14 @@ namespace LocalGameServer
             }
             foreach (string[] items in Read(folder, "dailyquests"))
             {
+                dailyQuestRows[items[1]] = items;
                 if (items[19] != "1")
                 {
                     dailyQuests.Add((items[1], int.Parse(items[18])));
+                }
+                else
+                {
+                    tutorialQuests.Add(items[1]);
                 }
             }
         }
@@ -329,6 +337,13 @@ namespace LocalGameServer
         public int ItemKey(int blockType)
         {
             return blockType | (csvFiles.GetInventoryItemType(blockType) << 24);
+        }
+
+        // A daily quest's requirement or prize item (0 for none): its block as a seed ("1") or as its own item.
+        public int DailyQuestItemKey(string name, string isSeed)
+        {
+            int block = Block(name);
+            return block == 0 ? 0 : isSeed == "1" ? block | (2 << 24) : ItemKey(block);
         }
 
         // A familiar's document as the client's Familiar<Name>InventoryData reads it.

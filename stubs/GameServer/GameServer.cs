@@ -163,6 +163,8 @@ namespace LocalGameServer
             {
                 int number = nextUserNumber++;
                 player = new ServerPlayer(cognitoId, "U" + number.ToString("D6"), "Player" + number);
+                // A new player starts the first tutorial quest.
+                player.tutorialQuest["questId"] = Crafting.tutorialQuests.Count > 0 ? Crafting.tutorialQuests[0] : string.Empty;
                 playersByCognitoId[cognitoId] = player;
                 Log("new player " + player.userId + " for identity " + cognitoId);
             }

@@ -46,7 +46,8 @@ namespace LocalGameServer
         public readonly List<string> recentWorlds = new List<string>();
         public readonly List<string> favoriteWorlds = new List<string>();
         // Inventory item data by inventory key (a familiar's name, level, food), as the item's document;
-        // the quests by id ({phase, phaseState}) and the daily quest slots' holders ({questId, nextTimeSlot, progress}).
+        // the quests by id ({phase, phaseState}), the daily quest slots' holders ({questId, nextTimeSlot, progress})
+        // and the tutorial quest's.
         public readonly Dictionary<int, BSONObject> inventoryData = new Dictionary<int, BSONObject>();
         public readonly BSONObject quests = new BSONObject();
         public readonly BSONArray dailyQuests = new BSONArray
@@ -55,6 +56,7 @@ namespace LocalGameServer
             new BSONObject { ["questId"] = string.Empty, ["nextTimeSlot"] = 0L },
             new BSONObject { ["questId"] = string.Empty, ["nextTimeSlot"] = 0L }
         };
+        public readonly BSONObject tutorialQuest = new BSONObject { ["questId"] = string.Empty };
 
         public ClientSession session;
         // Playing on another device, through another server.
@@ -109,6 +111,7 @@ namespace LocalGameServer
             bson["invData"] = invData;
             bson["quests"] = quests;
             bson["dailyQuests"] = dailyQuests;
+            bson["tutorialQuest"] = tutorialQuest;
             return SimpleBSON.Dump(bson);
         }
 

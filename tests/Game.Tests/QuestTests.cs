@@ -1,7 +1,7 @@
 // Quests from the start: a quest NPC's line of phases done through the quest giver's window and the
-// prize claim, and the daily quest slots (a quest got, discarded, and each kind's progress), through
-// the game's own menus and the server stand-in. No block opens the quest giver in this version: a
-// test opens it through RootUI with the NPC's quest line, as a tap on the NPC would.
+// prize claim, and the daily quest slots (a quest got, discarded, each kind's progress, a prize
+// claimed), through the game's own menus and the server stand-in. No block opens the quest giver in
+// this version: a test opens it through RootUI with the NPC's quest line, as a tap on the NPC would.
 using System;
 using System.Collections.Generic;
 using Kernys.Bson;
@@ -184,9 +184,8 @@ public class QuestTests
 
             var visitWorlds = StaticPlayer.playerData.GetDailyQuestHolder(2).currentQuest;
             Assert.IsType<WorldTrackingQuest>(visitWorlds);
+            Assert.Equal(3, visitWorlds.GetProgressCurrentValue());
             visitWorlds.UpdateTracking(DailyQuest.ExtraArgsType.None, "MYWORLD");
-            Assert.Equal(2, visitWorlds.GetProgressCurrentValue());
-            visitWorlds.UpdateTracking(DailyQuest.ExtraArgsType.None, WorldName);
             Assert.Equal(3, visitWorlds.GetProgressCurrentValue());
             Assert.True(visitWorlds.IsQuestCompleted());
 
@@ -194,6 +193,41 @@ public class QuestTests
             Assert.IsType<InventorySizeQuest>(bigInventory);
             Assert.False(bigInventory.IsQuestCompleted());
             Assert.Equal(StaticPlayer.playerData.GetInventorySize(), bigInventory.GetProgressCurrentValue());
+        }
+    }
+
+    // By the board's buttons: blocks punched to pieces finish "Block Breaker"; "Sand Delivery" is
+    // claimed from the quest bot with 10 sand, which go for 50 gems (here and on the server), shown
+    // as the prize; its slot waits for the next quest.
+    [Fact]
+    public void DailyQuestsMoveOnAndTheirPrizeIsClaimed()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            string me = Host.ReturningPlayerId;
+            server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 10);
+            server.PutDailyQuest(me, 0, "BringSand");
+            server.PutDailyQuest(me, 1, "BreakBlocks", new BSONObject { ["BreakBlockscurrentStep"] = 0, ["BreakBlockstrackQuestStepProgress"] = new List<int> { 18 } });
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
+
+            Assert.Equal("18 / 20", Slot(1).progressValueText.text);
+            WorldTests.Break(start, new BasicTypes.Vector2i(x + 1, y - 1));
+            WorldTests.Break(start, new BasicTypes.Vector2i(x + 2, y - 1));
+            Assert.True(start.RunUntil(() => Slot(1).completeQuestButton.activeSelf, 2f), "Block Breaker not done");
+            Assert.Equal("20 / 20", Slot(1).progressValueText.text);
+
+            int gems = StaticPlayer.playerData.GetGemAmount();
+            Slot(0).completeQuestButton.GetComponent<UnityEngine.UI.Button>().Press();
+            WorldSteps.Press(WorldSteps.Menu<DailyQuestNPCUI>(start).transform, "ClaimButton");
+            Assert.Equal("50", WorldSteps.Text(WorldSteps.Menu<ClaimPrizeUI>(start).transform, "PrizeImage/AmountLabel"));
+            Assert.True(start.RunUntil(() => Slot(0).waitForNextQuestLayer.activeSelf, 2f), "the slot is not freed");
+            Assert.Equal(string.Empty, server.GetDailyQuest(me, 0));
+            Assert.Equal(gems + 50, StaticPlayer.playerData.GetGemAmount());
+            Assert.Equal(gems + 50, server.GetGems(me));
+            Assert.Equal(0, StaticPlayer.playerData.GetCount(sand));
+            Assert.Equal(0, server.GetItemCount(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block));
         }
     }
 }

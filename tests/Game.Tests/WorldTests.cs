@@ -241,7 +241,7 @@ public class WorldTests
     }
 
     // Punches the block at a map point until it breaks; the punches it took.
-    static int Break(Start start, BasicTypes.Vector2i mapPoint)
+    internal static int Break(Start start, BasicTypes.Vector2i mapPoint)
     {
         int punches = 0;
         while (Controller.world.GetBlockType(mapPoint) != World.BlockType.None && punches < 10)
