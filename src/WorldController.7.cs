@@ -549,6 +549,12 @@ public partial class WorldController : MonoBehaviour
             CheckDoorsByLock(mapPoint);
         }
 
+        // A dark world lock placed makes the world dark, as entering a dark world does (ReInitWorld).
+        if (blockType == World.BlockType.LockWorldDark)
+        {
+            ControllerHelper.darkController.Init();
+        }
+
 
         ChangeBlock(blockType, mapPoint, true, false, 0.0f);
 
