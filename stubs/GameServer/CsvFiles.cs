@@ -23,6 +23,7 @@ namespace LocalGameServer
         private readonly Dictionary<int, int> hitsRequired = new Dictionary<int, int>();
         private readonly Dictionary<int, int> inventoryItemTypes = new Dictionary<int, int>();
         private readonly Dictionary<string, int> blockNumbers = new Dictionary<string, int>();
+        private readonly Dictionary<int, string> blockNames = new Dictionary<int, string>();
         // A gem's worth by World.GemType, columns 46, 47, 48, 65 and 66 of the common values file.
         private readonly int[] gemValues = { 1, 5, 10, 50, 100 };
         // Column 42: a seed's growth time; columns 20 and 21: the two seeds a crossbred seed comes from.
@@ -118,6 +119,7 @@ namespace LocalGameServer
                     continue;
                 }
                 blockNumbers[items[0].Trim()] = blockType;
+                blockNames[blockType] = items[0].Trim();
                 int hits;
                 if (int.TryParse(items[8], out hits))
                 {
@@ -183,14 +185,8 @@ namespace LocalGameServer
         // The block's name in the data files (World.BlockType name), else null.
         public string GetBlockName(int blockType)
         {
-            foreach (KeyValuePair<string, int> block in blockNumbers)
-            {
-                if (block.Value == blockType)
-                {
-                    return block.Key;
-                }
-            }
-            return null;
+            string blockName;
+            return blockNames.TryGetValue(blockType, out blockName) ? blockName : null;
         }
 
         // Negative for a block that cannot be broken.
