@@ -362,6 +362,16 @@ public static class WorldPrefabs
         return go;
     });
 
+    // The stars over a player who goes up a level, which go after they have played, and the
+    // "LEVEL UP" text on their child, which floats up and fades.
+    public static GameObject LevelUpStars() => Once("LevelUpStars", () =>
+    {
+        var go = EngineHost.CreatePrefab("LevelUpStars");
+        go.AddComponent<DestroyParticleAfterPlay>().myParticleSystem = go.AddComponent<ParticleSystem>();
+        Child<TextMeshPro>(go.transform, "Text").gameObject.AddComponent<DestroyTextAnimation>().startAtStart = true;
+        return go;
+    });
+
     public static GameObject NotificationUI() => Once("NotificationUI", () =>
     {
         var go = Prefab<TextMeshProUGUI>("NotificationUI").gameObject;

@@ -125,6 +125,7 @@ public static class WorldScene
         WorldPrefabs.Add<OffsetAnimator>("OffsetAnimator", tag: "OffsetAnimator");
         var particles = WorldPrefabs.Add<ParticleManager>("ParticleManager", tag: "ParticleManager");
         particles.treeLeafsPrefab = WorldPrefabs.TreeLeafs();
+        particles.levelUpStarsPrefab = WorldPrefabs.LevelUpStars();
         WorldPrefabs.Add<ChatClient>("ChatClient");
     }
 

@@ -198,7 +198,8 @@ public class QuestTests
 
     // By the board's buttons: blocks punched to pieces finish "Block Breaker"; "Sand Delivery" is
     // claimed from the quest bot with 10 sand, which go for 50 gems (here and on the server), shown
-    // as the prize; its slot waits for the next quest.
+    // as the prize; its slot waits for the next quest. "World Traveller" (this world the third)
+    // gives 100 XP: the player levels up, shown over them.
     [Fact]
     public void DailyQuestsMoveOnAndTheirPrizeIsClaimed()
     {
@@ -209,7 +210,10 @@ public class QuestTests
             server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 10);
             server.PutDailyQuest(me, 0, "BringSand");
             server.PutDailyQuest(me, 1, "BreakBlocks", new BSONObject { ["BreakBlockscurrentStep"] = 0, ["BreakBlockstrackQuestStepProgress"] = new List<int> { 18 } });
+            server.PutDailyQuest(me, 2, "VisitWorlds", new BSONObject { ["VisitWorldscurrentStep"] = 0, ["VisitWorldstrackQuestStepProgress"] = new List<int> { 2 },
+                ["VisitWorldsquestVisitedWorldsListKey"] = new List<string> { "START", "MYWORLD" } });
             var (x, y) = server.GetSpawnPoint(WorldName);
+            var errors = PlayersTests.Errors();
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
 
             Assert.Equal("18 / 20", Slot(1).progressValueText.text);
@@ -228,6 +232,18 @@ public class QuestTests
             Assert.Equal(gems + 50, server.GetGems(me));
             Assert.Equal(0, StaticPlayer.playerData.GetCount(sand));
             Assert.Equal(0, server.GetItemCount(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block));
+
+            var gemsPrize = WorldSteps.Menu<ClaimPrizeUI>(start);
+            gemsPrize.claimButton.Press();
+            Assert.True(start.RunUntil(() => gemsPrize.GetTweenState() == MenuTweenState.Hidden && Slot(2).completeQuestButton.activeSelf, 2f));
+            Slot(2).completeQuestButton.GetComponent<UnityEngine.UI.Button>().Press();
+            WorldSteps.Press(WorldSteps.Menu<DailyQuestNPCUI>(start).transform, "ClaimButton");
+            var levelUp = ControllerHelper.worldController.player.GetComponentInChildren<DestroyTextAnimation>();
+            Assert.Equal("LEVEL UP: 2", levelUp.GetComponent<TMPro.TextMeshPro>().text);
+            Assert.True(start.RunUntil(() => levelUp.GetComponent<TMPro.TextMeshPro>().color.a == 1f, 1f), "the level-up text does not show");
+            Assert.Equal("100", WorldSteps.Text(WorldSteps.Menu<ClaimPrizeUI>(start).transform, "PrizeImage/AmountLabel"));
+            Assert.True(start.RunUntil(() => server.GetDailyQuest(me, 2) == string.Empty, 2f), "the slot is not freed on the server");
+            Assert.Empty(errors);
         }
     }
 }
