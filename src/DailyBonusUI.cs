@@ -115,7 +115,7 @@ public class DailyBonusUI : BaseMenuUI
 		prizeAmountText.text = isRolled && prizeAmount > 1 ? TextManager.SeparateThousandsWithSpaces(prizeAmount) : string.Empty;
 		if (isRolled)
 		{
-			prizeImage.sprite = ControllerHelper.genericStorage.GetSpriteForUI(prize);
+			prizeImage.sprite = prize.blockType == World.BlockType.None ? ControllerHelper.uiSpriteStorage.GetAchievementSprite(UISpriteStorage.AchievementSprite.RewardIconGem) : ControllerHelper.genericStorage.GetSpriteForUI(prize);
 			prizeImage.SetNativeSize();
 		}
 	}

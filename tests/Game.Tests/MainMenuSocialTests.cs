@@ -122,6 +122,7 @@ public class MainMenuSocialTests
             Press(bonus.transform, "ActionButton");
             Assert.True(start.RunUntil(() => Text(bonus.transform, "ActionButton/ActionButtonText") == "Accept", 5f));
             Assert.Equal("20", Text(bonus.transform, "PrizeAmountText"));
+            Assert.NotNull(bonus.transform.Find("PrizeImage").GetComponent<Image>().sprite); // a gem picture
             Assert.Equal(gems + 20, StaticPlayer.playerData.GetGemAmount());
             Assert.Equal(gems + 20, server.GetGems(Host.ReturningPlayerId));
             Press(bonus.transform, "ActionButton");

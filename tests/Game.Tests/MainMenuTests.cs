@@ -91,8 +91,11 @@ public class MainMenuTests
             Back(start);
 
             Open(start, worlds.Find("buttonHelp"), () => Logic.mainMenuWorldsSubMenuHelp);
-            Logic.mainMenuWorldsSubMenuHelp.transform.Find("Contents/Scroll Group/Content").GetChild(0).GetComponent<Button>().Press();
+            var topic = Logic.mainMenuWorldsSubMenuHelp.transform.Find("Contents/Scroll Group/Content").GetChild(0);
+            Assert.Equal("Controls", Text(topic, "Title"));
+            topic.GetComponent<Button>().Press();
             Assert.True(start.RunUntil(() => Visible(Logic.GetUIElementOfType<HelpPopupUI>()), 5f));
+            Assert.Equal("Controls", Text(Logic.GetUIElementOfType<HelpPopupUI>().transform, "MessageBG/HeaderText"));
             Back(start);
 
             Open(start, worlds.Find("buttonActiveWorlds"), () => Logic.mainMenuWorldsSubMenuActiveWorlds);
