@@ -186,8 +186,9 @@ public static class WorldQuestPrefabs
         Texts(root, path + "/" + path + "Text");
     }
 
-    // The daily quest slots: a layer to get a new quest (with its button), one to wait for the next,
-    // the quest's info, progress and reward, the complete and discard buttons and the bots.
+    // The daily quest slots: a layer to get a new quest (with its button), the quest's info, progress
+    // and reward, the complete (hidden until the quest is done) and discard buttons, then over them the
+    // layer to wait for the next (as big as the slot) and the bots.
     static void DailyQuestBoard(Transform canvas)
     {
         var board = Ui<RectTransform>(canvas, "DailyQuestBoard", 900f, 300f).transform;
@@ -198,8 +199,6 @@ public static class WorldQuestPrefabs
             var button = slot.gameObject.AddComponent<DailyQuestButton>();
             button.getNewQuestLayer = Ui<RectTransform>(slot, "GetNewQuestLayer", 260f, 120f).gameObject;
             button.startNewQuestButton = LabeledButton(slot, "GetNewQuestLayer/StartNewQuestButton");
-            button.waitForNextQuestLayer = Ui<RectTransform>(slot, "WaitForNextQuestLayer", 260f, 120f).gameObject;
-            button.waitforNextQuestTime = Ui<TextMeshProUGUI>(slot, "WaitForNextQuestLayer/TimeText", 260f, 40f);
             button.questInfoGroup = Ui<RectTransform>(slot, "QuestInfoGroup", 260f, 80f).gameObject;
             button.questinfoLabel = Ui<TextMeshProUGUI>(slot, "QuestInfoGroup/InfoText", 260f, 80f);
             button.questTitleLabel = Ui<TextMeshProUGUI>(slot, "TitleText", 260f, 40f);
@@ -209,7 +208,10 @@ public static class WorldQuestPrefabs
             button.progressBar = Bar(slot, "Progress", 240f);
             button.progressValueText = Ui<TextMeshProUGUI>(slot, "Progress/ProgressText", 200f, 30f);
             button.completeQuestButton = LabeledButton(slot, "CompleteQuestButton").gameObject;
+            button.completeQuestButton.SetActive(false);
             button.discardQuestButton = LabeledButton(slot, "DiscardQuestButton");
+            button.waitForNextQuestLayer = Ui<Image>(slot, "WaitForNextQuestLayer", 280f, 300f).gameObject;
+            button.waitforNextQuestTime = Ui<TextMeshProUGUI>(slot, "WaitForNextQuestLayer/TimeText", 260f, 40f);
             button.questReceivedBot = Ui<Image>(slot, "QuestReceivedBot", 64f, 64f).gameObject;
             button.questAvailableBot = Ui<Image>(slot, "QuestAvailableBot", 64f, 64f).gameObject;
         }

@@ -57,6 +57,7 @@ public class DarkController : MonoBehaviour {
     /// </summary>
     public void Init()
     {
+        if (isInited) return;
         myTransform = base.transform;
 
         maxLightDistance = Vector2.Distance(Vector2.zero, new Vector2(lightRange, 0f));

@@ -223,6 +223,10 @@ public class QuestTests
             WorldSteps.Press(WorldSteps.Menu<DailyQuestNPCUI>(start).transform, "ClaimButton");
             Assert.Equal("50", WorldSteps.Text(WorldSteps.Menu<ClaimPrizeUI>(start).transform, "PrizeImage/AmountLabel"));
             Assert.True(start.RunUntil(() => Slot(0).waitForNextQuestLayer.activeSelf, 2f), "the slot is not freed");
+            // The wait covers the slot, drawn over the old title and complete button: a finger there is on the wait.
+            var wait = (RectTransform)Slot(0).waitForNextQuestLayer.transform;
+            Assert.Equal(((RectTransform)wait.parent).sizeDelta, wait.sizeDelta);
+            Assert.True(wait.GetSiblingIndex() > Math.Max(Slot(0).questTitleLabel.transform.GetSiblingIndex(), Slot(0).completeQuestButton.transform.GetSiblingIndex()));
             Assert.Equal(string.Empty, server.GetDailyQuest(me, 0));
             Assert.Equal(gems + 50, StaticPlayer.playerData.GetGemAmount());
             Assert.Equal(gems + 50, server.GetGems(me));

@@ -89,9 +89,9 @@ public class WorldTests
     {
         using (var start = new Start(WorldName))
         {
-            // The world's lock is a dark one.
+            // The world's lock is a dark one, the player's own.
             var (x, y) = start.Host.GameServer.GetSpawnPoint(WorldName);
-            start.Host.GameServer.PutWorldItem(WorldName, x - 5, y, (int)World.BlockType.LockWorldDark, "LockWorldDarkData");
+            start.Host.GameServer.PutLock(WorldName, x - 2, y, (int)World.BlockType.LockWorldDark, Host.ReturningPlayerId);
             Assert.True(start.RunUntil(InWorld, 20f));
 
             // Dark tiles over the world around the player: its blocks lit where it stands, darker away
@@ -109,6 +109,19 @@ public class WorldTests
             Assert.InRange(alpha(0, 0), 0.15f, 0.25f);
             Assert.InRange(alpha(3, -1), 0.4f, 0.6f);
             Assert.InRange(alpha(10, -1), 0.75f, 0.8f);
+
+            // The lock punched out and placed again: the world stays dark once, lit where the player stands.
+            int darkTiles = tiles.childCount;
+            var errors = PlayersTests.Errors();
+            var lockAt = new BasicTypes.Vector2i(x - 2, y);
+            Break(start, lockAt);
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(new PlayerData.InventoryKey(World.BlockType.LockWorldDark, PlayerData.InventoryItemType.Block)) == 1, 3f), "the lock not given back");
+            SelectItem(start, World.BlockType.LockWorldDark, PlayerData.InventoryItemType.Block);
+            Tap(start, lockAt);
+            Assert.True(start.RunUntil(() => Controller.world.GetBlockType(lockAt) == World.BlockType.LockWorldDark, 3f), "the lock not placed again");
+            Assert.Equal(darkTiles, tiles.childCount);
+            Assert.InRange(alpha(0, 0), 0.15f, 0.25f);
+            Assert.Empty(errors);
 
             // The darkness follows the player.
             Assert.True(HeldDistance(start, RightButton, 0.5f) > ConfigData.tileSizeX * 3f);
