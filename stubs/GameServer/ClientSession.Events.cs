@@ -73,7 +73,7 @@ namespace LocalGameServer
             }
             if (x == world.spawnX && y == world.spawnY)
             {
-                raceDeaths = raceStart == null ? 0 : raceDeaths;
+                raceDeaths = 0;
                 raceStart = DateTime.UtcNow;
                 return;
             }

@@ -730,6 +730,13 @@ namespace LocalGameServer
             {
                 return;
             }
+            // A block given back is not broken without room for it in the breaker's inventory (its stack
+            // not full, else a free slot), as the client checks.
+            int key = blockType | (server.csvFiles.GetInventoryItemType(blockType) << 24);
+            if (server.csvFiles.ShouldGiveBlockBackIntoInventory(blockType) && (player.inventory.TryGetValue(key, out short count) ? count >= GameServer.MaxItemsPerSlot : player.inventory.Count >= player.inventorySlots))
+            {
+                return;
+            }
 
             // A block left alone heals to full, as on the client.
             int cell = (id == "HitBlockBackground" ? 1 : id == "HitBlockWater" ? 2 : 0) * ServerWorld.Width * ServerWorld.Height + x * ServerWorld.Height + y;

@@ -44,7 +44,7 @@ namespace LocalGameServer
         private const int StarterWouldHaveTooMuch = 4;
         private const int PartnerWouldHaveTooMuch = 5;
         private const int BothPlayersWouldHaveTooMuch = 6;
-        private const int MaxItemsPerSlot = 999;
+        internal const int MaxItemsPerSlot = 999;
 
         // The trade each trader is in, and the request each asker waits on (the player asked).
         internal readonly Dictionary<ServerPlayer, ServerTrade> trades = new Dictionary<ServerPlayer, ServerTrade>();
