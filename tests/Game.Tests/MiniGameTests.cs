@@ -204,7 +204,7 @@ public class MiniGameTests
             start.RunUntil(() => false, 0.5f);
             Assert.Single(server.GetRaceTimes(WorldName));
 
-            // Back to the start, a wait there, and again: both times, the second with its death.
+            // Back to the start, a wait there, and again: both times, no death in either (the death came before the clock restarted).
             WalkTo(start, x);
             start.RunUntil(() => false, 0.5f);
             WalkTo(start, x + 3);
@@ -213,7 +213,7 @@ public class MiniGameTests
             Assert.Equal(2, times.Count);
             Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[0]), WorldSteps.Text(content.GetChild(0), "TimeLabel"));
             Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[1]), WorldSteps.Text(content.GetChild(1), "TimeLabel"));
-            Assert.Equal(new[] { "0", "1" }, new[] { 0, 1 }.Select(i => WorldSteps.Text(content.GetChild(i), "DeathsLabel")).OrderBy(d => d));
+            Assert.Equal(new[] { "0", "0" }, new[] { 0, 1 }.Select(i => WorldSteps.Text(content.GetChild(i), "DeathsLabel")).OrderBy(d => d));
         }
     }
 
