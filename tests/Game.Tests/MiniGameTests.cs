@@ -204,16 +204,22 @@ public class MiniGameTests
             start.RunUntil(() => false, 0.5f);
             Assert.Single(server.GetRaceTimes(WorldName));
 
-            // Back to the start, a wait there, and again: both times, no death in either (the death came before the clock restarted).
+            // Off the checkpoint and on again: the race begun at the start ends, with its death.
+            WalkTo(start, x + 2);
+            WalkTo(start, x + 3);
+            Assert.True(start.RunUntil(() => server.GetRaceTimes(WorldName).Count == 2, 3f), "no second result");
+            start.RunUntil(() => false, 0.3f);
+            Press(start, board, "PositiveButton");
+
+            // Back to the start, a wait there, and again: no death in this one (the death came before its clock started).
             WalkTo(start, x);
             start.RunUntil(() => false, 0.5f);
             WalkTo(start, x + 3);
-            Assert.True(start.RunUntil(() => content.childCount == 2 && content.GetChild(1).gameObject.activeSelf, 3f), "no second result");
+            Assert.True(start.RunUntil(() => content.childCount == 3 && content.GetChild(2).gameObject.activeSelf, 3f), "no third result");
             var times = server.GetRaceTimes(WorldName);
-            Assert.Equal(2, times.Count);
-            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[0]), WorldSteps.Text(content.GetChild(0), "TimeLabel"));
-            Assert.Equal(TextManager.GetTimerStringFromMilliseconds((int)times[1]), WorldSteps.Text(content.GetChild(1), "TimeLabel"));
-            Assert.Equal(new[] { "0", "0" }, new[] { 0, 1 }.Select(i => WorldSteps.Text(content.GetChild(i), "DeathsLabel")).OrderBy(d => d));
+            Assert.Equal(3, times.Count);
+            Assert.Equal(times.Select(t => TextManager.GetTimerStringFromMilliseconds((int)t)), new[] { 0, 1, 2 }.Select(i => WorldSteps.Text(content.GetChild(i), "TimeLabel")));
+            Assert.Equal(new[] { "0", "0", "1" }, new[] { 0, 1, 2 }.Select(i => WorldSteps.Text(content.GetChild(i), "DeathsLabel")).OrderBy(d => d));
         }
     }
 
