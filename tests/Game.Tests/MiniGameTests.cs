@@ -169,7 +169,7 @@ public class MiniGameTests
     }
 
     [Fact]
-    public void ARaceRunTwiceFromTheStartToTheCheckPointGivesTwoTimesInOrder()
+    public void ARaceFromTheStartToTheCheckPointGivesItsTimesInOrderWithTheirDeaths()
     {
         using (var start = new Start(WorldName))
         {
