@@ -151,6 +151,17 @@ public class QuestTests
         }
     }
 
+    // 10 sand held for "Sand Delivery" in slot 0, "Block Breaker" in slot 1 at the blocks given, and
+    // "World Traveller" in slot 2 with START and MYWORLD visited, so that entering this world makes 3.
+    static void PutSandBlocksAndWorldsQuests(LocalGameServer.GameServer server, string me, int blocksBroken)
+    {
+        server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 10);
+        server.PutDailyQuest(me, 0, "BringSand");
+        server.PutDailyQuest(me, 1, "BreakBlocks", new BSONObject { ["BreakBlockscurrentStep"] = 0, ["BreakBlockstrackQuestStepProgress"] = new List<int> { blocksBroken } });
+        server.PutDailyQuest(me, 2, "VisitWorlds", new BSONObject { ["VisitWorldscurrentStep"] = 0, ["VisitWorldstrackQuestStepProgress"] = new List<int> { 2 },
+            ["VisitWorldsquestVisitedWorldsListKey"] = new List<string> { "START", "MYWORLD" } });
+    }
+
     // Each kind of daily quest reads its progress: items held, the count the server kept, the worlds
     // visited, the inventory's size.
     [Fact]
@@ -160,11 +171,7 @@ public class QuestTests
         {
             var server = start.Host.GameServer;
             string me = Host.ReturningPlayerId;
-            server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 10);
-            server.PutDailyQuest(me, 0, "BringSand");
-            server.PutDailyQuest(me, 1, "BreakBlocks", new BSONObject { ["BreakBlockscurrentStep"] = 0, ["BreakBlockstrackQuestStepProgress"] = new List<int> { 7 } });
-            server.PutDailyQuest(me, 2, "VisitWorlds", new BSONObject { ["VisitWorldscurrentStep"] = 0, ["VisitWorldstrackQuestStepProgress"] = new List<int> { 2 },
-                ["VisitWorldsquestVisitedWorldsListKey"] = new List<string> { "START", "MYWORLD" } });
+            PutSandBlocksAndWorldsQuests(server, me, 7);
             server.PutDailyQuest(me, 3, "BigInventory");
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
 
@@ -207,11 +214,7 @@ public class QuestTests
         {
             var server = start.Host.GameServer;
             string me = Host.ReturningPlayerId;
-            server.GiveItem(me, (int)World.BlockType.Sand, (int)PlayerData.InventoryItemType.Block, 10);
-            server.PutDailyQuest(me, 0, "BringSand");
-            server.PutDailyQuest(me, 1, "BreakBlocks", new BSONObject { ["BreakBlockscurrentStep"] = 0, ["BreakBlockstrackQuestStepProgress"] = new List<int> { 18 } });
-            server.PutDailyQuest(me, 2, "VisitWorlds", new BSONObject { ["VisitWorldscurrentStep"] = 0, ["VisitWorldstrackQuestStepProgress"] = new List<int> { 2 },
-                ["VisitWorldsquestVisitedWorldsListKey"] = new List<string> { "START", "MYWORLD" } });
+            PutSandBlocksAndWorldsQuests(server, me, 18);
             var (x, y) = server.GetSpawnPoint(WorldName);
             var errors = PlayersTests.Errors();
             Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
