@@ -404,6 +404,7 @@ public class AIEnemies
 			return(Vector3.zero);
 		}
 		if(ControllerHelper.worldController.aiEnemyMonoBehaviours.ContainsKey(aiEnemyID) &&
+		   ControllerHelper.worldController.aiEnemyMonoBehaviours[aiEnemyID].GetAIBase() != null &&
 		   ControllerHelper.worldController.aiEnemyMonoBehaviours[aiEnemyID].GetAIBase().GetID() == aiEnemyID)
 		{
 			return(ControllerHelper.worldController.aiEnemyMonoBehaviours[aiEnemyID].GetCurrentPosition());
