@@ -58,7 +58,7 @@ public class AIEnemyAnimator : MonoBehaviour
     /// </summary>
     public void DeepCopyAnimationsArray(AnimationsArray original, ref AnimationsArray copyTo)
     {
-        copyTo = new AnimationsArray();
+        copyTo = original;
 
         copyTo.helper = original.helper;
         copyTo.animation = original.animation;
@@ -72,7 +72,9 @@ public class AIEnemyAnimator : MonoBehaviour
         {
             copyTo.framesArray[i] = new FramesArray();
             copyTo.framesArray[i].frameCount = original.framesArray[i].frameCount;
+            copyTo.framesArray[i].SetFrameNumber(original.framesArray[i].GetFrameNumber());
         }
+        copyTo.realFramesArray = (int[])original.realFramesArray?.Clone();
     }
     #endregion
 
@@ -185,6 +187,7 @@ public class AIEnemyAnimator : MonoBehaviour
                         if (animationsArray[i].nextAnimation != AIEnemyAnimationAnimationNames.None)
                         {
                             Play(animationsArray[i].nextAnimation);
+                            return;
                         }
                         else
                         {
@@ -703,6 +706,7 @@ public class AIEnemyAnimator : MonoBehaviour
                 {
                     currentFrameNumber = animationsArray[i].realFramesArray.Length - 1;
                 }
+                currentEyeLidsFrameNumber = currentFrameNumber;
 
                 UpdateHelper(i);
 
@@ -733,7 +737,7 @@ public class AIEnemyAnimator : MonoBehaviour
                     if (currentAnimation == animationsArray[i].animation)
                     {
                         localPositionHelper = Vector3.zero;
-                        pivotHelper = ControllerHelper.genericStorage.GetAIEnemyAnimationSpriteEyeLidsPivot(this.aiEnemyType, currentAnimation, currentFrameNumber);
+                        pivotHelper = ControllerHelper.genericStorage.GetAIEnemyAnimationSpriteEyeLidsPivot(this.aiEnemyType, currentAnimation, animationsArray[i].framesArray[animationsArray[i].realFramesArray[currentFrameNumber]].GetFrameNumber());
                         localPositionHelper.x -= pivotHelper.x;
                         localPositionHelper.y -= pivotHelper.y;
                         eyeLidsTransform.localPosition = localPositionHelper;
