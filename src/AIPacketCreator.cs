@@ -51,7 +51,7 @@ public static class AIPacketCreator
                         break;
 
                     case AICommand.SpawnWithParameters:
-                        if(rawData.Length >= 57)
+                        if(rawData.Length >= 56)
                         {
                             long behaviorTimestampInTicks = ByteArrayToLong(rawData, ref loadFromIndex);
                             AIEnemyType enemyType = (AIEnemyType)ByteArrayToShort(rawData, ref loadFromIndex);
