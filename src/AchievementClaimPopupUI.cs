@@ -241,8 +241,8 @@ public class AchievementClaimPopupUI : BaseMenuUI
 
     /// <summary>
     /// bodyText is used as a format string only for a Claim with a reward: "You got {0}" with
-    /// amount 50 becomes "You got 50". prizeTextString is written only in that case, so otherwise
-    /// it keeps its earlier value, which GenericInfo never shows.
+    /// amount 50 becomes "You got 50". prizeTextString is filled from the reward only in that case,
+    /// and is cleared otherwise.
     /// </summary>
     public static void SetPopupValue(ClaimPopupType type = ClaimPopupType.Claim, string topicText = "Achievement", string bodyText = "Claim your prize.", PlayerData.AchievementState.AchievementReward reward = null, string buttonText = "Ok", System.Action buttonAction = null, int blackVeilLayer = 0)
     {
@@ -258,6 +258,7 @@ public class AchievementClaimPopupUI : BaseMenuUI
         else
         {
             bodyTextString = bodyText;
+            prizeTextString = string.Empty;
         }
 
         actionButtonText = buttonText;
