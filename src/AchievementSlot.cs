@@ -130,7 +130,7 @@ public class AchievementSlot : MonoBehaviour
                     claimButton.gameObject.SetActive(false);
                 }
             }
-            prizeLabel.gameObject.SetActive(true);
+            prizeLabel.gameObject.SetActive(!StaticPlayer.playerData.achievementState.CanClaimReward(achievement, lastRewardLevel + 1));
             var reward = StaticPlayer.playerData.achievementState.GetReward(achievement, lastRewardLevel + 1);
             SetupPrizeLabelAndIcon(reward);
         }
