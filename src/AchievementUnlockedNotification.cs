@@ -60,6 +60,7 @@ public class AchievementUnlockedNotification : MonoBehaviour
 
         if (instant)
         {
+            icon.sprite = ControllerHelper.uiSpriteStorage.GetAchievementIcon(achievement);
             ShowComplete();
             return;
         }
