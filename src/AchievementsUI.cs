@@ -141,7 +141,7 @@ public class AchievementsUI : BaseMenuUI
             AchievementsUI tweenComponent = (AchievementsUI)tween.context;
             tweenComponent.HideCompleted();
         };
-        AchievementsUIAnimation(hiddenScale, MenuTweenState.Hidden, false, doAfter);
+        AchievementsUIAnimation(hiddenScale, MenuTweenState.Hidden, doInstant, doAfter);
     }
 
     /// <summary>
@@ -156,7 +156,7 @@ public class AchievementsUI : BaseMenuUI
             tweenComponent.ShowCompleted();
         };
 
-        AchievementsUIAnimation(visibleScale, MenuTweenState.Visible, false, doAfter);
+        AchievementsUIAnimation(visibleScale, MenuTweenState.Visible, doInstant, doAfter);
     }
 
     public static void UseAlphaTweens()
