@@ -162,7 +162,6 @@ public class AdminToolsBanAndWarningInfoUI : BaseMenuUI
 
     public override void HardwareBackButtonPressed()
 	{
-		ControllerHelper.audioManager.PlayButtonClick();
 		NegativeButtonClicked();
 	}
 
