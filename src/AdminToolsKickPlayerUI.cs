@@ -321,7 +321,6 @@ public class AdminToolsKickPlayerUI : BaseMenuUI
 
     public override void HardwareBackButtonPressed()
     {
-        ControllerHelper.audioManager.PlayButtonClick();
         NegativeButtonClicked();
     }
 
