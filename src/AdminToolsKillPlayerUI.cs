@@ -353,7 +353,6 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
 
     public override void HardwareBackButtonPressed()
 	{
-		ControllerHelper.audioManager.PlayButtonClick();
 		NegativeButtonClicked();
 	}
 
