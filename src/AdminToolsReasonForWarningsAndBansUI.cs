@@ -70,6 +70,7 @@ public class AdminToolsReasonForWarningsAndBansUI : BaseMenuUI
     public override void DoVisualRefresh()
     {
         transform.localScale = hiddenScale;
+        selectedReasonInfo = null;
 
         if (displayWarnings)
         {
@@ -234,7 +235,6 @@ public class AdminToolsReasonForWarningsAndBansUI : BaseMenuUI
 
     public override void HardwareBackButtonPressed()
     {
-        ControllerHelper.audioManager.PlayButtonClick();
         NegativeButtonClicked();
     }
 
@@ -257,7 +257,11 @@ public class AdminToolsReasonForWarningsAndBansUI : BaseMenuUI
     {
         string timeDuration = "0 - 7 days";
 
-        switch (selectedReasonInfo)
+        string[] reasonKeys = { "Scamming", "Offensive Language", "Harrasment/Bullying", "Spamming",
+        "Trading non-game Items", "Gambling", "Sexual Content", "Breaking the Game Rules", "Hacking" };
+        int reasonIndex = Array.IndexOf(banReasons, selectedReasonInfo);
+
+        switch (reasonIndex >= 0 ? reasonKeys[reasonIndex] : selectedReasonInfo)
         {
             case "Scamming":
 
