@@ -292,7 +292,6 @@ public class AdminToolsReportExtraInfoUI : BaseMenuUI
     #endregion
     public override void HardwareBackButtonPressed()
     {
-        ControllerHelper.audioManager.PlayButtonClick();
         NegativeButtonClicked();
     }
 
