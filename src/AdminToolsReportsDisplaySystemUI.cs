@@ -72,6 +72,7 @@ public class AdminToolsReportsDisplaySystemUI : BaseMenuUI
         ControllerHelper.rootUI.OnOrOffMenu(typeof(AdminToolsReportsDisplaySystemUI));
         ControllerHelper.networkClient.playerReportsUpdate = null;
         loading = false;
+        loadingRingObj.SetActive(false);
         ClearScrollList();
     }
 
@@ -316,7 +317,6 @@ public class AdminToolsReportsDisplaySystemUI : BaseMenuUI
 
     public override void HardwareBackButtonPressed()
     {
-        ControllerHelper.audioManager.PlayButtonClick();
         NegativeButtonClicked();
     }
 
