@@ -256,7 +256,7 @@ public class AdminToolsSummonPlayerUI : BaseMenuUI
 		if (color != null && !nextElementIsDark)
 		{
 			Color c = color.color;
-			elementParent.GetComponent<Image>().color = new Color(c.r,c.b,c.g,0.5f);
+			elementParent.GetComponent<Image>().color = new Color(c.r,c.g,c.b,0.5f);
 		}
 		elementParent.name = elementName + ";" + split[0] + ";" + split[1];
 	}
@@ -320,7 +320,6 @@ public class AdminToolsSummonPlayerUI : BaseMenuUI
 	
 	public override void HardwareBackButtonPressed()
 	{
-		ControllerHelper.audioManager.PlayButtonClick();
 		NegativeButtonClicked();
 	}
 
