@@ -330,7 +330,6 @@ public class AdminToolsWarnPlayerUI : BaseMenuUI
 
     public override void HardwareBackButtonPressed()
     {
-        ControllerHelper.audioManager.PlayButtonClick();
         NegativeButtonClicked();
     }
 
