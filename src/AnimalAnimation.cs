@@ -231,6 +231,8 @@ public class AnimalAnimation : MonoBehaviour {
 			changeAnimationCooldownTime = Random.Range(animalAnimations.animalAnimationIdle.cooldownToChange - animalAnimations.animalAnimationIdle.cooldownMinMax, animalAnimations.animalAnimationIdle.cooldownToChange + animalAnimations.animalAnimationIdle.cooldownMinMax);
 			// Resetting the elapsed time here makes the new Idle cooldown start from zero.
 			changeAnimationCooldown = 0;
+			changeAnimationLoopAmount = 0;
+			changeAnimationLoopCounter = 0;
 			animalAnimationType = AnimationHelper.AnimalAnimationType.Idle;
 
 			// Set new frame sprite if it exists
@@ -273,6 +275,7 @@ public class AnimalAnimation : MonoBehaviour {
 	public void DeactivateToFullState() {
 		// Set Idle animation
 		animalAnimations = ControllerHelper.genericStorage.GetBlockAnimalAnimations(blockType);
+		animalAnimationType = AnimationHelper.AnimalAnimationType.Idle;
 		spritesIndex = animalAnimations.animalAnimationIdle.spritesIndex;
 		// If block type has only one animation frame, don't animate
 		if(spritesIndex.Length > 1) {
