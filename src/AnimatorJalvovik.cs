@@ -157,13 +157,15 @@ public class AnimatorJalvovik : MonoBehaviour
 						
 						if(animationsArray[i].nextAnimation!=AnimationNames.Null)
 						{
-							if(animationsArray[i].nextAnimation==AnimationNames.Fall && ControllerHelper.worldController.player.jumpButton && ConfigData.GetPlayerJumpModeForBlock(ControllerHelper.worldController.player.myPlayerData.GetPlayerHotSpot(28)) == PlayerJumpMode.Parachute)
+							if(animationsArray[i].nextAnimation==AnimationNames.Fall && myPlayerScript != null && myPlayerScript.GetIsLocalPlayer() && ControllerHelper.worldController.player.jumpButton && ConfigData.GetPlayerJumpModeForBlock(ControllerHelper.worldController.player.myPlayerData.GetPlayerHotSpot(28)) == PlayerJumpMode.Parachute)
 							{
 								Play(AnimationNames.FallParachute);
+								return;
 							}
 							else
 							{
 								Play(animationsArray[i].nextAnimation);
+								return;
 							}							
 						}
 						else
@@ -201,7 +203,7 @@ public class AnimatorJalvovik : MonoBehaviour
 					{
 						if(animationsArray[i].nextAnimation!=AnimationNames.Null)
 						{
-							if(animationsArray[i].nextAnimation==AnimationNames.Fall && ControllerHelper.worldController.player.jumpButton && ConfigData.GetPlayerJumpModeForBlock(ControllerHelper.worldController.player.myPlayerData.GetPlayerHotSpot(28)) == PlayerJumpMode.Parachute)
+							if(animationsArray[i].nextAnimation==AnimationNames.Fall && myPlayerScript != null && myPlayerScript.GetIsLocalPlayer() && ControllerHelper.worldController.player.jumpButton && ConfigData.GetPlayerJumpModeForBlock(ControllerHelper.worldController.player.myPlayerData.GetPlayerHotSpot(28)) == PlayerJumpMode.Parachute)
 							{
 								Play(AnimationNames.FallParachute);
 							}
@@ -426,6 +428,7 @@ public class AnimatorJalvovik : MonoBehaviour
 					animationsArray[i].SetLoopAmountBeforeBreak();
 					animationsArray[i].SetLoopAmountInBreak();
 					loopCounter=0;
+					isBreakOn=false;
 
 					keepThisAnimationOnCooldownCounter=forceKeepOnTime;
 					
