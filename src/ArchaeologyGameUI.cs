@@ -448,7 +448,10 @@ public class ArchaeologyGameUI : BaseMenuUI
                 ControllerHelper.rootUI.OnOrOffMenu(typeof(ArchaeologyGameUI));
                 ControllerHelper.rootUI.HideBlackVeil(false);
             }
-            archaeologyGameUI.ClearValues();
+            if (archaeologyGameUI != null)
+            {
+                archaeologyGameUI.ClearValues();
+            }
 
             if (ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(GameplayUI))
             {
