@@ -34,7 +34,7 @@ public class BattleKillNotification : GameplayUISpecialNotification
             if (waitingKill != null)
             {
                 Type tmt = ControllerHelper.rootUI.GetTopMostMenuItem();
-                if (tmt == typeof(GameplayUI))
+                if (tmt == typeof(GameplayUI) && tweenState == MenuTweenState.Hidden)
                 {
                     Show(waitingKill);
                 }
@@ -46,7 +46,7 @@ public class BattleKillNotification : GameplayUISpecialNotification
     {
         if (tweenState != MenuTweenState.Hidden)
         {
-            Hide(false);
+            Hide(instant);
         }
         Type tmt = ControllerHelper.rootUI.GetTopMostMenuItem();
         if (tmt == typeof(GameplayUI) && tweenState == MenuTweenState.Hidden)
