@@ -58,7 +58,7 @@ public class BattleOnOffNotification : MonoBehaviour
     {
         if (tweenState != MenuTweenState.Hidden)
         {
-            Hide(false);
+            Hide(instant);
         }
         Type tmt = ControllerHelper.rootUI.GetTopMostMenuItem();
         if (tmt == typeof(GameplayUI) && tweenState == MenuTweenState.Hidden)
@@ -87,6 +87,9 @@ public class BattleOnOffNotification : MonoBehaviour
             revealTween = null;
         }
 
+        textOn.gameObject.SetActive(on);
+        textOff.gameObject.SetActive(!on);
+
         if (instant)
         {
             ShowComplete();
@@ -94,8 +97,6 @@ public class BattleOnOffNotification : MonoBehaviour
         }
 
         gameObject.SetActive(true);
-        textOn.gameObject.SetActive(on);
-        textOff.gameObject.SetActive(!on);
         revealTween = rect.ZKanchoredPositionTo(new Vector2(0.0f, -rect.sizeDelta.y), animationDuration);
 
         revealTween.setContext(this).setCompletionHandler(delegate (ITween<Vector2> tween)
