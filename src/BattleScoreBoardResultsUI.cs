@@ -246,12 +246,13 @@ public class BattleScoreBoardResultsUI : BaseMenuUI
 					if (scoreSlots[i].HasUIElement() == false)
 					{
 						RectTransform box = Instantiate(scoreBoardSlotPrefab).GetComponent<RectTransform>();
-						scoreSlots[i].GetUIElement().GetComponent<Image>().sprite = slotBG;
+						box.GetComponent<Image>().sprite = slotBG;
 						box.SetParent(scoresContainer, false);
 						box.localScale = Vector3.one;
 						scoreSlots[i] = new ScoreBoardSlot(box);
 						scoreSlots[i].SetUIElement(box);
 						scoreSlots[i].SetTextColor(Color.white);
+						slot = scoreSlots[i];
 					}
 				}
 				slot.SetData(ScoreBoardSlot.ScoreBoardSlotType.PvP, pd.playerId, scoreBoardPlayerDatas[i].name, scoreBoardPlayerDatas[i].kills, scoreBoardPlayerDatas[i].deaths, -1, pd, null);
