@@ -33,6 +33,7 @@ public class BlockDamage : MonoBehaviour
 	private SpriteRenderer enableOriginalShadowBottomSpriteRenderer;
 	private SpriteRenderer enableOriginalShadowCornerSpriteRenderer;
 	private Vector3 wantedScale;
+	private bool[] isOtherStuffDisabled = new bool[2];
 		
 	void Init()
 	{
@@ -157,7 +158,7 @@ public class BlockDamage : MonoBehaviour
 
 					originalBlock.GetComponent<Renderer>().enabled = false;
 
-					if (!willRestoreState && !enableSpriteAnimation)
+					if (willRestoreState && !enableSpriteAnimation)
 					{
 						if (originalBlock.GetComponent<SpriteAnimation>() != null && originalBlock.GetComponent<SpriteAnimation>().enabled)
 						{
@@ -312,6 +313,7 @@ public class BlockDamage : MonoBehaviour
 		if (originalBlock != null)
 		{
 			originalBlock.GetComponent<Renderer>().enabled = true;
+			SetOtherStuffActive(true);
 
 			if (enableSpriteAnimation && originalBlock.GetComponent<SpriteAnimation>() != null)
 			{
@@ -358,9 +360,15 @@ public class BlockDamage : MonoBehaviour
 
 	private void SetOtherStuffActiveHelper(string name, bool flag, int isDisabledIndex)
 	{
-		if (myTransform.parent.Find(name) != null)
+		// Shows again only what the damage hid, not an effect or light the block had switched off
+		if (myTransform.parent.Find(name) != null && (!flag || isOtherStuffDisabled[isDisabledIndex]))
 		{
+			isOtherStuffDisabled[isDisabledIndex] |= myTransform.parent.Find(name).gameObject.activeSelf;
 			myTransform.parent.Find(name).gameObject.SetActive(flag);
+		}
+		if (flag)
+		{
+			isOtherStuffDisabled[isDisabledIndex] = false;
 		}
 	}
 
