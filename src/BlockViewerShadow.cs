@@ -410,6 +410,12 @@ public class BlockViewerShadow : MonoBehaviour
             return;
         }
         
+        int frameIndex;
+        if (int.TryParse(frameIndexInputField.text, out frameIndex) == false)
+        {
+            return;
+        }
+        
         /// Do not forget block correction !!!!
         blockSpriteRenderer.transform.localPosition = ControllerHelper.genericStorage.GetBlockSpriteOffset(currentBlockType, currentBlockDirectionType) + blockSpriteCorrection;
 
@@ -496,9 +502,9 @@ public class BlockViewerShadow : MonoBehaviour
         SpriteStorage.AnimalAnimations animalAnimations = ControllerHelper.genericStorage.GetBlockAnimalAnimations(currentBlockType);
 
         SpriteStorage.AnimalSpritesArray[] sprites = animalAnimations.animalSprites;
-        int currentIndex = int.Parse(frameIndexInputField.text);
+        int currentIndex = 0;
         
-        if (sprites.Length > currentIndex)
+        if (int.TryParse(frameIndexInputField.text, out currentIndex) && currentIndex >= 0 && sprites.Length > currentIndex)
         {
             blockSpriteRenderer.transform.localPosition = ControllerHelper.genericStorage.GetBlockSpriteOffset(currentBlockType, currentBlockDirectionType);
             blockSpriteRenderer.sprite = sprites[currentIndex].sprite;
