@@ -141,6 +141,11 @@ public class BluePopupUI : BaseMenuUI {
 			negativeText.text = negativeButtonText;
 		}
 
+		if (okTimer <= 0f && !positiveButton.enabled) {
+			positiveButton.enabled = true;
+			ToggleButtonSprite (positiveButton.image);
+		}
+
 		bodyText.text = bodyTextString;
 		headerText.text = headerTextString;
 	}
@@ -244,9 +249,7 @@ public class BluePopupUI : BaseMenuUI {
 		positiveButtonText = positiveOrActionButtonText;
 		BluePopupUI.negativeButtonText = negativeButtonText;
 
-		if (okTimer > 0f) {
-			BluePopupUI.okTimer = okTimer;
-		}
+		BluePopupUI.okTimer = Mathf.Max (0f, okTimer);
 
 		BluePopupUI.blackVeilLayer = blackVeilLayer;
 	}
@@ -266,7 +269,7 @@ public class BluePopupUI : BaseMenuUI {
 	public override void HardwareBackButtonPressed ()
 	{
 		//cancel
-		if (negativeButtonAction != null) {
+		if (negativeButtonAction != null || popupMode != PopupMode.JustAction) {
 			NegativeButtonClicked ();
 		} else {
 			PositiveButtonClicked ();
