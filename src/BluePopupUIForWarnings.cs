@@ -110,6 +110,11 @@ public class BluePopupUIForWarnings : BaseMenuUI
     public override void DoVisualRefresh()
     {
         transform.localScale = hiddenScale;
+        if (okTimer <= 0f && !positiveButton.enabled)
+        {
+            positiveButton.enabled = true;
+            ToggleButtonSprite(positiveButton.image);
+        }
 
         switch (popupMode)
         {
@@ -221,10 +226,7 @@ public class BluePopupUIForWarnings : BaseMenuUI
 
         BluePopupUIForWarnings.positiveButtonText = positiveOrActionButtonText;
         BluePopupUIForWarnings.negativeButtonText = negativeButtonText;
-        if (okTimer > 0f)
-        {
-            BluePopupUIForWarnings.okTimer = okTimer;
-        }
+        BluePopupUIForWarnings.okTimer = okTimer;
         BluePopupUIForWarnings.blackVeilLayer = blackVeilLayer;
     }
 
@@ -247,7 +249,7 @@ public class BluePopupUIForWarnings : BaseMenuUI
     public override void HardwareBackButtonPressed()
     {
         // use the negative button because that always closes the popup, whereas positive will trigger the intended action for most popups
-        if (negativeButtonAction != null)
+        if (negativeButtonAction != null || popupMode != PopupMode.JustAction)
         {
             NegativeButtonClicked();
         }
