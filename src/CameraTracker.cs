@@ -51,7 +51,7 @@ public class CameraTracker : MonoBehaviour {
     void LateUpdate()
     {
         //Enqueue a sample of the player character's position
-        points.Enqueue(ControllerHelper.worldController.player.transform.position.x + Camera.main.transform.position.x);
+        points.Enqueue(ControllerHelper.worldController.player.transform.position.x - Camera.main.transform.position.x);
 
         //Remove sample when for making room for the new one, to keep the length of the line the same as the magic number
         if (points.Count > maxPoints)
