@@ -142,7 +142,7 @@ public class ChallengeResultsUI:BaseMenuUI
 		ChallengeResultsUI.progressPercentage = Math.Min(progressPercentage, 100);
 		ChallengeResultsUI.failTextL = failTextL;
 		ChallengeResultsUI.failTextR = failTextR;
-		ChallengeResultsUI.drops = drops;
+		ChallengeResultsUI.drops = drops ?? new CollectableData[0];
 		ChallengeResultsUI.positiveButtonAction = positiveButtonAction;
 	}
     private void SetupPrizes(CollectableData[] drops)
@@ -153,6 +153,7 @@ public class ChallengeResultsUI:BaseMenuUI
 			{
 				UnityEngine.Object.Instantiate<GameObject>(this.prizeSlotTemplate, this.prizeGroup.transform);
 			}
+			this.prizeGroup.transform.GetChild(i).gameObject.SetActive(true);
 			if (!(this.prizeGroup.transform.GetChild(i) == null) && drops[i] != null)
 			{
 				GameObject gameObject = this.prizeGroup.transform.GetChild(i).gameObject;
@@ -213,6 +214,10 @@ public class ChallengeResultsUI:BaseMenuUI
 					}
 				}
 			}
+		}
+		for (int j = drops.Length; j < this.prizeGroup.transform.childCount; j++)
+		{
+			this.prizeGroup.transform.GetChild(j).gameObject.SetActive(false);
 		}
 	}
     public override void HardwareBackButtonPressed()
