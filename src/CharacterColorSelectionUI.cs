@@ -166,7 +166,7 @@ public class CharacterColorSelectionUI : BaseMenuUI
     {
         if (doInstant)
         {
-            UIAnimation(Vector3.one, MenuTweenState.Visible, true, null);
+            UIAnimation(visibleScale, MenuTweenState.Visible, true, null);
         }
 
         yield return null;
