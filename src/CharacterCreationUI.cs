@@ -189,7 +189,7 @@ public class CharacterCreationUI : BaseMenuUI
         grid.cellSize = new Vector2(skintoneScrollViewport.rect.height - halfImageBorderSize,
                                     skintoneScrollViewport.rect.height - halfImageBorderSize);
         // this size is important to rubberband scroll correctly, keep the cell size part in there to cover the padding
-        scrollContent.sizeDelta = new Vector2((grid.cellSize.x + grid.spacing.x) * ConfigData.skinHueSatBrightValues.Length,
+        scrollContent.sizeDelta = new Vector2((grid.cellSize.x + grid.spacing.x) * Mathf.Min(ConfigData.skinHueSatBrightValues.Length, ConfigData.normalPlayerSkinColorSettingsAmount),
                                               grid.cellSize.y + (halfImageBorderSize / 2.0f));
         // render xx number of select buttons where xx is based off the normalPlayerSkinColorSettingsAmount.
         for (int i = 0; i < ConfigData.skinHueSatBrightValues.Length && i < ConfigData.normalPlayerSkinColorSettingsAmount; ++i)
