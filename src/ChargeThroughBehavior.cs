@@ -109,7 +109,7 @@ public class ChargeThroughBehavior : AIBehavior
                     parentMovedX = targetX;
                 }
             }
-            else
+            else if (parentObject.GetVelocityX() > 0)
             {
                 if (targetX < parentMovedX)
                 {
