@@ -72,11 +72,11 @@ public class ChatControl : UIDrawer {
 		RectTransform talkBG = FindComponent<RectTransform>(rectTransform, "InputAnimationMask/TalkBGX");
 		talkBG.sizeDelta = new Vector2(width, talkBG.sizeDelta.y);
 
-		RectTransform inputFieldMask = FindComponent<RectTransform>(rectTransform, "InputAnimationMask");
-		inputFieldMask.sizeDelta = new Vector2(width, talkBG.sizeDelta.y + expressionMenu.GetHeight() + drawButton.GetHeight());
-
 		RectTransform expressionMenuRectTransform = expressionMenu.GetBaseElement();
 		expressionMenuRectTransform.sizeDelta = new Vector2(width, expressionButtonHeight * 1.36f / chatScale);
+
+		RectTransform inputFieldMask = FindComponent<RectTransform>(rectTransform, "InputAnimationMask");
+		inputFieldMask.sizeDelta = new Vector2(width, talkBG.sizeDelta.y + expressionMenu.GetHeight() + drawButton.GetHeight());
 
 		RectTransform expressionMask = FindComponent<RectTransform>(rectTransform, "InputAnimationMask/TalkBGX/ExpressionsAnimationMask");
 		expressionMask.sizeDelta = new Vector2(width, expressionMenuRectTransform.sizeDelta.y + drawButton.GetHeight());
