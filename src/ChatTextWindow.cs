@@ -57,7 +57,7 @@ public class ChatTextWindow : ChatWindow
 
     public bool HasText()
     {
-        return messageView.GetTextComponent().textInfo == null;
+        return messageView.GetTextComponent().textInfo != null;
     }
 
     public sealed override void HandleScroll()
@@ -92,7 +92,7 @@ public class ChatTextWindow : ChatWindow
         {
             int lineCount = text.textInfo.lineCount;
             channel.FormatText(ref msg, ref text, ref newMessage);
-            newMessage.SetLineCount(lineCount - text.textInfo.lineCount);
+            newMessage.SetLineCount(text.textInfo.lineCount - lineCount);
             
             messageView.FixOffset(newMessage.GetIndex(), forceFixOffset);
 
