@@ -136,7 +136,7 @@ public class ChatUI : MonoBehaviour
             {
                 if (mute)
                     {
-                        instance.mutedPlayers.Add(playerID);
+                        if (!instance.mutedPlayers.Contains(playerID)) instance.mutedPlayers.Add(playerID);
                         SendLogMessage("Player \"" + playerName + "\" muted.");
                     }
                 else if (instance.mutedPlayers.Contains(playerID))
@@ -193,7 +193,7 @@ public class ChatUI : MonoBehaviour
         {
             if(instance.chatClient.IsConnected())
             {
-                yield return null;
+                yield break;
             }
         }
 
