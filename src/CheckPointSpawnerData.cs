@@ -88,10 +88,10 @@ public class CheckPointSpawnerData : WorldItemBase, IBlockSpawner
     {
         int result = 0;
         ShuffleBagInt random = new ShuffleBagInt();
-        if (possibleBlockTypes != null && possibleBlockTypes.Count > 0)
+        if (possibleBlockTypes != null && possibleBlockTypes.Count > 0 && blockTypesShuffleBagValue.Count > 0)
         {
 
-            for (int i = 0; i < possibleBlockTypes.Count; i++)
+            for (int i = 0; i < possibleBlockTypes.Count && i < blockTypesShuffleBagValue.Count; i++)
             {
                 random.Add(possibleBlockTypes[i], blockTypesShuffleBagValue[i]);
             }
