@@ -51,13 +51,15 @@ public class ClaimPrizeUI:BaseMenuUI
 	{
 		base.SetupMenu(width, height);
 		this.visibleScale = Vector3.one * BaseMenuUI.globalScaleFactor;
-		this.questItem.SetupScale(height, ClaimPrizeUI.customPrizeImageScaleFactor);
 		if (ClaimPrizeUI.imageType != QuestItemUI.RewardImageType.Item)
 		{
 			ClaimPrizeUI.customPrizeImageScaleFactor = 0.7f;
-			return;
 		}
-		ClaimPrizeUI.customPrizeImageScaleFactor = 1f;
+		else
+		{
+			ClaimPrizeUI.customPrizeImageScaleFactor = 1f;
+		}
+		this.questItem.SetupScale(height, ClaimPrizeUI.customPrizeImageScaleFactor);
 	}
     public override void DoVisualRefresh()
 	{
