@@ -195,7 +195,7 @@ public class ClaimReplicatorItemUI : BaseMenuUI
             }
 
             animationData[i].item.sprite = shardSpriteLookup[shardList[i]];
-            Functions.SetImageHSL(resultItem.itemType, resultItem.blockType, animationData[i].item);
+            Functions.SetImageHSL(ConfigData.GetBlockTypeInventoryItemType(shardList[i]), shardList[i], animationData[i].item);
             animationData[i].item.SetNativeSize();
         }
 
