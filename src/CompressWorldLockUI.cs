@@ -102,6 +102,11 @@ public class CompressWorldLockUI : BaseMenuUI
             {
                 fromLockTextMesh.text = 1.ToString();
             }
+            else
+            {
+                fromLockTextMesh.color = Color.red;
+                fromLockTextMesh.text = val.ToString();
+            }
             toLockTextMesh.text = ConfigData.worldLockConversionRate.ToString();
         }
         else if (currentLockIK.blockType == World.BlockType.LockWorld)
@@ -212,7 +217,7 @@ public class CompressWorldLockUI : BaseMenuUI
 
         if (currentLockIK.blockType == World.BlockType.LockPart) {
             short val = StaticPlayer.playerData.GetCount(currentLockIK);
-            if (val >= ConfigData.worldLockConversionRate)
+            if (val >= ConfigData.worldLockPartConversionRate)
             {
                 PlayerData.InventoryKey worldLockKey = new PlayerData.InventoryKey(World.BlockType.LockWorld);
                 PickUpResult pickUpTest = StaticPlayer.playerData.CanPlayerPick(worldLockKey);
@@ -238,7 +243,7 @@ public class CompressWorldLockUI : BaseMenuUI
             else
             {
                 ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.PurchaseFail);
-                BluePopupUI.SetPopupValue(PopupMode.JustAction, TextManager.GetText("Not Enough Lock Parts"), TextManager.GetText(ConfigData.worldLockConversionRate + " Lock Parts needed!"), "Ok", null, delegate
+                BluePopupUI.SetPopupValue(PopupMode.JustAction, TextManager.GetText("Not Enough Lock Parts"), TextManager.GetText(ConfigData.worldLockPartConversionRate + " Lock Parts needed!"), "Ok", null, delegate
                 {
                     ControllerHelper.rootUI.SwapToMenu(typeof(BluePopupUI), typeof(CompressWorldLockUI));
                 }, null);
@@ -326,7 +331,7 @@ public class CompressWorldLockUI : BaseMenuUI
         LoadingScreenController.HideLoading();
         ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.LockCompress);
         ControllerHelper.networkClient.OnWorldLockCompressMessage = null;
-        if(tweenState != MenuTweenState.Tweening || tweenState != MenuTweenState.Visible)
+        if(tweenState == MenuTweenState.Visible)
         {
             DoLockAnimation();
         }
@@ -413,7 +418,7 @@ public class CompressWorldLockUI : BaseMenuUI
         LoadingScreenController.HideLoading();
         ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.LockCompress);
         ControllerHelper.networkClient.OnWorldLockDeCompressMessage = null;
-        if (tweenState != MenuTweenState.Tweening || tweenState != MenuTweenState.Visible)
+        if (tweenState == MenuTweenState.Visible)
         {
             DoLockAnimation();
         }
