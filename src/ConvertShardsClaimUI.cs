@@ -69,6 +69,8 @@ public class ConvertShardsClaimUI : BaseMenuUI
 
     private static bool shardAnimationRunning;
 
+    private Coroutine shardCoroutine;
+
     private const float shardFlightTime = 0.7f;
 
     private const float rewardItemPumpScale = 1.2f;
@@ -238,7 +240,7 @@ public class ConvertShardsClaimUI : BaseMenuUI
             animationData[i].item.SetNativeSize();
         }
 
-        StartCoroutine(MoveAnimationShards());
+        shardCoroutine = StartCoroutine(MoveAnimationShards());
     }
 
     protected override IEnumerator DoHideAnimation(bool doInstant = false)
@@ -312,12 +314,16 @@ public class ConvertShardsClaimUI : BaseMenuUI
     }
 
     /// <summary>
-    /// StopCoroutine is given a new enumerator instance here. The shardAnimationRunning flag is
-    /// therefore what keeps the running coroutine's callbacks from acting.
+    /// StopCoroutine is given the handle stored when the coroutine started. The shardAnimationRunning
+    /// flag also keeps tween callbacks that are still finishing from acting.
     /// </summary>
     public void StopAnimationShards()
     {
-        StopCoroutine(MoveAnimationShards());
+        if (shardCoroutine != null)
+        {
+            StopCoroutine(shardCoroutine);
+            shardCoroutine = null;
+        }
 
         ClearTweenList(ref movementTweens);
         ClearTweenList(ref scaleTweens);
