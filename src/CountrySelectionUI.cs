@@ -202,7 +202,7 @@ public class CountrySelectionUI : BaseMenuUI
     protected override IEnumerator DoShowAnimation(bool doInstant = false)
     {
         if (doInstant)
-            UIAnimation(Vector3.one, MenuTweenState.Visible, true, null);
+            UIAnimation(visibleScale, MenuTweenState.Visible, true, null);
 
         yield return null;
 
