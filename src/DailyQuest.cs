@@ -294,7 +294,7 @@ public abstract class DailyQuest
 				{
 					World.BlockType newType = (World.BlockType)EnumTools.TurnBlockTypeStringToInt(getStep.prizeNames[0]);
 
-					bool isSeed = getStep.isRequirementSeed;
+					bool isSeed = getStep.isPrizeSeed;
 					PlayerData.InventoryKey itemToAdd = new PlayerData.InventoryKey(newType, isSeed ? PlayerData.InventoryItemType.Seed : ConfigData.GetBlockTypeInventoryItemType(newType));
 
 					PickUpResult result = playerData.CanPlayerPick(itemToAdd, (short)getStep.prizeAmounts[0]);
@@ -398,7 +398,7 @@ public abstract class DailyQuest
 					if (result == PickUpResult.All)
 					{
                         // CLIENT CALCULATED
-                        if(!currentStepData.isPrizeSeed)
+                        if(!currentStepData.isPrizeSeed && dataToAdd == null)
                         {
                             dataToAdd = InventoryDataFactory.SpawnDataClassForEnum(itemToAdd.blockType);
                         }
@@ -517,7 +517,7 @@ public abstract class DailyQuest
 			Step getStep = (Step)steps[currentStep];
 			if (getStep.prizeAmounts != null)
 			{
-				if (getStep.prizeAmounts.Length == 1)
+				if (getStep.prizeAmounts.Length > 1)
 				{
 
 					return getStep.prizeAmounts.Length > 0;
