@@ -86,7 +86,7 @@ public class DailyQuestGiver
 					}
 				}
 			}
-			else
+			else if (q == null)
 			{
 				return (DailyQuest)tutorialQuestList[0].Clone();
 			}
