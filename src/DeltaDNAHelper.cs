@@ -246,8 +246,8 @@ public class DeltaDNAHelper : MonoBehaviour {
     }
 
     /// <summary>
-    /// Detaches from the current ad so its callbacks do not reach this object, then marks the
-    /// application as quitting.
+    /// Detaches from the current ad so its callbacks do not reach this object, then, if this is the
+    /// singleton, marks the application as quitting.
     /// </summary>
     void OnDestroy()
     {
@@ -258,7 +258,8 @@ public class DeltaDNAHelper : MonoBehaviour {
             currentRewardedAd.OnRewardedAdClosed -= GiveShopReward;
         }
 
-        applicationIsQuitting = true;
+        if (mInstance == this)
+            applicationIsQuitting = true;
     }
 
     /// <summary>
@@ -332,9 +333,16 @@ public class DeltaDNAHelper : MonoBehaviour {
                                         // Offer is for daily bonus extra roll
                                         rewardedAd.OnRewardedAdClosed += GiveDailyBonusRoll;
                                     }
+                                    else
+                                    {
+                                        LoadingScreenController.HideLoading();
 
-                                    // Attached whatever the reward type is, as long as a
-                                    // rewardType key exists.
+                                        if (DeltaDNAHelper.Instance != null)
+                                            DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                                        return;
+                                    }
+
+                                    // Attached for either known reward type.
                                     rewardedAd.OnRewardedAdFailedToOpen += RewardedAd_OnRewardedAdFailedToOpen;
 
                                     // Data API Object has valid data, show Ad
@@ -349,6 +357,13 @@ public class DeltaDNAHelper : MonoBehaviour {
                                     if (OnAdStart != null)
                                         OnAdStart();
                                 }
+                                else
+                                {
+                                    LoadingScreenController.HideLoading();
+
+                                    if (DeltaDNAHelper.Instance != null)
+                                        DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                                }
                             }
                             else
                             {
@@ -358,13 +373,25 @@ public class DeltaDNAHelper : MonoBehaviour {
                                     DeltaDNAHelper.Instance.ShowAdErrorMessage();
                             }
                         }
+                        else
+                        {
+                            LoadingScreenController.HideLoading();
+
+                            if (DeltaDNAHelper.Instance != null)
+                                DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                        }
                     }
                 }
             },
             (Exception exception) =>
             {
-                // A failed request is only logged here.
+                // A failed request is logged and reported with the out-of-ads popup.
                 Debug.LogError("Engangement encountered error: " + exception.Message);
+
+                LoadingScreenController.HideLoading();
+
+                if (DeltaDNAHelper.Instance != null)
+                    DeltaDNAHelper.Instance.ShowAdErrorMessage();
             });
     }
 
@@ -406,14 +433,14 @@ public class DeltaDNAHelper : MonoBehaviour {
     }
 
     /// <summary>
-    /// Shows the out-of-ads popup, sets isWatchingAd, and unhooks itself from the current ad so
+    /// Shows the out-of-ads popup, clears isWatchingAd, and unhooks itself from the current ad so
     /// that ad's failure reports once.
     /// </summary>
     void RewardedAd_OnRewardedAdFailedToOpen(string mesg)
     {
         ShowAdErrorMessage();
 
-        isWatchingAd = true;
+        isWatchingAd = false;
         currentRewardedAd.OnRewardedAdFailedToOpen -= RewardedAd_OnRewardedAdFailedToOpen;
     }
 
