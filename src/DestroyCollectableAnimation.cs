@@ -40,7 +40,7 @@ public class DestroyCollectableAnimation : MonoBehaviour
             hiddenColor[i].a = 0f;
         }
         animationSpeed = Random.Range(animationSpeed - animationSpeedRandom, animationSpeed + animationSpeedRandom);
-        changeColorSpeed = animationSpeed * 2f;
+        changeColorSpeed = animationSpeed / (1f - colorTweenStartPoint);
         StartAnimation();
     }
 
