@@ -77,7 +77,7 @@ public class DestroySpriteAnimation : MonoBehaviour
             {
                 spriteRenderer.sprite = sprites[0];
             }
-            offsetTweenTime = sprites.Length * animationSpeed;
+            offsetTweenTime = sprites.Length;
         }
     }
 }
