@@ -478,7 +478,7 @@ public static class EnumTools {
     /// </summary>
     public static bool IsValidIapIdEnum(string IapIdString) {
         byte numericTest;
-        // This check and the daily bonus check use byte.TryParse rather than Int32.TryParse. Only
+        // This check uses byte.TryParse rather than Int32.TryParse. Only
         // numeric text from 0 to 255 is rejected here, so "300" passes this test and goes on to
         // Enum.Parse.
         bool isNumber = byte.TryParse(IapIdString, out numericTest);
@@ -513,9 +513,9 @@ public static class EnumTools {
     /// Determines whether the input string can be parsed as allowed DailyBonusRollId member.
     /// </summary>
     public static bool IsValidDailyBonusRollIdEnum(string dailyBonusRollIdString) {
-        byte numericTest;
-        // Uses the same byte-range numeric pre-check as IsValidIapIdEnum.
-        bool isNumber = byte.TryParse(dailyBonusRollIdString, out numericTest);
+        int numericTest;
+        // Rejects numeric text with the same Int32.TryParse pre-check as the other validators.
+        bool isNumber = Int32.TryParse(dailyBonusRollIdString, out numericTest);
         if (isNumber) { return false; }
         bool result = false;
         try {
