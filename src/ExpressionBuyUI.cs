@@ -54,6 +54,7 @@ public class ExpressionBuyUI : BaseMenuUI
 		if (doInstant)
 		{
 			base.transform.localScale = hiddenScale;
+			HideCompleted();
 		}
 		else
 		{
@@ -244,6 +245,10 @@ public class ExpressionBuyUI : BaseMenuUI
 			experienceLevelLabel.text = facialExpressionList[wantedExpression].experienceNeeded.ToString();
 			if (ControllerHelper.worldController != null)
 			{
+				if (this.playerRendererForUI != null)
+				{
+					UnityEngine.Object.Destroy(this.playerRendererForUI.transform.root.gameObject);
+				}
 				playerRendererForUI = ControllerHelper.worldController.CreatePlayerRenderingForUI(new Vector3(-1000f, -1000f));
 				playerRendererForUI.image = characterSlotImage;
 				playerRendererForUI.ActivateExpressionPreview(wantedExpression);
