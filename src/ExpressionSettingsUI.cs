@@ -174,7 +174,8 @@ public class ExpressionSettingsUI : BaseMenuUI
         yield return null;
         if  (doInstant)
         {
-            transform.localScale = showScale;
+            transform.localScale = hiddenScale;
+            HideCompleted();
         }
         else
         {
