@@ -1180,7 +1180,7 @@ public class FAMEvolveratorUI: BaseMenuUI{
 			BluePopupUI.SetPopupValue(PopupMode.OkAndCancel,
 				TextManager.GetText("Confirm Purchase"),
 				TextManager.GetText("Are you sure you want to evolve <#bcf910>") + TextManager.GetBlockTypeName(familiarBeingEvolved) +
-				TextManager.GetText("</color> immediately for ") + TextManager.SeparateThousandsWithSpaces(FamiliarFoodDatas.GetPriceForTimeReduction(evolveratorData.GetTimeLeftInTicks())) +
+				TextManager.GetText("</color> immediately for ") + TextManager.SeparateThousandsWithSpaces(Familiars.GetPriceForTimeReduction(evolveratorData.GetTimeLeftInTicks())) +
 				" Gems?", 
 				TextManager.GetText("Buy"),
 				TextManager.GetText("Close"), () => {
