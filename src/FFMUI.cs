@@ -389,7 +389,7 @@ public partial class FFMUI : BaseMenuUI {
             buyNowButtonLabel.text = TextManager.SeparateThousandsWithSpaces(foodData.GetInstantBuyPriceWithTimeAdded());
         } else {
             if (!ffmData.HasCraftingFinished()) {
-                UpdateMaterialAnimationGroup(foodData, true);
+                UpdateMaterialAnimationGroup(foodData, true, selectionKept);
             } else {
                 UpdateMaterialAnimationGroup(foodData, false);
             }
@@ -678,7 +678,7 @@ public partial class FFMUI : BaseMenuUI {
         if (itemBeingCrafted == World.BlockType.None) {
             //Start production or notify of res missing
             if (MaterialRequirementsMet(selectedFood)) {
-                BluePopupUI.SetPopupValue(PopupMode.OkAndCancel, TextManager.GetText("Confirm Production"), TextManager.GetText("Are you sure you want to spend the resources and start producing <#bcf910>" + TextManager.GetBlockTypeName(selectedFoodIK.blockType) + "</color>?"), TextManager.GetText("Produce"), TextManager.GetText("Cancel"), () => {
+                BluePopupUI.SetPopupValue(PopupMode.OkAndCancel, TextManager.GetText("Confirm Production"), TextManager.GetText("Are you sure you want to spend the resources and start producing <#bcf910>") + TextManager.GetBlockTypeName(selectedFoodIK.blockType) + TextManager.GetText("</color>") + "?", TextManager.GetText("Produce"), TextManager.GetText("Cancel"), () => {
                     //Send production start request
                     OutgoingMessages.SendCraftFAMFoodMessage(currentMapPoint, (WorldItemBase)ffmData, selectedFoodIK);
                     //Show loader
