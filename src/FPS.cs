@@ -36,6 +36,10 @@ public class FPS : MonoBehaviour
 
     void Update()
     {
+        if (Time.deltaTime <= 0f)
+        {
+            return;
+        }
         timeleft -= Time.deltaTime;
         // Each frame adds its own rate, scaled by timeScale. At 60 fps with a 0.5 s interval,
         // about 30 frames each add 60, so 60.00 is shown.
