@@ -273,9 +273,15 @@ public class FacialExpressionButton : MonoBehaviour
                 bgGlow[i].color = Color.Lerp(startColor, endColor, t);
             }
 
-            if (t > 1 || t < 0)
+            if (t > 1)
             {
-                direction *= -1;
+                t = 1;
+                direction = -1;
+            }
+            else if (t < 0)
+            {
+                t = 0;
+                direction = 1;
             }
 
             yield return null;
