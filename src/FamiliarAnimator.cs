@@ -197,7 +197,7 @@ public class FamiliarAnimator : MonoBehaviour
 
     public void DeepCopyAnimationsArray(AnimationsArray original, ref AnimationsArray copyTo)
     {
-        copyTo = new AnimationsArray();
+        copyTo = original;
 
         copyTo.helper = original.helper;
 
@@ -211,7 +211,9 @@ public class FamiliarAnimator : MonoBehaviour
         {
             copyTo.framesArray[i] = new FramesArray();
             copyTo.framesArray[i].frameCount = original.framesArray[i].frameCount;
+            copyTo.framesArray[i].SetFrameNumber(original.framesArray[i].GetFrameNumber());
         }
+        copyTo.realFramesArray = (int[])original.realFramesArray?.Clone();
     }
 
     void Awake()
@@ -387,6 +389,7 @@ public class FamiliarAnimator : MonoBehaviour
                         if (animationsArray[i].nextAnimation != FamiliarAnimationNames.None)
                         {
                             Play(animationsArray[i].nextAnimation);
+                            return;
                         }
                         else
                         {
@@ -866,6 +869,8 @@ public class FamiliarAnimator : MonoBehaviour
     {
         int result = 1;
 
+        this.familiarType = familiarType;
+
         myTransform = transform;
 
         if (bodyTransform != null)
@@ -899,6 +904,7 @@ public class FamiliarAnimator : MonoBehaviour
                 {
                     currentFrameNumber = animationsArray[i].realFramesArray.Length - 1;
                 }
+                currentEyeLidsFrameNumber = currentFrameNumber;
 
                 UpdateHelper(i);
 
@@ -930,7 +936,7 @@ public class FamiliarAnimator : MonoBehaviour
                     if (currentAnimation == animationsArray[i].animation)
                     {
                         localPositionHelper = Vector3.zero;
-                        pivotHelper = ControllerHelper.genericStorage.GetFamiliarAnimationSpriteEyeLidsPivot(this.familiarType, currentAnimation, currentFrameNumber);
+                        pivotHelper = ControllerHelper.genericStorage.GetFamiliarAnimationSpriteEyeLidsPivot(this.familiarType, currentAnimation, animationsArray[i].framesArray[animationsArray[i].realFramesArray[currentFrameNumber]].GetFrameNumber());
                         localPositionHelper.x -= pivotHelper.x;
                         localPositionHelper.y -= pivotHelper.y;
                         eyeLidsTransform.localPosition = localPositionHelper;
