@@ -66,8 +66,8 @@ public class FamiliarPumpkin1AInventoryData : InventoryItemBase, InventoryIFamil
 
 	public override bool Equals(object obj)
 	{
-		FamiliarPumpkin1AInventoryData other = (FamiliarPumpkin1AInventoryData)obj;
-		return base.Equals(obj) 
+		FamiliarPumpkin1AInventoryData other = obj as FamiliarPumpkin1AInventoryData;
+		return other != null && base.Equals(obj) 
 			&& name.Equals(other.name) 
 			&& isNameChanged == other.isNameChanged
 			&& dateOfBirthTicks == other.dateOfBirthTicks
