@@ -62,6 +62,11 @@ public class FamiliarRenderingForUI : MonoBehaviour
 	/// The texture2D where the RenderTexture will be copied to, in order to generate the UI Image.
 	/// </summary>
 	private Texture2D myTexture;
+
+	/// <summary>
+	/// The sprite last created from myTexture.
+	/// </summary>
+	private Sprite mySprite;
 	
 	private int textureWidth = 64;
 	private int textureHeight = 64;
@@ -123,9 +128,14 @@ public class FamiliarRenderingForUI : MonoBehaviour
 
 		myTexture.Apply(false);
 		
-		spriteRenderer.sprite = Sprite.Create(myTexture, 	new Rect(0,0, myTexture.width, myTexture.height), 
+		if (mySprite != null)
+		{
+			Destroy(mySprite);
+		}
+		mySprite = Sprite.Create(myTexture, 	new Rect(0,0, myTexture.width, myTexture.height), 
 															new Vector2(0f, 0f), 
 															PixelPerfect.pixelsPerUnit);
+		spriteRenderer.sprite = mySprite;
 
 		image.sprite = spriteRenderer.sprite;
 		myMaterial.SetTexture("_MainTex", myTexture);
