@@ -66,8 +66,8 @@ public class FamiliarSkull1AInventoryData : InventoryItemBase, InventoryIFamilia
 
 	public override bool Equals(object obj)
 	{
-		FamiliarSkull1AInventoryData other = (FamiliarSkull1AInventoryData)obj;
-		return base.Equals(obj) 
+		FamiliarSkull1AInventoryData other = obj as FamiliarSkull1AInventoryData;
+		return other != null && base.Equals(obj) 
 			&& name.Equals(other.name) 
 			&& isNameChanged == other.isNameChanged
 			&& dateOfBirthTicks == other.dateOfBirthTicks
