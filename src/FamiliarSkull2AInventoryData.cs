@@ -66,8 +66,8 @@ public class FamiliarSkull2AInventoryData : InventoryItemBase, InventoryIFamilia
 	
 	public override bool Equals(object obj)
 	{
-		FamiliarSkull2AInventoryData other = (FamiliarSkull2AInventoryData)obj;
-		return base.Equals(obj) 
+		FamiliarSkull2AInventoryData other = obj as FamiliarSkull2AInventoryData;
+		return other != null && base.Equals(obj) 
 		&& name.Equals(other.name) 
 		&& isNameChanged == other.isNameChanged
 		&& dateOfBirthTicks == other.dateOfBirthTicks
