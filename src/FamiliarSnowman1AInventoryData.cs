@@ -66,7 +66,8 @@ public class FamiliarSnowman1AInventoryData : InventoryItemBase, InventoryIFamil
 	
 	public override bool Equals(object obj)
 	{
-		FamiliarSnowman1AInventoryData other = (FamiliarSnowman1AInventoryData)obj;
+		FamiliarSnowman1AInventoryData other = obj as FamiliarSnowman1AInventoryData;
+		if (other == null) { return false; }
 		return base.Equals(obj) 
 		&& name.Equals(other.name) 
 		&& isNameChanged == other.isNameChanged
