@@ -66,8 +66,8 @@ public class FamiliarSnowman2AInventoryData : InventoryItemBase, InventoryIFamil
 	
 	public override bool Equals(object obj)
 	{
-		FamiliarSnowman2AInventoryData other = (FamiliarSnowman2AInventoryData)obj;
-		return base.Equals(obj) 
+		FamiliarSnowman2AInventoryData other = obj as FamiliarSnowman2AInventoryData;
+		return other != null && base.Equals(obj) 
 		&& name.Equals(other.name) 
 		&& isNameChanged == other.isNameChanged
 		&& dateOfBirthTicks == other.dateOfBirthTicks
