@@ -66,8 +66,8 @@ public class FamiliarSnowman3AInventoryData : InventoryItemBase, InventoryIFamil
 	
 	public override bool Equals(object obj)
 	{
-		FamiliarSnowman3AInventoryData other = (FamiliarSnowman3AInventoryData)obj;
-		return base.Equals(obj) 
+		FamiliarSnowman3AInventoryData other = obj as FamiliarSnowman3AInventoryData;
+		return other != null && base.Equals(obj) 
 		&& name.Equals(other.name) 
 		&& isNameChanged == other.isNameChanged
 		&& dateOfBirthTicks == other.dateOfBirthTicks
