@@ -66,8 +66,8 @@ public class FamiliarWhale1AInventoryData : InventoryItemBase, InventoryIFamilia
 	
 	public override bool Equals(object obj)
 	{
-		FamiliarWhale1AInventoryData other = (FamiliarWhale1AInventoryData)obj;
-		return base.Equals(obj) 
+		FamiliarWhale1AInventoryData other = obj as FamiliarWhale1AInventoryData;
+		return other != null && base.Equals(obj) 
 		&& name.Equals(other.name) 
 		&& isNameChanged == other.isNameChanged
 		&& dateOfBirthTicks == other.dateOfBirthTicks
