@@ -121,16 +121,19 @@ public class FirewoksParticle : MonoBehaviour {
 			{
 				// In this branch the launch sound waits for a particle birth rather than playing
 				// at once.
+				myTransform.GetComponent<FireworksParticleLifetimeEvents>().particleWasBorn -= PlayLaunchAudio;
 				myTransform.GetComponent<FireworksParticleLifetimeEvents>().particleWasBorn += PlayLaunchAudio;
 			}
 
 			if (myTransform.GetComponent<FireworksParticleLifetimeEvents>() != null)
 			{
+				myTransform.GetComponent<FireworksParticleLifetimeEvents>().particleDied -= PlayExplosionAudio;
 				myTransform.GetComponent<FireworksParticleLifetimeEvents>().particleDied += PlayExplosionAudio;
 			}
 
 			if (myTransform.Find("Explosion1/Explosion2") != null && myTransform.Find("Explosion1/Explosion2").GetComponentInChildren<FireworksParticleLifetimeEvents>() != null)
 			{
+				myTransform.Find("Explosion1/Explosion2").GetComponentInChildren<FireworksParticleLifetimeEvents>().particleWasBorn -= PlayCrackleAudio;
 				myTransform.Find("Explosion1/Explosion2").GetComponentInChildren<FireworksParticleLifetimeEvents>().particleWasBorn += PlayCrackleAudio;
 			}
 
