@@ -10,7 +10,8 @@ public static class FloatingUIElementUtility
 		{ 1.35f, 1.25f, 0.95f }, // Trees
 		{ 1.25f, 1.00f, 0.75f }, // Speech Bubbles
 		{ 1.25f, 1.00f, 0.75f }, // Buttons
-		{ 1.25f, 1.00f, 0.75f }};
+		{ 1.25f, 1.00f, 0.75f },
+		{ 1.25f, 1.00f, 0.75f }}; // ShowOver (same factors as Default)
 
 	private enum ZoomLevels
 	{
