@@ -32,7 +32,7 @@ public class FriendSlot : PlayerSlot
 
         public static int CompareRequestOrOnline(FriendData first, FriendData second)
         {
-            if (first.IsOnline() && second.IsOnline())
+            if (first.IsOnline() && second.IsOnline() && first.isRequest == second.isRequest)
             {
                 return string.Compare(first.name, second.name);
             }
@@ -77,7 +77,7 @@ public class FriendSlot : PlayerSlot
         /// <returns></returns>
         public static bool operator >(FriendData lhs, FriendData rhs)
         {
-            return !(rhs < lhs);
+            return rhs < lhs;
         }
     }
 
@@ -123,6 +123,7 @@ public class FriendSlot : PlayerSlot
                             || friendData.worldName.Equals(NetStrings.LocationNone)
                             || friendData.worldName.Equals(string.Empty)
                             || friendData.worldName.Equals(NetworkClient.currentWorld)
+                            || friendData.playerData == null
                             || !friendData.playerData.showOnlineStatus
                             || !friendData.playerData.showLocation);
         Action warpFunc = null;
