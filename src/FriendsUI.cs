@@ -310,7 +310,7 @@ public class FriendsUI : PlayerListsUI.PlayerListsTab
 
 	public void RefreshFriendListUI()
 	{
-		if (friendList.Count > 0)
+		if (friendList.Exists(f => f.DataIsValid()))
 		{
 			noFriendsText.gameObject.SetActive(false);
 			int offlineCount = 0;
