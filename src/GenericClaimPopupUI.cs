@@ -125,7 +125,7 @@ public class GenericClaimPopupUI : BaseMenuUI
     private void SetupByType()
     {
         //Determine if the shadow will be displayed
-        if (!ConfigData.useShadows)
+        if (!ConfigData.useShadows || rewardType != RewardClaimType.Item)
         {
             prizeShadow.gameObject.SetActive(false);
         }
