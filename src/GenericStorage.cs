@@ -2212,7 +2212,7 @@ public class GenericStorage : MonoBehaviour
         {
             for (int i = 0; i < blockDirectionSprites[index].directionSpritesArray.Length; i++)
             {
-                if (blockDirectionSprites[index].directionSpritesArray[i].direction == blockDirection && blockDirectionSprites[index].directionSpritesArray[i].sprites.Length > frameIndex)
+                if (blockDirectionSprites[index].directionSpritesArray[i].direction == blockDirection && blockDirectionSprites[index].directionSpritesArray[i].anotherStateSprites != null && blockDirectionSprites[index].directionSpritesArray[i].anotherStateSprites.Length > frameIndex)
                 {
                     return blockDirectionSprites[index].directionSpritesArray[i].anotherStateSprites[frameIndex];
                 }
@@ -2730,7 +2730,7 @@ public class GenericStorage : MonoBehaviour
             step += index * 5;
         }
 
-        if (step >= 0 && step < this.treeTops.Length)
+        if (step >= 0 && step < this.treeBottoms.Length)
         {
             return this.treeBottoms[step];
         }
