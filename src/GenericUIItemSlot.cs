@@ -17,7 +17,7 @@ public class GenericUIItemSlot : MonoBehaviour
         int selectedBlockSizeMultiplier = defSlotSizeInPix / 32;
         float menuScaleFactorsBasedOnSpriteMultiplier = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[selectedBlockSizeMultiplier - 1];
         Vector3 decreaceMovementScale = new Vector3(menuScaleFactorsBasedOnSpriteMultiplier / parentVisibleScale.x, menuScaleFactorsBasedOnSpriteMultiplier / parentVisibleScale.y, menuScaleFactorsBasedOnSpriteMultiplier / parentVisibleScale.z);
-        Vector3 itemScaleReverse = new Vector3(1 / decreaceMovementScale.x / parentVisibleScale.x, 1 / decreaceMovementScale.y / parentVisibleScale.x, 1 / decreaceMovementScale.z / parentVisibleScale.z);
+        Vector3 itemScaleReverse = new Vector3(1 / decreaceMovementScale.x / parentVisibleScale.x, 1 / decreaceMovementScale.y / parentVisibleScale.y, 1 / decreaceMovementScale.z / parentVisibleScale.z);
         for (Transform trans = this.transform.parent; trans != null && trans != parentTransform; trans = trans.parent)
         {
             decreaceMovementScale = new Vector3(decreaceMovementScale.x / trans.localScale.x, decreaceMovementScale.y / trans.localScale.y, decreaceMovementScale.z / trans.localScale.z);
@@ -117,7 +117,7 @@ public class GenericUIItemSlot : MonoBehaviour
         int selectedBlockSizeMultiplier = defSlotSizeInPix / 32;
         float menuScaleFactorsBasedOnSpriteMultiplier = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[selectedBlockSizeMultiplier - 1];
         Vector3 decreaceMovementScale = new Vector3(menuScaleFactorsBasedOnSpriteMultiplier / parentVisibleScale.x, menuScaleFactorsBasedOnSpriteMultiplier / parentVisibleScale.y, menuScaleFactorsBasedOnSpriteMultiplier / parentVisibleScale.z);
-        Vector3 itemScaleReverse = new Vector3(1 / decreaceMovementScale.x / parentVisibleScale.x, 1 / decreaceMovementScale.y / parentVisibleScale.x, 1 / decreaceMovementScale.z / parentVisibleScale.z);
+        Vector3 itemScaleReverse = new Vector3(1 / decreaceMovementScale.x / parentVisibleScale.x, 1 / decreaceMovementScale.y / parentVisibleScale.y, 1 / decreaceMovementScale.z / parentVisibleScale.z);
         for (Transform trans = this.transform.parent; trans != null && trans != parentTransform; trans = trans.parent)
         {
             decreaceMovementScale = new Vector3(decreaceMovementScale.x / trans.localScale.x, decreaceMovementScale.y / trans.localScale.y, decreaceMovementScale.z / trans.localScale.z);
