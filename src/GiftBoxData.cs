@@ -99,6 +99,10 @@ public class GiftBoxData : WorldItemBase, IGiftBox
 		{
 			this.itemAmount += amount;
 		}
+		else
+		{
+			return;
+		}
         this.inventoryData = inventoryItemBase;
 	}
 
