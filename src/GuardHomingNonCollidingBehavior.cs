@@ -145,8 +145,9 @@ public class GuardHomingNonCollidingBehavior : AIBehavior
                             }
                             else
                             {
-                                float percX = dirX * dirX / sumDir;
-                                float percY = dirY * dirY / sumDir;
+                                float distance = (float)Math.Sqrt(sumDir);
+                                float percX = Math.Abs(dirX) / distance * velocity;
+                                float percY = Math.Abs(dirY) / distance * velocity;
                                 if (dirX < 0)
                                     percX *= -1;
                                 if (dirY < 0)
