@@ -31,10 +31,10 @@ public class HalloweenTowerClientSpecialData : WorldClientSpecialData
 
 	public sealed override void EventGiftBoxAccessed(BasicTypes.Vector2i mapPoint, CollectableData items)
 	{
-		for (int i = 0; i < this.giftBoxModuleData.Count; i++)
+		for (int i = 0; i < this.giftBoxModuleData.Count || (i == 0 && mapPoint.y > this.towerMaxY); i++)
 		{
 			bool flag = mapPoint.y > this.towerMaxY;
-			if ((this.giftBoxModuleData[i].x <= mapPoint.y && mapPoint.y < this.giftBoxModuleData[i].x + this.giftBoxModuleData[i].y) || flag)
+			if (flag || (this.giftBoxModuleData[i].x <= mapPoint.y && mapPoint.y < this.giftBoxModuleData[i].x + this.giftBoxModuleData[i].y))
 			{
 				if (this.accessedBoxes == null)
 				{
