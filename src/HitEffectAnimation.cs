@@ -82,7 +82,7 @@ public class HitEffectAnimation : MonoBehaviour
             {
                 spriteRenderer.sprite = sprites[0];
             }
-            offsetTweenTime = sprites.Length * animationSpeed;
+            offsetTweenTime = sprites.Length;
         }
     }
 
