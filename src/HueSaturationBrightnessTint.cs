@@ -68,7 +68,7 @@ public struct HueSaturationBrightnessTint {
 			brightness = 127;
 		}
 		//Bake the tint inside this call.
-		if(splitString.Length > 3){
+		if(splitString.Length > 6){
 			tintR = float.Parse(splitString[3], CultureInfo.InvariantCulture)/255f;
 			tintG = float.Parse(splitString[4], CultureInfo.InvariantCulture)/255f;
 			tintB = float.Parse(splitString[5], CultureInfo.InvariantCulture)/255f;
