@@ -167,6 +167,7 @@ public class InstructionPopupUI : BaseMenuUI
 	public static void SetInfo(string topicText, string bodyText, string instructionImageName = "")
 	{
 		instructionName = instructionImageName;
+		instructionSprite = null;
 		if (!instructionImageName.Equals(string.Empty))
 		{
             string imagePath = "Textures/"+ instructionImageName;
