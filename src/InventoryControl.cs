@@ -1630,6 +1630,7 @@ public class InventoryControl : UIDrawer
                 OutgoingMessages.SendChangeBackgroundMessage(ConfigData.GetWorldBackgroundTypeByBlockType(ik.blockType));
                 if (!ControllerHelper.networkClient.isActiveAndEnabled)
                 {
+                    currentTapAndHoldSelectionNumber = FindFromInventory(ik);
                     InventoryTrashOrRecycleButtonClicked();
                 }
             } else
@@ -1727,7 +1728,7 @@ public class InventoryControl : UIDrawer
         int slotNumber = FindFromInventory(StaticPlayer.playerData.GetBeltItem());
         Vector2 savedSlotPosition = slotPosition;
 
-        if (slotNumber - 1 < currentInventoryItems.Length - 1)
+        if (slotNumber >= 0 && slotNumber - 1 < currentInventoryItems.Length - 1)
         {
             if (inventoryPointerGesture.Triggered(pointerDown, false, this.gameObject, tapAndHoldMovementThreshold, () => TapAndHoldBeltAction(slotNumber, savedSlotPosition)))
             {
@@ -2141,7 +2142,9 @@ public class InventoryControl : UIDrawer
 
     IEnumerator WaitingTradeSlotGlow()
     {
-        if (!glowAnimationPlaying)
+        while (glowAnimationPlaying) yield return null;
+
+        if (glowingSlot != null)
         {
             glowAnimationPlaying = true;
 
@@ -2160,7 +2163,7 @@ public class InventoryControl : UIDrawer
                 t += time * Time.deltaTime * direction;
                 slotBG.color = Color.Lerp(startColor, endColor, t);
 
-                if (t > 1f || t < 0) direction *= -1;
+                if (t > 1f || t < 0) { t = Mathf.Clamp01(t); direction *= -1; }
 
                 yield return null;
             }
