@@ -46,7 +46,7 @@ public abstract class InventoryItemBase
 
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		return this.blockType.GetHashCode();
 	}
 
 	public static World.BlockType GetBlockTypeViaClassNameInBSON(BSONObject bson)
