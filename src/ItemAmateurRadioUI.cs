@@ -227,7 +227,7 @@ public class ItemAmateurRadioUI : BaseMenuUI
                     text = text.Remove(tagIndex, tagLength);
                 }
 
-                tagIndex = text.IndexOf(tagSearch);
+                tagIndex = closingTagFound ? text.IndexOf(tagSearch) : -1;
             }
         }
     }
@@ -284,6 +284,7 @@ public class ItemAmateurRadioUI : BaseMenuUI
             {
                 // This was not a legit font size tag. Strip out the whole thing, if the closing tag was found
                 tagValueIsLegitimate = true;
+                tagIndex += closingTagFound ? 0 : 1;
             }
 
             if (closingTagFound && tagValueIsLegitimate)
