@@ -146,7 +146,7 @@ public class ItemDeathCounterUI : BaseMenuUI {
 	public static string GetDeathCountStringForSign(){
 		if (ControllerHelper.worldController.world.IsDeathCounterActive ()) {
 			int maxCount = ControllerHelper.worldController.world.GetPlayerMaxDeathsCount ();
-			return TextManager.GetText ("Max Death Count:\n" + maxCount);
+			return TextManager.GetText ("Max Death Count:\n") + maxCount;
 		} 
 		return string.Empty;
 	}
