@@ -402,7 +402,7 @@ public class ItemLockSmallUI : BaseMenuUI
 
     public override void HardwareBackButtonPressed()
     {
-        if (ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(ItemLockSmallUI))
+        if (ControllerHelper.rootUI.GetTopMostMenuItem() != typeof(ItemLockSmallUI))
         {
             return;
         }
