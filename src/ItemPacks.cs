@@ -445,8 +445,8 @@ public static class ItemPacks {
 	}
 
 	/// <summary>
-	/// Finds the first queued pack whose id equals key. It appends every id still queued in that
-	/// category to the category's stored list, removes that pack from the queue, and drops the
+	/// Finds the first queued pack whose id equals key. It appends that pack's id to the
+	/// category's stored list, removes that pack from the queue, and drops the
 	/// category once its queue is empty.
 	/// </summary>
 	public static void SaveItemPackInfoSeen(string key) {
@@ -454,9 +454,7 @@ public static class ItemPacks {
 			for (int i = 0; i < entry.Value.Count; i++) {
 				if (entry.Value [i].id.CompareTo (key) == 0) {
 					string defaultValue = PlayerPrefs.GetString ("ItemPack_" + entry.Key + "_Info");
-					for (int j = 0; j < entry.Value.Count; j++) {
-						defaultValue = defaultValue + "," + entry.Value [j].id;
-					}
+					defaultValue = defaultValue + "," + entry.Value [i].id;
 					newItemPacks [entry.Key].RemoveAt (i);
 					PlayerPrefs.SetString ("ItemPack_" + entry.Key + "_Info", defaultValue);
 					// entry.Value is the list that was just shortened, so an emptied category is
@@ -820,7 +818,7 @@ public static class ItemPacks {
 	private static void HelperRollItemsFromPackAndAddToInventory(PlayerData.InventoryKey[] randomDropsBucket, int[] randomDropWeightsBucket, byte[] randomDropAmountsBucket,
 		byte numberOfRandomDropsBucket, PlayerData inventoryToAdd, List<int> randomBucket, bool isExclusiveRandom) {
 		// Add random drops
-		if (randomDropsBucket.Length > 0) {
+		if (randomDropsBucket.Length > 0 && numberOfRandomDropsBucket > 0) {
 			int totalWeight = 0;
 			var shuffleBag = new ShuffleBagInt();
 			for (int i = 0; i < randomDropsBucket.Length; ++i) {
