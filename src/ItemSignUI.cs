@@ -229,7 +229,7 @@ public class ItemSignUI : BaseMenuUI
 				{
 					text = text.Remove(nextPointer, finalStrIndex);
 				}
-				nextPointer = text.IndexOf(potentialTag);
+				nextPointer = invalidTag ? text.IndexOf(potentialTag) : text.IndexOf(potentialTag, nextPointer + 1);
 			}
 		}
 	}
