@@ -439,6 +439,7 @@ public class ItemStorageUI : BaseMenuUI
 
                 if (t > 1f || t < 0f)
                 {
+                    t                               = Mathf.Clamp01(t);
                     direction *= -1f;
                 }
                 yield return null;
@@ -671,6 +672,11 @@ public class ItemStorageUI : BaseMenuUI
 		if (amount == 1)
 		{
 			MoveFromInventoryToStorage(currentInventorySelection, amount);
+			if (StaticPlayer.playerData.GetCount(currentInventorySelection) == amount)
+			{
+				ClearSelection();
+				return;
+			}
 			SetupSlotButton(storageSlots[emptySlotButtonIndex], currentInventorySelection, amount);
 			emptySlotButtonIndex++;
 			SetupEmptySlotButton(emptySlotButtonIndex);
