@@ -166,6 +166,7 @@ public class ItemTorchUI : BaseMenuUI {
         if (currentTorchData != null)
         {
             blockDirection = currentTorchData.blockDirection;
+            burningToggleState = currentTorchData.isFlameOn;
             MoveSelectionTo(blockDirection);
         }
     }
