@@ -91,13 +91,13 @@ public class JalvovikCamera : MonoBehaviour
 		float absResult = 0;
 		float closestValue = 0;
 
-		divideResult = Screen.width / (blockSize * currentZoomLevel);
+		divideResult = (float) Screen.width / (blockSize * currentZoomLevel);
 		absResult = Mathf.Abs(blockCount - divideResult);
 		closestValue = absResult;
 		currentZoomLevel++;
 		
 		while (true) {
-			divideResult = Screen.width / (blockSize * currentZoomLevel);
+			divideResult = (float) Screen.width / (blockSize * currentZoomLevel);
 			absResult = Mathf.Abs(blockCount - divideResult);
 			if (closestValue < absResult) {
 				return currentZoomLevel - 1;	
