@@ -220,8 +220,14 @@ public class LevelEditorButtonsUI : MonoBehaviour
 	private void SaveWorldToRedis(string worldID, byte[] data)
 	{
 		Redis redis = new Redis("127.0.0.1");
-		redis.Set(worldID + "_worldData", data);
-		redis.Dispose();
+		try
+		{
+			redis.Set(worldID + "_worldData", data);
+		}
+		finally
+		{
+			redis.Dispose();
+		}
 		Debug.Log("Updated to server.");
 	}
 
@@ -240,17 +246,19 @@ public class LevelEditorButtonsUI : MonoBehaviour
 		if (wr.isError)
 		{
 			Debug.Log("World id: " + wr.error);
+			wr.Dispose();
 		}
 		else
 		{
 			string resp = wr.downloadHandler.text;
-			string serverId = resp.Substring(1, resp.Length - 2);
+			wr.Dispose();
 			if (resp.Length > 10 || resp.Length < 5)
 			{
 				Debug.Log("Cannot find world name: " + name);
 			}
 			else
 			{
+				string serverId = resp.Substring(1, resp.Length - 2);
 				if (upload)
 				{ 
 					SaveWorldToRedis(serverId, XMLToBSON.CompressBSON(ControllerHelper.worldController.world.GetEverythingAsBSON()));
