@@ -18,6 +18,9 @@ public class LoadingScreen : MonoBehaviour
     private bool sceneIsLoading;
     private bool loading;
 
+    private Coroutine ringCoroutine;
+    private Coroutine textCoroutine;
+
     private const float rotationSpeed = -200f;
 
     private string currentText = string.Empty;
@@ -104,10 +107,14 @@ public class LoadingScreen : MonoBehaviour
                 blackVeil.SetActive(true);
             loadingAnimation.SetActive(false);
             loadingRing.SetActive(true);
-            StartCoroutine(AnimateLoadingRing());
+            if (ringCoroutine != null)
+                StopCoroutine(ringCoroutine);
+            ringCoroutine = StartCoroutine(AnimateLoadingRing());
         }
         loadingText.text = currentText;
-        StartCoroutine(AnimateLoadingText());
+        if (textCoroutine != null)
+            StopCoroutine(textCoroutine);
+        textCoroutine = StartCoroutine(AnimateLoadingText());
     }
 
     public void HideLoading()
