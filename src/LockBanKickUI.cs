@@ -68,6 +68,7 @@ public class LockBanKickUI : BaseMenuUI
 
     private readonly static string elementName = "Element";
     private bool updatingFaces;
+    private Coroutine faceUpdateCoroutine;
 
     #endregion
 
@@ -175,11 +176,14 @@ public class LockBanKickUI : BaseMenuUI
     {
         if (gameObject.activeSelf)
         {
-            StartCoroutine( UpdateFaces() );
+            if (!updatingFaces)
+            {
+                faceUpdateCoroutine = StartCoroutine( UpdateFaces() );
+            }
         }
         else if (showCompletedCoroutineAction == null)
         {
-            showCompletedCoroutineAction = () => { StartCoroutine( UpdateFaces() ); };
+            showCompletedCoroutineAction = () => { if (!updatingFaces) { faceUpdateCoroutine = StartCoroutine( UpdateFaces() ); } };
         }
     }
 
@@ -211,7 +215,7 @@ public class LockBanKickUI : BaseMenuUI
     {
         if (updatingFaces)
         {
-            StopCoroutine( UpdateFaces() );
+            StopCoroutine( faceUpdateCoroutine );
             updatingFaces = false;
         }
 
@@ -270,7 +274,7 @@ public class LockBanKickUI : BaseMenuUI
     {
         if (updatingFaces)
         {
-            StopCoroutine( UpdateFaces() );
+            StopCoroutine( faceUpdateCoroutine );
             updatingFaces = false;
         }
 
@@ -364,7 +368,7 @@ public class LockBanKickUI : BaseMenuUI
             UpdateScrollElementData( scrollElement1.transform, PlayerIdNameHelper.CombineIdAndName( string.Empty, StaticPlayer.playerName ), true, true, false, false, childIndex );
             childIndex++;
 
-            List<string> playerIdNameList = null;
+            List<string> playerIdNameList = new List<string>();
             if (currentLockWorld != null)
             {
                 playerIdNameList = currentLockWorld.GetPlayersWhoHaveAccessToLock();
@@ -405,9 +409,9 @@ public class LockBanKickUI : BaseMenuUI
             playersInTheWorldWithNoRightsIdName = NetworkPlayers.GetPlayerIdAndNameOfOtherPlayers( playersWhoHaveRights );
             playersInTheWorldWithNoRightsIdName.Sort( (x, y) => x.playerName.CompareTo( y.playerName ) );
 
-            if (parent.childCount - 1 > playerIdNameList.Count + playersInTheWorldWithNoRightsIdName.Count + 1 - playersWhoHaveRights.Count)
+            if (parent.childCount > childIndex + playersInTheWorldWithNoRightsIdName.Count)
             {
-                for (int i = playerIdNameList.Count + playersInTheWorldWithNoRightsIdName.Count + 1; i < parent.childCount - 1; i++)
+                for (int i = childIndex + playersInTheWorldWithNoRightsIdName.Count - 1; i < parent.childCount - 1; i++)
                 {
                     // disable unused ones
                     parent.GetChild( i + 1 ).gameObject.SetActive( false );
@@ -513,7 +517,10 @@ public class LockBanKickUI : BaseMenuUI
             }
             else if (kickAllActive)
             {
-                playersToKick.Add( playerId );
+                if (!playersToKick.Contains( playerId ))
+                {
+                    playersToKick.Add( playerId );
+                }
             }
 
             bool isOn = kickTabActive ? playersToKick.Contains( playerId ) : playersToBan.Contains( playerId );
@@ -601,7 +608,6 @@ public class LockBanKickUI : BaseMenuUI
 
     public override void HardwareBackButtonPressed()
     {
-        ControllerHelper.audioManager.PlayButtonClick();
         NegativeButtonClicked();
     }
 
