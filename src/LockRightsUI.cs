@@ -141,6 +141,14 @@ public class LockRightsUI : BaseMenuUI {
   /// True while the offline players faces are beeing updated else false
   /// </summary>
   private bool updatingOfflineFaces = false;
+  /// <summary>
+  /// The running face update coroutine, if any.
+  /// </summary>
+  private Coroutine faceUpdateCoroutine = null;
+  /// <summary>
+  /// The running offline face update coroutine, if any.
+  /// </summary>
+  private Coroutine offlineFaceUpdateCoroutine = null;
 
   /// <summary>
   /// List containing data about the players who had rights on menu open 
@@ -206,6 +214,11 @@ public class LockRightsUI : BaseMenuUI {
       }
     }
     if (ShouldCloseMenuByPlayerValues(currentMapPoint)) {
+      if (currentLockSmall != null) {
+        currentLockSmall.SetPlayersWhoHaveAccessToLock(playersWhoHadRightsOnMenuOpen);
+      } else if (currentLockWorld != null) {
+        currentLockWorld.SetPlayersWhoHaveAccessToLock(playersWhoHadRightsOnMenuOpen);
+      }
       CloseByNegative();
     }
   }
@@ -355,11 +368,11 @@ public class LockRightsUI : BaseMenuUI {
       }
     }
     if (gameObject.activeSelf) {
-      StartCoroutine(UpdateFaces());
+      if (!updatingFaces) faceUpdateCoroutine = StartCoroutine(UpdateFaces());
     } else {
       if (showCompletedCoroutineAction == null) {
         showCompletedCoroutineAction = () => {
-          StartCoroutine(UpdateFaces());
+          if (!updatingFaces) faceUpdateCoroutine = StartCoroutine(UpdateFaces());
         };
       }
     }
@@ -381,11 +394,11 @@ public class LockRightsUI : BaseMenuUI {
       offlineDatas[i].offlineData.playerId = playerIDs[i];
     }
     if (gameObject.activeSelf) {
-      StartCoroutine(UpdateOfflineFaces());
+      if (!updatingOfflineFaces) offlineFaceUpdateCoroutine = StartCoroutine(UpdateOfflineFaces());
     } else {
       if (showCompletedCoroutineAction == null) {
         showCompletedCoroutineAction = () => {
-          StartCoroutine(UpdateOfflineFaces());
+          if (!updatingOfflineFaces) offlineFaceUpdateCoroutine = StartCoroutine(UpdateOfflineFaces());
         };
       }
     }
@@ -437,11 +450,11 @@ public class LockRightsUI : BaseMenuUI {
   /// </summary>
   public override void DoVisualRefresh() {
     if (updatingFaces) {
-      StopCoroutine(UpdateFaces());
+      if (faceUpdateCoroutine != null) StopCoroutine(faceUpdateCoroutine);
       updatingFaces = false;
     }
     if (updatingOfflineFaces) {
-      StopCoroutine(UpdateOfflineFaces());
+      if (offlineFaceUpdateCoroutine != null) StopCoroutine(offlineFaceUpdateCoroutine);
       updatingOfflineFaces = false;
     }
     this.transform.localScale = hiddenScale;
@@ -598,11 +611,11 @@ public class LockRightsUI : BaseMenuUI {
   /// </summary>
   private void ClosePopup() {
     if (updatingFaces) {
-      StopCoroutine(UpdateFaces());
+      if (faceUpdateCoroutine != null) StopCoroutine(faceUpdateCoroutine);
       updatingFaces = false;
     }
     if (updatingOfflineFaces) {
-      StopCoroutine(UpdateOfflineFaces());
+      if (offlineFaceUpdateCoroutine != null) StopCoroutine(offlineFaceUpdateCoroutine);
       updatingOfflineFaces = false;
     }
       ControllerHelper.rootUI.OnOrOffMenu(typeof(LockRightsUI));
@@ -940,7 +953,6 @@ public class LockRightsUI : BaseMenuUI {
   /// Triggers other actions based on the current state if the hardware back button is pressed.
   /// </summary>
   public override void HardwareBackButtonPressed() {
-    ControllerHelper.audioManager.PlayButtonClick();
     this.NegativeButtonClicked();
   }
 }
