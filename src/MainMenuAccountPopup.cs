@@ -199,7 +199,7 @@ public class MainMenuAccountPopup : BaseMenuUI
 
 		RectTransform rect = indicatorScriptRecoveryEmail.GetComponent< RectTransform >();
 		Vector2 offset = MainMenuLogic.GetRectPivot( rect, Pivot.RightMiddle );
-		helperBubbleRecoveryEmail = ourMainMenuLogic.GetHelperBubble( "Email already in use", new Vector3( offset.x + 5, offset.y, 0 ) );	
+		helperBubbleRecoveryEmail = ourMainMenuLogic.GetHelperBubble( _error, new Vector3( offset.x + 5, offset.y, 0 ) );	
 
 		DeltaDNAHelper.Instance.RecordRegisterFailed();
 	}
