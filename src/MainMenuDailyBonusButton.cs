@@ -25,7 +25,7 @@ public class MainMenuDailyBonusButton : MonoBehaviour {
             } else {
                 SetInvactive();
             }
-        } else {
+        } else if (StaticPlayer.playerData != null) {
             if (now.Ticks >= StaticPlayer.playerData.nextNormalDailyBonusClaimTime.Ticks) {
                 SetActive();
             } else {
@@ -46,7 +46,12 @@ public class MainMenuDailyBonusButton : MonoBehaviour {
         iconImage.sprite = disabledIcon;
         bgImage.sprite = disabledBG;
         glow.SetActive(false);
-        TimeSpan timeLeft = StaticPlayer.playerData.nextNormalDailyBonusClaimTime - JalvovikTime.Get();
+        DateTime nextClaimTime = StaticPlayer.playerData.nextNormalDailyBonusClaimTime;
+        if (StaticPlayer.playerData.IsPlayerCurrentlyVIP() &&
+            StaticPlayer.playerData.nextVIPDailyBonusClaimTime.Ticks < nextClaimTime.Ticks) {
+            nextClaimTime = StaticPlayer.playerData.nextVIPDailyBonusClaimTime;
+        }
+        TimeSpan timeLeft = nextClaimTime - JalvovikTime.Get();
         timerText.gameObject.SetActive(true);
         timerText.text = Functions.GetStringFromTimeSpan(timeLeft, 2);
         iconImage.SetNativeSize();
