@@ -1561,6 +1561,10 @@ public class MainMenuLogic : MonoBehaviour
 
                     name = (string)ourCurrentPlanet["name"];
                     playerCountA = (int)ourCurrentPlanet["players"];
+                    if (playerCountA < 0)
+                    {
+                        playerCountA = 99;
+                    }
 
                     if (name != string.Empty)
                     {
@@ -2297,6 +2301,11 @@ public class MainMenuLogic : MonoBehaviour
         }
         else
         {
+            if (blackVeilUITween != null && blackVeilUITween.isRunning())
+            {
+                blackVeilUITween.stop(false);
+            }
+
             blackVeilUITween = AlphaTweenExtension.ImageAlphaTo(blackVeilGraphic, newAlpha, 0.3f);
 
             if (doAfterTween != null)
