@@ -161,9 +161,12 @@ public class MainMenuNews : BaseMenuUI
 
 		yield return www;
 
-		if (string.IsNullOrEmpty(www.error))
+		string error = www.error;
+		byte[] bytes = string.IsNullOrEmpty(error) ? www.bytes : null;
+		www.Dispose();
+
+		if (string.IsNullOrEmpty(error))
 		{
-			byte[] bytes = www.bytes;
 			BSONObject bo = SimpleBSON.Load(bytes);
 			if (bo.ContainsKey("items"))
 			{
