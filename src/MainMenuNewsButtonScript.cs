@@ -110,7 +110,9 @@ public class MainMenuNewsButtonScript : MonoBehaviour
             newsData = _newsData;
 
 			int actionIndex = 1;
-			int.TryParse((string)newsData["action"], out actionIndex);
+			if (!int.TryParse((string)newsData["action"], out actionIndex)) {
+				actionIndex = 1;
+			}
             action = (MainMenuNewsButtonScript.ButtonAction)actionIndex;
 
             if (textmeshLabelTitle != null) {
@@ -227,12 +229,13 @@ public class MainMenuNewsButtonScript : MonoBehaviour
             WWW www = new WWW(url);
 
             yield return www;
-            if (www.texture != null && targetImage != null)
+            Texture2D downloadedTexture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            if (downloadedTexture != null && targetImage != null)
             {
                 this.imageType = MainMenuNewsButtonScript.NewsImageType.Web;
-                targetImage.texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, false);
+                targetImage.texture = new Texture2D(downloadedTexture.width, downloadedTexture.height, TextureFormat.ARGB32, false);
                 www.LoadImageIntoTexture(targetImage.texture as Texture2D);
-                Object.DestroyImmediate(www.texture);
+                Object.DestroyImmediate(downloadedTexture);
                 www.Dispose();
                 www = null;
             }
@@ -314,7 +317,7 @@ public class MainMenuNewsButtonScript : MonoBehaviour
         this.tween = this.buttonGroup.ZKlocalRotationTo(this.rotationBack, this.timeFlipAnimation)
 			.setContext(base.transform)
 			.setEaseType(EaseType.SineOut)
-			.setRecycleTween(true)
+			.setRecycleTween(false)
 			.setCompletionHandler(delegate (ITween<Quaternion> tween)
 				{
 					this.flipped = true;
@@ -368,7 +371,7 @@ public class MainMenuNewsButtonScript : MonoBehaviour
         this.tween = this.buttonGroup.ZKlocalRotationTo(this.rotationFront, this.timeFlipAnimation)
 			.setContext(base.transform)
 			.setEaseType(EaseType.SineOut)
-			.setRecycleTween(true)
+			.setRecycleTween(false)
 			.setCompletionHandler(delegate (ITween<Quaternion> tween)
 				{
 					this.flipped = false;
