@@ -74,8 +74,8 @@ public class MainMenuPersonal : BaseMenuUI
 
 	/// <summary>
 	/// Increments the counter on the shared StaticPlayer.playerData, so a panel opened later sees
-	/// the new count. After one rename the name button turns off and the email button on, whatever
-	/// maxNameChangeCount is.
+	/// the new count. After a rename the name button stays on only while the counter is below
+	/// maxNameChangeCount, and the email button turns on.
 	/// </summary>
 	private void OnUserNameUpdated(string _value)
 	{
@@ -85,7 +85,7 @@ public class MainMenuPersonal : BaseMenuUI
         StaticPlayer.playerData.nameChangeCounter++;
         if (this.buttonSelectName != null)
         {
-            this.buttonSelectName.GetComponent<Button>().interactable = false;
+            this.buttonSelectName.GetComponent<Button>().interactable = StaticPlayer.playerData.nameChangeCounter < ConfigData.maxNameChangeCount;
             this.buttonSetEmail.GetComponent<Button>().interactable = true;
         }
     }
@@ -257,7 +257,7 @@ public class MainMenuPersonal : BaseMenuUI
 		string cancelString = TextManager.GetText("Cancel");
 		float blockerTimer = 0f;
 
-        if (StaticPlayer.playerData.nameChangeCounter == 0)
+        if (StaticPlayer.playerData == null || StaticPlayer.playerData.nameChangeCounter == 0)
         {
             message = TextManager.GetText("Please note that you will not be able to log into this account again if you haven't set a username. \n\nAre you sure you want to log out?");
             blockerTimer = 5f;
