@@ -561,7 +561,7 @@ public class MainMenuPopup : BaseMenuUI
             });
             buttonPositiveAction = () =>
             {
-                positiveAction();
+                if (positiveAction != null) positiveAction();
                 CloseButtonClicked();
             };
         }
