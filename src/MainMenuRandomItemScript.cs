@@ -327,7 +327,7 @@ public class MainMenuRandomItemScript : MonoBehaviour
             tween.stop(true);
         }
 
-        tween = transform.ZKlocalScaleTo(visibleScale, .133f).setContext(transform).setRecycleTween(true).setCompletionHandler((tween) =>
+        tween = transform.ZKlocalScaleTo(visibleScale, .133f).setContext(transform).setRecycleTween(false).setCompletionHandler((tween) =>
         {
             var data = tween.context as RectTransform;
             MainMenuRandomItemScript script = data.GetComponent<MainMenuRandomItemScript>();
