@@ -215,6 +215,7 @@ public class MainMenuShop : BaseMenuUI
 		position.y = rectTitle.rect.y;
 		Vector3 backArrowPosition = backButton.GetComponent<RectTransform>().localPosition;
 		backArrowPosition = position;
+		backButton.GetComponent<RectTransform>().localPosition = backArrowPosition;
 
 	}
 
