@@ -239,6 +239,7 @@ public class MainMenuShopButtonScript : MonoBehaviour
             else if (imageIconWeb != null && url != "-" && url != string.Empty && loading == false)
             {
                 loading = true;
+                StartCoroutine(LoadImageFromUrl(url, imageIconWeb));
             }
         }
     }
@@ -283,11 +284,12 @@ public class MainMenuShopButtonScript : MonoBehaviour
             WWW www = new WWW(url);
             yield return www;
 
-            if (www.texture != null && targetImage != null)
+            Texture2D downloaded = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            if (downloaded != null && targetImage != null)
             {
-                targetImage.texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, false);
+                targetImage.texture = new Texture2D(downloaded.width, downloaded.height, TextureFormat.ARGB32, false);
                 www.LoadImageIntoTexture(targetImage.texture as Texture2D);
-                DestroyImmediate(www.texture);
+                DestroyImmediate(downloaded);
                 www.Dispose();
                 www = null;
                 targetImage.gameObject.SetActive(true);
