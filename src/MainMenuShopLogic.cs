@@ -912,7 +912,7 @@ public class MainMenuShopLogic : MonoBehaviour {
                 shopAnimEnumerator = StartCoroutine( AnimateShopCategoryChange( nodeId ));
             }
             else {
-                if (n.IsAd() == false || n.isIAP() == false)
+                if (n.IsAd() == false && n.isIAP() == false)
                 {
                     ItemPacks.SaveItemPackInfoSeen(n.GetProductID());
                     n.MarkAsNew(false);
@@ -1291,6 +1291,7 @@ public class MainMenuShopLogic : MonoBehaviour {
         }
 
         int poolToUse = buttonPool;
+        int pendingTweens = 0;
 
         if( shopItemGameObjects != null && shopItemGameObjects.Length > 0 ) {
             for (int i = 0; i < shopItemGameObjects.Length; i++) {
@@ -1299,6 +1300,7 @@ public class MainMenuShopLogic : MonoBehaviour {
                     if( b != null ) {
                         b.onClick.RemoveAllListeners();
                     }
+                    pendingTweens++;
                     shopItemGameObjects[i].transform
                     .ZKlocalScaleTo(hiddenScale, timeShopItemAppearDuration)
                     .setEaseType(animCurveShopItemAppear)
@@ -1320,7 +1322,8 @@ public class MainMenuShopLogic : MonoBehaviour {
                                 MainMenuPoolManager.ReturnButtonShopSubItem( g );
                             }
                         }
-                        if( closeShop ) {
+                        pendingTweens--;
+                        if( closeShop && pendingTweens == 0 ) {
                             ControllerHelper.rootUI.RemoveElement( typeof( MainMenuShop ) );
                         }
                     })
@@ -1328,6 +1331,9 @@ public class MainMenuShopLogic : MonoBehaviour {
                 }
             }
             shopItemGameObjects = null;
+        }
+        if( closeShop && pendingTweens == 0 ) {
+            ControllerHelper.rootUI.RemoveElement( typeof( MainMenuShop ) );
         }
     }
 }
