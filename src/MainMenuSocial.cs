@@ -226,11 +226,14 @@ public class MainMenuSocial : BaseMenuUI
 
             yield return www;
 
-            if (www.texture != null)
+            Texture2D downloaded = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            if (downloaded != null)
             {
-                youtubeThumbnail = www.texture;
+                youtubeThumbnail = downloaded;
                 imageVideoThumbnail.texture = youtubeThumbnail;
             }
+
+            www.Dispose();
         }
         
 		loadingThumbnail = false;
@@ -367,7 +370,12 @@ public class MainMenuSocial : BaseMenuUI
             Debug.Log(socialMediaData.videoLink);
             
             youtubeVideoLink = socialMediaData.videoLink;
+            www.Dispose();
             yield return LoadImageFromUrl(socialMediaData.videoThumbnail);
+        }
+        else
+        {
+            www.Dispose();
         }
     }
 }
