@@ -446,11 +446,15 @@ public class MainMenuWorlds : BaseMenuUI
 					}
 					else
 					{
+						selectedWorldName = string.Empty;
+						worldState = "New";
 						textmeshLabelWorldDetails.text = TextManager.GetText("Invalid World name!");
 					}
 				}
 				else
 				{
+					selectedWorldName = string.Empty;
+					worldState = "New";
 					textmeshLabelWorldDetails.text = TextManager.GetText("Create / Enter a World.");
 				}
 			}
