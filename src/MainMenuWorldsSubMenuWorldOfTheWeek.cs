@@ -245,6 +245,7 @@ public class MainMenuWorldsSubMenuWorldOfTheWeek : BaseMenuUI
         if (string.IsNullOrEmpty(www.error))
         {
             byte[] wwwData = www.bytes;
+            www.Dispose();
             var jsonInfo = JsonUtility.FromJson<WorldJsonInfo>(System.Text.Encoding.UTF8.GetString(wwwData));
 
             string planetName = string.Empty;
@@ -284,17 +285,21 @@ public class MainMenuWorldsSubMenuWorldOfTheWeek : BaseMenuUI
             }
             
             yield return null;
-            if (showWorldOfTheWeekData)
-            {
-                ourMainMenuLogic.HideLoading();
-                mainMenuWorldsSubMenuWorldOfTheWeekUITween = transform.ZKlocalScaleTo(Vector3.one, ourMainMenuLogic.timeMenuTransition).
-                setEaseType(ourMainMenuLogic.animMenuTransition).
-                setContext(this);
+        }
+        else
+        {
+            www.Dispose();
+        }
+        if (showWorldOfTheWeekData)
+        {
+            ourMainMenuLogic.HideLoading();
+            mainMenuWorldsSubMenuWorldOfTheWeekUITween = transform.ZKlocalScaleTo(Vector3.one, ourMainMenuLogic.timeMenuTransition).
+            setEaseType(ourMainMenuLogic.animMenuTransition).
+            setContext(this);
 
-                mainMenuWorldsSubMenuWorldOfTheWeekUITween.start();
+            mainMenuWorldsSubMenuWorldOfTheWeekUITween.start();
 
-                showWorldOfTheWeekData = false;
-            }
+            showWorldOfTheWeekData = false;
         }
     }
 
