@@ -116,7 +116,7 @@ public class MaterialRequirementSlotGridUI : MonoBehaviour {
 
         float scaleFactor = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[blockSizeMultiplier - 1];
         Vector3 sFactor = new Vector3(scaleFactor / parentVisibleScale.x, scaleFactor / parentVisibleScale.y, scaleFactor / parentVisibleScale.z);
-        Vector3 sNegFactor = new Vector3(1 / sFactor.x / parentVisibleScale.x, 1 / sFactor.y / parentVisibleScale.x, 1 / sFactor.z / parentVisibleScale.z);
+        Vector3 sNegFactor = new Vector3(1 / sFactor.x / parentVisibleScale.x, 1 / sFactor.y / parentVisibleScale.y, 1 / sFactor.z / parentVisibleScale.z);
         for (Transform trans = transform.parent; trans != null && trans != parentTransform; trans = trans.parent)
         {
             sFactor = new Vector3(sFactor.x / trans.localScale.x, sFactor.y / trans.localScale.y, sFactor.z / trans.localScale.z);
