@@ -115,7 +115,8 @@ namespace Multiplayer
             {
                 speeds[0] = speeds[1];
                 speeds[1] = speeds[2];
-                speeds[2] = Vector3.Distance(position, lastPosition) / (Time.time - lastTime);
+                float elapsedTime = Time.time - lastTime;
+                speeds[2] = elapsedTime > 0f ? Vector3.Distance(position, lastPosition) / elapsedTime : speeds[1];
 
                 lastPosition = position;
                 lastTime = Time.time;
