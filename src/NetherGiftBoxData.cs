@@ -133,15 +133,17 @@ public class NetherGiftBoxData : WorldItemBase, IGiftBox
 
             //set the amount
             this.itemAmount = amount;
+
+            this.inventoryData = inventoryItemBase;
         }
 
         //add or subtract the amount when its the same key
         else if(GetItemInventoryKey() == itemIk)
         {
             this.itemAmount = this.itemAmount + amount;
-        }
 
-        this.inventoryData = inventoryItemBase;
+            this.inventoryData = inventoryItemBase;
+        }
     }
 
     //removes an item from the giftbox
