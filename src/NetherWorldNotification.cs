@@ -31,7 +31,7 @@ public class NetherWorldNotification : GameplayUISpecialNotification {
                 timer = 0f;
             }
             return;
-        } else if (waitingEvent != null) {
+        } else if (waitingEvent != null && tweenState == MenuTweenState.Hidden) {
             Type type = ControllerHelper.rootUI.GetTopMostMenuItem();
             if (type == typeof(GameplayUI)) {
                 //if this is the player that did the event then don't show it
@@ -51,7 +51,7 @@ public class NetherWorldNotification : GameplayUISpecialNotification {
 
         //Did we already have one in the queue?
         if (tweenState != MenuTweenState.Hidden) {
-            Hide(false);
+            Hide(instant);
         }
             
         Type type = ControllerHelper.rootUI.GetTopMostMenuItem();
