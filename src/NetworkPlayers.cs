@@ -198,6 +198,7 @@ public static class NetworkPlayers {
 
         ControllerHelper.playerNamesManager.AddNewPlayerNameEntry(otherPlayerClientId, newPlayer, isVIP);
 		ControllerHelper.playerNamesManager.UpdatePlayerEntryValues(otherPlayerClientId, userName, "zzz", "FF0FF", countryCode, isVIP, isAdmin, isModerator, isInfluencer);
+        ControllerHelper.playerNamesManager.UpdateStatusIcon(otherPlayerClientId, overHeadStatusIcon);
 
         newPlayer.AddComponent<Multiplayer.SimpleRemoteInterpolation>();
         newPlayer.GetComponent<Multiplayer.SimpleRemoteInterpolation>().userID = otherPlayerClientId;
