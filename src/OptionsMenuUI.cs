@@ -228,7 +228,7 @@ public class OptionsMenuUI : BaseMenuUI
             OptionsMenuUI menu = (OptionsMenuUI)tween.context;
             menu.ShowCompleted();
         };
-        OptionsMenuUIAnimation(Vector2.one * smallScreenScale, topVisiblePos, bottomVisiblePos, MenuTweenState.Visible, false, completionHandler);
+        OptionsMenuUIAnimation(Vector3.one * smallScreenScale, topVisiblePos, bottomVisiblePos, MenuTweenState.Visible, false, completionHandler);
     }
 
     public override bool DoesMenuNeedBlackVeil()
