@@ -79,7 +79,7 @@ public class PatrolBehavior : AIBehavior
                 pauseDuration = storedParameters[2];
                 guardRangeX = (int)storedParameters[3];
                 chargeCooldownInSeconds = storedParameters[4];
-                paused = true;
+                paused = pauseInterval > 0 && pauseDuration > 0;
                 this.pauseTimer = pauseDuration;
                 this.timeSinceLastMapPointUpdateInSeconds = guardMapPointUpdateInterval;
                 return true;
@@ -126,7 +126,7 @@ public class PatrolBehavior : AIBehavior
         }
 
         pauseTimer -= (float)deltaTime;
-        float distance = paused ? 0 : pauseTimer >= 0 ? (float)deltaTime : 0;
+        float distance = paused ? 0 : (pauseTimer >= 0 || pauseInterval <= 0 || pauseDuration <= 0) ? (float)deltaTime : (float)deltaTime + pauseTimer;
         while (pauseTimer < 0 && pauseInterval > 0 && pauseDuration > 0)
         {
             if (paused)
@@ -152,14 +152,14 @@ public class PatrolBehavior : AIBehavior
 
         if (distance > 0)
         {
-            float distanceXLeft = Math.Abs(parentObject.GetVelocityX() * (float)deltaTime);
+            float distanceXLeft = Math.Abs(parentObject.GetVelocityX() * distance);
             float tempVelocityX = parentObject.GetVelocityX();
             float totalMoveDistanceX = 0.0f;
 
             int posY = (int)parentObject.GetY();
             GetNewPositionAndVelocityByDistanceLeft(world, posY, ref tempX, ref distanceXLeft, ref tempVelocityX, ref totalMoveDistanceX);
 
-            parentObject.IncreaseTotalMoveDistance(distanceXLeft);
+            parentObject.IncreaseTotalMoveDistance(totalMoveDistanceX + distanceXLeft);
             parentObject.SetVelocityX(tempVelocityX);
             parentObject.SetX(tempX);
         }
@@ -229,6 +229,7 @@ public class PatrolBehavior : AIBehavior
                         tempX = tempX + distanceX;
 
                         float diffX = Math.Abs(distanceX);
+                        totalMoveDistanceX += diffX;
 
                         distanceXLeft = (Math.Abs(distanceXLeft)) - diffX;
 
