@@ -59,7 +59,7 @@ public class PingPongBehavior : AIBehavior
         float totalMoveDistanceY = 0.0f;
         GetNewPositionAndVelocityByDistanceLeft(world, ref tempX, ref tempY, ref distanceXLeft, ref distanceYLeft, ref tempVelocityX, ref tempVelocityY, ref totalMoveDistanceX, ref totalMoveDistanceY);
 
-        float totalMoveDistance = (float)Math.Sqrt(Math.Pow(distanceXLeft, 2) + Math.Pow(distanceYLeft, 2));
+        float totalMoveDistance = (float)Math.Sqrt(Math.Pow(totalMoveDistanceX + distanceXLeft, 2) + Math.Pow(totalMoveDistanceY + distanceYLeft, 2));
 
         parentObject.IncreaseTotalMoveDistance(totalMoveDistance);
         parentObject.SetVelocity(tempVelocityX, tempVelocityY);
@@ -143,6 +143,9 @@ public class PingPongBehavior : AIBehavior
 
                         float diffX = Math.Abs(distanceX);
                         float diffY = Math.Abs(distanceY);
+
+                        totalMoveDistanceX += diffX;
+                        totalMoveDistanceY += diffY;
 
                         distanceXLeft = (Math.Abs(distanceXLeft)) - diffX;
                         distanceYLeft = (Math.Abs(distanceYLeft)) - diffY;
