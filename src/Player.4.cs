@@ -205,8 +205,8 @@ public partial class Player : MonoBehaviour {
 		if (lastPlayerDirection == Direction.Right) {
 			playerMapPoint.x++;
 			playerMapPoint.x += moreDistance;
-			if (playerMapPoint.x > ControllerHelper.worldController.world.worldSizeX) {
-				playerMapPoint.x = ControllerHelper.worldController.world.worldSizeX;
+			if (playerMapPoint.x >= ControllerHelper.worldController.world.worldSizeX) {
+				playerMapPoint.x = ControllerHelper.worldController.world.worldSizeX - 1;
 			}
 		} else {
 			playerMapPoint.x--;
