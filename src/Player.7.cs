@@ -636,7 +636,7 @@ public partial class Player : MonoBehaviour
         {
             OutgoingMessages.SendPlayPlayerAudioMessage((int)AudioManager.SoundType.GotHitFromBlock, (int)hitFromBlockBlockType);
         }
-        ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.GotHitFromBlock, hitFromBlockBlockType, 0.0f);
+        ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.GotHitFromBlock, hitFromBlockBlockType, isLocalPlayer ? 0.0f : Functions.GetDistanceFromLocalPlayer(myTransform));
     }
 
     public void TakeHitFromOtherPlayer(string strikerUserID, bool doVelocityChange, bool doTakeHitEffect)
