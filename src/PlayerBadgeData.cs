@@ -226,10 +226,17 @@ static public class JsonForPlayerBadgeData
 	{
 		var dict = new Dictionary<string, string>();
 		var items = guttedString.Split(new char[] {','});
+		string lastKey = null;
 		for (int i = 0; i < items.Length; i++)
 		{
-			var keyValuePair = items[i].Split(new char[] {':'});
-			dict.Add(keyValuePair[0], keyValuePair[1]);
+			var keyValuePair = items[i].Split(new char[] {':'}, 2);
+			if (keyValuePair.Length < 2)
+			{
+				if (lastKey != null) dict[lastKey] += "," + items[i];
+				continue;
+			}
+			lastKey = keyValuePair[0];
+			dict[lastKey] = keyValuePair[1];
 		}
 
 		return dict;
