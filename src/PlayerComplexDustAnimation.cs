@@ -83,6 +83,8 @@ public class PlayerComplexDustAnimation : MonoBehaviour
 
     public void StartAnimation()
     {
+        animationArrayIndex = -1;
+
         if(animationArray != null)
         {
             for(int i = 0; i < animationArray.Length; i++)
@@ -118,7 +120,12 @@ public class PlayerComplexDustAnimation : MonoBehaviour
             }
             else if(animationArray[animationArrayIndex].sprites.Length == 1)
             {
+                isPlaying = false;
+                timer = 0.0f;
+                frameIndex = 0;
+
                 spriteRenderer.sprite = animationArray[animationArrayIndex].sprites[0];
+                spriteRenderer.color = visibleColor;
             }
         }
     }
