@@ -32,7 +32,7 @@ public class PlayerData {
 
     //Returns only active days. 0 if player's VIP has expired
     public int GetActiveVIPDays() {
-        int days = Mathf.RoundToInt((float)(StaticPlayer.playerData.vipEndTime - JalvovikTime.Get()).TotalDays);
+        int days = Mathf.RoundToInt((float)(this.vipEndTime - JalvovikTime.Get()).TotalDays);
         return (days < 0 ? 0 : days);
     }
 
@@ -675,10 +675,8 @@ public class PlayerData {
                 inventorySeenItems[idKey] = 1;
                 if (inventoryItemHasSeen != null) {
                     inventoryItemHasSeen(key);
-
-                    OutgoingMessages.SaveItemHasSeen(idKey);
-
                 }
+                OutgoingMessages.SaveItemHasSeen(idKey);
             }
         }
     }
@@ -866,6 +864,7 @@ public class PlayerData {
 
     private void RemoveGems(int removeAmount) {
         gems -= removeAmount;
+        CallGemAmountChanged();
     }
 
     // Animation overriding logic
@@ -1931,7 +1930,7 @@ public class PlayerData {
         }
 
         public int GetAmountRequirementForNextLevel(Achievement achievement) {
-            return this.achievementData[(int)achievement].GetAmountRequirement(this.achievementsCompletedStates[(int)achievement] + 1);
+            return this.achievementData[(int)achievement].GetAmountRequirement(this.achievementsCompletedStates[(int)achievement]);
         }
 
         public int GetAmountRequirementForLevel(Achievement achievement, byte lvl) {
@@ -1963,7 +1962,7 @@ public class PlayerData {
 
         public bool CouldCompleteNextLevel(Achievement achievement, int amount) {
             byte nextLvl = (byte)(this.achievementsCompletedStates[(int)achievement] + 1);
-            if (amount >= this.achievementData[(int)achievement].GetAmountRequirement(nextLvl)) {
+            if (amount >= this.achievementData[(int)achievement].GetAmountRequirement(nextLvl - 1)) {
                 return true;
             }
 
