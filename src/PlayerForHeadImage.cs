@@ -162,7 +162,7 @@ public class PlayerForHeadImage:MonoBehaviour
             SetPlayerOtherHueSatBright (ConfigData.playerNormalOtherHueSatBright);
         }
 
-        if (ConfigData.ShouldChangeHeadAnimationByMask (playerData.GetPlayerHotSpot ((int)AnimationHotSpots.Mask))) {
+        if (playerData != null && ConfigData.ShouldChangeHeadAnimationByMask (playerData.GetPlayerHotSpot ((int)AnimationHotSpots.Mask))) {
             playerHeadAnimator.Play (ConfigData.GetFaceAnimation (playerData.defaultFaceAnimationIndex), 0f, 0f, 0f, 0);
         } else {
             playerHeadAnimator.Play (ConfigData.playerHeadAnimationWhenMaskShouldNotChangeIt, 0f, 0f, 0f, 0);
