@@ -78,7 +78,7 @@ public class PlayerInfoUI : BaseMenuUI
         SetVIPInfo();
         SetXPInfo();
         SetAchievementsInfo();
-        playerRendererForUI.Activate();
+        if(playerRendererForUI != null) playerRendererForUI.Activate();
     }
 
     void OnDisable ()
