@@ -76,6 +76,9 @@ public class PlayerListsUI : BaseMenuUI
     private bool updatingWorldPlayersTab = false;
     private bool updatingFriendsTab = false;
 
+    private Coroutine worldPlayersFacesCoroutine;
+    private Coroutine friendsFacesCoroutine;
+
     private System.Action showCompletedCoroutineAction;
 
     protected override void FindOwnComponents()
@@ -141,16 +144,25 @@ public class PlayerListsUI : BaseMenuUI
     {
         if(gameObject.activeSelf)
         {
-            StartCoroutine(UpdateFaces(tab));
+            StartFaceCoroutine(tab);
         }
         else
         {
             if(showCompletedCoroutineAction == null)
             {
                 PlayerListsTab lambdaTab = tab;
-                showCompletedCoroutineAction = () => { StartCoroutine(UpdateFaces(lambdaTab)); };
+                showCompletedCoroutineAction = () => { StartFaceCoroutine(lambdaTab); };
             }
         }
+    }
+
+    private void StartFaceCoroutine(PlayerListsTab tab)
+    {
+        bool friendsTab = tab == friendsUI;
+        if (friendsTab ? updatingFriendsTab : updatingWorldPlayersTab) return;
+        Coroutine routine = StartCoroutine(UpdateFaces(tab));
+        if (friendsTab) friendsFacesCoroutine = routine;
+        else worldPlayersFacesCoroutine = routine;
     }
 
     IEnumerator UpdateFaces(PlayerListsTab tab)
@@ -203,13 +215,13 @@ public class PlayerListsUI : BaseMenuUI
     {
         if (updatingFriendsTab)
         {
-            StopCoroutine(UpdateFaces(friendsUI));
+            StopCoroutine(friendsFacesCoroutine);
             updatingFriendsTab = false;
         }
 
         if (updatingWorldPlayersTab)
         {
-            StopCoroutine(UpdateFaces(worldPlayersUI));
+            StopCoroutine(worldPlayersFacesCoroutine);
             updatingWorldPlayersTab = false;
         }
 
@@ -323,13 +335,13 @@ public class PlayerListsUI : BaseMenuUI
     {
         if (updatingFriendsTab)
         {
-            StopCoroutine(UpdateFaces(friendsUI));
+            StopCoroutine(friendsFacesCoroutine);
             updatingFriendsTab = false;
         }
 
         if (updatingWorldPlayersTab)
         {
-            StopCoroutine(UpdateFaces(worldPlayersUI));
+            StopCoroutine(worldPlayersFacesCoroutine);
             updatingWorldPlayersTab = false;
         }
 
