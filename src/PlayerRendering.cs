@@ -70,8 +70,8 @@ public class PlayerRendering : MonoBehaviour
 
 	public Vector2 GetPlayerRenderHelperTextureOffset( int index )
 	{
-		// The x offset is index/8, for example 0.375 for index 3; y is always 0.
-		return new Vector2(playerTextureWidth*0.01f*index/(renderingTextureWidth*0.01f), 0);
+		// The x offset is (index%8)/8 and the y offset (index/8)/8, for example 0.375 and 0 for index 3.
+		return new Vector2(playerTextureWidth*0.01f*(index%cols)/(renderingTextureWidth*0.01f), playerTextureHeight*0.01f*(index/cols)/(renderingTextureHeight*0.01f));
 	}
 
 	public Vector2 GetPlayerRenderHelperTextureScale()
