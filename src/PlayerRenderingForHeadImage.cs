@@ -77,7 +77,8 @@ public class PlayerRenderingForHeadImage : MonoBehaviour
 
 		// Pivot at the bottom-left corner. The sprite is kept in the entry so that later cache
 		// hits need no render.
-		playerHeadStorages[currentPlayerHeadStoragesIndex].sprite = Sprite.Create( playerHeadStorages[currentPlayerHeadStoragesIndex].texture2D, new Rect(0, 0, playerHeadStorages[currentPlayerHeadStoragesIndex].texture2D.width, playerHeadStorages[currentPlayerHeadStoragesIndex].texture2D.height), new Vector2(0,0), PixelPerfect.pixelsPerUnit );
+		if( playerHeadStorages[currentPlayerHeadStoragesIndex].sprite == null || playerHeadStorages[currentPlayerHeadStoragesIndex].sprite.texture != playerHeadStorages[currentPlayerHeadStoragesIndex].texture2D )
+			playerHeadStorages[currentPlayerHeadStoragesIndex].sprite = Sprite.Create( playerHeadStorages[currentPlayerHeadStoragesIndex].texture2D, new Rect(0, 0, playerHeadStorages[currentPlayerHeadStoragesIndex].texture2D.width, playerHeadStorages[currentPlayerHeadStoragesIndex].texture2D.height), new Vector2(0,0), PixelPerfect.pixelsPerUnit );
 
 		image.sprite = playerHeadStorages[currentPlayerHeadStoragesIndex].sprite;
 
@@ -105,7 +106,7 @@ public class PlayerRenderingForHeadImage : MonoBehaviour
 				playerHeadStorages[i].defaultFaceAnimationIndex == playerData.defaultFaceAnimationIndex )
 			{
 				// gear worn check, need to iterate array to compare every element
-				bool hotSpotsSame = true;
+				bool hotSpotsSame = playerHeadStorages[i].hotSpotsBlockTypes.Length == playerData.hotSpotsBlockTypes.Length;
 				// The gear arrays are compared element by element. A length mismatch, or any
 				// differing block type such as stored [A, B] against [A, C], forces a new render.
 				for( int j = 0; j < playerHeadStorages[i].hotSpotsBlockTypes.Length; j++ )
