@@ -44,8 +44,9 @@ public class PlayerRenderingForUI : MonoBehaviour
 
 		myTexture.Apply( false );
 
-		// A new sprite is created on every rendered frame while the rig is active.
-		spriteRenderer.sprite = Sprite.Create( myTexture, new Rect(0, 0, myTexture.width, myTexture.height), new Vector2(0,0), PixelPerfect.pixelsPerUnit );
+		// The sprite is created once and reused, since it shares the texture updated above.
+		if ( spriteRenderer.sprite == null || spriteRenderer.sprite.texture != myTexture )
+			spriteRenderer.sprite = Sprite.Create( myTexture, new Rect(0, 0, myTexture.width, myTexture.height), new Vector2(0,0), PixelPerfect.pixelsPerUnit );
 
 		image.sprite = spriteRenderer.sprite;
 
