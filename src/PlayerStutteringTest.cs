@@ -27,6 +27,8 @@ public class PlayerStutteringTest : MonoBehaviour
 	/// </summary>
 	private bool directionFlag = true;
 
+	private bool _jumpPressed;
+
 	void Awake()
 	{
 		_controller = GetComponent<Prime31.CharacterController2D>();
@@ -52,6 +54,12 @@ public class PlayerStutteringTest : MonoBehaviour
 	void onTriggerExitEvent( Collider2D col )
 	{
 		Debug.Log( "onTriggerExitEvent: " + col.gameObject.name );
+	}
+	
+	void Update()
+	{
+		if( Input.GetKeyDown( KeyCode.UpArrow ) )
+			_jumpPressed = true;
 	}
 	
 	void FixedUpdate()
@@ -81,12 +89,13 @@ public class PlayerStutteringTest : MonoBehaviour
 			normalizedHorizontalSpeed = 0;
 		}
 		
-		if( _controller.isGrounded && Input.GetKeyDown( KeyCode.UpArrow ) ) 
+		if( _controller.isGrounded && _jumpPressed ) 
 		{
 			// The launch speed that reaches jumpHeight under this gravity: sqrt(2 * 3 * 25), about
 			// 12.25, with the defaults.
 			_velocity.y = Mathf.Sqrt( 2f * jumpHeight * -gravity );
 		}
+		_jumpPressed = false;
 		
 		// apply horizontal speed smoothing it. dont really do this with Lerp. Use SmoothDamp or something that provides more control
 		var smoothedMovementFactor = _controller.isGrounded ? groundDamping : inAirDamping; // how fast do we change direction?
