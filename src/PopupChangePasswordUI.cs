@@ -82,6 +82,7 @@ public class PopupChangePasswordUI : BaseMenuUI
             if (this.helperBubbleUserPassword != null)
             {
                 MainMenuPoolManager.ReturnHelperBubble(this.helperBubbleUserPassword);
+                this.helperBubbleUserPassword = null;
             }
             MainMenuLogic.GetInstance().HideChangePasswordWindow();
             LoadingScreenController.ShowLoading("Loading", false, string.Empty, 0f, true);
@@ -194,6 +195,7 @@ public class PopupChangePasswordUI : BaseMenuUI
         if (this.helperBubbleUserPassword != null)
         {
             MainMenuPoolManager.ReturnHelperBubble(this.helperBubbleUserPassword);
+            this.helperBubbleUserPassword = null;
         }
         if (nameValidity != NameValidity.Valid)
         {
@@ -227,6 +229,7 @@ public class PopupChangePasswordUI : BaseMenuUI
         if (this.helperBubbleUserPassword != null)
         {
             MainMenuPoolManager.ReturnHelperBubble(this.helperBubbleUserPassword);
+            this.helperBubbleUserPassword = null;
         }
         if (nameValidity != NameValidity.Valid)
         {
