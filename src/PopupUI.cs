@@ -226,8 +226,9 @@ public class PopupUI : BaseMenuUI
 
 		if (positiveButtonAction != null)
 		{
-			positiveButtonAction.Invoke();
+			var action = positiveButtonAction;
 			positiveButtonAction = null;
+			action.Invoke();
 		}
 
 		ClosePopup();
