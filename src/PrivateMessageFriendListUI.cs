@@ -60,6 +60,8 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 
 	private bool updatingFaces;
 
+	private Coroutine updateFacesCoroutine;
+
 	private static string selectedFriendId;
 
 	private Dictionary<string, PlayerData> playerDatas;
@@ -135,13 +137,19 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 	{
 		if (base.gameObject.activeSelf)
 		{
-			StartCoroutine(UpdateFaces());
+			if (!updatingFaces)
+			{
+				updateFacesCoroutine = StartCoroutine(UpdateFaces());
+			}
 		}
 		else if (showCompletedCoroutineAction == null)
 		{
 			showCompletedCoroutineAction = delegate
 			{
-				StartCoroutine(UpdateFaces());
+				if (!updatingFaces)
+				{
+					updateFacesCoroutine = StartCoroutine(UpdateFaces());
+				}
 			};
 		}
 	}
@@ -170,7 +178,10 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 	{
 		if (updatingFaces)
 		{
-			StopCoroutine(UpdateFaces());
+			if (updateFacesCoroutine != null)
+			{
+				StopCoroutine(updateFacesCoroutine);
+			}
 			updatingFaces = false;
 		}
 		base.transform.localScale = hiddenScale;
@@ -261,7 +272,10 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 	{
 		if (updatingFaces)
 		{
-			StopCoroutine(UpdateFaces());
+			if (updateFacesCoroutine != null)
+			{
+				StopCoroutine(updateFacesCoroutine);
+			}
 			updatingFaces = false;
 		}
 		ControllerHelper.rootUI.OnOrOffMenu(typeof(PrivateMessageFriendListUI));
@@ -286,6 +300,7 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 			}
 		}
 		Button button = elementParent.Find("Button").GetComponent<Button>();
+		button.onClick.RemoveAllListeners();
 		button.onClick.AddListener(delegate
 		{
 			PlayerSelectedClicked(playerIdAndNameSplitted[1], playerIdAndNameSplitted[0]);
