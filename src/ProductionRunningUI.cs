@@ -158,6 +158,7 @@ public class ProductionRunningUI : BaseMenuUI
         bodyLabel2.text = bodyText2;
 
         positiveButtonGemIcon.gameObject.SetActive(true);
+        progressBarAnimation.gameObject.SetActive(true);
 
 
         if (productionInfo != null)
