@@ -24,7 +24,7 @@ public class ProjectileCollidingBehavior : AIBehavior
             parentObject.SetVelocity(0);
         }
         this.waiting = true;
-        parentObject.GetProjectileData().SetWaiting(waiting);
+        if (parentObject.GetProjectileData() != null) parentObject.GetProjectileData().SetWaiting(waiting);
     }
 
     protected override void StopAction()
