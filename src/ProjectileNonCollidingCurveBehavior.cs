@@ -29,7 +29,10 @@ public class ProjectileNonCollidingCurveBehavior : AIBehavior
         }
         this.initialWaitTimer = initialWaitTimeInSeconds;
         this.waiting = true;
-        parentObject.GetProjectileData().SetWaiting(waiting);
+        if (parentObject.GetProjectileData() != null)
+        {
+            parentObject.GetProjectileData().SetWaiting(waiting);
+        }
     }
 
     protected override void StopAction()
