@@ -139,7 +139,7 @@ public class QuestGiverUI : BaseMenuUI {
             }
 
             yield return new WaitUntil(waitPredicate);
-            retry = tries > 0;
+            retry = !success && tries > 0;
         }
 
         if (!success)
@@ -326,7 +326,7 @@ public class QuestGiverUI : BaseMenuUI {
             questGiverUI.HideCompleted();
         };
 
-        QuestGiverUIAnimation(hiddeScale, MenuTweenState.Visible, false, doAfter);
+        QuestGiverUIAnimation(hiddeScale, MenuTweenState.Hidden, false, doAfter);
     }
 
 
