@@ -219,12 +219,13 @@ public static class QuestGivers
 			Dictionary<string, QuestGivers.QuestItem> completeRequirements = this.GetCompleteRequirements();
 			using (Dictionary<string, QuestGivers.QuestItem>.Enumerator enumerator = completeRequirements.GetEnumerator())
 			{
-				if (enumerator.MoveNext())
+				while (enumerator.MoveNext())
 				{
 					KeyValuePair<string, QuestGivers.QuestItem> keyValuePair = enumerator.Current;
 					if (keyValuePair.Value.amount > 0)
 					{
 						result = true;
+						break;
 					}
 					else
 					{
