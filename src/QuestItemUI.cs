@@ -89,7 +89,7 @@ public class QuestItemUI : MonoBehaviour {
 
 		short playerHas = StaticPlayer.playerData.GetCount(PlayerData.InventoryKey.IntToInventoryKey(invKeyInt));
 		if (progressBar != null) {
-			progressBar.SetProgress((float)StaticPlayer.playerData.GetCount(PlayerData.InventoryKey.IntToInventoryKey(invKeyInt)) / (float)itemAmount);
+			progressBar.SetProgress(itemAmount > 0 ? (float)StaticPlayer.playerData.GetCount(PlayerData.InventoryKey.IntToInventoryKey(invKeyInt)) / (float)itemAmount : 1f);
 		}
 		if (progressText != null) {
 			progressText.text = TextManager.SeparateThousandsWithSpaces(Mathf.Min(playerHas, itemAmount)) + " / " + TextManager.SeparateThousandsWithSpaces(itemAmount);
