@@ -177,7 +177,7 @@ public class QuestNPC : MonoBehaviour
 
 	public bool ShouldBodyLookAtPlayer()
 	{
-		return this.bodyAnimationIndex >= 0 && this.bodyAnimationIndex < this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations.Length && this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations[this.bodyAnimationIndex].shouldLookAtPlayer;
+		return this.bodyAnimationIndex >= 0 && this.questNPCVisualTypeIndex < this.questNPCParts.Length && this.bodyAnimationIndex < this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations.Length && this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations[this.bodyAnimationIndex].shouldLookAtPlayer;
 	}
 
 	public void PlayBodyAnimation(QuestNPC.QuestNPCBodyAnimationType questNPCBodyAnimation, float changeAnimationAfterTime = 0f, QuestNPC.QuestNPCBodyAnimationType questNPCNextBodyAnimation = QuestNPC.QuestNPCBodyAnimationType.Idle)
@@ -268,9 +268,9 @@ public class QuestNPC : MonoBehaviour
 			{
 				if (this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations[this.bodyAnimationIndex].useEyeLidsBlink)
 				{
-					this.eyeLids.transform.localPosition = this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations[this.bodyAnimationIndex].eyeLidsOffset;
 					if (this.eyeLids != null)
 					{
+						this.eyeLids.transform.localPosition = this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations[this.bodyAnimationIndex].eyeLidsOffset;
 						this.eyeLids.SetActive(true);
 					}
 					this.doEyeLidsBlinkCooldownCounter = ConfigData.eyeLidsBlinkTime;
