@@ -37,7 +37,10 @@ public class QuestNPCRenderingForUI : MonoBehaviour
 		RenderTexture.active = this.renderingCamera.targetTexture;
 		this.myTexture.ReadPixels(this.readPixelsRect, 0, 0, false);
 		this.myTexture.Apply(false);
-		this.spriteRenderer.sprite = Sprite.Create(this.myTexture, new Rect(0f, 0f, (float)this.myTexture.width, (float)this.myTexture.height), new Vector2(0f, 0f), (float)PixelPerfect.pixelsPerUnit);
+		if (this.spriteRenderer.sprite == null || this.spriteRenderer.sprite.texture != this.myTexture)
+		{
+			this.spriteRenderer.sprite = Sprite.Create(this.myTexture, new Rect(0f, 0f, (float)this.myTexture.width, (float)this.myTexture.height), new Vector2(0f, 0f), (float)PixelPerfect.pixelsPerUnit);
+		}
 		this.image.sprite = this.spriteRenderer.sprite;
 		this.myMaterial.SetTexture("_MainTex", this.myTexture);
 	}
