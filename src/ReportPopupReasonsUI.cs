@@ -183,7 +183,6 @@ public class ReportPopupReasonsUI : BaseMenuUI
 
 	public override void HardwareBackButtonPressed()
 	{
-		ControllerHelper.audioManager.PlayButtonClick();
 		NegativeButtonClicked();
 	}
 
