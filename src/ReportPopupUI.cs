@@ -139,7 +139,11 @@ public class ReportPopupUI : BaseMenuUI
 			rpp.HideCompleted();
 		};
 
-		ReportPopupUIAnimation(hiddenScale, MenuTweenState.Hidden, false, example1);
+		ReportPopupUIAnimation(hiddenScale, MenuTweenState.Hidden, doInstant, example1);
+		if (doInstant)
+		{
+			HideCompleted();
+		}
 	}
 
 	protected override IEnumerator DoShowAnimation(bool doInstant = false)
@@ -152,7 +156,7 @@ public class ReportPopupUI : BaseMenuUI
 			rpp.ShowCompleted();
 		};
 
-		ReportPopupUIAnimation(visibleScale, MenuTweenState.Visible, false, example1);
+		ReportPopupUIAnimation(visibleScale, MenuTweenState.Visible, doInstant, example1);
 	}
 
 	private void ReportPopupUIAnimation(Vector3 newLocalScale, MenuTweenState newState, bool forced, System.Action<ITween<Vector3>> doAfterTween)
