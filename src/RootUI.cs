@@ -516,7 +516,13 @@ public class RootUI : MonoBehaviour
             if(blackVeilUITweens[blackVeilLayer] != null) {
                 blackVeilUITweens[blackVeilLayer].stop(true);
             }
-            blackVeilGraphics[blackVeilLayer].ImageAlphaTo(newAlpha, 0.3f);
+            ITween<float> instantTween = blackVeilGraphics[blackVeilLayer].ImageAlphaTo(newAlpha, 0.3f);
+            instantTween.setContext(this);
+            Color instantColor = blackVeilGraphics[blackVeilLayer].color;
+            instantColor.a = newAlpha;
+            blackVeilGraphics[blackVeilLayer].color = instantColor;
+            if(doAfterTween != null)
+                doAfterTween(instantTween);
         } else {
             blackVeilUITweens[blackVeilLayer] = blackVeilGraphics[blackVeilLayer].ImageAlphaTo(newAlpha, 0.3f);
             if(doAfterTween != null)
