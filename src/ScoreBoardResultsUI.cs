@@ -185,6 +185,7 @@ public class ScoreBoardResultsUI : BaseMenuUI {
 							go.localScale = Vector3.one;
 							scoreSlots[i] = new ScoreBoardSlot(go);
 							scoreSlots[i].SetUIElement(go);
+							scoreBoardSlot = scoreSlots[i];
 						}
 					}
 					Action<string> onXClickAction = null;
@@ -208,6 +209,9 @@ public class ScoreBoardResultsUI : BaseMenuUI {
 					scoreBoardSlot.RefreshUI(i);
 				} else {
 					Debug.LogWarning("Player Data not found for Score Board ID " + scorePairs[i].userId);
+					if (i < scoreSlots.Count) {
+						scoreSlots[i].ClearData();
+					}
 					continue;
 				}
 			}
