@@ -150,6 +150,7 @@ public class ScreenEffect : MonoBehaviour {
 
 		if (GUI.Button(new Rect(Screen.width * 0.65f, Screen.height * offset, Screen.width * 0.2f, Screen.height * 0.07f), "Effect: \n" + multiplierX + ", " + multiplierY + ", " + multiplierZ)) {
 			isLightningActive = false;
+			StopAllCoroutines();
 			StartAnimation();
 		}
 
@@ -162,6 +163,8 @@ public class ScreenEffect : MonoBehaviour {
 
 		if (GUI.Button(new Rect(Screen.width * 0.25f, Screen.height * offset, Screen.width * 0.2f, Screen.height * 0.07f), "Default")) {
 			isLightningActive = false;
+			StopAllCoroutines();
+			isAnimating = false;
 			SetToDefault();
 		}
 	}
