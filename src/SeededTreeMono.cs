@@ -149,10 +149,10 @@ public class SeededTreeMono : MonoBehaviour
     int CalculateWaitTimeInSecondsForNextGrowthStep()
     {
         DateTime growthStart = seedData.growthEndTime.AddSeconds(-seedData.growthDurationInSeconds);
-        int secondsPast = 0;
-        if (currentStep == TreeGrowthSteps.FirstStep) { secondsPast = (int)(0.25 * seedData.growthDurationInSeconds); }
-        else if (currentStep == TreeGrowthSteps.SecondStep) { secondsPast = (int)(0.50 * seedData.growthDurationInSeconds); }
-        else if (currentStep == TreeGrowthSteps.ThirdStep) { secondsPast = (int)(0.75 * seedData.growthDurationInSeconds); }
+        double secondsPast = 0;
+        if (currentStep == TreeGrowthSteps.FirstStep) { secondsPast = 0.25 * seedData.growthDurationInSeconds; }
+        else if (currentStep == TreeGrowthSteps.SecondStep) { secondsPast = 0.50 * seedData.growthDurationInSeconds; }
+        else if (currentStep == TreeGrowthSteps.ThirdStep) { secondsPast = 0.75 * seedData.growthDurationInSeconds; }
         else if (currentStep == TreeGrowthSteps.FourthStep) { secondsPast = (int)(seedData.growthDurationInSeconds); }
         DateTime nextGrowthTime = growthStart.AddSeconds(secondsPast);
         return (int)Math.Ceiling((nextGrowthTime - JalvovikTime.Get()).TotalSeconds);
