@@ -214,7 +214,8 @@ public class SelectExpressionUI : BaseMenuUI
 
         if (doInstant)
         {
-            this.transform.localScale = visibleScale;
+            this.transform.localScale = hiddenScale;
+            HideCompleted();
         }
         else
         {
