@@ -317,6 +317,7 @@ public class SelectPlayerFromWorldUI : BaseMenuUI
 		elementParent.Find("Location").GetComponent<TextMeshProUGUI>().text = worldNameText;
 
 		Button elementButton = elementParent.Find("Button").GetComponent<Button>();
+		elementButton.onClick.RemoveAllListeners();
 		elementButton.onClick.AddListener(() => PlayerSelectedClicked(playerIdSplitted[0]));
 
 		if (uiSpriteStorage != null)
@@ -416,6 +417,8 @@ public class SelectPlayerFromWorldUI : BaseMenuUI
 		ControllerHelper.audioManager.PlayButtonClick();
 
 		var networkPlayer = NetworkPlayers.GetNetworkPlayerData(playerId);
+		if (networkPlayer == null)
+			return;
 		if(networkPlayer.GetPlayerExperienceLevel() < ConfigData.worldLockTradeExperienceLevelLimit)
 		{
 			ControllerHelper.notificationController.MakeUINotification(NotificationController.NotificationType.WorldLockTradePlayerExperienceLevelTooLow, transform);
