@@ -107,7 +107,7 @@ public class SettingsUI : BaseMenuUI
 
         public void ToggleState()
         {
-            int newState = (state + 1) % stateTexts.Length;
+            int newState = (state - minValue + 1) % stateTexts.Length;
             SetState(newState + minValue);
         }
 
@@ -345,11 +345,13 @@ public class SettingsUI : BaseMenuUI
             {
                 if (slotSizes[slots[i]] == recommendedSlotSize)
                 {
-                    slotSizeSetting = i;
+                    slotSizeSetting = slots[i];
                     break;
                 }
             }
         }
+        if (slotSizeSetting > slots[slots.Length - 1])
+            slotSizeSetting = slots[slots.Length - 1];
         tabItems[(int)TabItems.ITEM_SLOTSIZE] = new TabItem(this, "GameSettingsTab/ScrollView/ItemContainer/ItemGroupSlotSize", slotSizeSetting, slotSizeNames, new string[] { "Toggle" }, minValue: slots[0], type: TabItem.Type.MultiState);
     }
 
