@@ -271,6 +271,7 @@ public class SimpleBluePopupUI : BaseMenuUI {
       string popupImageName = "", System.Action<SimpleBluePopupUI> closedEvent = null) {
     //Since the UI is static we wipe whatever information currently exists in it.
     SetInfo(topicText, bodyText, bottomText1, bottomText2, popupImageName);
+    SetRibbonText(string.Empty);
 
     if (ControllerHelper.rootUI != null) {
       ControllerHelper.rootUI.OnOrOffMenu(typeof(SimpleBluePopupUI));
@@ -423,8 +424,8 @@ public class SimpleBluePopupUI : BaseMenuUI {
     diamondCompleted++;
     ControllerHelper.audioManager.PlaySFX(prizeReceivedSound);
     if (diamondCompleted >= diamondForAnim.Count) {
-      for (int i = diamondForAnim.Count - 1; i > 0; --i) {
-        DestroyImmediate(diamondForAnim[i]);
+      for (int i = diamondForAnim.Count - 1; i >= 0; --i) {
+        DestroyImmediate(diamondForAnim[i].gameObject);
       }
       if (prizeAnimationCompleted != null) {
         prizeAnimationCompleted(this);
@@ -563,6 +564,7 @@ public class SimpleBluePopupUI : BaseMenuUI {
   public static void SetInfo(string topicText, string bodyText, string bottomText1, string bottomText2,
                              string popupImageName = "") {
     SimpleBluePopupUI.popupImageName = popupImageName;
+    popupSprite = null;
     if (!popupImageName.Equals(string.Empty)) {
       var path = "Textures/" + popupImageName;
       var sprite = Resources.Load<Sprite>(path);
