@@ -374,6 +374,10 @@ public class SliderUI : BaseMenuUI
             item += " Seed";
         }
 
+        body = String.Empty;
+        sourceString = "Your inventory:";
+        destinationString = String.Empty;
+
         currentInventoryItem = ik;
         initialBlockAmount = initialAmount;
         maxBlockAmount = maxAmount;
