@@ -110,6 +110,10 @@ public class SliderUIForBanDuration : BaseMenuUI
         topicText.text = topic;
         reasonText.text = reasonTextValue;
         recommentedBanTimeText.text = recommentedBanTimeTextValue;
+        numberSlider.minValue = minAmount;
+        numberSlider.maxValue = maxAmount;
+        maxAmountText.text = "" + maxAmount;
+        minAmountText.text = "" + minAmount;
         numberSlider.value = initialAmount;
         sliderFloatAmountText.text = "" + initialAmount;
         NewSliderValueSet();
@@ -121,6 +125,14 @@ public class SliderUIForBanDuration : BaseMenuUI
 
             this.switchToHoursButtonTextObject.SetActive(false);
             this.switchToDaysButtonTextObject.SetActive(false);
+        }
+        else
+        {
+            this.switchToHoursButtonObject.SetActive(true);
+            this.switchToDaysButtonObject.SetActive(true);
+
+            this.switchToHoursButtonTextObject.SetActive(true);
+            this.switchToDaysButtonTextObject.SetActive(true);
         }
     }
 
@@ -277,7 +289,7 @@ public class SliderUIForBanDuration : BaseMenuUI
         numberSlider.minValue = minAmount;
         numberSlider.maxValue = newMax;
         numberSlider.value = initialAmount;
-        sliderFloatAmountText.text = "" + initialAmount;
+        NewSliderValueSet();
         maxAmountText.text = "" + newMax;
         minAmountText.text = "" + minAmount;
     }
