@@ -108,12 +108,15 @@ public class SocialVideoButton : MonoBehaviour {
             {
                 yield return null;
             }
-            if (www.texture != null)
+            Texture2D downloaded = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            if (downloaded != null)
             {
+                Destroy(downloaded);
                 www.LoadImageIntoTexture(texture);
                 thumbNail.texture = texture;
                 thumbNail.color = Color.white;
             }
+            www.Dispose();
         }
         loadThumbnail = false;
     }
