@@ -23,7 +23,7 @@ public class TextBubble: SimpleBubble {
 
 	public override void UpdateScaleOnZoom() {
 		if (tweenState != BubbleTweenState.Hidden && tweenState != BubbleTweenState.Hiding)
-			bubbleBase.localScale = shownScale * FloatingUIElementUtility.GetTextZoomScale(FloatingUIElementUtility.FloatTextTypes.Buttons);
+			bubbleBase.localScale = shownScale * FloatingUIElementUtility.GetTextZoomScale(FloatingUIElementUtility.FloatTextTypes.SpeechBubbles);
 	}
 
 	private void LockHorizontally(bool lockSize = true) {
