@@ -345,7 +345,6 @@ public class AdminToolsBanPlayerFromGameUI : BaseMenuUI {
     }
 
     public override void HardwareBackButtonPressed() {
-        ControllerHelper.audioManager.PlayButtonClick();
         NegativeButtonClicked();
     }
 
