@@ -326,7 +326,6 @@ public class AdminToolsBanPlayerFromWorldUI : BaseMenuUI
 
 	public override void HardwareBackButtonPressed()
 	{
-		ControllerHelper.audioManager.PlayButtonClick();
 		NegativeButtonClicked();
 	}
 
