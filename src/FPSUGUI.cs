@@ -25,6 +25,10 @@ public class FPSUGUI : MonoBehaviour
 
     void Update()
     {
+        if (Time.deltaTime <= 0f)
+        {
+            return;
+        }
         timeleft -= Time.deltaTime;
         // Sums the per-frame rates scaled by timeScale, so halving timeScale halves the value
         // shown.
