@@ -246,7 +246,7 @@ public class ItemGiftBoxUI : BaseMenuUI
 			{
 				t += time*Time.deltaTime*direction;
 				slotBG.color = Color.Lerp(startColor, endColor, t);
-				if(t > 1 || t < 0) direction *= -1;
+				if(t > 1 || t < 0) { t = Mathf.Clamp01(t); direction *= -1; }
 				yield return null;
 			}
 			glowAnimationPlaying = false;
