@@ -46,7 +46,7 @@ public class TopLevelSlotWithProgress : MonoBehaviour
 		var newSlotLocalScale = new Vector3(scaleVectorFloat / parentVisibleScale.x, scaleVectorFloat / parentVisibleScale.y, scaleVectorFloat / parentVisibleScale.z);
 
 		// Update the scale of the item image based on the slot local scale and screen size  - use localScale so we can do certain multiplications
-		var newItemLocalScale = new Vector3( 1.0f / newSlotLocalScale.x / parentVisibleScale.x, 1.0f / newSlotLocalScale.y /parentVisibleScale.x, 1.0f / newSlotLocalScale.z / parentVisibleScale.z);
+		var newItemLocalScale = new Vector3( 1.0f / newSlotLocalScale.x / parentVisibleScale.x, 1.0f / newSlotLocalScale.y /parentVisibleScale.y, 1.0f / newSlotLocalScale.z / parentVisibleScale.z);
 
 		// Multiplying by the slot scale again leaves the item's x scale at 1 /
 		// parentVisibleScale.x, for example 2 for a parent at 0.5. The item is a child of the
