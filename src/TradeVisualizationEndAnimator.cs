@@ -87,7 +87,7 @@ public class TradeVisualizationEndAnimator : MonoBehaviour
 				spriteRenderer.sprite = sprites[0];
 			}
 
-			offsetTweenTime = sprites.Length * animationSpeed;
+			offsetTweenTime = sprites.Length;
 			myGameObject.SetActive(true);
 		}
 	}
