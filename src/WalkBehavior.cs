@@ -51,7 +51,7 @@ public class WalkBehavior : AIBehavior
 
         GetNewPositionAndVelocityByDistanceLeft(world, y, ref newX, ref distance, ref newVelX, ref newDistanceMoved);
 
-        parentObject.IncreaseTotalMoveDistance(distance);
+        parentObject.IncreaseTotalMoveDistance(newDistanceMoved + distance);
         parentObject.SetVelocityX(newVelX);
         parentObject.SetX(newX);
 
@@ -128,6 +128,7 @@ public class WalkBehavior : AIBehavior
                             tempX = tempX + finalX;
 
                             float moveDistanceReal = Math.Abs(finalX);
+                            totalMoveDistanceX += moveDistanceReal;
 
                             distanceXLeft = Math.Abs(distanceXLeft) - moveDistanceReal;
                             distanceXLeft = Math.Abs(distanceXLeft);
