@@ -45,10 +45,10 @@ public class HalloweenTowerClientCustomData : WorldRandomEventClientCustomData
 
     public sealed override void EventGiftBoxAccessed(Vector2i mapPoint, CollectableData items)
     {
-        for (int i = 0; i < giftBoxModuleData.Count; i++)
+        for (int i = 0; i < giftBoxModuleData.Count || (i == 0 && mapPoint.y > towerMaxY); i++)
         {
             bool onlyConsiderSecondPart = mapPoint.y > towerMaxY;
-            if (!((giftBoxModuleData[i].x <= mapPoint.y && mapPoint.y < (giftBoxModuleData[i].x + giftBoxModuleData[i].y)) || onlyConsiderSecondPart))
+            if (!(onlyConsiderSecondPart || (giftBoxModuleData[i].x <= mapPoint.y && mapPoint.y < (giftBoxModuleData[i].x + giftBoxModuleData[i].y))))
                 continue;
 
             if (accessedBoxes == null)
