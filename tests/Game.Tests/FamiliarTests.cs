@@ -49,6 +49,30 @@ public class FamiliarTests
         Assert.True(start.RunUntil(() => popup.GetTweenState() == MenuTweenState.Hidden, 2f), "the popup stays");
     }
 
+    // The back button on the production question cancels it: nothing is spent.
+    [Fact]
+    public void BackOnTheFoodMachinesQuestionCancelsTheProduction()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var mapPoint = PutMachine(start, World.BlockType.FAMFoodMachine);
+            Give(start, sand, 3);
+            Give(start, soilSeed, 1);
+            Assert.True(start.RunUntil(WorldSteps.InWorld, 20f), "not in the world");
+
+            WrenchTests.TakeWrench(start);
+            WrenchTests.Tap(start, mapPoint);
+            WorldSteps.Press(WorldSteps.Menu<FFMUI>(start).transform, "PopupBG/MainGroup/BodyBG/ProductionArea/ProduceButton");
+            var popup = WorldSteps.Menu<BluePopupUI>(start);
+            InputHost.PressKey(KeyCode.Escape);
+            InputHost.ReleaseKey(KeyCode.Escape);
+            Assert.True(start.RunUntil(() => popup.GetTweenState() == MenuTweenState.Hidden, 2f), "the popup stays");
+            start.RunUntil(() => false, 1f);
+            Assert.Equal(3, ServerCount(start, sand));
+            Assert.Equal(1, ServerCount(start, soilSeed));
+        }
+    }
+
     [Fact]
     public void TheFoodMachineMakesAFamiliarFoodFromItsItems()
     {
