@@ -273,6 +273,8 @@ public class MainMenuSocialTests
             Assert.Empty(server.GetFriendIds(Host.ReturningPlayerId));
             Assert.False(slot.gameObject.activeSelf);
             Assert.False(FriendsUI.IsFriend(buddyId));
+            // With no friend and no request left, the tab says so.
+            Assert.True(start.RunUntil(() => lists.transform.Find("PopupBG/FriendsTab/NoFriendsText").gameObject.activeSelf, 5f));
         }
     }
 
@@ -394,6 +396,18 @@ public class MainMenuSocialTests
             Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(AchievementsUI), 5f));
             Assert.True(youtube.IsCompleted());
             Assert.False(youtube.transform.Find("ClaimButton").gameObject.activeSelf);
+        }
+    }
+
+    // A reward to claim: its slot shows the claim button, not the prize beside it.
+    [Fact]
+    public void AClaimableAchievementShowsTheClaimButtonInsteadOfThePrize()
+    {
+        using (var start = World("CLAIMS"))
+        {
+            var youtube = SlotOf(OpenAchievementsFromNotification(start, PlayerData.Achievement.Youtube), PlayerData.Achievement.Youtube);
+            Assert.True(youtube.transform.Find("ClaimButton").gameObject.activeSelf);
+            Assert.False(youtube.transform.Find("PrizeText").gameObject.activeSelf);
         }
     }
 
