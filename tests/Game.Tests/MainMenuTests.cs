@@ -163,6 +163,43 @@ public class MainMenuTests
         }
     }
 
+    [Fact]
+    public void AnInvalidNameTypedAfterAFoundWorldIsNotJoined()
+    {
+        using (var start = MainMenu())
+        {
+            start.Host.GameServer.AddVisitor("BUSYWORLD", "OTHER");
+            var worlds = Logic.mainMenuWorlds;
+            var field = worlds.groupEnterWorld.transform.Find("Input TextField World Name").GetComponent<TMP_InputField>();
+            foreach (string name in new[] { "busyworld", "NO SPACES!" })
+            {
+                field.text = string.Empty;
+                field.Select();
+                field.SimulateTyping(name);
+                field.OnDeselect(null);
+                start.RunUntil(() => !worlds.textmeshLabelLoading.gameObject.activeSelf, 5f);
+            }
+
+            Press(worlds.transform, "buttonEnterWorld");
+            var popup = Logic.GetUIElementOfType<BluePopupUI>();
+            Assert.True(start.RunUntil(() => Visible(popup), 5f));
+            Assert.Equal(TextManager.GetText("The world name you entered is not valid."), Text(popup.transform, "BodyText"));
+            Assert.Equal(SceneLoader.mainMenuSceneName, SceneManager.GetActiveScene().name);
+        }
+    }
+
+    [Fact]
+    public void WorldOfTheWeekPageOpensWhenItsDataCannotBeLoaded()
+    {
+        using (var start = MainMenu())
+        {
+            start.Host.NewsServer.Stop();
+            Logic.mainMenuWorlds.buttonWorldOfTheWeek.GetComponent<Button>().Press();
+            var week = Logic.mainMenuWorldsSubMenuWorldOfTheWeek;
+            Assert.True(start.RunUntil(() => Visible(week) && week.transform.localScale == Vector3.one, 5f), "the page stayed hidden");
+        }
+    }
+
     // The shop's page: its category buttons in the grid, in the node order of the shop.
     static Transform ShopGrid => Logic.mainMenuShopLogic.transformShopGrid;
 
