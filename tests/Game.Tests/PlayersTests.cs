@@ -437,6 +437,29 @@ public class PlayersTests
     }
 
     [Fact]
+    public void APlayerWhoLeftBeforeTheListRefreshesIsNotPickedForTheWorldKey()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            string botId = server.AddBot(WorldName, Bot);
+            Assert.True(start.RunUntil(InWorld, 20f), "not in the world");
+            string picked = null;
+            SelectPlayerFromWorldUI.SetSelectPlayerFromWorldForLockTradeUIValues(id => picked = id, Controller.player.GetPlayerMapPoint());
+            ControllerHelper.rootUI.OnOrOffMenu(typeof(SelectPlayerFromWorldUI));
+            var menu = Menu<SelectPlayerFromWorldUI>(start);
+            var element = menu.transform.Find("BodyBG/Viewport/Content").Cast<Transform>().Single(e => e.gameObject.activeSelf);
+
+            // The row still lists the bot, which has left: a tap on it takes no one.
+            server.RemoveBot(Bot);
+            Assert.True(start.RunUntil(() => NetworkPlayers.GetNetworkPlayerData(botId) == null, 2f), "the bot did not leave");
+            element.Find("Button").GetComponent<Button>().Press();
+            Assert.Null(picked);
+            Assert.Equal(MenuTweenState.Visible, menu.GetTweenState());
+        }
+    }
+
+    [Fact]
     public void TheReportTimeSliderSetsHowFarBackTheReportsAnAdminListsGo()
     {
         using (var start = new Start(WorldName))
