@@ -143,6 +143,26 @@ public class RandomEventTests
     }
 
     [Fact]
+    public void ATowerWithoutModulesShowsTheResultsAtItsTopGiftBox()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            // Only the tower's height, no module of gift boxes; the top's box above it.
+            PutGiftBox(server, x - 1, y + 2, Sand, 1);
+            InWorld(start);
+            server.StartWorldRandomEvent(WorldName, (int)WorldRandomEventType.HalloweenTower, 60f, new[] { y + 1 });
+            Assert.True(start.RunUntil(Shown<HalloweenTowerNotificationUI>, 2f), "no countdown");
+            Assert.True(start.RunUntil(() => !Menu<HalloweenTowerNotificationUI>().gameObject.activeSelf, 8f), "countdown stays");
+
+            WorldTests.Tap(start, new BasicTypes.Vector2i(x - 1, y + 2));
+            Assert.True(start.RunUntil(() => StaticPlayer.playerData.GetCount(Sand) == 1, 2f), "nothing from the top box");
+            Assert.True(start.RunUntil(() => ControllerHelper.rootUI.GetTopMostMenuItem() == typeof(ChallengeResultsUI), 3f), "no results");
+        }
+    }
+
+    [Fact]
     public void ANetherRoundShowsItsKeysFoundAndIsRecordedFromStartToEnd()
     {
         using (var start = new Start(WorldName))
