@@ -156,6 +156,25 @@ public class WrenchTests
     }
 
     [Fact]
+    public void ASignTextWithAnUnclosedTagIsKept()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            var sign = new Vector2i(x + 2, y);
+            server.PutWorldItem(WorldName, sign.x, sign.y, (int)World.BlockType.Sign);
+            Assert.True(start.RunUntil(InWorld, 20f));
+
+            TakeWrench(start);
+            Wrench<ItemSignUI>(start, sign);
+            Type(Field<ItemSignUI>("MessageInputField"), "Press <space to jump");
+            Click<ItemSignUI>(start, "PositiveButton");
+            WaitSaved(start, sign, "text", value => value.stringValue == "Press <space to jump");
+        }
+    }
+
+    [Fact]
     public void AHelloBotGreetsOneWhoComesForAWhile()
     {
         using (var start = new Start(WorldName))
@@ -501,8 +520,9 @@ public class WrenchTests
             {
                 server.PutWorldItem(WorldName, x + row.dx, y + row.dy, (int)row.block);
             }
-            // The trap laid out facing up, a sand block kept in the chest.
+            // The trap laid out facing up, the torch burning, a sand block kept in the chest.
             server.SetWorldItemValue(WorldName, x + 2, y + 2, "blockDirection", (int)BlockDirection.Up);
+            server.SetWorldItemValue(WorldName, x + 2, y, "isFlameOn", true);
             var sand = Key(World.BlockType.Sand);
             server.SetWorldItemValue(WorldName, x - 1, y, "storageItemsAsInventoryKeys", new System.Collections.Generic.List<int> { PlayerData.InventoryKey.InventoryKeyToInt(sand) });
             server.SetWorldItemValue(WorldName, x - 1, y, "storageItemsAmounts", new System.Collections.Generic.List<int> { 1 });
@@ -531,6 +551,7 @@ public class WrenchTests
             Assert.Equal(1, StaticPlayer.playerData.GetCount(sand));
             Assert.Equal(1, ServerCount(start, World.BlockType.Sand));
             Assert.Equal(2, ((ITrap)Controller.world.GetWorldItemData(new Vector2i(x + 2, y + 2))).GetTrapSyncIndex());
+            Assert.True(Saved(start, new Vector2i(x + 2, y), "isFlameOn").boolValue, "the torch went out");
         }
     }
 
