@@ -272,6 +272,18 @@ public class DeltaDNAHelper : MonoBehaviour {
     }
 
     /// <summary>
+    /// Hides the loading screen and shows the out-of-ads popup. Instance may be null while the
+    /// application is quitting, so the popup is skipped then.
+    /// </summary>
+    static void HideLoadingAndShowAdErrorMessage()
+    {
+        LoadingScreenController.HideLoading();
+
+        if (DeltaDNAHelper.Instance != null)
+            DeltaDNAHelper.Instance.ShowAdErrorMessage();
+    }
+
+    /// <summary>
     /// The loading screen is shown before the request, and every branch that shows an ad or an
     /// error hides it again.
     /// </summary>
@@ -292,12 +304,7 @@ public class DeltaDNAHelper : MonoBehaviour {
 
                     if (parameters == null || parameters.Count == 0)
                     {
-                        LoadingScreenController.HideLoading();
-
-                        // Instance may be null while the application is quitting, so the popup is
-                        // skipped then.
-                        if (DeltaDNAHelper.Instance != null)
-                            DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                        HideLoadingAndShowAdErrorMessage();
                     }
                     else
                     {
@@ -335,10 +342,7 @@ public class DeltaDNAHelper : MonoBehaviour {
                                     }
                                     else
                                     {
-                                        LoadingScreenController.HideLoading();
-
-                                        if (DeltaDNAHelper.Instance != null)
-                                            DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                                        HideLoadingAndShowAdErrorMessage();
                                         return;
                                     }
 
@@ -359,26 +363,17 @@ public class DeltaDNAHelper : MonoBehaviour {
                                 }
                                 else
                                 {
-                                    LoadingScreenController.HideLoading();
-
-                                    if (DeltaDNAHelper.Instance != null)
-                                        DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                                    HideLoadingAndShowAdErrorMessage();
                                 }
                             }
                             else
                             {
-                                LoadingScreenController.HideLoading();
-
-                                if (DeltaDNAHelper.Instance != null)
-                                    DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                                HideLoadingAndShowAdErrorMessage();
                             }
                         }
                         else
                         {
-                            LoadingScreenController.HideLoading();
-
-                            if (DeltaDNAHelper.Instance != null)
-                                DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                            HideLoadingAndShowAdErrorMessage();
                         }
                     }
                 }
@@ -388,10 +383,7 @@ public class DeltaDNAHelper : MonoBehaviour {
                 // A failed request is logged and reported with the out-of-ads popup.
                 Debug.LogError("Engangement encountered error: " + exception.Message);
 
-                LoadingScreenController.HideLoading();
-
-                if (DeltaDNAHelper.Instance != null)
-                    DeltaDNAHelper.Instance.ShowAdErrorMessage();
+                HideLoadingAndShowAdErrorMessage();
             });
     }
 
