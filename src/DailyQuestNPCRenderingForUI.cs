@@ -23,7 +23,6 @@ public class DailyQuestNPCRenderingForUI : MonoBehaviour {
 
     private Texture2D myTexture;
     private Rect readPixelsRect;
-    private Sprite mySprite;
 
     private int textureWidth = 64;
     private int textureHeight = 64;
@@ -71,12 +70,10 @@ public class DailyQuestNPCRenderingForUI : MonoBehaviour {
         myTexture.ReadPixels( readPixelsRect, 0, 0, false );
         myTexture.Apply( false );
 
-        if( mySprite == null )
+        if( spriteRenderer.sprite == null || spriteRenderer.sprite.texture != myTexture )
         {
-            mySprite = Sprite.Create( myTexture, new Rect( 0.0f, 0.0f, myTexture.width, myTexture.height ), new Vector2( 0.0f, 0.0f ), PixelPerfect.pixelsPerUnit );
+            spriteRenderer.sprite = Sprite.Create( myTexture, new Rect( 0.0f, 0.0f, myTexture.width, myTexture.height ), new Vector2( 0.0f, 0.0f ), PixelPerfect.pixelsPerUnit );
         }
-
-        spriteRenderer.sprite = mySprite;
 
         image.sprite = spriteRenderer.sprite;
 
