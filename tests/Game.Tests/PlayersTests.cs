@@ -405,6 +405,16 @@ public class PlayersTests
         }
     }
 
+    // As the world lock's menu opens it: the players of the world to offer the key to, the bot
+    // in its one row.
+    static (SelectPlayerFromWorldUI menu, Transform element) OpenWorldKeyPicker(Start start, Action<string> pick)
+    {
+        SelectPlayerFromWorldUI.SetSelectPlayerFromWorldForLockTradeUIValues(pick, Controller.player.GetPlayerMapPoint());
+        ControllerHelper.rootUI.OnOrOffMenu(typeof(SelectPlayerFromWorldUI));
+        var menu = Menu<SelectPlayerFromWorldUI>(start);
+        return (menu, menu.transform.Find("BodyBG/Viewport/Content").Cast<Transform>().Single(e => e.gameObject.activeSelf));
+    }
+
     [Fact]
     public void APlayerOfTheWorldIsPickedForTheWorldKeyOnlyWithEnoughExperience()
     {
@@ -414,12 +424,8 @@ public class PlayersTests
             string botId = server.AddBot(WorldName, Bot);
             Assert.True(start.RunUntil(InWorld, 20f), "not in the world");
 
-            // As the world lock's menu opens it: the players of the world to offer the key to.
             string picked = null;
-            SelectPlayerFromWorldUI.SetSelectPlayerFromWorldForLockTradeUIValues(id => picked = id, Controller.player.GetPlayerMapPoint());
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(SelectPlayerFromWorldUI));
-            var menu = Menu<SelectPlayerFromWorldUI>(start);
-            var element = menu.transform.Find("BodyBG/Viewport/Content").Cast<Transform>().Single(e => e.gameObject.activeSelf);
+            var (menu, element) = OpenWorldKeyPicker(start, id => picked = id);
             Assert.Equal(Bot, element.Find("Name").GetComponent<TextMeshProUGUI>().text);
             Assert.Equal("in this world", element.Find("Location").GetComponent<TextMeshProUGUI>().text);
 
@@ -445,10 +451,7 @@ public class PlayersTests
             string botId = server.AddBot(WorldName, Bot);
             Assert.True(start.RunUntil(InWorld, 20f), "not in the world");
             string picked = null;
-            SelectPlayerFromWorldUI.SetSelectPlayerFromWorldForLockTradeUIValues(id => picked = id, Controller.player.GetPlayerMapPoint());
-            ControllerHelper.rootUI.OnOrOffMenu(typeof(SelectPlayerFromWorldUI));
-            var menu = Menu<SelectPlayerFromWorldUI>(start);
-            var element = menu.transform.Find("BodyBG/Viewport/Content").Cast<Transform>().Single(e => e.gameObject.activeSelf);
+            var (menu, element) = OpenWorldKeyPicker(start, id => picked = id);
 
             // The row still lists the bot, which has left: a tap on it takes no one.
             server.RemoveBot(Bot);
