@@ -16,6 +16,7 @@ public class TextBubbleUpdater : MonoBehaviour {
 				if (updateList[i].HasSize()) {
 					updateList[i].ShowAndAnimate();
 					updateList.RemoveAt(i);
+					i--;
 				}
 			}
 		}
