@@ -26,6 +26,11 @@ public class TrackingQuest : DailyQuest
 								SeedData seedData = args[i + 1] as SeedData;
 								if (seedData != null && tracking.trackBlock == seedData.blockType)
 								{
+									if (!tracking.IsCompleted())
+									{
+										tracking.currentAmount++;
+									}
+									break;
 								}
 							}
 						}
