@@ -409,7 +409,7 @@ public class TradeOverlayUI : MonoBehaviour
         {
             // we are not frozen to teh slots or that displayed items got changed
             // so let's update slot items
-            if (!isWorldTrade && !isKeyTradeSide)
+            if (!isWorldTrade || !isKeyTradeSide)
             {
                 for (int i = 0; i < numberOfButtons; i++)
                 {
