@@ -201,11 +201,13 @@ public class TradeVisualization : MonoBehaviour {
 	private void Reset() {
 		for(int i=0;i<player1Wrappers.Length;i++) {
 			player1Wrappers[i].wrapperGameObject.SetActive(false);
+			player1Wrappers[i].isActive=false;
 			player1Wrappers[i].tradeVisualizationEndAnimator.Reset();
 		}
 		
 		for(int i=0;i<player2Wrappers.Length;i++) {
 			player2Wrappers[i].wrapperGameObject.SetActive(false);
+			player2Wrappers[i].isActive=false;
 			player2Wrappers[i].tradeVisualizationEndAnimator.Reset();
 		}
 	}
