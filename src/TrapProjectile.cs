@@ -127,6 +127,9 @@ public class TrapProjectile : MonoBehaviour
 				this.spriteRenderer.sprite = this.spritesArray [spritesArrayIndex].animations [animationIndex].sprites [this.frameIndex];
 				this.spriteTransform.localPosition = this.spritesArray [spritesArrayIndex].animations [animationIndex].offsets [this.frameIndex];
 			} else if (this.spritesArray [spritesArrayIndex].animations [animationIndex].sprites.Length == 1) { //Set static sprite
+				this.isPlaying = true;
+				this.timer = 0f;
+				this.frameIndex = 0;
 				this.spriteRenderer.sprite = this.spritesArray [spritesArrayIndex].animations [animationIndex].sprites [0];
 				this.spriteTransform.localPosition = this.spritesArray [spritesArrayIndex].animations [animationIndex].offsets [0];
 			}
