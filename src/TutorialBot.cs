@@ -210,8 +210,9 @@ public class TutorialBot : MonoBehaviour {
             }
             if ((tutorialBotBodyAnimations[bodyAnimationIndex].maxLoopCount > 0) && (bodyLoopCounter >= tutorialBotBodyAnimations[bodyAnimationIndex].maxLoopCount)) {    //we have to be on last frame for this to work!
                 bodyLoopCounter = 0;
+                TutorialBotFaceAnimationType nextFaceAnimation = tutorialBotBodyAnimations[bodyAnimationIndex].nextBotFaceAnimation;
                 PlayBodyAnimation(tutorialBotBodyAnimations[bodyAnimationIndex].nextBotBodyAnimation);
-                PlayFaceAnimation(tutorialBotBodyAnimations[bodyAnimationIndex].nextBotFaceAnimation);
+                PlayFaceAnimation(nextFaceAnimation);
             } else {
                 BodyUpdateHelper();
 
