@@ -153,7 +153,7 @@ public class TutorialBotSignWorldMessages {
                         ISign sign = (ISign)ControllerHelper.worldController.world.worldItemsData[tempMapPoint.x][tempMapPoint.y];
                         string signText = sign.GetText();
                         if (signText == string.Empty) {
-                            return;
+                            continue;
                         }
                         messages[ringBufferIndex].ShowAtMapPoint(tempMapPoint, signText);
                         ringBufferIndex = (ringBufferIndex + 1) % MAX_VISIBLE_MESSAGES;
