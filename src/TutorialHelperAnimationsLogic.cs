@@ -323,6 +323,10 @@ public class TutorialHelperAnimationsLogic : MonoBehaviour
 
     IEnumerator PumpItemAlpha(Image target)
     {
+        if (currentlyAnimatedControl == target.gameObject)
+        {
+            yield break;
+        }
         if (currentlyAnimatedControl != null)
         {
             currentlyAnimatedControl.gameObject.SetActive(false);
