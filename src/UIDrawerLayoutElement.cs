@@ -315,6 +315,12 @@ public class UIDrawerLayoutElement<T> where T : struct
     // sets up a hiding tween which is done through zestKit
     public virtual void Hide(bool instant = false)
     {
+        // A running tween is stopped without completing, so its handler does not fire afterwards.
+        if (tween != null && tween.isRunning())
+        {
+            tween.stop();
+        }
+
         // Recorded for SetToTargetValue, which the instant path uses to jump straight to the
         // hidden value.
         currentTargetValue = hiddenState;
