@@ -66,14 +66,14 @@ public class UISpriteAnimation : MonoBehaviour {
 	/// Updates the animation.
 	/// </summary>
 	public void Update() {
-		if (animationConf.frames.Length < 1) {
+		if (animationConf.frames == null || animationConf.frames.Length < 1) {
 			return;
 		}
 
 		currentTime += Time.deltaTime;
 
 		//Time for next animation frame.
-		if (currentTime > animationConf.frames[currentFrameIndex].frameTime) {
+		if (animationConf.frames[currentFrameIndex] == null || currentTime > animationConf.frames[currentFrameIndex].frameTime) {
 			currentFrameIndex++;
 
 			//Restart animation.
@@ -139,6 +139,8 @@ public class UISpriteAnimation : MonoBehaviour {
 
 		if (animationConf.frames == null) {
 			animationConf.frames = new AnimationFrame[frames.Length];
+		} else if (animationConf.frames.Length < frames.Length) {
+			Array.Resize(ref animationConf.frames, frames.Length);
 		}
 
 		for (int i = 0; i < frames.Length; i++) {
