@@ -114,6 +114,7 @@ public class WearableMeter : MonoBehaviour {
 	private void SetMeter(World.BlockType blockType, AnimationHotSpots animationHotSpot) {
 		this.blockType = blockType;
 		meterArray = ControllerHelper.wearableAnimationStorage.GetMeterArray(this.blockType);
+		hotSpotIntInMeterArray = -1;
 
 		if (meterArray != null) {
 			hotSpotIntInMeterArray = meterArray.GetMeterHotSpotArrayIndexByHotSpot(animationHotSpot);
