@@ -103,6 +103,7 @@ public class WorldButtonsUI : MonoBehaviour
         {
             for (int y = 0; y < yAmount; y++)
             {
+                tutorialDoNotShowThisButton = false;
                 if(StaticPlayer.playerData.GetTutorialState() != PlayerData.TutorialState.TutorialCompleted && ControllerHelper.networkClient.isActiveAndEnabled)
                 {
                     BasicTypes.Vector2i tempMapPos = ControllerHelper.worldController.ConvertWorldPointToMapPoint(ControllerHelper.freeSpaceController.uiButtonsGameObjects[x,y].transform.position);
