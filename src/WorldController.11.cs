@@ -127,7 +127,7 @@ public partial class WorldController : MonoBehaviour {
                     shiftY = -((int)blockSpriteRenderer.sprite.rect.height / 2);
                 }
 
-                { // Set scale so about 32 fits in the reward image.
+                if (blockSpriteRenderer.sprite != null) { // Set scale so about 32 fits in the reward image.
                     float heightFactor = 1.0f - Mathf.Min(1.0f, blockSpriteRenderer.sprite.rect.height / 32.0f);
                     rewardSpriteScaleWithoutSeed = Mathf.Lerp(0.7f, 2.0f, heightFactor);
                     blockSpriteRenderer.transform.localScale = new Vector3(rewardSpriteScaleWithoutSeed, rewardSpriteScaleWithoutSeed, 0.0f);
@@ -136,7 +136,7 @@ public partial class WorldController : MonoBehaviour {
                 blockSpriteRenderer.transform.localPosition = rewardSpritePosition + new Vector3(shiftX * 0.01f * rewardSpriteScaleWithoutSeed, shiftY * 0.01f * rewardSpriteScaleWithoutSeed, 0.0f);
                 blockSpriteShadowRenderer.transform.localPosition = shadowSpritePosition;
 
-                if (ConfigData.GetSpriteContainsAlpha(config.blockType))
+                if (!ConfigData.GetSpriteContainsAlpha(config.blockType))
                 {
                     blockSpriteRenderer.sortingLayerName = BlockSortingLayerType.Block.ToString();
                 }
