@@ -22,9 +22,9 @@ public partial class WorldController : MonoBehaviour
 			
 			array = new GameObject[world.worldSizeX, world.worldSizeY];
 			
-			for (int x=0; x<tmp.GetLength(0); x++)
+			for (int x=0; x<Mathf.Min(tmp.GetLength(0), array.GetLength(0)); x++)
 			{
-				for (int y=0; y<tmp.GetLength(1); y++)
+				for (int y=0; y<Mathf.Min(tmp.GetLength(1), array.GetLength(1)); y++)
 				{
 					array[x,y]=tmp[x,y];
 				}
@@ -46,9 +46,9 @@ public partial class WorldController : MonoBehaviour
 			
 			array = new Transform[world.worldSizeX, world.worldSizeY];
 			
-			for (int x=0; x<tmp.GetLength(0); x++)
+			for (int x=0; x<Mathf.Min(tmp.GetLength(0), array.GetLength(0)); x++)
 			{
-				for (int y=0; y<tmp.GetLength(1); y++)
+				for (int y=0; y<Mathf.Min(tmp.GetLength(1), array.GetLength(1)); y++)
 				{
 					array[x,y]=tmp[x,y];
 				}
@@ -70,9 +70,9 @@ public partial class WorldController : MonoBehaviour
 			
 			array = new SpriteRenderer[world.worldSizeX, world.worldSizeY];
 			
-			for (int x=0; x<tmp.GetLength(0); x++)
+			for (int x=0; x<Mathf.Min(tmp.GetLength(0), array.GetLength(0)); x++)
 			{
-				for (int y=0; y<tmp.GetLength(1); y++)
+				for (int y=0; y<Mathf.Min(tmp.GetLength(1), array.GetLength(1)); y++)
 				{
 					array[x,y]=tmp[x,y];
 				}
@@ -94,9 +94,9 @@ public partial class WorldController : MonoBehaviour
 			
 			array = new SpriteAnimation[world.worldSizeX, world.worldSizeY];
 			
-			for (int x=0; x<tmp.GetLength(0); x++)
+			for (int x=0; x<Mathf.Min(tmp.GetLength(0), array.GetLength(0)); x++)
 			{
-				for (int y=0; y<tmp.GetLength(1); y++)
+				for (int y=0; y<Mathf.Min(tmp.GetLength(1), array.GetLength(1)); y++)
 				{
 					array[x,y]=tmp[x,y];
 				}
@@ -118,9 +118,9 @@ public partial class WorldController : MonoBehaviour
 			
 			array = new AnimalAnimation[world.worldSizeX, world.worldSizeY];
 			
-			for (int x=0; x<tmp.GetLength(0); x++)
+			for (int x=0; x<Mathf.Min(tmp.GetLength(0), array.GetLength(0)); x++)
 			{
-				for (int y=0; y<tmp.GetLength(1); y++)
+				for (int y=0; y<Mathf.Min(tmp.GetLength(1), array.GetLength(1)); y++)
 				{
 					array[x,y]=tmp[x,y];
 				}
@@ -142,9 +142,9 @@ public partial class WorldController : MonoBehaviour
 			
 			array = new SetSortingOrder[world.worldSizeX, world.worldSizeY];
 			
-			for (int x=0; x<tmp.GetLength(0); x++)
+			for (int x=0; x<Mathf.Min(tmp.GetLength(0), array.GetLength(0)); x++)
 			{
-				for (int y=0; y<tmp.GetLength(1); y++)
+				for (int y=0; y<Mathf.Min(tmp.GetLength(1), array.GetLength(1)); y++)
 				{
 					array[x,y]=tmp[x,y];
 				}
@@ -166,9 +166,9 @@ public partial class WorldController : MonoBehaviour
 			
 			array = new int[world.worldSizeX, world.worldSizeY];
 
-			for (int x=0; x<tmp.GetLength(0); x++)
+			for (int x=0; x<Mathf.Min(tmp.GetLength(0), array.GetLength(0)); x++)
 			{
-				for (int y=0; y<tmp.GetLength(1); y++)
+				for (int y=0; y<Mathf.Min(tmp.GetLength(1), array.GetLength(1)); y++)
 				{
 					array[x,y]=tmp[x,y];
 				}
