@@ -95,7 +95,7 @@ public partial class WorldController : MonoBehaviour
 					);
 			}
 
-			if (mapPoint.y > 0 && blockGameObjects[mapPoint.x, mapPoint.y - 1] != null && blockGameObjects[mapPoint.x, mapPoint.y - 1].activeSelf && !ConfigData.ShouldBelowSpriteUseAlternativeSprite(blockType) && !ConfigData.ShouldBlockUseSpriteAnimation(world.GetBlockType(mapPoint.x, mapPoint.y - 1)))
+			if (mapPoint.y > 0 && blockGameObjects[mapPoint.x, mapPoint.y - 1] != null && blockGameObjects[mapPoint.x, mapPoint.y - 1].activeSelf && !ConfigData.ShouldBelowSpriteUseAlternativeSprite(blockType) && blockSpriteRenderers[mapPoint.x, mapPoint.y - 1] != null && !ConfigData.ShouldBlockUseSpriteAnimation(world.GetBlockType(mapPoint.x, mapPoint.y - 1)))
 			{
 				blockSpriteRenderers[mapPoint.x, mapPoint.y - 1].sprite = ControllerHelper.genericStorage.GetBlockSprite(world.GetBlockType(mapPoint.x, mapPoint.y - 1), world.worldItemsData[mapPoint.x][mapPoint.y - 1] != null ? world.worldItemsData[mapPoint.x][mapPoint.y - 1].blockDirection : BlockDirection.None, 0);
 			}
@@ -421,7 +421,13 @@ public partial class WorldController : MonoBehaviour
 				{
 					retVal = false;
 				}
-				StartCoroutine(WaitToCheckVIPDoor(mapPoint));
+				int vipDoorKey = mapPoint.x * world.worldSizeY + mapPoint.y;
+				float vipDoorDue;
+				if (!pendingVIPDoorChecks.TryGetValue(vipDoorKey, out vipDoorDue) || Time.time > vipDoorDue)
+				{
+					pendingVIPDoorChecks[vipDoorKey] = Time.time + 1f;
+					StartCoroutine(WaitToCheckVIPDoor(mapPoint));
+				}
 			}
 			else if (!((IDoor)world.worldItemsData[mapPoint.x][mapPoint.y]).GetIsLocked())
 			{
@@ -470,9 +476,14 @@ public partial class WorldController : MonoBehaviour
 		return retVal;
 	}
 
+	private Dictionary<int, float> pendingVIPDoorChecks = new Dictionary<int, float>();
+
 	private IEnumerator WaitToCheckVIPDoor(BasicTypes.Vector2i mapPoint)
 	{
+		int vipDoorKey = mapPoint.x * world.worldSizeY + mapPoint.y;
 		yield return new WaitForSeconds(1f);
+
+		pendingVIPDoorChecks.Remove(vipDoorKey);
 
 		CheckDoorCollider(mapPoint);
 	}
