@@ -331,6 +331,7 @@ public partial class WorldController : MonoBehaviour
     private void SetPlayer()
     {
         Vector2i worldPoint = world.GetPlayerStartPosition();
+        bool enteredThroughVortexPortal = false;
 
         if (NetworkClient.currentWorldEntryPointID != string.Empty)
         {
@@ -347,7 +348,7 @@ public partial class WorldController : MonoBehaviour
 
                     if (worldItemBase.blockType == World.BlockType.VortexPortal)
                     {
-                        player.lastMapPointInVortexPortal = worldPoint;
+                        enteredThroughVortexPortal = true;
                     }
                 }
             }
@@ -356,6 +357,11 @@ public partial class WorldController : MonoBehaviour
         GameObject tempPlayerGameObject = Instantiate(playerPrefab, ConvertMapPointToWorldPoint(worldPoint), playerPrefab.transform.rotation);
         player = tempPlayerGameObject.GetComponent<Player>();
         player.SetIsLocalPlayer(true);
+
+        if (enteredThroughVortexPortal)
+        {
+            player.lastMapPointInVortexPortal = worldPoint;
+        }
 
         if (StaticPlayer.playerData != null)
         {
