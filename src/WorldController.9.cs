@@ -187,7 +187,7 @@ public partial class WorldController : MonoBehaviour
             || getRayStart.y < 0 || getRayStart.y >= world.worldSizeY)
             {
                 DeactivateSpriteAnimation(mapPoint);
-                OutgoingMessages.SendWorldItemUpdateMessage(getRayStart, ControllerHelper.worldController.world.worldItemsData[mapPoint.x][mapPoint.y],
+                OutgoingMessages.SendWorldItemUpdateMessage(mapPoint, ControllerHelper.worldController.world.worldItemsData[mapPoint.x][mapPoint.y],
                     ConfigData.GetToolUsableForBlock(ControllerHelper.worldController.world.worldItemsData[mapPoint.x][mapPoint.y].blockType));
 
                 return false;
@@ -196,7 +196,7 @@ public partial class WorldController : MonoBehaviour
             && ConfigData.DoesBlockHaveCollider(world.GetBlockType(getRayStart)))
             {
                 DeactivateSpriteAnimation(mapPoint);
-                OutgoingMessages.SendWorldItemUpdateMessage(getRayStart, ControllerHelper.worldController.world.worldItemsData[mapPoint.x][mapPoint.y],
+                OutgoingMessages.SendWorldItemUpdateMessage(mapPoint, ControllerHelper.worldController.world.worldItemsData[mapPoint.x][mapPoint.y],
                     ConfigData.GetToolUsableForBlock(ControllerHelper.worldController.world.worldItemsData[mapPoint.x][mapPoint.y].blockType));
 
                 return false;
@@ -431,12 +431,12 @@ public partial class WorldController : MonoBehaviour
                 damageTransform.gameObject.SetActive(false);
             }
 
-            if (goShakeWithoutDamage == null)
+            if (activateGameObject == null)
             {
                 yield break;
             }
 
-            tempDamageTransformInShakeWithoutDamage = goShakeWithoutDamage.transform.Find(ConfigData.blockDamageName);
+            tempDamageTransformInShakeWithoutDamage = activateGameObject.transform.Find(ConfigData.blockDamageName);
 
             if (tempDamageTransformInShakeWithoutDamage != null
             && tempDamageTransformInShakeWithoutDamage.gameObject.activeSelf)
