@@ -208,13 +208,15 @@ public partial class WorldController : MonoBehaviour
 
             if (ConfigData.loadSceneFromSaveNotNetworkGame == true) // as in loading from SAVE file
             {
-                ControllerHelper.networkClient.playerConnectionStatus = PlayerConnectionStatus.InRoom;
+                if (ControllerHelper.networkClient != null)
+                    ControllerHelper.networkClient.playerConnectionStatus = PlayerConnectionStatus.InRoom;
                 LoadWorld();
             }
             else // not as in loading from SAVE file
             {
                 world.InitWorld("LOCAL", ConfigData.worldLayoutType, "Local");
-                ControllerHelper.networkClient.playerConnectionStatus = PlayerConnectionStatus.InRoom;
+                if (ControllerHelper.networkClient != null)
+                    ControllerHelper.networkClient.playerConnectionStatus = PlayerConnectionStatus.InRoom;
                 LoadingScreenController.HideLoading();
             }
         }
