@@ -256,7 +256,9 @@ public class WorldPlayerSlot : PlayerListsUI.PlayerSlot
 
         public static int CompareOwnerAndRightsStatuses(WorldPlayerData lhs, WorldPlayerData rhs)
         {
-            if (lhs.isOwner)
+            if (lhs.isOwner && rhs.isOwner)
+                return 0;
+            else if (lhs.isOwner)
                 return -1;
             else if (rhs.isOwner)
                 return 1;
