@@ -18,6 +18,7 @@ public class WorldRandomEventMessageUI : BaseMenuUI
 
     private ITween<float> worldRandomEventMessageUIAlphaTween;
     private ITween<Vector3> worldRandomEventMessageUIMoveTween;
+    private ITween<float> bodyTextAlphaTween;
 
     private static Sprite[] spriteAnimationFrames = null;
     private static string infoText = null;
@@ -45,7 +46,7 @@ public class WorldRandomEventMessageUI : BaseMenuUI
         RectTransform imRect = this.GetComponent<RectTransform>();
         imRect.sizeDelta = new Vector2(width / worldSpaceScaleFactor, height / worldSpaceScaleFactor);
         
-        DoHideAnimation(true);
+        StartCoroutine(DoHideAnimation(true));
     }
 
     public override bool IsPartOfMenuStack()
@@ -76,6 +77,7 @@ public class WorldRandomEventMessageUI : BaseMenuUI
         if (infoText != null)
         {
             bodyText.text = infoText;
+            bodyText.gameObject.SetActive(true);
         }
         else
         {
@@ -211,12 +213,20 @@ public class WorldRandomEventMessageUI : BaseMenuUI
                 {
                     worldRandomEventMessageUIAlphaTween.stop(true, false);
                 }
+                if (bodyTextAlphaTween != null)
+                {
+                    bodyTextAlphaTween.stop(false, false);
+                }
                 float newAlpha = isShow ? 1.0f : 0.0f;
                 SetAlphas(newAlpha);
             }
 
             if (animType == AnimationType.Slide || animType == AnimationType.SlideAndFade)
             {
+                if (worldRandomEventMessageUIMoveTween != null)
+                {
+                    worldRandomEventMessageUIMoveTween.stop(false, false);
+                }
                 if (slideAnimationCoordinates != null && slideAnimationCoordinates.Length == 2)
                 {
                     // 0 = Show position, 1 = Hide position
@@ -228,6 +238,7 @@ public class WorldRandomEventMessageUI : BaseMenuUI
         {
             // Animation is starting, but hasn't finished
             tweenState = MenuTweenState.Tweening;
+            bool tweenStarted = false;
 
             if (animType == AnimationType.SlideAndFade || animType == AnimationType.Slide)
             {
@@ -236,6 +247,7 @@ public class WorldRandomEventMessageUI : BaseMenuUI
                     Vector2 newPos = slideAnimationCoordinates[isShow ? 0 : 1];
                     worldRandomEventMessageUIMoveTween = topItems.ZKlocalPositionTo(newPos, 0.35f).setContext(this).setCompletionHandler(slideCompletionHandler);
                     worldRandomEventMessageUIMoveTween.start();
+                    tweenStarted = true;
                 }
             }
 
@@ -248,10 +260,24 @@ public class WorldRandomEventMessageUI : BaseMenuUI
 
                 ITween<float> tmpAlphaTween = bodyText.TMPalphaTo(newAlpha, 0.35f);
                 tmpAlphaTween.start();
+                bodyTextAlphaTween = tmpAlphaTween;
+                tweenStarted = true;
             }
             else
             {
                 SetAlphas(1.0f);
+            }
+
+            if (!tweenStarted)
+            {
+                if (isShow)
+                {
+                    ShowCompleted();
+                }
+                else
+                {
+                    HideCompleted();
+                }
             }
         }
     }        
