@@ -17,6 +17,7 @@ public class WorldRandomEventRewardClaimUI : BaseMenuUI
 	private const float cloverPumpScaleAfterAnim = 1.2f;
 	private ITween<Vector3> cloverPump;
 	private ITween<Vector3> popupTween;
+	private Coroutine adPrizeCoroutine;
 	private static WorldRandomEventType eventType;
 	private static string resultText;
 	private static string rewardText;
@@ -132,6 +133,10 @@ public class WorldRandomEventRewardClaimUI : BaseMenuUI
 				additionalInfoLabel.text = additionalInfoText;
 				additionalInfoLabel.gameObject.SetActive(true);
 			}
+			else
+			{
+				additionalInfoLabel.gameObject.SetActive(false);
+			}
 			rewardGlowGroup.gameObject.SetActive(false);
 			adButton.gameObject.SetActive(false);
 			adPrizeIcon.gameObject.SetActive(false);
@@ -227,12 +232,16 @@ public class WorldRandomEventRewardClaimUI : BaseMenuUI
 		adButton.gameObject.SetActive(false);
 		adPrizeIcon.rectTransform.localRotation = Quaternion.Euler(Vector3.zero);
 		StopAdPrizeAnimation();
-		StartCoroutine(MoveAdPrizeIconCurved());
+		adPrizeCoroutine = StartCoroutine(MoveAdPrizeIconCurved());
 	}
 
 	public void StopAdPrizeAnimation()
 	{
-		StopCoroutine(MoveAdPrizeIconCurved());
+		if (adPrizeCoroutine != null)
+		{
+			StopCoroutine(adPrizeCoroutine);
+			adPrizeCoroutine = null;
+		}
 		if (cloverPump != null && cloverPump.isRunning())
 		{
 			cloverPump.stop(true, false);
@@ -271,7 +280,7 @@ public class WorldRandomEventRewardClaimUI : BaseMenuUI
 			timer -= Time.deltaTime;
 		} while (timer > 0f);
 		adPrizeIcon.gameObject.SetActive(false);
-		adPrizeIcon.rectTransform.anchoredPosition = startPos;
+		adPrizeIcon.rectTransform.anchoredPosition = adPrizeIconStartPos;
 		ControllerHelper.audioManager.PlaySFX(AudioManager.SoundType.StarHit);
 		cloverPump = rewardContainer.ZKlocalScaleTo(Vector3.one * cloverPumpScaleAfterAnim, 0.3f);
 		cloverPump.setLoops(LoopType.PingPong).setEaseType(EaseType.CircOut).start();
