@@ -110,7 +110,9 @@ public class WotwTrophyData : WorldItemBase, ITrophy
     public string GetFormattedTime()
     {
         int week = GetWeek();
-        int year = GetYear();
+        DateTime date = new DateTime(awardedticks);
+        int dayIndex = ((int)System.Globalization.CultureInfo.InvariantCulture.Calendar.GetDayOfWeek(date) + 6) % 7;
+        int year = date.AddDays(3 - dayIndex).Year;
 
         string week_str = String.Format("{0}/{1}", week, year);
 
