@@ -111,7 +111,8 @@ public class WotwTrophyInventoryData : InventoryItemBase, InventoryIWotwTrophy
 	public int GetYear()
 	{
 		DateTime dateTime = new DateTime(this.awardedticks);
-		return dateTime.Year;
+		int num = (dateTime.DayOfWeek == DayOfWeek.Sunday) ? 7 : (int)dateTime.DayOfWeek;
+		return dateTime.AddDays((double)(4 - num)).Year;
 	}
 
 	public int GetWeek()
