@@ -222,6 +222,7 @@ public class PatrolBehavior : AIBehavior
 
                         if (distanceX == 0)
                         {
+                            tempVelocityX = 0f;
                             Stop();
                             return;
                         }

@@ -120,6 +120,7 @@ public class WalkBehavior : AIBehavior
 
                         if (finalX == 0)
                         {
+                            tempVelocityX = 0f;
                             Stop();
                             return;
                         }
