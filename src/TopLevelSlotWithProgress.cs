@@ -179,7 +179,7 @@ public class TopLevelSlotWithProgress : MonoBehaviour
 		var scaleVectorFloat = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[blockSizeMultiplier - 1];
 
 		slotScale = new Vector3(scaleVectorFloat / parentVisibleScale.x, scaleVectorFloat / parentVisibleScale.y, scaleVectorFloat / parentVisibleScale.z);
-		itemScale = new Vector3(1.0f / parentVisibleScale.x, 1.0f / parentVisibleScale.x, 1.0f / parentVisibleScale.z);
+		itemScale = new Vector3(1.0f / parentVisibleScale.x, 1.0f / parentVisibleScale.y, 1.0f / parentVisibleScale.z);
 
 		Transform curTransform = transform.parent;
 		while (curTransform != null && curTransform != parentTransform)
