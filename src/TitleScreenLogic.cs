@@ -61,6 +61,7 @@ public class TitleScreenLogic : MonoBehaviour
         TimedOut = 3
     }
     private ConnectionStatus titleScreenConnectionStatus = ConnectionStatus.NotConnected;
+    private Coroutine waitForConnectionCoroutine;
 
     private void Awake()
     {
@@ -81,7 +82,7 @@ public class TitleScreenLogic : MonoBehaviour
         progressBar.rectTransform.sizeDelta = new Vector3(0, progressBar.rectTransform.sizeDelta.y, 1);
         SetProgressBarState(Status.Start);
         StartCoroutine(AnimateProgressBar());
-        StartCoroutine(WaitForConnection());
+        waitForConnectionCoroutine = StartCoroutine(WaitForConnection());
         waitTimeTimer = minWaitTime;
         DisplayMetricsUtil.CalculatePhysicalScreen();
         ItemPacks.SaveDefaultItemPackInfo();
@@ -279,8 +280,8 @@ public class TitleScreenLogic : MonoBehaviour
         isConnectionRetryVisible = false;
         isClientTooNewVisible = false;
 
-        StopCoroutine(WaitForConnection());
-        StartCoroutine(WaitForConnection());
+        StopCoroutine(waitForConnectionCoroutine);
+        waitForConnectionCoroutine = StartCoroutine(WaitForConnection());
     }
 
     /// <summary>
