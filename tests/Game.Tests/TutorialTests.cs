@@ -138,6 +138,24 @@ public class TutorialTests
         }
     }
 
+    [Fact]
+    public void ABotWithNothingToSayDoesNotSilenceTheBotBesideIt()
+    {
+        using (var start = new Start(returning: true))
+        {
+            var server = start.Host.GameServer;
+            var bots = LocalGameServer.GameServer.TutorialBots;
+            int x = bots[0].x - 1, y = LocalGameServer.GameServer.TutorialSurface;
+            server.PutWorldItem(LocalGameServer.GameServer.TutorialWorldName, x, y, (int)World.BlockType.TutorialBot);
+            server.SetWorldItemValue(LocalGameServer.GameServer.TutorialWorldName, x, y, "text", string.Empty);
+            server.SetTutorialState(Host.ReturningPlayerId, (int)PlayerData.TutorialState.TutorialWorld);
+            Assert.True(start.RunUntil(InTutorialWorld, 20f), "not in the tutorial world");
+
+            Assert.True(WalkRightTo(start, x), "did not walk to the silent bot");
+            Assert.True(start.RunUntil(() => BotBubbles().Contains(bots[0].text), 2f), "the first bot said nothing");
+        }
+    }
+
     // The world button shown now (over the block next to the player that has one).
     static Transform VisibleWorldButton()
     {
