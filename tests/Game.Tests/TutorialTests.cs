@@ -23,10 +23,12 @@ public class TutorialTests
     }
 
     // The player the server knows, still in the tutorial (it left the tutorial world before its
-    // end): the title screen sends it back there.
-    static Start TutorialStart()
+    // end): the title screen sends it back there. What else the tutorial world holds is laid out
+    // before the player enters it.
+    static Start TutorialStart(Action<LocalGameServer.GameServer> layOut = null)
     {
         var start = new Start(returning: true);
+        layOut?.Invoke(start.Host.GameServer);
         start.Host.GameServer.SetTutorialState(Host.ReturningPlayerId, (int)PlayerData.TutorialState.TutorialWorld);
         Assert.True(start.RunUntil(InTutorialWorld, 20f), "not in the tutorial world");
         return start;
@@ -141,16 +143,14 @@ public class TutorialTests
     [Fact]
     public void ABotWithNothingToSayDoesNotSilenceTheBotBesideIt()
     {
-        using (var start = new Start(returning: true))
+        var bots = LocalGameServer.GameServer.TutorialBots;
+        int x = bots[0].x - 1, y = LocalGameServer.GameServer.TutorialSurface;
+        using (var start = TutorialStart(server =>
         {
-            var server = start.Host.GameServer;
-            var bots = LocalGameServer.GameServer.TutorialBots;
-            int x = bots[0].x - 1, y = LocalGameServer.GameServer.TutorialSurface;
             server.PutWorldItem(LocalGameServer.GameServer.TutorialWorldName, x, y, (int)World.BlockType.TutorialBot);
             server.SetWorldItemValue(LocalGameServer.GameServer.TutorialWorldName, x, y, "text", string.Empty);
-            server.SetTutorialState(Host.ReturningPlayerId, (int)PlayerData.TutorialState.TutorialWorld);
-            Assert.True(start.RunUntil(InTutorialWorld, 20f), "not in the tutorial world");
-
+        }))
+        {
             Assert.True(WalkRightTo(start, x), "did not walk to the silent bot");
             Assert.True(start.RunUntil(() => BotBubbles().Contains(bots[0].text), 2f), "the first bot said nothing");
         }
