@@ -1,7 +1,7 @@
 // The main menu scene as its scene file holds it: the camera and event system (disabled until the
 // title scene merges into this one), the canvas with its content area, bottom bar, pages, popups,
 // back button and account bar, the MainMenuLogic object with its fields and the pool manager with
-// its prefabs. One method a page, so that later jobs can add to a page's objects.
+// its prefabs. One method a page.
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;

@@ -1,4 +1,4 @@
-// Job 2: register a user name and password, set a recovery e-mail, recover, change the password, log
+// Register a user name and password, set a recovery e-mail, recover, change the password, log
 // out and log in again, from the main menu's personal page and the login scene.
 using System;
 using TMPro;

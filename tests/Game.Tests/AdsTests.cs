@@ -1,4 +1,4 @@
-// Job 33: ads and analytics through their stand-ins: no ad is ever ready, so asking for one ends in
+// Ads and analytics through their stand-ins: no ad is ever ready, so asking for one ends in
 // the game's own out-of-ads popup and nothing is given; the analytics events go to the log.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Job 3: a new player creates the character (gender, skin tone, country) and goes to the tutorial world.
+// A new player creates the character (gender, skin tone, country) and goes to the tutorial world.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Jobs 31 and 32 in the world: the HUD's drawers and buttons, a menu over the HUD, the keyboard
+// In the world: the HUD's drawers and buttons, a menu over the HUD, the keyboard
 // that types a private line, the world's notifications, the maintenance break banner, the world
 // button over the entrance and the shop the shop button opens.
 using System;

@@ -1,4 +1,4 @@
-// Jobs 7-9: the main menu's news and social pages (their content from the content server stand-in),
+// The main menu's news and social pages (their content from the content server stand-in),
 // the daily bonus, friends and private messages, and achievements.
 using System;
 using System.Collections.Generic;

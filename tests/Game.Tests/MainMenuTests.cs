@@ -1,5 +1,5 @@
-// Jobs 4-6 from the main menu: the bottom bar's pages, the worlds menu and joining a world (4), the
-// shop's gems and item packs (5); and the world's options and settings saved for the next start (6).
+// From the main menu: the bottom bar's pages, the worlds menu and joining a world, the shop's gems
+// and item packs; and the world's options and settings saved for the next start.
 using System;
 using System.IO;
 using TMPro;

@@ -1,5 +1,5 @@
-// Starts the program as the example does (server stand-ins, title scene, frame loop) for a job's
-// test, and runs frames in real time until what the job waits for holds. Each start begins like a
+// Starts the program as the example does (server stand-ins, title scene, frame loop) for a
+// test, and runs frames in real time until what the test waits for holds. Each start begins like a
 // new process: the game's static fields get back the values they had before the first start.
 using System;
 using System.Collections.Generic;

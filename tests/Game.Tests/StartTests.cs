@@ -1,4 +1,4 @@
-// Job 1: start and connect, from the title scene, with the error paths the title screen shows.
+// Start and connect, from the title scene, with the error paths the title screen shows.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 34 and 35: the tool scenes the start opens by name instead of the title: the level editor
+// The tool scenes the start opens by name instead of the title: the level editor
 // (the world offline in level editor mode, saved to files and to Redis), the block viewer and the
 // test scenes.
 using System;

@@ -1,4 +1,4 @@
-// Job 30: the tutorial world, from the start: the tutorial bots tell the new player what to do and
+// The tutorial world, from the start: the tutorial bots tell the new player what to do and
 // the HUD points at it, until the door at the end completes the tutorial.
 using System;
 using System.Collections.Generic;

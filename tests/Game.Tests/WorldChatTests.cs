@@ -1,4 +1,4 @@
-// Job 18, chat in the world: the HUD's chat field sends a line on the world's channel through the
+// Chat in the world: the HUD's chat field sends a line on the world's channel through the
 // chat server stand-in to the others there and shows it in the chat window and over the player;
 // the others' lines come back the same way; a global line is paid for in its popup and comes back
 // from the game server stand-in; empty lines are not sent and bad words are censored.
