@@ -39,13 +39,13 @@ public class AIEnemyAnimationTestScene : MonoBehaviour
 	public void InstantiateNewAiEnemy()
 	{
 		this.DestroyCurrentAIEnemy();
-		GameObject gameObject = Resources.Load("Prefabs/AIEnemies/" + this.aiEnemyType.ToString()) as GameObject;
-		if (gameObject != null)
+		GameObject prefab = Resources.Load("Prefabs/AIEnemies/" + this.aiEnemyType.ToString()) as GameObject;
+		if (prefab != null)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject, new Vector3(0f, 0.16f, 0f), gameObject.transform.rotation);
-			if (gameObject2 != null)
+			GameObject spawnedEnemy = UnityEngine.Object.Instantiate<GameObject>(prefab, new Vector3(0f, 0.16f, 0f), prefab.transform.rotation);
+			if (spawnedEnemy != null)
 			{
-				this.aiEnemyGameObject = gameObject2;
+				this.aiEnemyGameObject = spawnedEnemy;
 				this.aiEnemyAnimator = this.aiEnemyGameObject.GetComponent<AIEnemyAnimator>();
 				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().AwakeHelper();
 				this.aiEnemyGameObject.GetComponent<AIEnemyMonoBehaviourBase>().SetAIBase(AIDataFactory.SpawnAIBase(this.aiEnemyType));
@@ -67,17 +67,17 @@ public class AIEnemyAnimationTestScene : MonoBehaviour
 	public void DestroyALlAIEnemies()
 	{
 		this.DestroyCurrentAIEnemy();
-		GameObject[] array = GameObject.FindGameObjectsWithTag("AIEnemy");
-		if (array != null)
+		GameObject[] aiEnemies = GameObject.FindGameObjectsWithTag("AIEnemy");
+		if (aiEnemies != null)
 		{
-			int num = 0;
-			while (num < array.Length)
+			int i = 0;
+			while (i < aiEnemies.Length)
 			{
-				if (array[num] != null)
+				if (aiEnemies[i] != null)
 				{
-					UnityEngine.Object.DestroyImmediate(array[num]);
+					UnityEngine.Object.DestroyImmediate(aiEnemies[i]);
 				}
-				num++;
+				i++;
 			}
 		}
 	}
