@@ -208,7 +208,7 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
 	private void PopulateScrollList()
 	{
 		cloneableScrollElement.SetActive(true);
-		Transform transform = cloneableScrollElement.transform.parent;
+		Transform scrollContent = cloneableScrollElement.transform.parent;
 
 		playersInTheWorldIdName = NetworkPlayers.GetPlayerIdAndNameOfOtherPlayers();
 
@@ -225,9 +225,9 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
         for (int i = 0; i < playersInTheWorldIdName.Count; i++)
         {
             string text = PlayerIdNameHelper.CombineIdAndName(playersInTheWorldIdName[i].playerId, playersInTheWorldIdName[i].playerName);
-            GameObject gameObject2 = UnityEngine.Object.Instantiate(cloneableScrollElement);
-            gameObject2.transform.SetParent(transform);
-            gameObject2.transform.localScale = cloneableScrollElement.transform.localScale;
+            GameObject scrollElement = UnityEngine.Object.Instantiate(cloneableScrollElement);
+            scrollElement.transform.SetParent(scrollContent);
+            scrollElement.transform.localScale = cloneableScrollElement.transform.localScale;
 
             PlayerData.AdminStatus foundAdminStatus = NetworkPlayers.GetNetworkPlayerData(playersInTheWorldIdName[i].playerId).playerAdminStatus;
             if (foundAdminStatus == PlayerData.AdminStatus.AdminStatus_Admin || foundAdminStatus == PlayerData.AdminStatus.AdminStatus_Moderator)
@@ -244,7 +244,7 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
                 }
             }
 
-            UpdateScrollElementData(gameObject2.transform, text, isAdmin, isDark, isMod);
+            UpdateScrollElementData(scrollElement.transform, text, isAdmin, isDark, isMod);
             isDark = !isDark;
             isAdmin = false;
             isMod = false;
@@ -255,51 +255,51 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
 
 	private void UpdateScrollElementData(Transform elementParent, string playerIdAndName, bool isAdmin, bool nextElementIsDark, bool isMod)
 	{
-		GameObject gameObject = elementParent.Find("ButtonKill").gameObject;
+		GameObject killButton = elementParent.Find("ButtonKill").gameObject;
 
-		string[] array = PlayerIdNameHelper.SplitCombined(playerIdAndName);
-        TextMeshProUGUI textMeshProUGUI2 = elementParent.Find("Name").GetComponent<TextMeshProUGUI>();
-		textMeshProUGUI2.text = array[1];
+		string[] idAndName = PlayerIdNameHelper.SplitCombined(playerIdAndName);
+        TextMeshProUGUI nameText = elementParent.Find("Name").GetComponent<TextMeshProUGUI>();
+		nameText.text = idAndName[1];
 		
         if (isAdmin || isMod)
         {
-            UnityEngine.Object.Destroy(gameObject);
+            UnityEngine.Object.Destroy(killButton);
             UnityEngine.Object.Destroy(elementParent.Find("TextKill").gameObject);
             UnityEngine.Object.Destroy(elementParent.Find("CheckBoxBGKill").gameObject);
             UnityEngine.Object.Destroy(elementParent.Find("CheckBoxKill").gameObject);
 
             if (isMod)
             {
-                textMeshProUGUI2.color = new Color32(67, 231, 255, 255);
+                nameText.color = new Color32(67, 231, 255, 255);
             }
             else
             {
-                textMeshProUGUI2.color = new Color32(231, 68, 222, 255);
+                nameText.color = new Color32(231, 68, 222, 255);
             }
 		}
 		else
 		{
-            SwapKillButtonToOnOrOff(gameObject, false);
-			gameObject.name = "ButtonKill " + playerIdAndName;
+            SwapKillButtonToOnOrOff(killButton, false);
+			killButton.name = "ButtonKill " + playerIdAndName;
 		}
 
-		Image component = elementParent.GetComponent<Image>();
-		if (component != null && !nextElementIsDark)
+		Image elementImage = elementParent.GetComponent<Image>();
+		if (elementImage != null && !nextElementIsDark)
 		{
-			Color color = component.color;
+			Color color = elementImage.color;
             elementParent.GetComponent<Image>().color = new Color(color.r, color.g, color.b, 0.5f);
 		}
 
-        elementParent.name = elementName + ";" + array[0] + ";" + array[1];
+        elementParent.name = elementName + ";" + idAndName[0] + ";" + idAndName[1];
 	}
 
 	private void ClearScrollList()
 	{
-        Transform transform = this.cloneableScrollElement.transform.parent;
-		int num = transform.childCount;
-		for (int i = 0; i < num; i++)
+        Transform scrollContent = this.cloneableScrollElement.transform.parent;
+		int childCount = scrollContent.childCount;
+		for (int i = 0; i < childCount; i++)
 		{
-            Transform child = transform.GetChild(i);
+            Transform child = scrollContent.GetChild(i);
             if (child.name.StartsWith(elementName))
 			{
 				UnityEngine.Object.Destroy(child.gameObject);
@@ -520,44 +520,44 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
 		}
 
 		BanAndWarningInfo helperBanAndWarningInfo = new BanAndWarningInfo(string.Empty, string.Empty, string.Empty);
-		List<BanAndWarningInfo> list = new List<BanAndWarningInfo>();
-		List<string> list2;
+		List<BanAndWarningInfo> infoList = new List<BanAndWarningInfo>();
+		List<string> infoEntries;
 		if (received)
 		{
 			if (banWasClicked)
 			{
-				list2 = new List<string>(receivedBansInfo);
+				infoEntries = new List<string>(receivedBansInfo);
 			}
 			else
 			{
-				list2 = new List<string>(receivedWarningsInfo);
+				infoEntries = new List<string>(receivedWarningsInfo);
 			}
 		}
 		else if (banWasClicked)
 		{
-			list2 = new List<string>(givenBansInfo);
+			infoEntries = new List<string>(givenBansInfo);
 		}
 		else
 		{
-			list2 = new List<string>(givenWarningsInfo);
+			infoEntries = new List<string>(givenWarningsInfo);
 		}
-		for (int i = 1; i < list2.Count; i += 2)
+		for (int i = 1; i < infoEntries.Count; i += 2)
 		{
-			string[] array = list2[i].Split('.');
+			string[] fields = infoEntries[i].Split('.');
 			
             if (banWasClicked)
 			{
-                helperBanAndWarningInfo.byWho = array[1].Split(':')[1];
-                helperBanAndWarningInfo.reason = array[2].Split(':')[1];
+                helperBanAndWarningInfo.byWho = fields[1].Split(':')[1];
+                helperBanAndWarningInfo.reason = fields[2].Split(':')[1];
 			}
 			else
 			{
-                helperBanAndWarningInfo.reason = array[0].Split(':')[1];
-                helperBanAndWarningInfo.byWho = array[1].Split(':')[1];
+                helperBanAndWarningInfo.reason = fields[0].Split(':')[1];
+                helperBanAndWarningInfo.byWho = fields[1].Split(':')[1];
             }
 
             DateTime now = DateTime.Now;
-            DateTime endedAt = DateTime.ParseExact(list2[i-1], "yyyy/MM/dd-HH:mm:ss.ffffff", System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+            DateTime endedAt = DateTime.ParseExact(infoEntries[i-1], "yyyy/MM/dd-HH:mm:ss.ffffff", System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
 
             TimeSpan timeDifference = now.Subtract(endedAt);
 
@@ -595,9 +595,9 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
                 helperBanAndWarningInfo.howLongAgo = timeDifference.Days + " days ago";
             }
 
-			list.Add(helperBanAndWarningInfo);
+			infoList.Add(helperBanAndWarningInfo);
 		}
-		AdminToolsBanAndWarningInfoUI.SetBanAndWarnInfoUIValues(banWasClicked, list, received);
+		AdminToolsBanAndWarningInfoUI.SetBanAndWarnInfoUIValues(banWasClicked, infoList, received);
 
 		ControllerHelper.audioManager.PlayButtonClick();
         ControllerHelper.rootUI.OnOrOffMenu(typeof(AdminToolsBanAndWarningInfoUI));
@@ -629,8 +629,8 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
 
 		Action<ITween<Vector3>> action = delegate(ITween<Vector3> tween)
 		{
-			var component = (AdminToolsKillPlayerUI)tween.context;
-			component.HideCompleted();
+			var menu = (AdminToolsKillPlayerUI)tween.context;
+			menu.HideCompleted();
 		};
 
 		AdminToolsKillUIAnimation(hiddenScale, MenuTweenState.Hidden, doInstant, action);
@@ -642,8 +642,8 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
 
 		Action<ITween<Vector3>> action = delegate(ITween<Vector3> tween)
 		{
-			var component = (AdminToolsKillPlayerUI)tween.context;
-			component.ShowCompleted();
+			var menu = (AdminToolsKillPlayerUI)tween.context;
+			menu.ShowCompleted();
 		};
 
 		AdminToolsKillUIAnimation(visibleScale, MenuTweenState.Visible, doInstant, action);
