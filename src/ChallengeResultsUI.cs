@@ -50,20 +50,20 @@ public class ChallengeResultsUI:BaseMenuUI
 	{
 		int maxSizeOfSlotInPixels = BaseMenuUI.GetMaxSizeOfSlotInPixels(height);
 		ChallengeResultsUI.selectedBlockSizeMultiplier = maxSizeOfSlotInPixels / 32;
-		float num = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[ChallengeResultsUI.selectedBlockSizeMultiplier - 1];
-		float num2 = BaseMenuUI.globalScaleFactor;
-		ChallengeResultsUI.visibleScale = new Vector3(num2, num2, 1f);
-		RectTransform component = base.GetComponent<RectTransform>();
-		component.sizeDelta = new Vector2((float)width / num2, (float)height / num2);
-		component.localPosition = Vector2.zero;
-		RectTransform rectTransform = BaseMenuUI.FindComponent<RectTransform>(base.transform, "Background");
-		RectTransform rectTransform2 = BaseMenuUI.FindComponent<RectTransform>(base.transform, "BackgroundStars");
-		RectTransform rectTransform3 = BaseMenuUI.FindComponent<RectTransform>(base.transform, "BgGlow_withRotation");
-		rectTransform.sizeDelta = new Vector2((float)width / num2, (float)height / num2);
-		rectTransform2.sizeDelta = new Vector2((float)width / num2, (float)height / num2);
-		rectTransform3.sizeDelta = new Vector2((float)width / num2, (float)height / num2);
-		Image image = BaseMenuUI.FindComponent<Image>(this.prizeSlotTemplate.transform, "PrizeSlot");
-		image.transform.localScale = Vector3.one * num / num2;
+		float slotScaleFactor = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[ChallengeResultsUI.selectedBlockSizeMultiplier - 1];
+		float scaleFactor = BaseMenuUI.globalScaleFactor;
+		ChallengeResultsUI.visibleScale = new Vector3(scaleFactor, scaleFactor, 1f);
+		RectTransform menuRect = base.GetComponent<RectTransform>();
+		menuRect.sizeDelta = new Vector2((float)width / scaleFactor, (float)height / scaleFactor);
+		menuRect.localPosition = Vector2.zero;
+		RectTransform background = BaseMenuUI.FindComponent<RectTransform>(base.transform, "Background");
+		RectTransform backgroundStars = BaseMenuUI.FindComponent<RectTransform>(base.transform, "BackgroundStars");
+		RectTransform backgroundGlow = BaseMenuUI.FindComponent<RectTransform>(base.transform, "BgGlow_withRotation");
+		background.sizeDelta = new Vector2((float)width / scaleFactor, (float)height / scaleFactor);
+		backgroundStars.sizeDelta = new Vector2((float)width / scaleFactor, (float)height / scaleFactor);
+		backgroundGlow.sizeDelta = new Vector2((float)width / scaleFactor, (float)height / scaleFactor);
+		Image prizeSlot = BaseMenuUI.FindComponent<Image>(this.prizeSlotTemplate.transform, "PrizeSlot");
+		prizeSlot.transform.localScale = Vector3.one * slotScaleFactor / scaleFactor;
 	}
     public override void DoVisualRefresh()
 	{
@@ -93,7 +93,7 @@ public class ChallengeResultsUI:BaseMenuUI
 		yield return null;
 		this.DefaultUIAnimation(ChallengeResultsUI.hiddenScale, MenuTweenState.Hidden, false, delegate(ITween<Vector3> tween)
 		{
-			ChallengeResultsUI challengeResultsUI = (ChallengeResultsUI)((ITweenControl)tween).context;
+			ChallengeResultsUI challengeResultsUI = (ChallengeResultsUI)tween.context;
 			challengeResultsUI.HideCompleted();
 		});
 		yield break;
@@ -103,7 +103,7 @@ public class ChallengeResultsUI:BaseMenuUI
 		yield return null;
 		this.DefaultUIAnimation(ChallengeResultsUI.visibleScale, MenuTweenState.Visible, false, delegate(ITween<Vector3> tween)
 		{
-			ChallengeResultsUI challengeResultsUI = (ChallengeResultsUI)((ITweenControl)tween).context;
+			ChallengeResultsUI challengeResultsUI = (ChallengeResultsUI)tween.context;
 			challengeResultsUI.ShowCompleted();
 		});
 		yield break;
@@ -156,61 +156,61 @@ public class ChallengeResultsUI:BaseMenuUI
 			this.prizeGroup.transform.GetChild(i).gameObject.SetActive(true);
 			if (!(this.prizeGroup.transform.GetChild(i) == null) && drops[i] != null)
 			{
-				GameObject gameObject = this.prizeGroup.transform.GetChild(i).gameObject;
-				TextMeshProUGUI textMeshProUGUI = BaseMenuUI.FindComponent<TextMeshProUGUI>(gameObject.transform, "ItemNameLabel");
-				textMeshProUGUI.text = TextManager.GetBlockTypeName(drops[i].blockType);
-				Image image = BaseMenuUI.FindComponent<Image>(gameObject.transform, "PrizeSlot");
+				GameObject prizeSlotObject = this.prizeGroup.transform.GetChild(i).gameObject;
+				TextMeshProUGUI itemNameLabel = BaseMenuUI.FindComponent<TextMeshProUGUI>(prizeSlotObject.transform, "ItemNameLabel");
+				itemNameLabel.text = TextManager.GetBlockTypeName(drops[i].blockType);
+				Image prizeSlot = BaseMenuUI.FindComponent<Image>(prizeSlotObject.transform, "PrizeSlot");
 				ItemRollValuation genericItemRarity = TextManager.GetGenericItemRarity(drops[i].GetInventoryKey());
-				Image image2 = BaseMenuUI.FindComponent<Image>(image.rectTransform, "FlareForReward");
+				Image rewardFlare = BaseMenuUI.FindComponent<Image>(prizeSlot.rectTransform, "FlareForReward");
 				if (genericItemRarity == ItemRollValuation.Common)
 				{
-					image2.gameObject.SetActive(false);
+					rewardFlare.gameObject.SetActive(false);
 				}
 				else
 				{
-					image2.gameObject.SetActive(true);
-					image2.color = ControllerHelper.uiSpriteStorage.GetItemRarityColor(genericItemRarity);
+					rewardFlare.gameObject.SetActive(true);
+					rewardFlare.color = ControllerHelper.uiSpriteStorage.GetItemRarityColor(genericItemRarity);
 				}
-				image.sprite = ControllerHelper.uiSpriteStorage.GetItemRaritySlot(genericItemRarity);
-				image.material = ControllerHelper.uiSpriteStorage.GetItemRaritySlotMaterial(genericItemRarity);
-				image.color = ControllerHelper.uiSpriteStorage.GetItemRarityHSLColor(genericItemRarity);
-				Image image3 = BaseMenuUI.FindComponent<Image>(image.rectTransform, "RarityBadge");
+				prizeSlot.sprite = ControllerHelper.uiSpriteStorage.GetItemRaritySlot(genericItemRarity);
+				prizeSlot.material = ControllerHelper.uiSpriteStorage.GetItemRaritySlotMaterial(genericItemRarity);
+				prizeSlot.color = ControllerHelper.uiSpriteStorage.GetItemRarityHSLColor(genericItemRarity);
+				Image rarityBadge = BaseMenuUI.FindComponent<Image>(prizeSlot.rectTransform, "RarityBadge");
 				Sprite itemRarityBadge = ControllerHelper.uiSpriteStorage.GetItemRarityBadge(TextManager.GetGenericItemRarity(drops[i].GetInventoryKey()));
 				if (itemRarityBadge != null)
 				{
-					image3.enabled = true;
-					image3.sprite = itemRarityBadge;
+					rarityBadge.enabled = true;
+					rarityBadge.sprite = itemRarityBadge;
 				}
 				else
 				{
-					image3.enabled = false;
+					rarityBadge.enabled = false;
 				}
-				TextMeshProUGUI textMeshProUGUI2 = BaseMenuUI.FindComponent<TextMeshProUGUI>(image.rectTransform, "AmountText");
+				TextMeshProUGUI amountText = BaseMenuUI.FindComponent<TextMeshProUGUI>(prizeSlot.rectTransform, "AmountText");
 				if (drops[i].amount > 0)
 				{
-					textMeshProUGUI2.gameObject.SetActive(true);
-					textMeshProUGUI2.text = drops[i].amount.ToString();
+					amountText.gameObject.SetActive(true);
+					amountText.text = drops[i].amount.ToString();
 				}
 				else
 				{
-					textMeshProUGUI2.gameObject.SetActive(false);
+					amountText.gameObject.SetActive(false);
 				}
-				Image image4 = BaseMenuUI.FindComponent<Image>(image.rectTransform, "PrizeSlotItem");
-				Image image5 = BaseMenuUI.FindComponent<Image>(image.rectTransform, "PrizeSlotItemShadow");
-				image4.transform.localScale = Vector3.one / ChallengeResultsUI.visibleScale.x / this.prizeSlotTemplate.transform.localScale.x;
-				image4.sprite = ControllerHelper.genericStorage.GetSpriteForUI(drops[i].GetInventoryKey(), BlockDirection.None);
-				Functions.SetImageHSL(drops[i].inventoryItemType, drops[i].blockType, image4);
-				image4.SetNativeSize();
-				image4.rectTransform.sizeDelta *= (float)ChallengeResultsUI.selectedBlockSizeMultiplier;
-				if (image5 != null)
+				Image itemImage = BaseMenuUI.FindComponent<Image>(prizeSlot.rectTransform, "PrizeSlotItem");
+				Image itemShadow = BaseMenuUI.FindComponent<Image>(prizeSlot.rectTransform, "PrizeSlotItemShadow");
+				itemImage.transform.localScale = Vector3.one / ChallengeResultsUI.visibleScale.x / this.prizeSlotTemplate.transform.localScale.x;
+				itemImage.sprite = ControllerHelper.genericStorage.GetSpriteForUI(drops[i].GetInventoryKey(), BlockDirection.None);
+				Functions.SetImageHSL(drops[i].inventoryItemType, drops[i].blockType, itemImage);
+				itemImage.SetNativeSize();
+				itemImage.rectTransform.sizeDelta *= (float)ChallengeResultsUI.selectedBlockSizeMultiplier;
+				if (itemShadow != null)
 				{
-					image5.gameObject.SetActive(ConfigData.useShadows);
+					itemShadow.gameObject.SetActive(ConfigData.useShadows);
 					if (ConfigData.useShadows)
 					{
-						image5.transform.localScale = image4.transform.localScale;
-						image5.sprite = image4.sprite;
-						image5.SetNativeSize();
-						image5.rectTransform.sizeDelta = image4.rectTransform.sizeDelta;
+						itemShadow.transform.localScale = itemImage.transform.localScale;
+						itemShadow.sprite = itemImage.sprite;
+						itemShadow.SetNativeSize();
+						itemShadow.rectTransform.sizeDelta = itemImage.rectTransform.sizeDelta;
 					}
 				}
 			}
