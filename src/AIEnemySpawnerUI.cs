@@ -264,12 +264,12 @@ public class AIEnemySpawnerUI : BaseMenuUI
 
     private void FixSlotBackgroundColors()
     {
-        bool flag2 = false;
+        bool isOpaque = false;
         for (int i = 0; i < aiEnemySpawnerSlots.Count; i++)
         {
             if (aiEnemySpawnerSlots[i].HasUIElement())
             {
-                if (flag2)
+                if (isOpaque)
                 {
                     aiEnemySpawnerSlots[i].GetUIElement().GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
                 }
@@ -277,7 +277,7 @@ public class AIEnemySpawnerUI : BaseMenuUI
                 {
                     aiEnemySpawnerSlots[i].GetUIElement().GetComponent<Image>().color = new Color(1f, 1f, 1f, 0.5f);
                 }
-                flag2 = !flag2;
+                isOpaque = !isOpaque;
             }
               
         }

@@ -181,8 +181,8 @@ public class AchievementClaimPopupUI : BaseMenuUI
         yield return null;
         System.Action<ITween<Vector3>> hideCompletedAction = (tween) =>
         {
-            AchievementClaimPopupUI component = (AchievementClaimPopupUI)tween.context;
-            component.HideCompleted();
+            AchievementClaimPopupUI popup = (AchievementClaimPopupUI)tween.context;
+            popup.HideCompleted();
         };
 
         PopupAnimation(hiddenScale, MenuTweenState.Hidden, false, hideCompletedAction);
@@ -193,8 +193,8 @@ public class AchievementClaimPopupUI : BaseMenuUI
         yield return null;
         System.Action<ITween<Vector3>> showCompletedAction = (tween) =>
         {
-            AchievementClaimPopupUI component = (AchievementClaimPopupUI)tween.context;
-            component.ShowCompleted();
+            AchievementClaimPopupUI popup = (AchievementClaimPopupUI)tween.context;
+            popup.ShowCompleted();
         };
 
         PopupAnimation(visibleScale, MenuTweenState.Visible, false, showCompletedAction);

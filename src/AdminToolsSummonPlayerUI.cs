@@ -252,10 +252,10 @@ public class AdminToolsSummonPlayerUI : BaseMenuUI
 			playerName.color = new Color32(0xE7,0x44,0xDE,0xFF);
 		}
 		
-		Image color = elementParent.GetComponent<Image>();
-		if (color != null && !nextElementIsDark)
+		Image elementImage = elementParent.GetComponent<Image>();
+		if (elementImage != null && !nextElementIsDark)
 		{
-			Color c = color.color;
+			Color c = elementImage.color;
 			elementParent.GetComponent<Image>().color = new Color(c.r,c.g,c.b,0.5f);
 		}
 		elementParent.name = elementName + ";" + split[0] + ";" + split[1];
