@@ -23,13 +23,13 @@ public class CheckPointSpawnerData : WorldItemBase, IBlockSpawner
 
 	public override BSONObject GetAsBSON()
 	{
-		BSONObject bSONObject = new BSONObject();
-		WriteBaseDataToBSON(bSONObject, GetType().Name);
-		bSONObject[possibleBlockTypesKey] = possibleBlockTypes;
-		bSONObject[blockTypesShuffleBagValueKey] = blockTypesShuffleBagValue;
-        bSONObject[offsetXKey] = offsetX;
-        bSONObject[offsetYKey] = offsetY;
-        return bSONObject;
+		BSONObject bson = new BSONObject();
+		WriteBaseDataToBSON(bson, GetType().Name);
+		bson[possibleBlockTypesKey] = possibleBlockTypes;
+		bson[blockTypesShuffleBagValueKey] = blockTypesShuffleBagValue;
+        bson[offsetXKey] = offsetX;
+        bson[offsetYKey] = offsetY;
+        return bson;
 	}
 
 	public override void SetViaBSON(BSONObject bson)
