@@ -123,7 +123,7 @@ public class AdminToolsBanPlayerFromGameUI : BaseMenuUI {
 
         ControllerHelper.networkClient.playerInfoUpdate = null;
 
-        ((UnityEngine.UI.Image)checkBoxBanAll.GetComponent<UnityEngine.UI.Image>()).sprite = uiSpriteStorage.GetToggleIcon(false);
+        checkBoxBanAll.GetComponent<UnityEngine.UI.Image>().sprite = uiSpriteStorage.GetToggleIcon(false);
     }
 
     protected override void FindOwnComponents() {
@@ -178,7 +178,7 @@ public class AdminToolsBanPlayerFromGameUI : BaseMenuUI {
         selectPlayerToSeeInfoText = this.FindGameObject("MoreTabNotSelectedPlayerText");
         selectedPlayerImage = this.FindGameObject("PlayerTab/ElementSelectedImage");
 
-        ((UnityEngine.UI.Image)checkBoxBanAll.GetComponent<UnityEngine.UI.Image>()).sprite = uiSpriteStorage.GetToggleIcon(false);
+        checkBoxBanAll.GetComponent<UnityEngine.UI.Image>().sprite = uiSpriteStorage.GetToggleIcon(false);
     }
 
     private void PopulateScrollList() {
@@ -390,13 +390,13 @@ public class AdminToolsBanPlayerFromGameUI : BaseMenuUI {
 
     private void SwapBanButtonToOnOrOff(GameObject button, bool isOn) {
         if (uiSpriteStorage != null) {
-            ((UnityEngine.UI.Image)button.transform.parent.Find("CheckBoxBan").GetComponent<UnityEngine.UI.Image>()).sprite = uiSpriteStorage.GetToggleIcon(isOn);
+            button.transform.parent.Find("CheckBoxBan").GetComponent<UnityEngine.UI.Image>().sprite = uiSpriteStorage.GetToggleIcon(isOn);
         }
     }
 
     private void SwapBanAllButtonToOnOrOff(bool isOn, List<PlayerIdName> playerIdNameList) {
         if (uiSpriteStorage != null) {
-            ((UnityEngine.UI.Image)checkBoxBanAll.GetComponent<UnityEngine.UI.Image>()).sprite = uiSpriteStorage.GetToggleIcon(isOn);
+            checkBoxBanAll.GetComponent<UnityEngine.UI.Image>().sprite = uiSpriteStorage.GetToggleIcon(isOn);
         }
 
         for (int i = 0; i < playerIdNameList.Count; i++) {

@@ -464,7 +464,7 @@ public abstract class BaseMenuUI : MonoBehaviour {
     /// <returns></returns>
     public static int GetDefaultSizeOfSlotInPixels(int height) {
         int sizeAsLines = height / 10;
-        int multiplier = Mathf.RoundToInt(((float)(sizeAsLines) + 0.1f) / (float)32f * (dpiFactor - 0.06f));
+        int multiplier = Mathf.RoundToInt(((float)(sizeAsLines) + 0.1f) / 32f * (dpiFactor - 0.06f));
         int temp1 = multiplier * 32;
         if (temp1 < slotSizes[0]) {
             temp1 = slotSizes[0];

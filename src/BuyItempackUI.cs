@@ -130,13 +130,13 @@ public class BuyItempackUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			tween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext((object)this).setRecycleTween(recycleTween: false)
-				.setCompletionHandler((Action<ITween<Vector3>>)doAfterTween);
+			tween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setRecycleTween(recycleTween: false)
+				.setCompletionHandler(doAfterTween);
 			if (newState != 0)
 			{
 				tween.setFrom(Vector3.zero);
 			}
-			((ITweenable)tween).start();
+			tween.start();
 		}
 	}
 
@@ -344,7 +344,7 @@ public class BuyItempackUI : BaseMenuUI
 						{
 							ShowOverUI.Show(placeholder.transform.position, inventoryKey);
 						}
-						ScrollRect scroll = (ScrollRect)scrollRect.GetComponent<ScrollRect>();
+						ScrollRect scroll = scrollRect.GetComponent<ScrollRect>();
 						scroll.onValueChanged.RemoveAllListeners();
 						scroll.onValueChanged.AddListener(OnScrollMove);
 					});

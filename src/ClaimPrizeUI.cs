@@ -100,7 +100,7 @@ public class ClaimPrizeUI:BaseMenuUI
 	{
 		Action<ITween<Vector3>> action = delegate(ITween<Vector3> tween)
 		{
-			ClaimPrizeUI claimPrizeUI = (ClaimPrizeUI)((ITweenControl)tween).context;
+			ClaimPrizeUI claimPrizeUI = (ClaimPrizeUI)tween.context;
 			claimPrizeUI.HideCompleted();
 		};
 		this.ClaimPrizeUIAnimation(this.hiddenScale, MenuTweenState.Hidden, false, action);
@@ -126,7 +126,7 @@ public class ClaimPrizeUI:BaseMenuUI
 		}
 		Action<ITween<Vector3>> action = delegate(ITween<Vector3> tween)
 		{
-			ClaimPrizeUI claimPrizeUI = (ClaimPrizeUI)((ITweenControl)tween).context;
+			ClaimPrizeUI claimPrizeUI = (ClaimPrizeUI)tween.context;
 			claimPrizeUI.ShowCompleted();
 		};
 		this.ClaimPrizeUIAnimation(this.visibleScale, MenuTweenState.Visible, false, action);
