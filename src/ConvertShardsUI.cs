@@ -188,7 +188,7 @@ public class ConvertShardsUI : BaseMenuUI
     protected override IEnumerator DoHideAnimation(bool doInstant = false)
     {
         // Yields one frame before starting the tween.
-        yield return (object)null;
+        yield return null;
         System.Action<ITween<Vector3>> doAfter = (tween) =>
         {
             // The context is the menu itself, set through setContext in DoAnimation, so this cast
@@ -207,7 +207,7 @@ public class ConvertShardsUI : BaseMenuUI
 
     protected override IEnumerator DoShowAnimation(bool doInstant = false)
     {
-        yield return (object)null;
+        yield return null;
         System.Action<ITween<Vector3>> doAfter = (tween) =>
         {
             var a_this = (ConvertShardsUI)tween.context;
@@ -346,7 +346,7 @@ public class ConvertShardsUI : BaseMenuUI
         }
 
         this.tweenState = MenuTweenState.Tweening;
-        windowAnimation = transform.ZKlocalScaleTo(scale, 0.25f).setContext((object)this).setCompletionHandler(doAfter);
+        windowAnimation = transform.ZKlocalScaleTo(scale, 0.25f).setContext(this).setCompletionHandler(doAfter);
         windowAnimation.start();
     }
 

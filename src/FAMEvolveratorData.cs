@@ -112,9 +112,9 @@ public class FAMEvolveratorData : WorldItemBase, IFAMEvolverator
 			familiarBeingEvolvedAsBlockType = (int)newFamiliarType;
 			evolveStartTimeInTicks = currentTicks;
             InventoryItemBase tempInvFam = InventoryDataFactory.SpawnDataClassForEnum(newFamiliarType);
-            ((InventoryIFamiliar)tempInvFam).SetName(((InventoryIFamiliar)inventoryItemBase).GetName());
-            ((InventoryIFamiliar)tempInvFam).SetDateOfBirthTicks(((InventoryIFamiliar)inventoryItemBase).GetDateOfBirthTicks());
-            if(((InventoryIFamiliar)inventoryItemBase).GetIsNameChanged() == true)
+            ((InventoryIFamiliar)tempInvFam).SetName(inventoryItemBase.GetName());
+            ((InventoryIFamiliar)tempInvFam).SetDateOfBirthTicks(inventoryItemBase.GetDateOfBirthTicks());
+            if(inventoryItemBase.GetIsNameChanged() == true)
                 ((InventoryIFamiliar)tempInvFam).SetNameIsChanged();
             ((InventoryIFamiliar)tempInvFam).SetLevel(1);
             ((InventoryIFamiliar)tempInvFam).ClearFoodEaten();

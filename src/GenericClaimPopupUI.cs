@@ -186,7 +186,7 @@ public class GenericClaimPopupUI : BaseMenuUI
 
         Action<ITween<Vector3>> doAfterTween = (tween) =>
         {
-            GenericClaimPopupUI popupUI = (GenericClaimPopupUI)(object)tween.context;
+            GenericClaimPopupUI popupUI = (GenericClaimPopupUI)tween.context;
             popupUI.HideCompleted();
         };
 
@@ -199,7 +199,7 @@ public class GenericClaimPopupUI : BaseMenuUI
 
         Action<ITween<Vector3>> doAfterTween = (tween) =>
         {
-            GenericClaimPopupUI popupUI = (GenericClaimPopupUI)(object)tween.context;
+            GenericClaimPopupUI popupUI = (GenericClaimPopupUI)tween.context;
             popupUI.ShowCompleted();
         };
 

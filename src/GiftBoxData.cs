@@ -95,7 +95,7 @@ public class GiftBoxData : WorldItemBase, IGiftBox
 			itemInventoryKeyAsInt = PlayerData.InventoryKey.InventoryKeyToInt(itemIk);
 			itemAmount = amount;
 		}
-		else if ((PlayerData.InventoryKey)PlayerData.InventoryKey.IntToInventoryKey(itemInventoryKeyAsInt) == itemIk)
+		else if (PlayerData.InventoryKey.IntToInventoryKey(itemInventoryKeyAsInt) == itemIk)
 		{
 			this.itemAmount += amount;
 		}
