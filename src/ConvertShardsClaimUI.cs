@@ -103,7 +103,7 @@ public class ConvertShardsClaimUI : BaseMenuUI
 
     private void UpdateSpriteIconAndItsDimensions(PlayerData.InventoryKey ik)
     {
-        float num = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[selectedBlockSizeMultiplier - 1];
+        float menuScaleFactor = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[selectedBlockSizeMultiplier - 1];
 
         // Cancels the menu's global scale on the icon, so sizing comes only from the native sprite
         // size times the block multiplier.
@@ -129,7 +129,7 @@ public class ConvertShardsClaimUI : BaseMenuUI
 
     private void SetUnknownShardSprite(ShardRarity shardRarity)
     {
-        float num = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[selectedBlockSizeMultiplier - 1];
+        float menuScaleFactor = BaseMenuUI.menuScaleFactorsBasedOnSpriteMultipliers[selectedBlockSizeMultiplier - 1];
 
         this.resultItemImage.transform.localScale = Vector2.one / this.visibleScale.x;
         // Shows the placeholder sprite while the shards are in flight. The real item sprite is
@@ -193,8 +193,8 @@ public class ConvertShardsClaimUI : BaseMenuUI
         for (int i = 0; i < animationData.Length; i++)
         {
             // r.Next excludes the upper bound, so the values lie in [-b, b-1].
-            float xx = r.Next(-boundaryA.x, (int)boundaryA.x);
-            float yy = r.Next(-boundaryA.y, (int)boundaryA.y);
+            float xx = r.Next(-boundaryA.x, boundaryA.x);
+            float yy = r.Next(-boundaryA.y, boundaryA.y);
 
             // Retries up to 1000 times while the point falls inside the background. After that,
             // the last point is kept even if it lies inside.
@@ -202,8 +202,8 @@ public class ConvertShardsClaimUI : BaseMenuUI
                             xx > -backgroundActiveA.x && xx < backgroundActiveA.x &&
                             yy > -backgroundActiveA.y && yy < backgroundActiveA.y; j++)
             {
-                xx = r.Next(-boundaryA.x, (int)boundaryA.x);
-                yy = r.Next(-boundaryA.y, (int)boundaryA.y);
+                xx = r.Next(-boundaryA.x, boundaryA.x);
+                yy = r.Next(-boundaryA.y, boundaryA.y);
             }
 
             // Converts screen pixels to the popup's local space, since the shards are children of
@@ -423,7 +423,7 @@ public class ConvertShardsClaimUI : BaseMenuUI
                 {
                     if (animationData[i].item != null)
                     {
-                        float shardFlightTime = ((float)animationData[i].shardFlightTime) * 0.5f;
+                        float shardFlightTime = animationData[i].shardFlightTime * 0.5f;
                         movementTweens[i] = animationData[i].item.rectTransform.ZKlocalPositionTo(animationData[i].curvePoint, shardFlightTime);
 
                         movementTweens[i].setEaseType(EaseType.ExpoOut);
@@ -457,7 +457,7 @@ public class ConvertShardsClaimUI : BaseMenuUI
                 {
                     if (animationData[i].item != null)
                     {
-                        float shardFlightTime = ((float)animationData[i].shardFlightTime) * 0.5f;
+                        float shardFlightTime = animationData[i].shardFlightTime * 0.5f;
                         // Moved to the front so the converging shards draw above the result item.
                         animationData[i].item.rectTransform.SetAsLastSibling();
                         movementTweens[i] = animationData[i].item.rectTransform.ZKlocalPositionTo(Vector3.zero, shardFlightTime);
