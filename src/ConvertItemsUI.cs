@@ -56,8 +56,8 @@ public class ConvertItemsUI : BaseMenuUI
 	{
 		int defaultSizeOfSlotInPixels = BaseMenuUI.GetDefaultSizeOfSlotInPixels(height);
 		selectedBlockSizeMultiplier = defaultSizeOfSlotInPixels / 32;
-		float num = BaseMenuUI.globalScaleFactor;
-		visibleScale = new Vector3(num, num, 1f);
+		float scaleFactor = BaseMenuUI.globalScaleFactor;
+		visibleScale = new Vector3(scaleFactor, scaleFactor, 1f);
 		if (!ConfigData.useShadows)
 		{
 			fromItemShadow.gameObject.SetActive(false);
