@@ -40,13 +40,13 @@ public class CountrySelectionUI : BaseMenuUI
         if (grid)
         {
             var flags = ControllerHelper.uiSpriteStorage.GetCountryCodesAndFullFlags();
-            List<KeyValuePair<short, Sprite>> list2 = flags.ToList<KeyValuePair<short, Sprite>>();
+            List<KeyValuePair<short, Sprite>> sortedFlags = flags.ToList<KeyValuePair<short, Sprite>>();
 
-            list2.Sort(UISpriteStorage.FlagComparison);
+            sortedFlags.Sort(UISpriteStorage.FlagComparison);
 
-            list2.Reverse();
+            sortedFlags.Reverse();
 
-            foreach (KeyValuePair<short, Sprite> current in list2)
+            foreach (KeyValuePair<short, Sprite> current in sortedFlags)
             {
                 var flag = AddFlag(current.Key, current.Value);
                 // The highlight is placed only when player data exists and its country code
@@ -76,12 +76,12 @@ public class CountrySelectionUI : BaseMenuUI
 
     private GameObject AddFlag(short countryCode, Sprite flagSprite)
     {
-        GameObject gameObject = new GameObject("Flag_" + countryCode);
+        GameObject flagObject = new GameObject("Flag_" + countryCode);
 
-        Image b = gameObject.AddComponent<Image>();
+        Image b = flagObject.AddComponent<Image>();
         b.sprite = flagSprite;
 
-        CountryButton cb = gameObject.AddComponent<CountryButton>();
+        CountryButton cb = flagObject.AddComponent<CountryButton>();
         cb.targetGraphic = b;
 
         // The closure captures this flag's code and GameObject, so each button updates and
@@ -89,15 +89,15 @@ public class CountrySelectionUI : BaseMenuUI
         cb.onClick.AddListener(delegate
         {
             ChangeCountry(countryCode);
-            SetHighlightPosition(gameObject.transform);
+            SetHighlightPosition(flagObject.transform);
         });
 
-        gameObject.transform.SetParent(grid.transform);
+        flagObject.transform.SetParent(grid.transform);
         // By default, SetParent keeps the world transform, so the scale is set back to one under
         // the grid.
-        gameObject.transform.localScale = Vector3.one;
+        flagObject.transform.localScale = Vector3.one;
 
-        return gameObject;
+        return flagObject;
     }
 
     private void ChangeCountry(short countrycode)
