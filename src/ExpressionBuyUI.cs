@@ -60,12 +60,12 @@ public class ExpressionBuyUI : BaseMenuUI
 		{
 			// The handler gets the instance back through the tween context set in DoAnimation
 			// rather than capturing this.
-			Action<ITween<Vector3>> t2 = delegate(ITween<Vector3> tween)
+			Action<ITween<Vector3>> doAfterTween = delegate(ITween<Vector3> tween)
 			{
 				ExpressionBuyUI expressionBuyUI = (ExpressionBuyUI)tween.context;
 				expressionBuyUI.HideCompleted();
 			};
-			DoAnimation(hiddenScale, MenuTweenState.Visible, false, t2);
+			DoAnimation(hiddenScale, MenuTweenState.Visible, false, doAfterTween);
 		}
 	}
 
@@ -92,12 +92,12 @@ public class ExpressionBuyUI : BaseMenuUI
 		}
 		else
 		{
-			Action<ITween<Vector3>> t2 = delegate(ITween<Vector3> tween)
+			Action<ITween<Vector3>> doAfterTween = delegate(ITween<Vector3> tween)
 			{
 				ExpressionBuyUI expressBuyUI = (ExpressionBuyUI)tween.context;
 				expressBuyUI.ShowCompleted();
 			};
-			DoAnimation(visibleScale, MenuTweenState.Visible, false, t2);
+			DoAnimation(visibleScale, MenuTweenState.Visible, false, doAfterTween);
 		}
 	}
 
@@ -215,15 +215,15 @@ public class ExpressionBuyUI : BaseMenuUI
 			MainMenuShop mainMenuShop = (MainMenuShop)ControllerHelper.rootUI.GetMenufromCache(typeof(MainMenuShop));
 			if ((bool)mainMenuShop)
 			{
-				MainMenuShopLogic component = mainMenuShop.GetComponent<MainMenuShopLogic>();
-				component.LoadCategory(1);
+				MainMenuShopLogic shopLogic = mainMenuShop.GetComponent<MainMenuShopLogic>();
+				shopLogic.LoadCategory(1);
 			}
 		});
-		BluePopupUI uIElementOfType = ControllerHelper.rootUI.GetUIElementOfType<BluePopupUI>();
+		BluePopupUI bluePopup = ControllerHelper.rootUI.GetUIElementOfType<BluePopupUI>();
 		// A popup still mid-tween is hidden at once before it is shown again with the new text.
-		if (uIElementOfType != null && uIElementOfType.GetTweenState() == MenuTweenState.Tweening)
+		if (bluePopup != null && bluePopup.GetTweenState() == MenuTweenState.Tweening)
 		{
-			uIElementOfType.ForceHideMenu();
+			bluePopup.ForceHideMenu();
 		}
 		ControllerHelper.rootUI.OnOrOffMenu(typeof(BluePopupUI));
 	}
