@@ -27,14 +27,14 @@ public class FamiliarBot1AInventoryData : InventoryItemBase, InventoryIFamiliar
 
     public override Kernys.Bson.BSONObject GetAsBSON()
     {
-        Kernys.Bson.BSONObject bSONObject = new Kernys.Bson.BSONObject();
-        base.WriteBaseDataToBSON(bSONObject, base.GetType().Name);
-        bSONObject[FamiliarBot1AInventoryData.nameKey] = name;
-        bSONObject[FamiliarBot1AInventoryData.isNameChangedKey] = isNameChanged;
-        bSONObject[FamiliarBot1AInventoryData.dateOfBirthTicksKey] = dateOfBirthTicks;
-        bSONObject[FamiliarBot1AInventoryData.levelKey] = level;
-        bSONObject[FamiliarBot1AInventoryData.foodEatenKey] = foodEaten;
-        return bSONObject;
+        Kernys.Bson.BSONObject result = new Kernys.Bson.BSONObject();
+        base.WriteBaseDataToBSON(result, base.GetType().Name);
+        result[FamiliarBot1AInventoryData.nameKey] = name;
+        result[FamiliarBot1AInventoryData.isNameChangedKey] = isNameChanged;
+        result[FamiliarBot1AInventoryData.dateOfBirthTicksKey] = dateOfBirthTicks;
+        result[FamiliarBot1AInventoryData.levelKey] = level;
+        result[FamiliarBot1AInventoryData.foodEatenKey] = foodEaten;
+        return result;
     }
 
     public override void SetViaBSON(Kernys.Bson.BSONObject bson)

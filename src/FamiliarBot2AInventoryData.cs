@@ -27,14 +27,14 @@ public class FamiliarBot2AInventoryData : InventoryItemBase, InventoryIFamiliar
 
     public override Kernys.Bson.BSONObject GetAsBSON()
     {
-        Kernys.Bson.BSONObject bSONObject = new Kernys.Bson.BSONObject();
-        base.WriteBaseDataToBSON(bSONObject, base.GetType().Name);
-        bSONObject[FamiliarBot2AInventoryData.nameKey] = name;
-        bSONObject[FamiliarBot2AInventoryData.isNameChangedKey] = isNameChanged;
-        bSONObject[FamiliarBot2AInventoryData.dateOfBirthTicksKey] = dateOfBirthTicks;
-        bSONObject[FamiliarBot2AInventoryData.levelKey] = level;
-        bSONObject[FamiliarBot2AInventoryData.foodEatenKey] = foodEaten;
-        return bSONObject;
+        Kernys.Bson.BSONObject result = new Kernys.Bson.BSONObject();
+        base.WriteBaseDataToBSON(result, base.GetType().Name);
+        result[FamiliarBot2AInventoryData.nameKey] = name;
+        result[FamiliarBot2AInventoryData.isNameChangedKey] = isNameChanged;
+        result[FamiliarBot2AInventoryData.dateOfBirthTicksKey] = dateOfBirthTicks;
+        result[FamiliarBot2AInventoryData.levelKey] = level;
+        result[FamiliarBot2AInventoryData.foodEatenKey] = foodEaten;
+        return result;
     }
 
     public override void SetViaBSON(Kernys.Bson.BSONObject bson)
