@@ -232,15 +232,15 @@ public class FamiliarInfoUI : BaseMenuUI
 	protected override IEnumerator DoHideAnimation(bool doInstant = false)
 	{
 		yield return null;
-		Action<ITween<Vector3>> example1 = (tween) => {FamiliarInfoUI familiarInfoUi = (FamiliarInfoUI)tween.context;                                       familiarInfoUi.HideCompleted();};
-		DefaultUIAnimation(hiddenScale, MenuTweenState.Hidden, false, example1);
+		Action<ITween<Vector3>> doAfterTween = (tween) => {FamiliarInfoUI familiarInfoUi = (FamiliarInfoUI)tween.context;                                       familiarInfoUi.HideCompleted();};
+		DefaultUIAnimation(hiddenScale, MenuTweenState.Hidden, false, doAfterTween);
 	}
 
 	protected override IEnumerator DoShowAnimation(bool doInstant = false)
 	{
 		yield return null;
-		Action<ITween<Vector3>> example1 = (tween) => {FamiliarInfoUI familiarInfoUi = (FamiliarInfoUI)tween.context;                                       familiarInfoUi.ShowCompleted();};
-		DefaultUIAnimation(visibleScale, MenuTweenState.Visible, false, example1);
+		Action<ITween<Vector3>> doAfterTween = (tween) => {FamiliarInfoUI familiarInfoUi = (FamiliarInfoUI)tween.context;                                       familiarInfoUi.ShowCompleted();};
+		DefaultUIAnimation(visibleScale, MenuTweenState.Visible, false, doAfterTween);
 	}
 
 	private void DefaultUIAnimation(Vector3 newLocalScale, MenuTweenState newState, bool forced, Action<ITween<Vector3>> doAfterTween)
