@@ -8,10 +8,10 @@ public class HalloweenTowerClientSpecialData : WorldClientSpecialData
 
 	public override void InitializeEventData(object rawData)
 	{
-		List<int> list = rawData as List<int>;
-		if (list != null && list.Count > 0 && list.Count % 2 != 0)
+		List<int> eventValues = rawData as List<int>;
+		if (eventValues != null && eventValues.Count > 0 && eventValues.Count % 2 != 0)
 		{
-			this.towerMaxY = list[0];
+			this.towerMaxY = eventValues[0];
 			if (this.giftBoxModuleData == null)
 			{
 				this.giftBoxModuleData = new List<BasicTypes.Vector2i>();
@@ -22,9 +22,9 @@ public class HalloweenTowerClientSpecialData : WorldClientSpecialData
 			global::UnityEngine.Debug.LogError("Faulty input: " + rawData);
 			return;
 		}
-		for (int i = 1; i + 1 < list.Count; i += 2)
+		for (int i = 1; i + 1 < eventValues.Count; i += 2)
 		{
-			this.giftBoxModuleData.Add(new BasicTypes.Vector2i(list[i], list[i + 1]));
+			this.giftBoxModuleData.Add(new BasicTypes.Vector2i(eventValues[i], eventValues[i + 1]));
 		}
 		this.finalBoxesAccessed = 0;
 	}
@@ -33,21 +33,21 @@ public class HalloweenTowerClientSpecialData : WorldClientSpecialData
 	{
 		for (int i = 0; i < this.giftBoxModuleData.Count || (i == 0 && mapPoint.y > this.towerMaxY); i++)
 		{
-			bool flag = mapPoint.y > this.towerMaxY;
-			if (flag || (this.giftBoxModuleData[i].x <= mapPoint.y && mapPoint.y < this.giftBoxModuleData[i].x + this.giftBoxModuleData[i].y))
+			bool isAboveTower = mapPoint.y > this.towerMaxY;
+			if (isAboveTower || (this.giftBoxModuleData[i].x <= mapPoint.y && mapPoint.y < this.giftBoxModuleData[i].x + this.giftBoxModuleData[i].y))
 			{
 				if (this.accessedBoxes == null)
 				{
 					this.accessedBoxes = new List<CollectableData>();
 				}
 				this.accessedBoxes.Add(items);
-				if (flag)
+				if (isAboveTower)
 				{
 					this.finalBoxesAccessed++;
 					World world = ControllerHelper.worldController.world;
-					BasicTypes.Vector2i[] array;
-					world.GetItemsOfTypeInArea<IGiftBox>(0, this.towerMaxY, world.worldSizeX, world.worldSizeY - this.towerMaxY, out array);
-					if (array != null && this.finalBoxesAccessed >= array.Length)
+					BasicTypes.Vector2i[] finalGiftBoxes;
+					world.GetItemsOfTypeInArea<IGiftBox>(0, this.towerMaxY, world.worldSizeX, world.worldSizeY - this.towerMaxY, out finalGiftBoxes);
+					if (finalGiftBoxes != null && this.finalBoxesAccessed >= finalGiftBoxes.Length)
 					{
 						ControllerHelper.gameplayUI.StartCoroutine(ControllerHelper.gameplayUI.ShowResultsUI(false));
 					}
