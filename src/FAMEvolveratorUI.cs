@@ -943,12 +943,10 @@ public class FAMEvolveratorUI: BaseMenuUI{
 	}
 	private void UpdateFamiliarMainImage(bool progressGroupOpen)
 	{
-		bool publicVariable = progressGroupOpen;
-
-		if (publicVariable)
+		if (progressGroupOpen)
 			familiarMainImage.color = new Color(0, 0, 0);
 		else familiarMainImage.color = new Color(1, 1, 1);
-		spotLightAnimated.gameObject.SetActive((publicVariable));
+		spotLightAnimated.gameObject.SetActive((progressGroupOpen));
 
 		//update familiarMainImage and everything attached there
 		if (selectedFamiliar.IsValid()){
