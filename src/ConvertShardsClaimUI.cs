@@ -226,9 +226,9 @@ public class ConvertShardsClaimUI : BaseMenuUI
             // keep their GameObjects.
             if (animationData[i].item == null)
             {
-                var a = new GameObject("shard", typeof(Image));
-                a.transform.SetParent(this.transform);
-                animationData[i].item = a.GetComponent<Image>();
+                var shardObject = new GameObject("shard", typeof(Image));
+                shardObject.transform.SetParent(this.transform);
+                animationData[i].item = shardObject.GetComponent<Image>();
                 animationData[i].item.rectTransform.localPosition = Vector2.zero;
                 animationData[i].item.rectTransform.localScale = Vector2.one * 2f;
                 // Placed first among the siblings so the shards draw behind the popup contents on
