@@ -42,7 +42,7 @@ public class ItemReplicatorUISlot : MonoBehaviour {
 			if(blueprint != null){
 				FindOwnComponents();
 				List<Blueprints.ShardTuple> shards = this.blueprint.GetRequiredShards();
-				shardRequirements = (MaterialRequirementUI[]) new MaterialRequirementUI[shards.Count];
+				shardRequirements = new MaterialRequirementUI[shards.Count];
 				for(int i=0; i<shardRequirements.Length; i++){
 					shardRequirements[i] = GameObject.Instantiate(materialRequirementPrefab, requirementGroup).GetComponent<MaterialRequirementUI>();
 					shardRequirements[i].Setup(new PlayerData.InventoryKey(shards[i].blockType, ConfigData.GetBlockTypeInventoryItemType(shards[i].blockType)), shards[i].requiredAmount);

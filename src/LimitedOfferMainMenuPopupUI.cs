@@ -120,7 +120,7 @@ public class LimitedOfferMainMenuPopupUI : BaseMenuUI
     {
         yield return null;
         Action<ITween<Vector3>> action = (ITween<Vector3> tween) => {
-            LimitedOfferMainMenuPopupUI context = (LimitedOfferMainMenuPopupUI)((ITweenControl)tween).context;
+            LimitedOfferMainMenuPopupUI context = (LimitedOfferMainMenuPopupUI)tween.context;
             context.HideCompleted();
         };
         this.PopupAnimation(LimitedOfferMainMenuPopupUI.hiddenScale, MenuTweenState.Hidden, false, action);
@@ -130,7 +130,7 @@ public class LimitedOfferMainMenuPopupUI : BaseMenuUI
     {
         yield return null;
         Action<ITween<Vector3>> action = (ITween<Vector3> tween) => {
-            LimitedOfferMainMenuPopupUI context = (LimitedOfferMainMenuPopupUI)((ITweenControl)tween).context;
+            LimitedOfferMainMenuPopupUI context = (LimitedOfferMainMenuPopupUI)tween.context;
             context.ShowCompleted();
         };
         this.PopupAnimation(LimitedOfferMainMenuPopupUI.visibleScale, MenuTweenState.Visible, false, action);

@@ -485,7 +485,7 @@ public class MainMenuAccountPopup : BaseMenuUI
 		{
 			popupTweenAction = ( tween ) =>
 			{
-				( (MainMenuAccountPopup) ( ( ITweenControl )tween ).context ).HideCompleted();
+				( (MainMenuAccountPopup)tween.context ).HideCompleted();
 			};
 
 			PopupAnimation( hiddenScale, MenuTweenState.Hidden, false, popupTweenAction );
@@ -506,7 +506,7 @@ public class MainMenuAccountPopup : BaseMenuUI
 		{
 			popupTweenAction = ( tween ) =>
 			{
-				( (MainMenuAccountPopup) ( ( ITweenControl )tween ).context ).ShowCompleted();
+				( (MainMenuAccountPopup)tween.context ).ShowCompleted();
 			};
 
 			PopupAnimation( visibleScale, MenuTweenState.Visible, false, popupTweenAction );

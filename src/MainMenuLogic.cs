@@ -2051,7 +2051,7 @@ public class MainMenuLogic : MonoBehaviour
                 parentRect.sizeDelta = new Vector2(balanceMarginVertical + (currentColumn * imageHeight) + balanceMarginHorizontal, parentRect.sizeDelta.y);
                 parentRect.anchoredPosition = new Vector2(0, parentRect.anchoredPosition.y);
 
-                parentTransform.localScale = (Vector3)DisplayMetricsUtil.GetScale(UIElement.MenuContents);
+                parentTransform.localScale = DisplayMetricsUtil.GetScale(UIElement.MenuContents);
             }
         }
 
@@ -2113,7 +2113,7 @@ public class MainMenuLogic : MonoBehaviour
     public static void ModifyBubble(GameObject bubble, Transform newParent, string _text, Vector3 _position)
     {
         bubble.transform.SetParent(newParent);
-        bubble.transform.localScale = (Vector3)DisplayMetricsUtil.GetScale(UIElement.HelperBubble);
+        bubble.transform.localScale = DisplayMetricsUtil.GetScale(UIElement.HelperBubble);
         bubble.transform.localRotation = Quaternion.identity;
 
         MainMenuTextBubbleScript bubbleScript = bubble.GetComponent<MainMenuTextBubbleScript>();

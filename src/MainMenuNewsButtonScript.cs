@@ -261,7 +261,7 @@ public class MainMenuNewsButtonScript : MonoBehaviour
 				string popupTitle = (string)newsData["popupTitle"];
 				string popupMessage = (string)newsData["longText"];
 
-				ourMainMenuLogic.CreatePopup(Popup.Message, null, (string)popupTitle, (string)popupMessage, null, null, string.Empty, null, string.Empty);
+				ourMainMenuLogic.CreatePopup(Popup.Message, null, popupTitle, popupMessage, null, null, string.Empty, null, string.Empty);
             }
 
         } else if (this.action == MainMenuNewsButtonScript.ButtonAction.Flip) {
