@@ -185,8 +185,7 @@ public class LimitedOfferMainMenuPopupUI : BaseMenuUI
     {
         if (this.popupTween != null && this.popupTween.isRunning())
         {
-            ITween<Vector3> vector3 = this.popupTween;
-            vector3.stop(true, true);
+            this.popupTween.stop(true, true);
         }
         this.HideCompleted();
     }
