@@ -103,10 +103,10 @@ public class ItemArrowSignUI : BaseMenuUI
     protected override void SetupMenu(int width, int height)
     {
         int sizeOfSlotInPixels = BaseMenuUI.GetSizeOfSlotInPixels(width, height);
-        int num = sizeOfSlotInPixels / 32;
+        int pixelMultiplier = sizeOfSlotInPixels / 32;
         float globalScaleFactor = BaseMenuUI.globalScaleFactor;
-        float d = menuScaleFactorsBasedOnSpriteMultipliers[sizeOfSlotInPixels / 32 - 1];
-        this.slotScaleGroup.localScale = Vector2.one * d / globalScaleFactor;
+        float menuScaleFactor = menuScaleFactorsBasedOnSpriteMultipliers[sizeOfSlotInPixels / 32 - 1];
+        this.slotScaleGroup.localScale = Vector2.one * menuScaleFactor / globalScaleFactor;
         ItemArrowSignUI.visibleScale = new Vector3(globalScaleFactor, globalScaleFactor, 1f);
         ItemArrowSignUI.topic = TextManager.GetText("Item Direction");
         ItemArrowSignUI.body = TextManager.GetText("Choose the direction you want this Arrow Sign to point towards.");
@@ -127,14 +127,14 @@ public class ItemArrowSignUI : BaseMenuUI
             this.arrowSignShadowImage3.transform.localPosition = this.arrowSignImage3.transform.localPosition + InventoryControl.inventoryShadowOffset / BaseMenuUI.globalScaleFactor;
             this.arrowSignShadowImage4.transform.localPosition = this.arrowSignImage4.transform.localPosition + InventoryControl.inventoryShadowOffset / BaseMenuUI.globalScaleFactor;
         }
-        this.ReverseScaleAndSetPixelSize(this.arrowSignImage1, d, num);
-        this.ReverseScaleAndSetPixelSize(this.arrowSignShadowImage1, d, num);
-        this.ReverseScaleAndSetPixelSize(this.arrowSignImage2, d, num);
-        this.ReverseScaleAndSetPixelSize(this.arrowSignShadowImage2, d, num);
-        this.ReverseScaleAndSetPixelSize(this.arrowSignImage3, d, num);
-        this.ReverseScaleAndSetPixelSize(this.arrowSignShadowImage3, d, num);
-        this.ReverseScaleAndSetPixelSize(this.arrowSignImage4, d, num);
-        this.ReverseScaleAndSetPixelSize(this.arrowSignShadowImage4, d, num);
+        this.ReverseScaleAndSetPixelSize(this.arrowSignImage1, menuScaleFactor, pixelMultiplier);
+        this.ReverseScaleAndSetPixelSize(this.arrowSignShadowImage1, menuScaleFactor, pixelMultiplier);
+        this.ReverseScaleAndSetPixelSize(this.arrowSignImage2, menuScaleFactor, pixelMultiplier);
+        this.ReverseScaleAndSetPixelSize(this.arrowSignShadowImage2, menuScaleFactor, pixelMultiplier);
+        this.ReverseScaleAndSetPixelSize(this.arrowSignImage3, menuScaleFactor, pixelMultiplier);
+        this.ReverseScaleAndSetPixelSize(this.arrowSignShadowImage3, menuScaleFactor, pixelMultiplier);
+        this.ReverseScaleAndSetPixelSize(this.arrowSignImage4, menuScaleFactor, pixelMultiplier);
+        this.ReverseScaleAndSetPixelSize(this.arrowSignShadowImage4, menuScaleFactor, pixelMultiplier);
         this.arrowSignButton1.transform.localScale = Vector2.one;
         this.arrowSignButton2.transform.localScale = Vector2.one;
         this.arrowSignButton3.transform.localScale = Vector2.one;
@@ -250,8 +250,8 @@ public class ItemArrowSignUI : BaseMenuUI
 
     private void ReverseScaleAndSetPixelSize(Image imageToAdjust, float regularScale, int pixelMultiplier)
     {
-        float d = 1f / regularScale;
-        imageToAdjust.transform.localScale = new Vector3(d, d, d);
+        float inverseScale = 1f / regularScale;
+        imageToAdjust.transform.localScale = new Vector3(inverseScale, inverseScale, inverseScale);
         imageToAdjust.SetNativeSize();
         imageToAdjust.rectTransform.sizeDelta *= (float)pixelMultiplier;
     }
@@ -310,20 +310,20 @@ public class ItemArrowSignUI : BaseMenuUI
         ControllerHelper.audioManager.PlaySelectionClick();
         string name = buttonGO.name;
         string value = name.Substring(name.Length - 1);
-        int num = int.Parse(value);
-        if (num == 1)
+        int buttonNumber = int.Parse(value);
+        if (buttonNumber == 1)
         {
             this.blockDirection = BlockDirection.Right;
         }
-        else if (num == 2)
+        else if (buttonNumber == 2)
         {
             this.blockDirection = BlockDirection.Up;
         }
-        else if (num == 3)
+        else if (buttonNumber == 3)
         {
             this.blockDirection = BlockDirection.Down;
         }
-        else if (num == 4)
+        else if (buttonNumber == 4)
         {
             this.blockDirection = BlockDirection.Left;
         }
