@@ -85,24 +85,24 @@ public class ItemDoorUI : BaseMenuUI
     protected override IEnumerator DoHideAnimation(bool doInstant = false)
     {
         yield return null;
-        Action<ITween<Vector3>> example1 = delegate (ITween<Vector3> tween)
+        Action<ITween<Vector3>> hideCompletedAction = delegate (ITween<Vector3> tween)
         {
             ItemDoorUI itemDoorUI = (ItemDoorUI)tween.context;
             itemDoorUI.HideCompleted();
         };
-        this.ItemDoorUIAnimation(ItemDoorUI.hiddenScale, MenuTweenState.Hidden, false, example1);
+        this.ItemDoorUIAnimation(ItemDoorUI.hiddenScale, MenuTweenState.Hidden, false, hideCompletedAction);
         yield break;
     }
 
     protected override IEnumerator DoShowAnimation(bool doInstant = false)
     {
         yield return null;
-        Action<ITween<Vector3>> example1 = delegate (ITween<Vector3> tween)
+        Action<ITween<Vector3>> showCompletedAction = delegate (ITween<Vector3> tween)
         {
             ItemDoorUI itemDoorUI = (ItemDoorUI)tween.context;
             itemDoorUI.ShowCompleted();
         };
-        this.ItemDoorUIAnimation(ItemDoorUI.visibleScale, MenuTweenState.Visible, doInstant, example1);
+        this.ItemDoorUIAnimation(ItemDoorUI.visibleScale, MenuTweenState.Visible, doInstant, showCompletedAction);
         yield break;
     }
 

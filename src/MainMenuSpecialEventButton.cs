@@ -127,9 +127,9 @@ public class MainMenuSpecialEventButton : MonoBehaviour
             {
                 base.gameObject.transform.localScale = Vector3.one;
             }
-            TimeSpan timeSpan = this.stPatricksEventEndTime - JalvovikTime.Get();
+            TimeSpan timeLeft = this.stPatricksEventEndTime - JalvovikTime.Get();
             this.timerText.gameObject.SetActive(true);
-            this.timerText.text = Functions.GetStringFromTimeSpan(timeSpan, 2) + " left";
+            this.timerText.text = Functions.GetStringFromTimeSpan(timeLeft, 2) + " left";
         }
         else if (this.currentEvent == WorldRandomEventType.Summer)
         {
@@ -144,9 +144,9 @@ public class MainMenuSpecialEventButton : MonoBehaviour
             {
                 base.gameObject.transform.localScale = Vector3.one;
             }
-            TimeSpan timeSpan1 = this.summerQuestEndTime - JalvovikTime.Get();
+            TimeSpan timeLeft = this.summerQuestEndTime - JalvovikTime.Get();
             this.timerText.gameObject.SetActive(true);
-            this.timerText.text = Functions.GetStringFromTimeSpan(timeSpan1, 2) + " left";
+            this.timerText.text = Functions.GetStringFromTimeSpan(timeLeft, 2) + " left";
         }
         else if (this.currentEvent == WorldRandomEventType.HalloweenTower || this.currentEvent == WorldRandomEventType.HalloweenSpirits)
         {
@@ -161,9 +161,9 @@ public class MainMenuSpecialEventButton : MonoBehaviour
             {
                 base.gameObject.transform.localScale = Vector3.one;
             }
-            TimeSpan timeSpan2 = this.halloweenEndTime - JalvovikTime.Get();
+            TimeSpan timeLeft = this.halloweenEndTime - JalvovikTime.Get();
             this.timerText.gameObject.SetActive(true);
-            this.timerText.text = Functions.GetStringFromTimeSpan(timeSpan2, 2) + " left";
+            this.timerText.text = Functions.GetStringFromTimeSpan(timeLeft, 2) + " left";
         }
         else
         {
