@@ -40,8 +40,8 @@ public abstract class InventoryItemBase
 		{
 			return false;
 		}
-		InventoryItemBase inventoryItemBase = (InventoryItemBase)obj;
-		return this.blockType == inventoryItemBase.blockType;
+		InventoryItemBase other = (InventoryItemBase)obj;
+		return this.blockType == other.blockType;
 	}
 
 	public override int GetHashCode()
@@ -55,9 +55,9 @@ public abstract class InventoryItemBase
 		{
 			return (World.BlockType)bson[InventoryItemBase.blockTypeKey].int32Value;
 		}
-		string text = (string)bson[InventoryItemBase.classKey];
-		string value = text.Remove(text.Length - 13);
-		return (World.BlockType)Enum.Parse(typeof(World.BlockType), value, true);
+		string inventoryClassName = (string)bson[InventoryItemBase.classKey];
+		string blockTypeName = inventoryClassName.Remove(inventoryClassName.Length - 13);
+		return (World.BlockType)Enum.Parse(typeof(World.BlockType), blockTypeName, true);
 	}
 
 	public virtual WorldItemBase ToWorldItemBase(WorldItemBase itemToConvert, out bool success)
