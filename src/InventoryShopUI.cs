@@ -56,9 +56,9 @@ public class InventoryShopUI : BaseMenuUI
 
     protected override void SetupMenu(int width, int height)
     {
-        Vector3 vector = base.transform.localScale;
-        vector *= BaseMenuUI.globalScaleFactor;
-        base.transform.localScale = vector;
+        Vector3 scale = base.transform.localScale;
+        scale *= BaseMenuUI.globalScaleFactor;
+        base.transform.localScale = scale;
     }
 
     public override bool DoesMenuNeedBlackVeil()
@@ -76,8 +76,8 @@ public class InventoryShopUI : BaseMenuUI
             BaseMenuUI menufromCache = ControllerHelper.rootUI.GetMenufromCache(typeof(MainMenuShop));
             if (menufromCache)
             {
-                MainMenuShopLogic component = menufromCache.GetComponent<MainMenuShopLogic>();
-                component.LoadCategory(1);
+                MainMenuShopLogic shopLogic = menufromCache.GetComponent<MainMenuShopLogic>();
+                shopLogic.LoadCategory(1);
             }
         }, delegate
         {
