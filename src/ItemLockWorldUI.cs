@@ -107,11 +107,11 @@ public class ItemLockWorldUI : BaseMenuUI
 	protected override IEnumerator DoShowAnimation(bool doInstant = false)
 	{
 		yield return null;
-		Action<ITween<Vector3>> doAfterHideTween = delegate(ITween<Vector3> tween)
+		Action<ITween<Vector3>> doAfterShowTween = delegate(ITween<Vector3> tween)
 		{
 			((ItemLockWorldUI)tween.context).ShowCompleted();
 		};
-		this.ItemLockWorldUIAnimation(ItemLockWorldUI.visibleScale, MenuTweenState.Visible, doInstant, doAfterHideTween);
+		this.ItemLockWorldUIAnimation(ItemLockWorldUI.visibleScale, MenuTweenState.Visible, doInstant, doAfterShowTween);
 		yield break;
 	}
 
@@ -125,16 +125,16 @@ public class ItemLockWorldUI : BaseMenuUI
 		if (forced)
 		{
 			this.tweenState = newState;
-			if (this.itemMusicUITween != null)
+			if (this.itemLockWorldUITween != null)
 			{
-				this.itemMusicUITween.stop(true);
+				this.itemLockWorldUITween.stop(true);
 			}
 			base.transform.localScale = newLocalScale;
 			return;
 		}
 		this.tweenState = MenuTweenState.Tweening;
-		this.itemMusicUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
-		this.itemMusicUITween.start();
+		this.itemLockWorldUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+		this.itemLockWorldUITween.start();
 	}
 
 	private void HideCompleted()
@@ -413,7 +413,7 @@ public class ItemLockWorldUI : BaseMenuUI
 
 	private static ILockWorld currentLockWorldData = null;
 
-	private ITween<Vector3> itemMusicUITween;
+	private ITween<Vector3> itemLockWorldUITween;
 
 	private float basicScaleFactor;
 

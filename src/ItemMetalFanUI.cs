@@ -94,11 +94,11 @@ public class ItemMetalFanUI : BaseMenuUI
 	protected override IEnumerator DoShowAnimation(bool doInstant = false)
 	{
 		yield return null;
-		Action<ITween<Vector3>> doAfterHideTween = delegate(ITween<Vector3> tween)
+		Action<ITween<Vector3>> doAfterShowTween = delegate(ITween<Vector3> tween)
 		{
 			((ItemMetalFanUI)tween.context).ShowCompleted();
 		};
-		this.ItemMetalFanUIAnimation(ItemMetalFanUI.visibleScale, MenuTweenState.Visible, doInstant, doAfterHideTween);
+		this.ItemMetalFanUIAnimation(ItemMetalFanUI.visibleScale, MenuTweenState.Visible, doInstant, doAfterShowTween);
 		yield break;
 	}
 

@@ -33,7 +33,7 @@ public class ItemRuleUI : BaseMenuUI
 	private static World.BlockType thisMenuBlockType = World.BlockType.RuleBot;
 
 	private static IRule currentRuleData = null; 
-	private ITween<Vector3> itemBattleBarrierUITween;
+	private ITween<Vector3> itemRuleUITween;
 
 	//base comp funcs
 	private void Update()
@@ -128,16 +128,16 @@ public class ItemRuleUI : BaseMenuUI
 		if(forced)
 		{
 			tweenState = newState;
-			if(itemBattleBarrierUITween != null)
-				itemBattleBarrierUITween.stop(true, false);
+			if(itemRuleUITween != null)
+				itemRuleUITween.stop(true, false);
 			this.transform.localScale = newLocalScale;
 		}
 		else
 		{
 			this.tweenState = MenuTweenState.Tweening;
 
-			itemBattleBarrierUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
-			itemBattleBarrierUITween.start();
+			itemRuleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			itemRuleUITween.start();
 		}
 	}
 
