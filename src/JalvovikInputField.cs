@@ -15,17 +15,17 @@ public class JalvovikInputField:MonoBehaviour
 	{
 		if (JalvovikInputField.instance == null)
 		{
-			GameObject gameObject = GameObject.Find("JalvovikInputField");
-			if (gameObject != null)
+			GameObject inputFieldObject = GameObject.Find("JalvovikInputField");
+			if (inputFieldObject != null)
 			{
-				JalvovikInputField.instance = gameObject.GetComponent<JalvovikInputField>();
+				JalvovikInputField.instance = inputFieldObject.GetComponent<JalvovikInputField>();
 			}
 			else
 			{
-				gameObject = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/JalvovikInputField") as GameObject) as GameObject);
-				gameObject.name = "JalvovikInputField";
-				JalvovikInputField.instance = gameObject.GetComponent<JalvovikInputField>();
-				UnityEngine.Object.DontDestroyOnLoad(gameObject);
+				inputFieldObject = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/JalvovikInputField") as GameObject) as GameObject);
+				inputFieldObject.name = "JalvovikInputField";
+				JalvovikInputField.instance = inputFieldObject.GetComponent<JalvovikInputField>();
+				UnityEngine.Object.DontDestroyOnLoad(inputFieldObject);
 			}
 		}
 		if (JalvovikInputField.instance == null)
