@@ -171,9 +171,9 @@ public class OpenItemPackUI : BaseMenuUI
 		backgroundRect.localScale = localScale;
 		bgStarsRect.localScale = localScale;
 		GetComponent<RectTransform>().sizeDelta = Vector3.zero;
-		Button component = closeButton.GetComponent<Button>();
+		Button button = closeButton.GetComponent<Button>();
 		clouds.Start();
-		component.onClick.AddListener(DoClose);
+		button.onClick.AddListener(DoClose);
 	}
 	
 	public void ReBuy()
@@ -361,55 +361,55 @@ public class OpenItemPackUI : BaseMenuUI
 		}
 		if (currentMessage.ContainsKey(NetStrings.ItemPackRolls))
 		{
-			string text = (string)currentMessage[NetStrings.ItemPackId];
+			string itemPackId = (string)currentMessage[NetStrings.ItemPackId];
 			List<PlayerData.InventoryKey> items = new List<PlayerData.InventoryKey>();
-			List<byte> list = new List<byte>();
-			List<int> list2 = (List<int>)currentMessage[NetStrings.ItemPackRolls];
-			List<ItemRollValuation> list3 = new List<ItemRollValuation>();
-			ItemPacks.ItemPack itemPack = ItemPacks.GetItemPack(text);
-			PlayerData.InventoryKey[] array = itemPack.randomDropsBucket1;
-			byte[] array2 = itemPack.randomDropAmountsBucket1;
-			ItemRollValuation[] array3 = itemPack.randomDropValuationsBucket1;
-			if (array == null || array.Length < 1)
+			List<byte> amounts = new List<byte>();
+			List<int> rolls = (List<int>)currentMessage[NetStrings.ItemPackRolls];
+			List<ItemRollValuation> rarities = new List<ItemRollValuation>();
+			ItemPacks.ItemPack itemPack = ItemPacks.GetItemPack(itemPackId);
+			PlayerData.InventoryKey[] drops = itemPack.randomDropsBucket1;
+			byte[] dropAmounts = itemPack.randomDropAmountsBucket1;
+			ItemRollValuation[] dropRarities = itemPack.randomDropValuationsBucket1;
+			if (drops == null || drops.Length < 1)
 			{
-				array = itemPack.randomDropsBucket2;
-				array2 = itemPack.randomDropAmountsBucket2;
-				array3 = itemPack.randomDropValuationsBucket2;
+				drops = itemPack.randomDropsBucket2;
+				dropAmounts = itemPack.randomDropAmountsBucket2;
+				dropRarities = itemPack.randomDropValuationsBucket2;
 			}
-			if (array == null || array.Length < 1)
+			if (drops == null || drops.Length < 1)
 			{
-				array = itemPack.sureDrops;
-				array2 = itemPack.sureDropAmounts;
-				array3 = new ItemRollValuation[array.Length];
-				for (int i = 0; i < array3.Length; i++)
+				drops = itemPack.sureDrops;
+				dropAmounts = itemPack.sureDropAmounts;
+				dropRarities = new ItemRollValuation[drops.Length];
+				for (int i = 0; i < dropRarities.Length; i++)
 				{
-					array3[i] = ItemRollValuation.Common;
+					dropRarities[i] = ItemRollValuation.Common;
 				}
 			}
-			if (array.Length > 0)
+			if (drops.Length > 0)
 			{
 				if (itemPack.sureDrops.Length > 0)
 				{
 					items.AddRange(itemPack.sureDrops);
-					list.AddRange(itemPack.sureDropAmounts);
+					amounts.AddRange(itemPack.sureDropAmounts);
 				}
-				PlayerData.InventoryKey[] array4 = array;
-				if (array4.Length < 1)
+				PlayerData.InventoryKey[] rollDrops = drops;
+				if (rollDrops.Length < 1)
 				{
-					array4 = ItemPacks.GetRandomDropsOfBucket2(text);
+					rollDrops = ItemPacks.GetRandomDropsOfBucket2(itemPackId);
 				}
-				for (int j = 0; j < list2.Count; j++)
+				for (int j = 0; j < rolls.Count; j++)
 				{
-					items.Add(array4[list2[j]]);
-					list.Add(array2[list2[j]]);
-					list3.Add(array3[list2[j]]);
+					items.Add(rollDrops[rolls[j]]);
+					amounts.Add(dropAmounts[rolls[j]]);
+					rarities.Add(dropRarities[rolls[j]]);
 				}
 				if (StaticPlayer.playerData != null)
 				{
 					for (int k = 0; k < items.Count; k++)
 					{
-						short val = StaticPlayer.playerData.HowMuchCanPlayerPick(items[k]);
-						short amount = (short)Mathf.Min(val, list[k]);
+						short pickableAmount = StaticPlayer.playerData.HowMuchCanPlayerPick(items[k]);
+						short amount = (short)Mathf.Min(pickableAmount, amounts[k]);
 						StaticPlayer.playerData.AddItemToInventory(items[k], amount, (items[k].itemType == PlayerData.InventoryItemType.Seed) ? null : InventoryDataFactory.SpawnDataClassForEnum(items[k].blockType));
 						if (items[k].itemType != PlayerData.InventoryItemType.Seed && InventoryDataFactory.DoesEnumNeedDataClass(items[k].blockType))
 						{
@@ -422,9 +422,9 @@ public class OpenItemPackUI : BaseMenuUI
 				shopNode.SetPrice(itemPack.priceInGems);
 				shopNode.SetProductID(itemPack.id);
 				shopNode.AddPackItems(items.ToArray());
-				shopNode.SetItemPackCount(list);
-				shopNode.AddBucket1PackRarityList(list3.ToArray());
-				SetupItemPackContent(items, list, shopNode, comingFromAd);
+				shopNode.SetItemPackCount(amounts);
+				shopNode.AddBucket1PackRarityList(rarities.ToArray());
+				SetupItemPackContent(items, amounts, shopNode, comingFromAd);
 				StartCoroutine(ShowContentAnimationWhenReady());
 			}
 			if (AccountInfoLabel.Instance != null)
@@ -578,32 +578,32 @@ public class OpenItemPackUI : BaseMenuUI
 				buttonShopRandomItem.GetComponent<Image>().SetNativeSize();
 				buttonShopRandomItem.transform.localScale = Vector3.one;
 				buttonShopRandomItem.transform.localPosition = Vector3.zero;
-				Button component = buttonShopRandomItem.GetComponent<Button>();
-				MainMenuRandomItemScript component2 = buttonShopRandomItem.GetComponent<MainMenuRandomItemScript>();
-				if (component != null && component2 != null)
+				Button button = buttonShopRandomItem.GetComponent<Button>();
+				MainMenuRandomItemScript randomItemScript = buttonShopRandomItem.GetComponent<MainMenuRandomItemScript>();
+				if (button != null && randomItemScript != null)
 				{
 					string itemId = i.ToString();
 					Sprite icon = MainMenuShopLogic.GetInstance().GetItemSprite(items[i].blockType.ToString(), items[i].itemType.ToString());
 					bool itemAtMax = StaticPlayer.playerData.GetCount(items[i]) >= ConfigData.maxItemsPerSlot;
-					component2.Init(icon, itemsCountData[i], TextManager.GetBlockTypeOrSeedName(items[i]));
+					randomItemScript.Init(icon, itemsCountData[i], TextManager.GetBlockTypeOrSeedName(items[i]));
 					if (bucket1PackRarityList != null && i < bucket1PackRarityList.Count)
 					{
-						component2.SetRarity(bucket1PackRarityList[i]);
+						randomItemScript.SetRarity(bucket1PackRarityList[i]);
 					}
-					Functions.SetImageHSL(PlayerData.InventoryItemType.Block, World.BlockType.END_OF_THE_ENUM, component2.GetIcon().GetComponent<Image>());
-					component.onClick.RemoveAllListeners();
+					Functions.SetImageHSL(PlayerData.InventoryItemType.Block, World.BlockType.END_OF_THE_ENUM, randomItemScript.GetIcon().GetComponent<Image>());
+					button.onClick.RemoveAllListeners();
 					PlayerData.InventoryKey ik = items[i];
 					if (!OpenItemPackAutomatic)
 					{
-						component.onClick.AddListener(delegate
+						button.onClick.AddListener(delegate
 						{
 							RandomItemButtonClicked(itemId, buttonShopRandomItem, ik);
 						});
 					}
 					else
 					{
-						component2.SetRarity(ItemRollValuation.Common);
-						component2.ShowPrize(ik);
+						randomItemScript.SetRarity(ItemRollValuation.Common);
+						randomItemScript.ShowPrize(ik);
 					}
 				}
 				itemObjects[i] = buttonShopRandomItem;
@@ -641,29 +641,29 @@ public class OpenItemPackUI : BaseMenuUI
 			buttonShopRandomItem.GetComponent<Image>().SetNativeSize();
 			buttonShopRandomItem.transform.localScale = Vector3.one;
 			buttonShopRandomItem.transform.localPosition = Vector3.zero;
-			Button component = buttonShopRandomItem.GetComponent<Button>();
-			MainMenuRandomItemScript component2 = buttonShopRandomItem.GetComponent<MainMenuRandomItemScript>();
-			if (component != null && component2 != null)
+			Button button = buttonShopRandomItem.GetComponent<Button>();
+			MainMenuRandomItemScript randomItemScript = buttonShopRandomItem.GetComponent<MainMenuRandomItemScript>();
+			if (button != null && randomItemScript != null)
 			{
 				PlayerData.InventoryKey ik = item.GetInventoryKey();
 				string itemId = i.ToString();
 				Sprite icon = ControllerHelper.genericStorage.GetSpriteForUI(ik);
 				bool itemAtMax = StaticPlayer.playerData.GetCount(ik) >= ConfigData.maxItemsPerSlot;
-				component2.Init(icon, item.amount, TextManager.GetBlockTypeOrSeedName(ik));
-				component2.SetRarity(genericItemRarity);
-				Functions.SetImageHSL(PlayerData.InventoryItemType.Block, World.BlockType.END_OF_THE_ENUM, component2.GetIcon().GetComponent<Image>());
-				component.onClick.RemoveAllListeners();
+				randomItemScript.Init(icon, item.amount, TextManager.GetBlockTypeOrSeedName(ik));
+				randomItemScript.SetRarity(genericItemRarity);
+				Functions.SetImageHSL(PlayerData.InventoryItemType.Block, World.BlockType.END_OF_THE_ENUM, randomItemScript.GetIcon().GetComponent<Image>());
+				button.onClick.RemoveAllListeners();
 				if (!OpenItemPackAutomatic)
 				{
-					component.onClick.AddListener(delegate
+					button.onClick.AddListener(delegate
 					{
 						RandomItemButtonClicked(itemId, buttonShopRandomItem, ik);
 					});
 				}
 				else
 				{
-					component2.SetRarity(ItemRollValuation.Common);
-					component2.ShowPrize(ik);
+					randomItemScript.SetRarity(ItemRollValuation.Common);
+					randomItemScript.ShowPrize(ik);
 				}
 			}
 			itemObjects[i] = buttonShopRandomItem;
@@ -674,16 +674,16 @@ public class OpenItemPackUI : BaseMenuUI
 	private void AdjustButtonPositions()
 	{
 		RectTransform rectTransform = upperList.GetComponent<RectTransform>();
-		RectTransform component = buttonGroup.GetComponent<RectTransform>();
+		RectTransform buttonGroupRect = buttonGroup.GetComponent<RectTransform>();
 		if (itemCount <= 3)
 		{
 			rectTransform = upperList.GetComponent<RectTransform>();
-			component.anchoredPosition = new Vector3(0f, rectTransform.anchoredPosition.y - rectTransform.sizeDelta.y - 100f, 0f);
+			buttonGroupRect.anchoredPosition = new Vector3(0f, rectTransform.anchoredPosition.y - rectTransform.sizeDelta.y - 100f, 0f);
 		}
 		else
 		{
 			rectTransform = lowerList.GetComponent<RectTransform>();
-			component.anchoredPosition = new Vector3(0f, rectTransform.anchoredPosition.y - rectTransform.sizeDelta.y - 50f, 0f);
+			buttonGroupRect.anchoredPosition = new Vector3(0f, rectTransform.anchoredPosition.y - rectTransform.sizeDelta.y - 50f, 0f);
 		}
 	}
 	
@@ -693,22 +693,22 @@ public class OpenItemPackUI : BaseMenuUI
 		{
 			return;
 		}
-		bool flag = false;
+		bool alreadyOpened = false;
 		for (int i = 0; i < openedRandomItems.Count; i++)
 		{
 			if (openedRandomItems[i] == itemId)
 			{
-				flag = true;
+				alreadyOpened = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!alreadyOpened)
 		{
 			openedRandomItems.Add(itemId);
-			MainMenuRandomItemScript component = buttonObject.GetComponent<MainMenuRandomItemScript>();
-			if (component != null)
+			MainMenuRandomItemScript randomItemScript = buttonObject.GetComponent<MainMenuRandomItemScript>();
+			if (randomItemScript != null)
 			{
-				component.Hide(ik);
+				randomItemScript.Hide(ik);
 			}
 			if (openedRandomItems.Count == itemCount && closeButton != null)
 			{
@@ -716,7 +716,7 @@ public class OpenItemPackUI : BaseMenuUI
 				buttonGroup.SetActive(true);
 				closeButton.transform.localScale = Vector3.one;
 			}
-			component.PlaySFX();
+			randomItemScript.PlaySFX();
 		}
 	}
 }
