@@ -209,8 +209,8 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 		yield return null;
 		Action<ITween<Vector3>> doAfterTween = delegate(ITween<Vector3> tween)
 		{
-			PrivateMessageFriendListUI obj = (PrivateMessageFriendListUI)tween.context;
-			obj.HideCompleted();
+			PrivateMessageFriendListUI thisMenu = (PrivateMessageFriendListUI)tween.context;
+			thisMenu.HideCompleted();
 		};
 		PrivateMessageFriendListUIAnimation(hiddenScale, MenuTweenState.Hidden, forced: false, doAfterTween);
 	}
@@ -220,8 +220,8 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 		yield return null;
 		Action<ITween<Vector3>> doAfterTween = delegate(ITween<Vector3> tween)
 		{
-			PrivateMessageFriendListUI obj = (PrivateMessageFriendListUI)tween.context;
-			obj.ShowCompleted();
+			PrivateMessageFriendListUI thisMenu = (PrivateMessageFriendListUI)tween.context;
+			thisMenu.ShowCompleted();
 		};
 		PrivateMessageFriendListUIAnimation(visibleScale, MenuTweenState.Visible, doInstant, doAfterTween);
 	}
@@ -327,23 +327,23 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 		if (activeFriendDatas != null && activeFriendDatas.Count > 0)
 		{
 			listOfPlayerIdsAndNames = new List<PlayerIdNameWorld>();
-			for (int num = 0; num < activeFriendDatas.Count; num++)
+			for (int friendIndex = 0; friendIndex < activeFriendDatas.Count; friendIndex++)
 			{
-				string text = activeFriendDatas[num].worldName;
-				if ((!activeFriendDatas[num].playerData.showLocation && !StaticPlayer.playerData.IsPlayerCurrentlyAdmin() && !StaticPlayer.playerData.IsPlayerCurrentlyMod()) || text.Equals(NetStrings.LocationNone) || text.Equals(NetStrings.LocationMenu))
+				string worldName = activeFriendDatas[friendIndex].worldName;
+				if ((!activeFriendDatas[friendIndex].playerData.showLocation && !StaticPlayer.playerData.IsPlayerCurrentlyAdmin() && !StaticPlayer.playerData.IsPlayerCurrentlyMod()) || worldName.Equals(NetStrings.LocationNone) || worldName.Equals(NetStrings.LocationMenu))
 				{
-					text = TextManager.GetText("(Unknown)");
+					worldName = TextManager.GetText("(Unknown)");
 				}
-				else if (text.Equals(NetStrings.LocationShop) || text.Equals(NetStrings.LocationWatchAd))
+				else if (worldName.Equals(NetStrings.LocationShop) || worldName.Equals(NetStrings.LocationWatchAd))
 				{
-					text = TextManager.GetText("(In Menus)");
+					worldName = TextManager.GetText("(In Menus)");
 				}
-				listOfPlayerIdsAndNames.Add(new PlayerIdNameWorld(activeFriendDatas[num].userID, activeFriendDatas[num].name, text));
+				listOfPlayerIdsAndNames.Add(new PlayerIdNameWorld(activeFriendDatas[friendIndex].userID, activeFriendDatas[friendIndex].name, worldName));
 				if (playerDatas == null)
 				{
 					playerDatas = new Dictionary<string, PlayerData>();
 				}
-				playerDatas[activeFriendDatas[num].userID] = activeFriendDatas[num].playerData;
+				playerDatas[activeFriendDatas[friendIndex].userID] = activeFriendDatas[friendIndex].playerData;
 			}
 		}
 		if (activeFriendDatas == null || listOfPlayerIdsAndNames == null)
@@ -364,25 +364,25 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 				parent.GetChild(j + 1).gameObject.SetActive(value: false);
 			}
 		}
-		for (int num2 = 0; num2 < listOfPlayerIdsAndNames.Count; num2++)
+		for (int playerIndex = 0; playerIndex < listOfPlayerIdsAndNames.Count; playerIndex++)
 		{
-			string empty = string.Empty;
-			string playerId = listOfPlayerIdsAndNames[num2].playerId;
-			string playerName = listOfPlayerIdsAndNames[num2].playerName;
-			empty = PlayerIdNameHelper.CombineIdAndName(playerId, playerName);
-			GameObject gameObject = null;
-			if (parent.childCount - 1 < num2 + 1)
+			string idAndName = string.Empty;
+			string playerId = listOfPlayerIdsAndNames[playerIndex].playerId;
+			string playerName = listOfPlayerIdsAndNames[playerIndex].playerName;
+			idAndName = PlayerIdNameHelper.CombineIdAndName(playerId, playerName);
+			GameObject scrollElement = null;
+			if (parent.childCount - 1 < playerIndex + 1)
 			{
-				gameObject = UnityEngine.Object.Instantiate(cloneableScrollElement);
-				gameObject.transform.SetParent(parent);
-				gameObject.transform.localScale = cloneableScrollElement.transform.localScale;
+				scrollElement = UnityEngine.Object.Instantiate(cloneableScrollElement);
+				scrollElement.transform.SetParent(parent);
+				scrollElement.transform.localScale = cloneableScrollElement.transform.localScale;
 			}
 			else
 			{
-				gameObject = parent.GetChild(num2 + 1).gameObject;
+				scrollElement = parent.GetChild(playerIndex + 1).gameObject;
 			}
-			UpdateScrollElementData(gameObject.transform, empty, num2 + 1, listOfPlayerIdsAndNames[num2].playerWorld);
-			gameObject.gameObject.SetActive(value: true);
+			UpdateScrollElementData(scrollElement.transform, idAndName, playerIndex + 1, listOfPlayerIdsAndNames[playerIndex].playerWorld);
+			scrollElement.gameObject.SetActive(value: true);
 		}
 		cloneableScrollElement.SetActive(value: false);
 		StartFaceUpdate();
