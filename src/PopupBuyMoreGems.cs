@@ -109,8 +109,8 @@ public class PopupBuyMoreGems : BaseMenuUI
 		{
 			Action<ITween<Vector3>> doAfterTween = delegate(ITween<Vector3> tween)
 			{
-				PopupBuyMoreGems obj = (PopupBuyMoreGems)tween.context;
-				obj.HideCompleted();
+				PopupBuyMoreGems thisMenu = (PopupBuyMoreGems)tween.context;
+				thisMenu.HideCompleted();
 			};
 			PopupAnimation(globalHiddenScaleVector3, MenuTweenState.Hidden, forced: false, doAfterTween);
 		}
@@ -142,8 +142,8 @@ public class PopupBuyMoreGems : BaseMenuUI
 		{
 			Action<ITween<Vector3>> doAfterTween = delegate(ITween<Vector3> tween)
 			{
-				PopupBuyMoreGems obj = (PopupBuyMoreGems)tween.context;
-				obj.ShowCompleted();
+				PopupBuyMoreGems thisMenu = (PopupBuyMoreGems)tween.context;
+				thisMenu.ShowCompleted();
 			};
 			PopupAnimation(visibleScale, MenuTweenState.Visible, forced: false, doAfterTween);
 		}

@@ -88,8 +88,8 @@ public class PopupBuyMoreInventory : BaseMenuUI
 		{
 			Action<ITween<Vector3>> doAfterTween = delegate(ITween<Vector3> tween)
 			{
-				PopupBuyMoreInventory obj = (PopupBuyMoreInventory)tween.context;
-				obj.HideCompleted();
+				PopupBuyMoreInventory thisMenu = (PopupBuyMoreInventory)tween.context;
+				thisMenu.HideCompleted();
 			};
 			PopupAnimation(Vector3.zero, MenuTweenState.Hidden, forced: false, doAfterTween);
 		}
@@ -120,8 +120,8 @@ public class PopupBuyMoreInventory : BaseMenuUI
 		{
 			Action<ITween<Vector3>> doAfterTween = delegate(ITween<Vector3> tween)
 			{
-				PopupBuyMoreInventory obj = (PopupBuyMoreInventory)tween.context;
-				obj.ShowCompleted();
+				PopupBuyMoreInventory thisMenu = (PopupBuyMoreInventory)tween.context;
+				thisMenu.ShowCompleted();
 			};
 			PopupAnimation(visibleScale, MenuTweenState.Visible, forced: false, doAfterTween);
 		}
