@@ -31,12 +31,12 @@ public static class QuestGivers
 
 	public static List<string> GetIDs()
 	{
-		List<string> list = new List<string>();
+		List<string> ids = new List<string>();
 		foreach (KeyValuePair<string, QuestGivers.QuestGiver> keyValuePair in QuestGivers.questGiverList)
 		{
-			list.Add(keyValuePair.Key);
+			ids.Add(keyValuePair.Key);
 		}
-		return list;
+		return ids;
 	}
 
 	public static PlayerData.InventoryItemType QuestItemTypeToInventoryType(QuestGivers.QuestItem.QuestItemType questItemType)
@@ -74,12 +74,12 @@ public static class QuestGivers
 
 	public static List<string> GetVisualTypes()
 	{
-		List<string> list = new List<string>();
-		for (int i = 0; i < 4; i++)
+		List<string> visualTypes = new List<string>();
+		for (int i = 0; i < (int)QuestNPCVisualType.END_OF_THE_ENUM; i++)
 		{
-			list.Add(((QuestNPCVisualType)i).ToString());
+			visualTypes.Add(((QuestNPCVisualType)i).ToString());
 		}
-		return list;
+		return visualTypes;
 	}
 
 	private static Dictionary<string, QuestGivers.QuestGiver> questGiverList = new Dictionary<string, QuestGivers.QuestGiver>();
@@ -238,44 +238,44 @@ public static class QuestGivers
 
 		public bool IsCompleted(PlayerData playerData)
 		{
-			bool flag = true;
+			bool requirementMet = true;
 			if (this.completeRequirements != null)
 			{
 				foreach (KeyValuePair<string, QuestGivers.QuestItem> keyValuePair in this.completeRequirements)
 				{
 					if (keyValuePair.Value.itemType == QuestGivers.QuestItem.QuestItemType.NONE)
 					{
-						flag = true;
+						requirementMet = true;
 					}
 					else if (keyValuePair.Value.itemType == QuestGivers.QuestItem.QuestItemType.VIP)
 					{
-						flag = playerData.IsPlayerCurrentlyVIP();
+						requirementMet = playerData.IsPlayerCurrentlyVIP();
 					}
 					else if (keyValuePair.Value.itemType == QuestGivers.QuestItem.QuestItemType.GEM)
 					{
-						flag = (keyValuePair.Value.amount <= playerData.GetGemAmount());
+						requirementMet = (keyValuePair.Value.amount <= playerData.GetGemAmount());
 					}
 					else if (keyValuePair.Value.itemType == QuestGivers.QuestItem.QuestItemType.XP)
 					{
-						flag = (keyValuePair.Value.amount <= playerData.experienceLevel);
+						requirementMet = (keyValuePair.Value.amount <= playerData.experienceLevel);
 					}
 					else
 					{
 						PlayerData.InventoryItemType type = PlayerData.InventoryItemType.Block;
 						type = QuestGivers.QuestItemTypeToInventoryType(keyValuePair.Value.itemType);
-						flag = playerData.HasItemAmountInInventory((World.BlockType)EnumTools.TurnBlockTypeStringToInt(keyValuePair.Value.id), type, (int)keyValuePair.Value.amount);
+						requirementMet = playerData.HasItemAmountInInventory((World.BlockType)EnumTools.TurnBlockTypeStringToInt(keyValuePair.Value.id), type, (int)keyValuePair.Value.amount);
 					}
-					if (!flag && !this.requirementsAreAlternative)
+					if (!requirementMet && !this.requirementsAreAlternative)
 					{
 						break;
 					}
-					if (flag && this.requirementsAreAlternative)
+					if (requirementMet && this.requirementsAreAlternative)
 					{
 						break;
 					}
 				}
 			}
-			return flag;
+			return requirementMet;
 		}
 
 		public bool IsRequiredEventActive()
@@ -381,9 +381,9 @@ public static class QuestGivers
 
 		public QuestGivers.QuestGiverPhase GetPhaseInfo(short phaseID)
 		{
-			if ((int)phaseID < this.questLine.Count)
+			if (phaseID < this.questLine.Count)
 			{
-				return this.questLine[(int)phaseID];
+				return this.questLine[phaseID];
 			}
 			return null;
 		}

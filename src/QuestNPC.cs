@@ -214,16 +214,16 @@ public class QuestNPC : MonoBehaviour
 			this.mainAnimationChangeAnimationTime = changeAnimationAfterTime;
 			this.mainAnimationChangeAnimationTimeCounter = 0f;
 			this.shouldChangeMainAnimationAfterTime = true;
-			bool flag = false;
+			bool hasBodyAnimation = false;
 			for (int i = 0; i < this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations.Length; i++)
 			{
 				if (this.questNPCParts[this.questNPCVisualTypeIndex].questNPCBodyAnimations[i].questNPCBodyAnimation == questNPCBodyAnimation)
 				{
-					flag = true;
+					hasBodyAnimation = true;
 					break;
 				}
 			}
-			if (flag)
+			if (hasBodyAnimation)
 			{
 				this.questNPCNextBodyAnimation = questNPCNextBodyAnimation;
 			}
