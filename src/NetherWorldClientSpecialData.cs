@@ -8,18 +8,18 @@ public class NetherWorldClientSpecialData : WorldClientSpecialData
 
 	public override void InitializeEventData(object rawData)
 	{
-		List<int> list = rawData as List<int>;
-		if (list != null && list.Count == 9)
+		List<int> values = rawData as List<int>;
+		if (values != null && values.Count == 9)
 		{
-			this.gemsCollected = list[0];
-			this.xpCollected = list[1];
-			this.keysCollected = list[2];
-			this.totalKeys = list[3];
-			this.enemiesKilled = list[4];
-			this.totalEnemies = list[5];
-			this.totalGiftBoxes = list[6];
-			this.exitBonus = list[7];
-			this.maxLives = list[8];
+			this.gemsCollected = values[0];
+			this.xpCollected = values[1];
+			this.keysCollected = values[2];
+			this.totalKeys = values[3];
+			this.enemiesKilled = values[4];
+			this.totalEnemies = values[5];
+			this.totalGiftBoxes = values[6];
+			this.exitBonus = values[7];
+			this.maxLives = values[8];
 			this.giftBoxesCollected = (this.crystalsCollected = 0);
 			return;
 		}
