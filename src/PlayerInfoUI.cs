@@ -163,7 +163,7 @@ public class PlayerInfoUI : BaseMenuUI
             xpLevelProgressbarTitle.text = TextManager.GetText("XP To Next Level");
         }
 
-        float progress = (float)((float)currentLevelExperience / (float)xpToNextLevel);
+        float progress = (float)currentLevelExperience / (float)xpToNextLevel;
         if(isMaxLevel) progress = 1;
 
         xpLevelProgressbar.currentValue = progress;

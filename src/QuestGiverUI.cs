@@ -1124,7 +1124,7 @@ public class QuestGiverUI : BaseMenuUI {
         waveProgressTitleText.text = waveTier + " Tier Progress:";
 
 
-        waveProgressBar.SetProgress((float)((float)current / (float)max));
+        waveProgressBar.SetProgress((float)current / (float)max);
 
         waveProgressBarProgressText.text = "" + current + " / " + max;
     }
