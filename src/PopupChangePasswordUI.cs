@@ -66,8 +66,8 @@ public class PopupChangePasswordUI : BaseMenuUI
 
     private void ContentAnimation(Vector3 scale)
     {
-        ITween<Vector3> vector3 = this.content.ZKlocalScaleTo(scale, 0.25f).setContext(this);
-        vector3.start();
+        ITween<Vector3> scaleTween = this.content.ZKlocalScaleTo(scale, 0.25f).setContext(this);
+        scaleTween.start();
     }
 
     private void DoneButtonClicked()
@@ -95,10 +95,10 @@ public class PopupChangePasswordUI : BaseMenuUI
         return true;
     }
 
-    private void HandleEmailChangeMessage(bool b, string response)
+    private void HandleEmailChangeMessage(bool success, string response)
     {
         LoadingScreenController.HideLoading();
-        if (b)
+        if (success)
         {
             MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change", "Password Changed Successfully!", new PopupEvent(this.MessageWindowClosed), false);
             return;
@@ -200,8 +200,8 @@ public class PopupChangePasswordUI : BaseMenuUI
         if (nameValidity != NameValidity.Valid)
         {
             this.newPasswordIndicator.SetAsNegative();
-            RectTransform component = this.newPasswordIndicator.GetComponent<RectTransform>();
-            Vector2 rectPivot = MainMenuLogic.GetRectPivot(component, Pivot.RightMiddle);
+            RectTransform rectTransform = this.newPasswordIndicator.GetComponent<RectTransform>();
+            Vector2 rectPivot = MainMenuLogic.GetRectPivot(rectTransform, Pivot.RightMiddle);
             this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble(PasswordChecker.GetErrorMessage(nameValidity), new Vector3(rectPivot.x + 5f, rectPivot.y, 0f));
             return;
         }
@@ -213,8 +213,8 @@ public class PopupChangePasswordUI : BaseMenuUI
         {
             this.newPasswordIndicator.SetAsNegative();
             RectTransform rectTransform = this.newPasswordIndicator.GetComponent<RectTransform>();
-            Vector2 rectPivot1 = MainMenuLogic.GetRectPivot(rectTransform, Pivot.RightMiddle);
-            this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble("Passwords do not match", new Vector3(rectPivot1.x + 5f, rectPivot1.y, 0f));
+            Vector2 rectPivot = MainMenuLogic.GetRectPivot(rectTransform, Pivot.RightMiddle);
+            this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble("Passwords do not match", new Vector3(rectPivot.x + 5f, rectPivot.y, 0f));
         }
         else
         {
@@ -234,8 +234,8 @@ public class PopupChangePasswordUI : BaseMenuUI
         if (nameValidity != NameValidity.Valid)
         {
             this.reEnterPasswordIndicator.SetAsNegative();
-            RectTransform component = this.reEnterPasswordIndicator.GetComponent<RectTransform>();
-            Vector2 rectPivot = MainMenuLogic.GetRectPivot(component, Pivot.RightMiddle);
+            RectTransform rectTransform = this.reEnterPasswordIndicator.GetComponent<RectTransform>();
+            Vector2 rectPivot = MainMenuLogic.GetRectPivot(rectTransform, Pivot.RightMiddle);
             this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble(PasswordChecker.GetErrorMessage(nameValidity), new Vector3(rectPivot.x + 5f, rectPivot.y, 0f));
             return;
         }
@@ -243,8 +243,8 @@ public class PopupChangePasswordUI : BaseMenuUI
         {
             this.reEnterPasswordIndicator.SetAsNegative();
             RectTransform rectTransform = this.reEnterPasswordIndicator.GetComponent<RectTransform>();
-            Vector2 vector2 = MainMenuLogic.GetRectPivot(rectTransform, Pivot.RightMiddle);
-            this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble("Passwords do not match", new Vector3(vector2.x + 5f, vector2.y, 0f));
+            Vector2 rectPivot = MainMenuLogic.GetRectPivot(rectTransform, Pivot.RightMiddle);
+            this.helperBubbleUserPassword = MainMenuLogic.GetInstance().GetHelperBubble("Passwords do not match", new Vector3(rectPivot.x + 5f, rectPivot.y, 0f));
         }
         else
         {
