@@ -100,15 +100,15 @@ public class PopupChangePasswordUI : BaseMenuUI
         LoadingScreenController.HideLoading();
         if (success)
         {
-            MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change", "Password Changed Successfully!", new PopupEvent(this.MessageWindowClosed), false);
+            MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change", "Password Changed Successfully!", this.MessageWindowClosed, false);
             return;
         }
         if (response.Contains("tooManyFailedAttempts"))
         {
-            MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change Error", "Too many failed attempts, try again later.", new PopupEvent(this.MessageWindowClosedOnError), false);
+            MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change Error", "Too many failed attempts, try again later.", this.MessageWindowClosedOnError, false);
             return;
         }
-        MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change Error", "Wrong old password.", new PopupEvent(this.MessageWindowClosedOnError), false);
+        MainMenuLogic.GetInstance().ShowGeneralMessage("Password Change Error", "Wrong old password.", this.MessageWindowClosedOnError, false);
     }
 
     private void HideCompleted()
@@ -134,7 +134,7 @@ public class PopupChangePasswordUI : BaseMenuUI
         else
         {
             Action<ITween<Vector3>> action = (ITween<Vector3> tween) => {
-                PopupChangePasswordUI context = (PopupChangePasswordUI)((ITweenControl)tween).context;
+                PopupChangePasswordUI context = (PopupChangePasswordUI)tween.context;
                 context.HideCompleted();
             };
             this.ActionPopupUIAnimation(this.hiddenScale, MenuTweenState.Hidden, false, action);
@@ -186,7 +186,7 @@ public class PopupChangePasswordUI : BaseMenuUI
 
     private void OnDestroy()
     {
-        UserIdent.OnUserPasswordChange -= new Action<bool, string>(this.HandleEmailChangeMessage);
+        UserIdent.OnUserPasswordChange -= this.HandleEmailChangeMessage;
     }
 
     private void OnUserPasswordChanged(string _value)
@@ -264,7 +264,7 @@ public class PopupChangePasswordUI : BaseMenuUI
         else
         {
             Action<ITween<Vector3>> action = (ITween<Vector3> tween) => {
-                PopupChangePasswordUI context = (PopupChangePasswordUI)((ITweenControl)tween).context;
+                PopupChangePasswordUI context = (PopupChangePasswordUI)tween.context;
                 context.ShowCompleted();
             };
             this.ActionPopupUIAnimation(this.visibleScale, MenuTweenState.Visible, false, action);
@@ -273,9 +273,9 @@ public class PopupChangePasswordUI : BaseMenuUI
 
     protected override void SetupMenu(int width, int height)
     {
-        UserIdent.OnUserPasswordChange += new Action<bool, string>(this.HandleEmailChangeMessage);
-        this.closeButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.CloseButtonClicked));
-        this.doneButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.DoneButtonClicked));
+        UserIdent.OnUserPasswordChange += this.HandleEmailChangeMessage;
+        this.closeButton.onClick.AddListener(this.CloseButtonClicked);
+        this.doneButton.onClick.AddListener(this.DoneButtonClicked);
     }
 
     public void SetupForMainMenu()
@@ -285,9 +285,9 @@ public class PopupChangePasswordUI : BaseMenuUI
 
     public void Start()
     {
-        this.newPasswordInput.onEndEdit.AddListener(new UnityEngine.Events.UnityAction<string>(this.OnUserPasswordChanged));
-        this.reEnterPasswordInput.onEndEdit.AddListener(new UnityEngine.Events.UnityAction<string>(this.OnUserReEnterPasswordChanged));
-        this.forgotMyPassword.onClick.AddListener(new UnityEngine.Events.UnityAction(this.ForgotMyInfoClicked));
+        this.newPasswordInput.onEndEdit.AddListener(this.OnUserPasswordChanged);
+        this.reEnterPasswordInput.onEndEdit.AddListener(this.OnUserReEnterPasswordChanged);
+        this.forgotMyPassword.onClick.AddListener(this.ForgotMyInfoClicked);
         base.transform.localScale = this.hiddenScale;
     }
 }
