@@ -153,7 +153,7 @@ public class SeededTreeMono : MonoBehaviour
         if (currentStep == TreeGrowthSteps.FirstStep) { secondsPast = 0.25 * seedData.growthDurationInSeconds; }
         else if (currentStep == TreeGrowthSteps.SecondStep) { secondsPast = 0.50 * seedData.growthDurationInSeconds; }
         else if (currentStep == TreeGrowthSteps.ThirdStep) { secondsPast = 0.75 * seedData.growthDurationInSeconds; }
-        else if (currentStep == TreeGrowthSteps.FourthStep) { secondsPast = (int)(seedData.growthDurationInSeconds); }
+        else if (currentStep == TreeGrowthSteps.FourthStep) { secondsPast = seedData.growthDurationInSeconds; }
         DateTime nextGrowthTime = growthStart.AddSeconds(secondsPast);
         return (int)Math.Ceiling((nextGrowthTime - JalvovikTime.Get()).TotalSeconds);
     }
