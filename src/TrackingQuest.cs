@@ -36,8 +36,8 @@ public class TrackingQuest : DailyQuest
 						}
 						else if (tracking.requirementItemType == DailyQuest.PrizeType.World_Block && args[i].GetType() == typeof(World.BlockType))
 						{
-							World.BlockType b = (World.BlockType)args[i];
-							if (tracking.trackBlock == World.BlockType.NONE || b == tracking.trackBlock)
+							World.BlockType blockType = (World.BlockType)args[i];
+							if (tracking.trackBlock == World.BlockType.NONE || blockType == tracking.trackBlock)
 							{
 								if (!tracking.IsCompleted())
 								{
@@ -61,8 +61,8 @@ public class TrackingQuest : DailyQuest
 						}
 						else if (args[i].GetType() == typeof(SeedData))
 						{
-							SeedData seedData2 = (SeedData)args[i];
-							if ((tracking.trackBlock == World.BlockType.NONE || seedData2.blockType == tracking.trackBlock) && !tracking.IsCompleted())
+							SeedData seedData = (SeedData)args[i];
+							if ((tracking.trackBlock == World.BlockType.NONE || seedData.blockType == tracking.trackBlock) && !tracking.IsCompleted())
 							{
 								tracking.currentAmount++;
 							}
@@ -83,8 +83,8 @@ public class TrackingQuest : DailyQuest
 						}
 						else if (args[i].GetType() == typeof(string))
 						{
-							string strB = (string)args[i];
-							if (tracking.requirementItemName.CompareTo(strB) == 0)
+							string itemName = (string)args[i];
+							if (tracking.requirementItemName.CompareTo(itemName) == 0)
 							{
 								tracking.currentAmount++;
 							}
@@ -116,8 +116,8 @@ public class TrackingQuest : DailyQuest
 							{
 								if (tracking.requirementItemName != string.Empty)
 								{
-									PlayerData.InventoryKey inventoryKey2 = collectableData.GetInventoryKey();
-									if (tracking.isRequirementSeed && inventoryKey2.itemType == PlayerData.InventoryItemType.Seed)
+									PlayerData.InventoryKey inventoryKey = collectableData.GetInventoryKey();
+									if (tracking.isRequirementSeed && inventoryKey.itemType == PlayerData.InventoryItemType.Seed)
 									{
 										if (EnumTools.IsValidBlockTypeEnum(this.GetRequirementItemName()))
 										{
@@ -130,8 +130,8 @@ public class TrackingQuest : DailyQuest
 									}
 									else if (EnumTools.IsValidBlockTypeEnum(this.GetRequirementItemName()))
 									{
-										World.BlockType blockType2 = (World.BlockType)EnumTools.TurnBlockTypeStringToInt(this.GetRequirementItemName());
-										if (blockType2 == collectableData.blockType)
+										World.BlockType blockType = (World.BlockType)EnumTools.TurnBlockTypeStringToInt(this.GetRequirementItemName());
+										if (blockType == collectableData.blockType)
 										{
 											tracking.currentAmount += collectableData.amount;
 										}
@@ -189,17 +189,17 @@ public class TrackingQuest : DailyQuest
 
 	public override void SaveToBson(BSONObject bson)
 	{
-		List<int> list = new List<int>();
+		List<int> stepProgress = new List<int>();
 		bson[this._ID + "currentStep"] = this.currentStep;
 		foreach (DailyQuest.IStep step in this.steps)
 		{
 			if (step != null)
 			{
 				TrackingQuest.Tracking tracking = (TrackingQuest.Tracking)step;
-				list.Add(tracking.currentAmount);
+				stepProgress.Add(tracking.currentAmount);
 			}
 		}
-		bson[this._ID + "trackQuestStepProgress"] = list;
+		bson[this._ID + "trackQuestStepProgress"] = stepProgress;
 	}
 
 	public override void ReadFromBSON(BSONObject bson)
@@ -210,12 +210,12 @@ public class TrackingQuest : DailyQuest
 		}
 		if (bson.ContainsKey(this._ID + "trackQuestStepProgress"))
 		{
-			List<int> int32ListValue = bson[this._ID + "trackQuestStepProgress"].int32ListValue;
+			List<int> stepProgress = bson[this._ID + "trackQuestStepProgress"].int32ListValue;
 			for (int i = 0; i < this.steps.Count; i++)
 			{
-				if (i < int32ListValue.Count)
+				if (i < stepProgress.Count)
 				{
-					((TrackingQuest.Tracking)this.steps[i]).currentAmount = int32ListValue[i];
+					((TrackingQuest.Tracking)this.steps[i]).currentAmount = stepProgress[i];
 				}
 			}
 		}
