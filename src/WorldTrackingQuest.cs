@@ -20,10 +20,10 @@ public class WorldTrackingQuest : TrackingQuest
 					{
 						if (extraArgs == DailyQuest.ExtraArgsType.Harvest)
 						{
-							string obj = (string)args[i];
-							if (!this.visitedWorlds.Contains(obj))
+							string visitedWorldName = (string)args[i];
+							if (!this.visitedWorlds.Contains(visitedWorldName))
 							{
-								this.visitedWorlds.Add(obj);
+								this.visitedWorlds.Add(visitedWorldName);
 								DailyQuest.Step step = (DailyQuest.Step)this.steps[this.currentStep];
 								step.currentAmount++;
 							}
@@ -33,12 +33,12 @@ public class WorldTrackingQuest : TrackingQuest
 					{
 						if (extraArgs == DailyQuest.ExtraArgsType.Rate)
 						{
-							string obj2 = (string)args[i];
-							if (!this.visitedWorlds.Contains(obj2))
+							string visitedWorldName = (string)args[i];
+							if (!this.visitedWorlds.Contains(visitedWorldName))
 							{
-								this.visitedWorlds.Add(obj2);
-								DailyQuest.Step step2 = (DailyQuest.Step)this.steps[this.currentStep];
-								step2.currentAmount++;
+								this.visitedWorlds.Add(visitedWorldName);
+								DailyQuest.Step step = (DailyQuest.Step)this.steps[this.currentStep];
+								step.currentAmount++;
 							}
 						}
 					}
@@ -51,8 +51,8 @@ public class WorldTrackingQuest : TrackingQuest
 							if (!this.visitedWorlds.Contains(text))
 							{
 								this.visitedWorlds.Add(text);
-								DailyQuest.Step step3 = (DailyQuest.Step)this.steps[this.currentStep];
-								step3.currentAmount++;
+								DailyQuest.Step step = (DailyQuest.Step)this.steps[this.currentStep];
+								step.currentAmount++;
 							}
 						}
 					}
