@@ -21,14 +21,14 @@ internal class WorldPuzzleSolver
 				if (blockType == this.allFossils[i].pieces[j])
 				{
 					result = true;
-					int num = positionX - this.allFossils[i].xOffsets[j];
-					int num2 = positionY - this.allFossils[i].yOffsets[j];
-					if (num >= 0 && num2 >= 0)
+					int originX = positionX - this.allFossils[i].xOffsets[j];
+					int originY = positionY - this.allFossils[i].yOffsets[j];
+					if (originX >= 0 && originY >= 0)
 					{
 						for (int k = 0; k < this.allFossils[i].pieces.Length; k++)
 						{
-							int x = num + this.allFossils[i].xOffsets[k];
-							int y = num2 + this.allFossils[i].yOffsets[k];
+							int x = originX + this.allFossils[i].xOffsets[k];
+							int y = originY + this.allFossils[i].yOffsets[k];
 							if (x >= world.worldSizeX || y >= world.worldSizeY)
 							{
 								break;
