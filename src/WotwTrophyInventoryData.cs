@@ -111,8 +111,8 @@ public class WotwTrophyInventoryData : InventoryItemBase, InventoryIWotwTrophy
 	public int GetYear()
 	{
 		DateTime dateTime = new DateTime(this.awardedticks);
-		int num = (dateTime.DayOfWeek == DayOfWeek.Sunday) ? 7 : (int)dateTime.DayOfWeek;
-		return dateTime.AddDays((double)(4 - num)).Year;
+		int isoDayOfWeek = (dateTime.DayOfWeek == DayOfWeek.Sunday) ? 7 : (int)dateTime.DayOfWeek;
+		return dateTime.AddDays(4 - isoDayOfWeek).Year;
 	}
 
 	public int GetWeek()
