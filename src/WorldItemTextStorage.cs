@@ -22,10 +22,10 @@ public class WorldItemTextContent
         endTime = time;
     }
 
-    public WorldItemTextContent(string text, string text2)
+    public WorldItemTextContent(string text, string extraText)
 	{
 		normalText = text;
-        additionalText = text2;
+        additionalText = extraText;
         endTime = default(DateTime);
 	}
 }
@@ -42,9 +42,9 @@ public static class WorldItemTextStorage
         storage[pos] = new WorldItemTextContent(text, time);
     }
 
-    public static void AddOrUpdateItem(Vector2i pos, string text, string text2)
+    public static void AddOrUpdateItem(Vector2i pos, string text, string extraText)
 	{
-		storage[pos] = new WorldItemTextContent(text, text2);
+		storage[pos] = new WorldItemTextContent(text, extraText);
 	}
 
     public static WorldItemTextContent GetItem(Vector2i pos)
