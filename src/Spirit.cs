@@ -126,7 +126,7 @@ public class Spirit : MonoBehaviour
 				return;
 			}
 			this.angle = Vector3.Angle(this.parentTransform.forward.normalized, (this.targetPosition - this.parentTransform.position).normalized);
-			this.angle *= (float)this.rotationDirection;
+			this.angle *= this.rotationDirection;
 			this.parentTransform.Rotate(Vector3.forward, this.angle * ConfigData.spiritRotationSpeed * Time.deltaTime, Space.World);
 			this.myTransform.LookAt(this.myTransform.position + new Vector3(0f, 0f, 1f));
 			if (this.targetPosition.x >= this.parentTransform.position.x)

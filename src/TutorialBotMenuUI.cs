@@ -73,11 +73,11 @@ public class TutorialBotMenuUI : MonoBehaviour
     public void BodyAnimationChanged()
     {
         this.bodyAnimationInt++;
-        if ((int)this.bodyAnimationInt >= 6)
+        if (this.bodyAnimationInt >= 6)
         {
             this.bodyAnimationInt = 0;
         }
-        ((TutorialBotData)worldItemBase).bodyAnimation = (int)this.bodyAnimationInt;
+        ((TutorialBotData)worldItemBase).bodyAnimation = this.bodyAnimationInt;
         this.bodyAnimationText.text = ((TutorialBot.TutorialBotBodyAnimationType)this.bodyAnimationInt).ToString();
     }
 
@@ -89,11 +89,11 @@ public class TutorialBotMenuUI : MonoBehaviour
     public void FaceAnimationChanged()
     {
         this.faceAnimationInt++;
-        if ((int)this.faceAnimationInt >= 8)
+        if (this.faceAnimationInt >= 8)
         {
             this.faceAnimationInt = 0;
         }
-        ((TutorialBotData)worldItemBase).faceAnimation = (int)this.faceAnimationInt;
+        ((TutorialBotData)worldItemBase).faceAnimation = this.faceAnimationInt;
         this.faceAnimationText.text = ((TutorialBot.TutorialBotFaceAnimationType)this.faceAnimationInt).ToString();
     }
 
@@ -109,7 +109,7 @@ public class TutorialBotMenuUI : MonoBehaviour
             this.directionInt = (int)Player.Direction.Left;
             worldItemBase.blockDirection = BlockDirection.Left;
         }
-        ((TutorialBotData)worldItemBase).direction = (int)this.directionInt;
+        ((TutorialBotData)worldItemBase).direction = this.directionInt;
         this.directionText.text = ((Player.Direction)this.directionInt).ToString();
         ControllerHelper.worldController.ChangeTutorialBotDirection(this.mapPoint);
     }
@@ -134,9 +134,9 @@ public class TutorialBotMenuUI : MonoBehaviour
         this.mapPoint = mapPoint;
         menuParent.SetActive(true);
         worldItemBase = td;
-        this.bodyAnimationInt = (int)((TutorialBotData)worldItemBase).bodyAnimation;
-        this.faceAnimationInt = (int)((TutorialBotData)worldItemBase).faceAnimation;
-        this.directionInt = (int)((TutorialBotData)worldItemBase).direction;
+        this.bodyAnimationInt = ((TutorialBotData)worldItemBase).bodyAnimation;
+        this.faceAnimationInt = ((TutorialBotData)worldItemBase).faceAnimation;
+        this.directionInt = ((TutorialBotData)worldItemBase).direction;
         signTextInputField.text = ((ISign)worldItemBase).GetText();
         deltaKeyInputField.text = ((TutorialBotData)worldItemBase).deltaKey;
         bodyAnimationText.text = ((TutorialBot.TutorialBotBodyAnimationType)this.bodyAnimationInt).ToString();

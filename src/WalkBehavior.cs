@@ -78,7 +78,7 @@ public class WalkBehavior : AIBehavior
         Vector2i[] checkPoints = AIAlgorithms.GetPointsOnLine(originalX, y, checkX, y);
         Vector2i[] headCheckPoints = AIAlgorithms.GetPointsOnLine(originalX, y - 1, checkX, y - 1);
 
-        Vector2i pointLastChecked = new Vector2i(originalX, (int)y);        //Has to be out of the loop!
+        Vector2i pointLastChecked = new Vector2i(originalX, y);        //Has to be out of the loop!
 
         World.BlockType targetBlock = world.GetBlockType(pointLastChecked);
         World.BlockType targetHeadBlock = world.GetBlockType(pointLastChecked.x, pointLastChecked.y - 1);

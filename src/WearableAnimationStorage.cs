@@ -146,7 +146,7 @@ public class WearableAnimationStorage : MonoBehaviour {
 	public Vector2 GetPlayerUIWrapperOffsetFromOriginal(World.BlockType blockType) {
 		for (int i = 0; i < playerUIWrapperOffsetArray.Length; i++) {
 			if (playerUIWrapperOffsetArray[i] != null && playerUIWrapperOffsetArray[i].blockType == blockType) {
-				return (Vector2)playerUIWrapperOffsetArray[i].offset;
+				return playerUIWrapperOffsetArray[i].offset;
 			}
 		}
 
