@@ -20,15 +20,15 @@ public class FAMEvolveratorData : WorldItemBase, IFAMEvolverator
 
 	public override BSONObject GetAsBSON()
 	{
-		BSONObject bSONObject = new BSONObject();
-		WriteBaseDataToBSON(bSONObject, GetType().Name);
-		bSONObject[familiarBeingEvolvedAsBlockTypeKey] = familiarBeingEvolvedAsBlockType;
-		bSONObject[evolveStartTimeInTicksKey] = evolveStartTimeInTicks;
+		BSONObject bson = new BSONObject();
+		WriteBaseDataToBSON(bson, GetType().Name);
+		bson[familiarBeingEvolvedAsBlockTypeKey] = familiarBeingEvolvedAsBlockType;
+		bson[evolveStartTimeInTicksKey] = evolveStartTimeInTicks;
         if (inventoryData != null)
         {
-            bSONObject[inventoryDataKey] = inventoryData.GetAsBSON();
+            bson[inventoryDataKey] = inventoryData.GetAsBSON();
         }
-		return bSONObject;
+		return bson;
 	}
 
 	public override void SetViaBSON(BSONObject bson)

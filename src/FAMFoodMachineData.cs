@@ -18,11 +18,11 @@ public class FAMFoodMachineData : WorldItemBase, IFAMFoodMachine
 
 	public override BSONObject GetAsBSON()
 	{
-		BSONObject bSONObject = new BSONObject();
-		WriteBaseDataToBSON(bSONObject, GetType().Name);
-		bSONObject[itemBeingCraftedAsBlockTypeKey] = itemBeingCraftedAsBlockType;
-		bSONObject[craftingStartTimeInTicksKey] = craftingStartTimeInTicks;
-		return bSONObject;
+		BSONObject bson = new BSONObject();
+		WriteBaseDataToBSON(bson, GetType().Name);
+		bson[itemBeingCraftedAsBlockTypeKey] = itemBeingCraftedAsBlockType;
+		bson[craftingStartTimeInTicksKey] = craftingStartTimeInTicks;
+		return bson;
 	}
 
 	public override void SetViaBSON(BSONObject bson)

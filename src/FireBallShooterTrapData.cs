@@ -20,13 +20,13 @@ public class FireBallShooterTrapData : WorldItemBase, ITrap
 
 	public override BSONObject GetAsBSON()
 	{
-		BSONObject bSONObject = new BSONObject();
-		WriteBaseDataToBSON(bSONObject, GetType().Name);
-		bSONObject[trapFrequencyTypeKey] = trapFrequencyType;
-		bSONObject[activatedTicksKey] = activatedTicks;
-        bSONObject[trapSyncIndexKey] = trapSyncIndex;
+		BSONObject bson = new BSONObject();
+		WriteBaseDataToBSON(bson, GetType().Name);
+		bson[trapFrequencyTypeKey] = trapFrequencyType;
+		bson[activatedTicksKey] = activatedTicks;
+        bson[trapSyncIndexKey] = trapSyncIndex;
 
-        return bSONObject;
+        return bson;
 	}
 
 	public override void SetViaBSON(BSONObject bson)

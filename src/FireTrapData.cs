@@ -38,12 +38,12 @@ public class FireTrapData : WorldItemBase, ITrap
 
     public override BSONObject GetAsBSON()
     {
-        BSONObject bSONObject = new BSONObject();
-        WriteBaseDataToBSON(bSONObject, GetType().Name);
-        bSONObject[trapFrequencyTypeKey] = trapFrequencyType;
-        bSONObject[activatedTicksKey] = activatedTicks;
-        bSONObject[trapSyncIndexKey] = trapSyncIndex;
-        return bSONObject;
+        BSONObject bson = new BSONObject();
+        WriteBaseDataToBSON(bson, GetType().Name);
+        bson[trapFrequencyTypeKey] = trapFrequencyType;
+        bson[activatedTicksKey] = activatedTicks;
+        bson[trapSyncIndexKey] = trapSyncIndex;
+        return bson;
     }
 
     public override void SetViaBSON(BSONObject bson)

@@ -18,9 +18,9 @@ public class FireplaceData : WorldItemBase
 
     public override BSONObject GetAsBSON()
     {
-        BSONObject bSONObject = new BSONObject();
-        WriteBaseDataToBSON(bSONObject, GetType().Name);
-        return bSONObject;
+        BSONObject bson = new BSONObject();
+        WriteBaseDataToBSON(bson, GetType().Name);
+        return bson;
     }
 
     public override void SetViaBSON(BSONObject bson)

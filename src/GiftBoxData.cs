@@ -22,16 +22,16 @@ public class GiftBoxData : WorldItemBase, IGiftBox
 
 	public override BSONObject GetAsBSON()
 	{
-		BSONObject bSONObject = new BSONObject();
-		WriteBaseDataToBSON(bSONObject, GetType().Name);
-		bSONObject[itemInventoryKeyAsIntKey] = itemInventoryKeyAsInt;
-		bSONObject[itemAmountKey] = itemAmount;
+		BSONObject bson = new BSONObject();
+		WriteBaseDataToBSON(bson, GetType().Name);
+		bson[itemInventoryKeyAsIntKey] = itemInventoryKeyAsInt;
+		bson[itemAmountKey] = itemAmount;
 		if (inventoryData != null)
         {
-            bSONObject[inventoryDataKey] = inventoryData.GetAsBSON();
+            bson[inventoryDataKey] = inventoryData.GetAsBSON();
         }
-		bSONObject[takeAmountKey] = takeAmount;
-		return bSONObject;
+		bson[takeAmountKey] = takeAmount;
+		return bson;
 	}
 
 	public override void SetViaBSON(BSONObject bson)

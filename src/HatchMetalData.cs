@@ -26,10 +26,10 @@ public class HatchMetalData : WorldItemBase, IDoor
 
     public override BSONObject GetAsBSON()
     {
-        BSONObject bSONObject = new BSONObject();
-        WriteBaseDataToBSON(bSONObject, GetType().Name);
-        bSONObject[isLockedKey] = isLocked;
-        return bSONObject;
+        BSONObject bson = new BSONObject();
+        WriteBaseDataToBSON(bson, GetType().Name);
+        bson[isLockedKey] = isLocked;
+        return bson;
     }
 
     public override void SetViaBSON(BSONObject bson)

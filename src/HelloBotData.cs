@@ -26,10 +26,10 @@ public class HelloBotData : WorldItemBase, ISign
 
     public override BSONObject GetAsBSON()
     {
-        BSONObject bSONObject = new BSONObject();
-        WriteBaseDataToBSON(bSONObject, GetType().Name);
-        bSONObject[textKey] = text;
-        return bSONObject;
+        BSONObject bson = new BSONObject();
+        WriteBaseDataToBSON(bson, GetType().Name);
+        bson[textKey] = text;
+        return bson;
     }
 
     public override void SetViaBSON(BSONObject bson)

@@ -36,12 +36,12 @@ public class HotTubData : WorldItemBase, IReservedPosition
 
     public override BSONObject GetAsBSON()
     {
-        BSONObject bSONObject = new BSONObject();
-        WriteBaseDataToBSON(bSONObject, GetType().Name);
-        bSONObject[isClosedKey] = isClosed;
-        bSONObject[isPlayerInKey] = isPlayerIn;
-        bSONObject[playerIdKey] = playerId;
-        return bSONObject;
+        BSONObject bson = new BSONObject();
+        WriteBaseDataToBSON(bson, GetType().Name);
+        bson[isClosedKey] = isClosed;
+        bson[isPlayerInKey] = isPlayerIn;
+        bson[playerIdKey] = playerId;
+        return bson;
     }
 
     public override void SetViaBSON(BSONObject bson)

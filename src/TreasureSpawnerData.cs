@@ -28,13 +28,13 @@ public class TreasureSpawnerData : WorldItemBase, IBlockSpawner
 
     public override Kernys.Bson.BSONObject GetAsBSON()
     {
-        Kernys.Bson.BSONObject bSONObject = new Kernys.Bson.BSONObject();
-        base.WriteBaseDataToBSON(bSONObject, base.GetType().Name);
-        bSONObject[TreasureSpawnerData.possibleBlockTypesKey] = possibleBlockTypes;
-        bSONObject[TreasureSpawnerData.blockTypesShuffleBagValueKey] = blockTypesShuffleBagValue;
-        bSONObject[TreasureSpawnerData.offsetXKey] = offsetX;
-        bSONObject[TreasureSpawnerData.offsetYKey] = offsetY;
-        return bSONObject;
+        Kernys.Bson.BSONObject bson = new Kernys.Bson.BSONObject();
+        base.WriteBaseDataToBSON(bson, base.GetType().Name);
+        bson[TreasureSpawnerData.possibleBlockTypesKey] = possibleBlockTypes;
+        bson[TreasureSpawnerData.blockTypesShuffleBagValueKey] = blockTypesShuffleBagValue;
+        bson[TreasureSpawnerData.offsetXKey] = offsetX;
+        bson[TreasureSpawnerData.offsetYKey] = offsetY;
+        return bson;
     }
 
     public override void SetViaBSON(Kernys.Bson.BSONObject bson)

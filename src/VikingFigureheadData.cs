@@ -10,10 +10,10 @@ public class VikingFigureheadData : WorldItemBase
 
     public override Kernys.Bson.BSONObject GetAsBSON()
     {
-        Kernys.Bson.BSONObject bSONObject = new Kernys.Bson.BSONObject();
-        base.WriteBaseDataToBSON(bSONObject, base.GetType().Name);
+        Kernys.Bson.BSONObject bson = new Kernys.Bson.BSONObject();
+        base.WriteBaseDataToBSON(bson, base.GetType().Name);
 
-        return bSONObject;
+        return bson;
     }
 
     public override void SetViaBSON(Kernys.Bson.BSONObject bson)

@@ -113,14 +113,14 @@ public class WorldRandomEventData
 
     public Kernys.Bson.BSONObject GetAsBSON()
     {
-        Kernys.Bson.BSONObject bSONObject = new Kernys.Bson.BSONObject()
+        Kernys.Bson.BSONObject bson = new Kernys.Bson.BSONObject()
         {
             { GetKey(WorldRandomEventDataKeys.EventTypeKey), (int)this.eventType },
             { GetKey(WorldRandomEventDataKeys.NextStartTimeKey), this.nextStartTime },
             { GetKey(WorldRandomEventDataKeys.CurrentlyRunningKey), this.currentlyRunning }
         };
 
-        return bSONObject;
+        return bson;
     }
 
     private static string GetKey(WorldRandomEventDataKeys key)

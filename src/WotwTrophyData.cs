@@ -25,12 +25,12 @@ public class WotwTrophyData : WorldItemBase, ITrophy
 
     public override Kernys.Bson.BSONObject GetAsBSON()
     {
-        Kernys.Bson.BSONObject bSONObject = new Kernys.Bson.BSONObject();
-        base.WriteBaseDataToBSON(bSONObject, base.GetType().Name);
-        bSONObject[WotwTrophyData.worldnameKey] = worldname;
-        bSONObject[WotwTrophyData.winnernameKey] = winnername;
-        bSONObject[WotwTrophyData.awardedticksKey] = awardedticks;
-        return bSONObject;
+        Kernys.Bson.BSONObject bson = new Kernys.Bson.BSONObject();
+        base.WriteBaseDataToBSON(bson, base.GetType().Name);
+        bson[WotwTrophyData.worldnameKey] = worldname;
+        bson[WotwTrophyData.winnernameKey] = winnername;
+        bson[WotwTrophyData.awardedticksKey] = awardedticks;
+        return bson;
     }
 
     public override void SetViaBSON(Kernys.Bson.BSONObject bson)

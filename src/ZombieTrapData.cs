@@ -22,12 +22,12 @@ public class ZombieTrapData : WorldItemBase, ITrap
 
     public override Kernys.Bson.BSONObject GetAsBSON()
     {
-        Kernys.Bson.BSONObject bSONObject = new Kernys.Bson.BSONObject();
-        base.WriteBaseDataToBSON(bSONObject, base.GetType().Name);
-        bSONObject.Add(ZombieTrapData.trapFrequencyTypeKey, trapFrequencyType);
-        bSONObject.Add(ZombieTrapData.activatedTicksKey, activatedTicks);
-        bSONObject.Add(ZombieTrapData.trapSyncIndexKey, trapSyncIndex);
-        return bSONObject;
+        Kernys.Bson.BSONObject bson = new Kernys.Bson.BSONObject();
+        base.WriteBaseDataToBSON(bson, base.GetType().Name);
+        bson.Add(ZombieTrapData.trapFrequencyTypeKey, trapFrequencyType);
+        bson.Add(ZombieTrapData.activatedTicksKey, activatedTicks);
+        bson.Add(ZombieTrapData.trapSyncIndexKey, trapSyncIndex);
+        return bson;
     }
 
     public override void SetViaBSON(Kernys.Bson.BSONObject bson)
