@@ -57,7 +57,7 @@ namespace LocalGameServer
                 ServerWorld world;
                 BSONObject item;
                 return worlds.TryGetValue(worldName.ToUpperInvariant(), out world) && world.worldItems.TryGetValue(x * ServerWorld.Height + y, out item)
-                    ? (BSONObject)SimpleBSON.Load(SimpleBSON.Dump(item)) : null;
+                    ? SimpleBSON.Load(SimpleBSON.Dump(item)) : null;
             }
         }
 
