@@ -145,7 +145,7 @@ public class AIEnemySpawnerUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            scaleUITween = gameObject.transform.ZKlocalScaleTo(newLocalScale, 0.25f);
+            scaleUITween = gameObject.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements);
             scaleUITween.setContext(this);
             scaleUITween.setCompletionHandler(doAfterTween);
             scaleUITween.start();

@@ -125,7 +125,7 @@ public class AchievementsUI : BaseMenuUI
             alphaTweens.TweenIfRequired(scale == hiddenScale);
 
             this.tweenState = MenuTweenState.Tweening;
-            this.achievementsUITween = this.transform.ZKlocalScaleTo(scale, 0.25f).setContext(this).setCompletionHandler(doAfter);
+            this.achievementsUITween = this.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfter);
             this.achievementsUITween.start();
         }
     }

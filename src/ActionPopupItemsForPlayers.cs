@@ -383,7 +383,7 @@ public partial class ActionPopupUI : BaseMenuUI
 		{
 			tweenState = MenuTweenState.Tweening;
 
-			actionPopupUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+			actionPopupUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
 				.setContext(this)
 				.setCompletionHandler(doAfterTween);
 			actionPopupUITween.start();

@@ -220,7 +220,7 @@ public class AdminToolsBanAndWarningInfoUI : BaseMenuUI
 		{
 			tweenState = MenuTweenState.Tweening;
 
-			itemAdminBanInfoUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			itemAdminBanInfoUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			itemAdminBanInfoUITween.start();
 		}
 	}

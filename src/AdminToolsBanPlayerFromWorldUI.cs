@@ -629,7 +629,7 @@ public class AdminToolsBanPlayerFromWorldUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			itemAdminBanPlayerUITween = this.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			itemAdminBanPlayerUITween = this.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			itemAdminBanPlayerUITween.start();
 		}
 	}

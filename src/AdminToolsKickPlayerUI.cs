@@ -604,7 +604,7 @@ public class AdminToolsKickPlayerUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            itemAdminKickPlayerUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+            itemAdminKickPlayerUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                 .setContext(this)
                 .setCompletionHandler(doAfterTween);
             itemAdminKickPlayerUITween.start();

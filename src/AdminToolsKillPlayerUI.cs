@@ -663,7 +663,7 @@ public class AdminToolsKillPlayerUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			itemAdminKillPlayerUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f);
+			itemAdminKillPlayerUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements);
 			itemAdminKillPlayerUITween.setContext(this);
 			itemAdminKillPlayerUITween.setCompletionHandler(doAfterTween);
 			itemAdminKillPlayerUITween.start();

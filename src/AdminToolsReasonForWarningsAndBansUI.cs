@@ -370,7 +370,7 @@ public class AdminToolsReasonForWarningsAndBansUI : BaseMenuUI
         {
             //start a tween to the new location
             tweenState = MenuTweenState.Tweening;
-            itemWarnAndBanReasonUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+            itemWarnAndBanReasonUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                 .setContext(this)
                 .setCompletionHandler(doAfterTween);
 

@@ -340,7 +340,7 @@ public class AdminToolsReportExtraInfoUI : BaseMenuUI
         {
             tweenState = MenuTweenState.Tweening;
 
-            itemAdminReportInfoUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+            itemAdminReportInfoUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                 .setContext(this)
                 .setCompletionHandler(doAfterTween);
             itemAdminReportInfoUITween.start();

@@ -617,7 +617,7 @@ public class AdminToolsReportsDisplaySystemUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            itemAdminGetReportsUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+            itemAdminGetReportsUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             itemAdminGetReportsUITween.start();
         }
     }

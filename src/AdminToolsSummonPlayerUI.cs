@@ -616,7 +616,7 @@ public class AdminToolsSummonPlayerUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			itemAdminSummonPlayerUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(
+			itemAdminSummonPlayerUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(
 				delegate(ITween<Vector3> tween)
 				{
 					doAfterTween(tween);

@@ -356,7 +356,7 @@ public class AdminToolsUI : BaseMenuUI
         {
             //start a tween to the new location
             tweenState = MenuTweenState.Tweening;
-            adminToolsMenuUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+            adminToolsMenuUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                 .setContext(this)
                 .setCompletionHandler(doAfterTween);
 

@@ -611,7 +611,7 @@ public class AdminToolsWarnPlayerUI : BaseMenuUI
             tweenState = MenuTweenState.Tweening;
 
             itemAdminWarnPlayerUITween =
-                transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+                transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
                     setContext(this).
                     setCompletionHandler(doAfterTween);
 

@@ -138,7 +138,7 @@ public class BlockSpawnerUI : BaseMenuUI
     else
     {
         tweenState = MenuTweenState.Tweening;
-        scaleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+        scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
         scaleUITween.start();
     } 
   }

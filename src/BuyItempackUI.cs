@@ -130,7 +130,7 @@ public class BuyItempackUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			tween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setRecycleTween(recycleTween: false)
+			tween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setRecycleTween(recycleTween: false)
 				.setCompletionHandler(doAfterTween);
 			if (newState != 0)
 			{

@@ -154,7 +154,7 @@ public class ClaimPrizeUI:BaseMenuUI
 			return;
 		}
 		this.tweenState = MenuTweenState.Tweening;
-		this.claimPrizeUIAnimation = base.transform.ZKlocalScaleTo(scale, 0.25f).setCompletionHandler(doAfter).setContext(this);
+		this.claimPrizeUIAnimation = base.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setCompletionHandler(doAfter).setContext(this);
 		if (tweenState == MenuTweenState.Visible)
 		{
 			this.claimPrizeUIAnimation.setFrom(Vector3.zero);

@@ -263,7 +263,7 @@ public class ClaimReplicatorItemUI : BaseMenuUI
         {
             this.tweenState = MenuTweenState.Tweening;
 
-            this.claimReplicatorItemUIAnimation = this.transform.ZKlocalScaleTo(scale, 0.25f).setCompletionHandler(doAfter).setContext(this);
+            this.claimReplicatorItemUIAnimation = this.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setCompletionHandler(doAfter).setContext(this);
             this.claimReplicatorItemUIAnimation.start();
         }
     }

@@ -248,7 +248,7 @@ public class ConvertItemsClaimUI : BaseMenuUI
         {
             this.tweenState = MenuTweenState.Tweening;
 
-            claimItemUIAnimation = this.transform.ZKlocalScaleTo(scale, 0.25f).setCompletionHandler(doAfter).setContext(this);
+            claimItemUIAnimation = this.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setCompletionHandler(doAfter).setContext(this);
 
             claimItemUIAnimation.start();
         }//end else

@@ -298,7 +298,7 @@ public class ConvertItemsUI : BaseMenuUI
 			return;
 		}
 		this.tweenState = MenuTweenState.Tweening;
-		windowAnimation = base.transform.ZKlocalScaleTo(scale, 0.25f).setContext(this).setCompletionHandler(doAfter);
+		windowAnimation = base.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfter);
 		windowAnimation.start();
 	}
 

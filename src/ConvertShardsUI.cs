@@ -346,7 +346,7 @@ public class ConvertShardsUI : BaseMenuUI
         }
 
         this.tweenState = MenuTweenState.Tweening;
-        windowAnimation = transform.ZKlocalScaleTo(scale, 0.25f).setContext(this).setCompletionHandler(doAfter);
+        windowAnimation = transform.ZKlocalScaleTo(scale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfter);
         windowAnimation.start();
     }
 

@@ -183,7 +183,7 @@ public class CountrySelectionUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            tween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+            tween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             tween.start();
         }
     }

@@ -159,7 +159,7 @@ public class DailyBonusUI : BaseMenuUI
 	private void PopupAnimation(Vector3 newLocalScale, MenuTweenState newState)
 	{
 		tweenState = MenuTweenState.Tweening;
-		transform.ZKlocalScaleTo(newLocalScale, 0.25f).setCompletionHandler(tween =>
+		transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setCompletionHandler(tween =>
 		{
 			tweenState = newState;
 			if (newState == MenuTweenState.Hidden)

@@ -124,7 +124,7 @@ public class ExpressionBuyUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			tween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			tween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			tween.start();
 		}
 	}

@@ -576,7 +576,7 @@ public class FAMEvolveratorUI: BaseMenuUI{
 		else {
 			tweenState = MenuTweenState.Tweening;
 			scaleUITween = 
-				transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+				transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
 					setContext(this).
 					setCompletionHandler(doAfterTween);
 			scaleUITween.start();

@@ -264,7 +264,7 @@ public partial class FFMUI : BaseMenuUI {
             transform.localScale = newLocalScale;
         } else {
             tweenState = MenuTweenState.Tweening;
-            scaleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+            scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             scaleUITween.start();
         }
     }

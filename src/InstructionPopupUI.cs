@@ -140,7 +140,7 @@ public class InstructionPopupUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			popupTween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			popupTween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			popupTween.start();
 		}
 	}

@@ -198,7 +198,7 @@ public class ItemArrowSignUI : BaseMenuUI
             return;
         }
         this.tweenState = MenuTweenState.Tweening;
-        this.itemArrowSignUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+        this.itemArrowSignUITween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
         this.itemArrowSignUITween.start();
     }
 

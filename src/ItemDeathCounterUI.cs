@@ -73,7 +73,7 @@ public class ItemDeathCounterUI : BaseMenuUI {
 		} else {
 			tweenState = MenuTweenState.Tweening;
 			
-			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
 				.setContext(this)
 				.setCompletionHandler(doAfterTween);
 			scaleUITween.start ();

@@ -80,7 +80,7 @@ public class ItemDemonAltarUI : BaseMenuUI {
 		} else {
 			tweenState = MenuTweenState.Tweening;
 			
-			itemDemonAltarUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+			itemDemonAltarUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
 				.setContext(this)
 				.setCompletionHandler(doAfterTween);
 			

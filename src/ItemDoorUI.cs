@@ -124,7 +124,7 @@ public class ItemDoorUI : BaseMenuUI
             return;
         }
         this.tweenState = MenuTweenState.Tweening;
-        this.itemDoorUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+        this.itemDoorUITween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
         this.itemDoorUITween.start();
     }
 

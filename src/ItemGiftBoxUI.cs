@@ -131,7 +131,7 @@ public class ItemGiftBoxUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			scaleUITween.start();
 		}
 	}

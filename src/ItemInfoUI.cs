@@ -128,7 +128,7 @@ public class ItemInfoUI : BaseMenuUI
         {
             tweenState = MenuTweenState.Tweening;
 
-            itemInfoUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+            itemInfoUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             itemInfoUITween.start();
         }
     }

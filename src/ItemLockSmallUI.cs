@@ -192,7 +192,7 @@ public class ItemLockSmallUI : BaseMenuUI
         {
             tweenState = MenuTweenState.Tweening;
 
-            itemLockSmallUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+            itemLockSmallUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             itemLockSmallUITween.start();
         }
     }

@@ -133,7 +133,7 @@ public class ItemLockWorldUI : BaseMenuUI
 			return;
 		}
 		this.tweenState = MenuTweenState.Tweening;
-		this.itemLockWorldUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+		this.itemLockWorldUITween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 		this.itemLockWorldUITween.start();
 	}
 

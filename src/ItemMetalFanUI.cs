@@ -120,7 +120,7 @@ public class ItemMetalFanUI : BaseMenuUI
 			return;
 		}
 		this.tweenState = MenuTweenState.Tweening;
-		this.itemMetalFanUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+		this.itemMetalFanUITween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 		this.itemMetalFanUITween.start();
 	}
 

@@ -146,7 +146,7 @@ public class ItemMusicUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			this.itemMusicUITween = this.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			this.itemMusicUITween = this.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			this.itemMusicUITween.start();
 		}
 	}

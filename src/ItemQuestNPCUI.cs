@@ -213,7 +213,7 @@ public class ItemQuestNPCUI : BaseMenuUI
 		{
 			tweenState = MenuTweenState.Tweening;
 
-			itemQuestNPCUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+			itemQuestNPCUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
 				setContext(this).
 				setCompletionHandler(doAfterTween);
 

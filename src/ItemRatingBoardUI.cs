@@ -102,7 +102,7 @@ public class ItemRatingBoardUI : BaseMenuUI
         {
             tweenState = MenuTweenState.Tweening;
 
-            scaleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+            scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
                 setContext(this).
                 setCompletionHandler(doAfterTween);
             

@@ -134,7 +134,7 @@ public class ItemReplicatorUI : BaseMenuUI
 		{
 			tweenState = MenuTweenState.Tweening;
 
-			itemReplicatorUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+			itemReplicatorUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
 				setContext(this).
 				setCompletionHandler(doAfterTween);
 

@@ -136,7 +136,7 @@ public class ItemRuleUI : BaseMenuUI
 		{
 			this.tweenState = MenuTweenState.Tweening;
 
-			itemRuleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			itemRuleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			itemRuleUITween.start();
 		}
 	}

@@ -85,7 +85,7 @@ public class ItemScoreBoardUI : BaseMenuUI {
 			this.transform.localScale = newLocalScale;
 		} else {
 			this.tweenState = MenuTweenState.Tweening;
-			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			scaleUITween.start();
 		}
 	}

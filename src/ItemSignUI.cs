@@ -145,7 +145,7 @@ public class ItemSignUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			this.itemSignUITween = this.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			this.itemSignUITween = this.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			this.itemSignUITween.start();
 		}
 	}

@@ -274,7 +274,7 @@ public class ItemStorageUI : BaseMenuUI
         {
             tweenState = MenuTweenState.Tweening;
 
-            itemStorageUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+            itemStorageUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             itemStorageUITween.start();
         }
     }

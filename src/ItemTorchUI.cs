@@ -218,7 +218,7 @@ public class ItemTorchUI : BaseMenuUI {
         { 
             tweenState = MenuTweenState.Tweening;
 
-            itemTorchUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+            itemTorchUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                                  .setContext(this)
                                  .setCompletionHandler(doAfterTween);
 

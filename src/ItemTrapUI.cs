@@ -239,7 +239,7 @@ public class ItemTrapUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            itemTrapUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+            itemTrapUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                                 .setContext(this)
                                 .setCompletionHandler(doAfterTween);
             itemTrapUITween.start();

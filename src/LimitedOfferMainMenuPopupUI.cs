@@ -177,7 +177,7 @@ public class LimitedOfferMainMenuPopupUI : BaseMenuUI
             return;
         }
         this.tweenState = MenuTweenState.Tweening;
-        this.popupTween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+        this.popupTween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
         this.popupTween.start();
     }
 

@@ -549,7 +549,7 @@ public class LockRightsUI : BaseMenuUI {
       transform.localScale = newLocalScale;
     } else {
       tweenState = MenuTweenState.Tweening;
-      itemLockRightsUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+      itemLockRightsUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
       itemLockRightsUITween.start();
     }
   }

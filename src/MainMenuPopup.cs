@@ -763,7 +763,7 @@ public class MainMenuPopup : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            popupTween = popup.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setRecycleTween(false).setCompletionHandler(doAfterTween);
+            popupTween = popup.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setRecycleTween(false).setCompletionHandler(doAfterTween);
 
             if (newState != MenuTweenState.Hidden)
             {

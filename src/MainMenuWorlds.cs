@@ -220,31 +220,31 @@ public class MainMenuWorlds : BaseMenuUI
 
 		buttonDailyBonus.transform.localScale = hiddenScale;
 		buttonDailyBonus.SetActive(true);
-        buttonDailyBonus.transform.ZKlocalScaleTo(scale, 0.25f).setDelay(timeButtonsAppearPreDelay).setEaseType(EaseType.BackOut).start();
+        buttonDailyBonus.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setDelay(timeButtonsAppearPreDelay).setEaseType(EaseType.BackOut).start();
 
 		buttonRecentlyVisited.transform.localScale = hiddenScale;
 		buttonRecentlyVisited.SetActive(true);
-        buttonRecentlyVisited.transform.ZKlocalScaleTo(scale, 0.25f).setDelay(timeButtonsAppearPreDelay + timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
+        buttonRecentlyVisited.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setDelay(timeButtonsAppearPreDelay + timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
 
 		buttonWorldOfTheWeek.transform.localScale = hiddenScale;
 		buttonWorldOfTheWeek.SetActive(true);
-        buttonWorldOfTheWeek.transform.ZKlocalScaleTo(scale, 0.25f).setDelay(timeButtonsAppearPreDelay + timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
+        buttonWorldOfTheWeek.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setDelay(timeButtonsAppearPreDelay + timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
 
 		buttonActiveWorlds.transform.localScale = hiddenScale;
 		buttonActiveWorlds.SetActive(true);
-        buttonActiveWorlds.transform.ZKlocalScaleTo(scale, 0.25f).setDelay(timeButtonsAppearPreDelay + 2.0f * timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
+        buttonActiveWorlds.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setDelay(timeButtonsAppearPreDelay + 2.0f * timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
 
 		buttonMyWorlds.transform.localScale = hiddenScale;
 		buttonMyWorlds.SetActive(true);
-        buttonMyWorlds.transform.ZKlocalScaleTo(scale, 0.25f).setDelay(timeButtonsAppearPreDelay + 2.0f * timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
+        buttonMyWorlds.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setDelay(timeButtonsAppearPreDelay + 2.0f * timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
 
 		buttonHelp.transform.localScale = hiddenScale;
 		buttonHelp.SetActive(true);
-        buttonHelp.transform.ZKlocalScaleTo(scale, 0.25f).setDelay(timeButtonsAppearPreDelay + 4.0f * timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
+        buttonHelp.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setDelay(timeButtonsAppearPreDelay + 4.0f * timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
 
 		buttonRules.transform.localScale = hiddenScale;
 		buttonRules.SetActive(true);
-        buttonRules.transform.ZKlocalScaleTo(scale, 0.25f).setDelay(timeButtonsAppearPreDelay + 4.0f * timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
+        buttonRules.transform.ZKlocalScaleTo(scale, tweenTimeForElements).setDelay(timeButtonsAppearPreDelay + 4.0f * timeButtonsAppearSpacing).setEaseType(EaseType.BackOut).start();
     }
 
 	public void ActiveWorldsButtonClicked()

@@ -120,7 +120,7 @@ public class MainMenuWorldsSubMenuActiveWorlds : BaseMenuUI
         {
             tweenState = MenuTweenState.Tweening;
 
-            mainMenuWorldsSubMenuActiveWorldsUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f);
+            mainMenuWorldsSubMenuActiveWorldsUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements);
             mainMenuWorldsSubMenuActiveWorldsUITween.setEaseType(ourMainMenuLogic.animMenuTransition);
             mainMenuWorldsSubMenuActiveWorldsUITween.setContext(this);
             mainMenuWorldsSubMenuActiveWorldsUITween.setCompletionHandler(doAfterTween);

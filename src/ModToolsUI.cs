@@ -231,7 +231,7 @@ public class ModToolsUI : BaseMenuUI
         {
             //start a tween to the new location
             tweenState = MenuTweenState.Tweening;
-            modToolsMenuUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+            modToolsMenuUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                 .setContext(this)
                 .setCompletionHandler(doAfterTween);
 

@@ -251,7 +251,7 @@ public class OpenItemPackUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			tween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setRecycleTween(false).setCompletionHandler(doAfterTween);
+			tween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setRecycleTween(false).setCompletionHandler(doAfterTween);
 			if (newState != MenuTweenState.Hidden)
 			{
 				tween.setFrom(Vector3.zero);
@@ -271,7 +271,7 @@ public class OpenItemPackUI : BaseMenuUI
 		{
 			contentTween.stop(false, false);
 		}
-		contentTween = content.ZKlocalScaleTo(visibleScale, 0.25f);
+		contentTween = content.ZKlocalScaleTo(visibleScale, tweenTimeForElements);
 		contentTween.setCompletionHandler(ContentShowComplete);
 		contentTween.start();
 	}
@@ -282,7 +282,7 @@ public class OpenItemPackUI : BaseMenuUI
 		{
 			yield return null;
 		}
-		contentTween = content.ZKlocalScaleTo(visibleScale, 0.25f);
+		contentTween = content.ZKlocalScaleTo(visibleScale, tweenTimeForElements);
 		contentTween.setCompletionHandler(ContentShowComplete);
 		contentTween.start();
 	}
@@ -297,7 +297,7 @@ public class OpenItemPackUI : BaseMenuUI
 		{
 			contentTween.stop(false, false);
 		}
-		contentTween = content.ZKlocalScaleTo(Vector3.zero, 0.25f);
+		contentTween = content.ZKlocalScaleTo(Vector3.zero, tweenTimeForElements);
 		contentTween.setCompletionHandler(cb);
 		contentTween.start();
 	}

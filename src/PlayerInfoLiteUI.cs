@@ -129,7 +129,7 @@ public class PlayerInfoLiteUI : BaseMenuUI
         {
             tweenState = MenuTweenState.Tweening;
             playerInfoLiteUITween =
-                transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+                transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
                          setContext(this).
                          setCompletionHandler(doAfterTween);
             playerInfoLiteUITween.start();

@@ -332,7 +332,7 @@ public class PlayerInfoUI : BaseMenuUI
         {
             alphaTweens.TweenIfRequired(newLocalScale == hiddenScale);
             tweenState = MenuTweenState.Tweening;
-            this.optionsMenuUITween = this.transform.ZKlocalScaleTo(newLocalScale, 0.25f);
+            this.optionsMenuUITween = this.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements);
             this.optionsMenuUITween.setContext(this);
             this.optionsMenuUITween.setCompletionHandler(doAfterTween);
             this.optionsMenuUITween.start();

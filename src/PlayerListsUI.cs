@@ -284,7 +284,7 @@ public class PlayerListsUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            this.playerListsUITween = this.transform.ZKlocalScaleTo(newLocalScale, 0.25f);
+            this.playerListsUITween = this.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements);
             this.playerListsUITween.setContext(this);
             this.playerListsUITween.setCompletionHandler(doAfterTween);
             this.playerListsUITween.start();

@@ -167,7 +167,7 @@ public class PopupBuyMoreGems : BaseMenuUI
 			return;
 		}
 		tweenState = MenuTweenState.Tweening;
-		tween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setRecycleTween(enableRecycling: false)
+		tween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setRecycleTween(enableRecycling: false)
 			.setCompletionHandler(doAfterTween);
 		if (newState == MenuTweenState.Visible)
 		{

@@ -145,7 +145,7 @@ public class PopupBuyMoreInventory : BaseMenuUI
 			return;
 		}
 		tweenState = MenuTweenState.Tweening;
-		tween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setRecycleTween(enableRecycling: false)
+		tween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setRecycleTween(enableRecycling: false)
 			.setCompletionHandler(doAfterTween);
 		if (newState == MenuTweenState.Visible)
 		{

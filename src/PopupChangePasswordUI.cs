@@ -50,7 +50,7 @@ public class PopupChangePasswordUI : BaseMenuUI
             return;
         }
         this.tweenState = MenuTweenState.Tweening;
-        this.actionPopupUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+        this.actionPopupUITween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
         this.actionPopupUITween.start();
     }
 
@@ -66,7 +66,7 @@ public class PopupChangePasswordUI : BaseMenuUI
 
     private void ContentAnimation(Vector3 scale)
     {
-        ITween<Vector3> scaleTween = this.content.ZKlocalScaleTo(scale, 0.25f).setContext(this);
+        ITween<Vector3> scaleTween = this.content.ZKlocalScaleTo(scale, tweenTimeForElements).setContext(this);
         scaleTween.start();
     }
 

@@ -138,7 +138,7 @@ public class PopupUI : BaseMenuUI
 		{
 			tweenState = MenuTweenState.Tweening;
 
-			popupTween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+			popupTween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
 				setContext(this).
 				setCompletionHandler(doAfterTween);
 

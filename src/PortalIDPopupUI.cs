@@ -66,7 +66,7 @@ public class PortalIDPopupUI : BaseMenuUI
 		{
 			tweenState = MenuTweenState.Tweening;
 
-			portalIDPopupUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+			portalIDPopupUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
 				setContext(this).
 				setCompletionHandler(doAfterTween);
 

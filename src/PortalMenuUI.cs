@@ -111,7 +111,7 @@ public class PortalMenuUI : BaseMenuUI
 		{
 			tweenState = MenuTweenState.Tweening;
 
-			portalMenuUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).
+			portalMenuUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).
 				setContext(this).
 				setCompletionHandler(doAfterTween);
 

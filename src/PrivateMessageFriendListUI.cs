@@ -240,7 +240,7 @@ public class PrivateMessageFriendListUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			selectPlayerFromWorldUITween = base.transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			selectPlayerFromWorldUITween = base.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			selectPlayerFromWorldUITween.start();
 		}
 	}

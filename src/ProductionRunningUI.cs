@@ -220,7 +220,7 @@ public class ProductionRunningUI : BaseMenuUI
 		{
 			tweenState = MenuTweenState.Tweening;
 			
-			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			scaleUITween.start();
 		}
 	}

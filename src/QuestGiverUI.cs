@@ -873,7 +873,7 @@ public class QuestGiverUI : BaseMenuUI {
         }
 
         this.tweenState = MenuTweenState.Tweening;
-        questGiverUIAnimation = transform.ZKlocalScaleTo(scale, 0.25f).setContext(this).setCompletionHandler(doAfter);
+        questGiverUIAnimation = transform.ZKlocalScaleTo(scale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfter);
 
         if (tweenState == MenuTweenState.Visible)
         {
@@ -951,7 +951,7 @@ public class QuestGiverUI : BaseMenuUI {
 
     private void ShowPage()
     {
-        questGiverUIAnimation = rootRect.transform.ZKlocalScaleTo(Vector3.one, 0.25f).setContext(this);
+        questGiverUIAnimation = rootRect.transform.ZKlocalScaleTo(Vector3.one, tweenTimeForElements).setContext(this);
         questGiverUIAnimation.setFrom(rootRect.transform.localScale);
         questGiverUIAnimation.start();
     }
@@ -960,7 +960,7 @@ public class QuestGiverUI : BaseMenuUI {
     private void HidePage(Action<ITween<Vector3>> doAfterHide)
     {
         Vector2 anchorPos = Vector2.zero;
-        questGiverUIAnimation = rootRect.transform.ZKlocalScaleTo(anchorPos, 0.25f).setContext(this);
+        questGiverUIAnimation = rootRect.transform.ZKlocalScaleTo(anchorPos, tweenTimeForElements).setContext(this);
         if (doAfterHide != null)
         {
             questGiverUIAnimation.setCompletionHandler(doAfterHide);

@@ -229,7 +229,7 @@ public class ReportPopupReasonsUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			reportReasonTween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			reportReasonTween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			reportReasonTween.start();
 		}
 	}

@@ -173,7 +173,7 @@ public class ReportPopupUI : BaseMenuUI
 		else
 		{
 			tweenState = MenuTweenState.Tweening;
-			reportPopupUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			reportPopupUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			reportPopupUITween.start();
 		}
 	}

@@ -109,7 +109,7 @@ public class ScoreBoardResultsUI : BaseMenuUI {
 			transform.localScale = newLocalScale;
 		} else {
 			tweenState = MenuTweenState.Tweening;
-			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+			scaleUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
 			scaleUITween.start();
 		}
 	}

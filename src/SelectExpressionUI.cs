@@ -265,7 +265,7 @@ public class SelectExpressionUI : BaseMenuUI
             tweenState = MenuTweenState.Tweening;
 
             tween = this.transform
-            .ZKlocalScaleTo(newLocalScale, 0.25f)
+            .ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
             .setContext(this)
             .setCompletionHandler(doAfterTween);
 

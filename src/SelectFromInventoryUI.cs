@@ -77,7 +77,7 @@ public class SelectFromInventoryUI : BaseMenuUI
             transform.localScale = newLocalScale;
         } else {
             tweenState = MenuTweenState.Tweening;
-            selectFromInventoryUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+            selectFromInventoryUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             selectFromInventoryUITween.start();
         }
     }

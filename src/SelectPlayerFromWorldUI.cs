@@ -249,7 +249,7 @@ public class SelectPlayerFromWorldUI : BaseMenuUI
 		}
 
 		tweenState = MenuTweenState.Tweening;
-		selectPlayerFromWorldUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this)
+		selectPlayerFromWorldUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this)
 			.setCompletionHandler(doAfterTween);
 		selectPlayerFromWorldUITween.start();
 	}

@@ -238,7 +238,7 @@ public class SimpleBluePopupUI : BaseMenuUI {
     } else {
       // start our tween
       this.tweenState = MenuTweenState.Tweening;
-      this.popupTween = this.transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+      this.popupTween = this.transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                         .setContext(this)
                         .setCompletionHandler(doAfterTween);
       (this.popupTween as ITweenable).start();

@@ -206,7 +206,7 @@ public class SliderUI : BaseMenuUI
         else
         {
             tweenState = MenuTweenState.Tweening;
-            sliderUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f).setContext(this).setCompletionHandler(doAfterTween);
+            sliderUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements).setContext(this).setCompletionHandler(doAfterTween);
             sliderUITween.start();
         }
     }

@@ -317,7 +317,7 @@ public class TradeConfirmationUI : BaseMenuUI
         {
             tweenState = MenuTweenState.Tweening;
 
-            tradeConfirmationUITween = transform.ZKlocalScaleTo(newLocalScale, 0.25f)
+            tradeConfirmationUITween = transform.ZKlocalScaleTo(newLocalScale, tweenTimeForElements)
                                         .setContext(this)
                                         .setCompletionHandler(doAfterTween);
 
