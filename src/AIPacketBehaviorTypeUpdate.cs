@@ -10,7 +10,7 @@ public class AIPacketBehaviorTypeUpdate : AIPacketBase
 
     protected short newBehaviorTypeIndex;
 
-    public AIPacketBehaviorTypeUpdate(int id, long timestamp, short newTypeIndex) : base(AICommand.UpdateBehaviorParameters, id)
+    public AIPacketBehaviorTypeUpdate(int id, long timestamp, short newTypeIndex) : base(AICommand.UpdateBehaviorType, id)
     {
         behaviorTimestampInTicks = timestamp;
         newBehaviorTypeIndex = newTypeIndex;

@@ -111,6 +111,15 @@ public class EnemyTests
     }
 
     [Fact]
+    public void ABehaviourTypeUpdateIsReadBackAsOne()
+    {
+        var sent = new AIPacketBehaviorTypeUpdate(7, 1234L, (short)AIBehaviorType.PingPong);
+        var read = AIPacketCreator.LoadAIPacketBSON(AIPacketCreator.CreateAIPacketBSON(sent), out AICommand command);
+        Assert.Equal(AICommand.UpdateBehaviorType, command);
+        Assert.Equal((short)AIBehaviorType.PingPong, ((AIPacketBehaviorTypeUpdate)read).GetBehaviorTypeIndex());
+    }
+
+    [Fact]
     public void AStrikeTakesOnlyAMortalEnemyNearIt()
     {
         using (var start = new Start(WorldName))
