@@ -289,14 +289,14 @@ public static class WorldUiPrefabs
     });
 
     // The buttons that pop up over what was held (an inventory slot, a player): the backgrounds
-    // for two to seven buttons and four peaks behind a topic and up to seven buttons with their
+    // for two to eight buttons and four peaks behind a topic and up to eight buttons with their
     // texts.
     public static GameObject ActionPopupUI() => Once("ActionPopupUI", () =>
     {
         var go = Template("ActionPopupUI", 300f, 400f);
         var popup = go.AddComponent<ActionPopupUI>();
-        // Behind the buttons: the backgrounds for two to seven buttons and the peaks.
-        for (int i = 2; i <= 7; i++)
+        // Behind the buttons: the backgrounds for two to eight buttons and the peaks.
+        for (int i = 2; i <= 8; i++)
         {
             Ui<Image>(go.transform, "BGfor" + i, 300f, 60f * i).rectTransform.localPosition = new Vector3(0f, 30f * i, 0f);
         }
@@ -305,7 +305,7 @@ public static class WorldUiPrefabs
             Ui<Image>(go.transform, "Peak" + i, 24f, 24f);
         }
         Ui<TextMeshProUGUI>(go.transform, "Topic", 280f, 40f);
-        for (int i = 1; i <= 7; i++)
+        for (int i = 1; i <= 8; i++)
         {
             var button = ImageButton(go.transform, "Button" + i, 260f, 50f);
             button.onClick.AddListener(PersistentCall.On(button.gameObject, popup, nameof(global::ActionPopupUI.ActionPopupButtonClicked), i).Invoke);

@@ -247,10 +247,10 @@ public partial class ActionPopupUI : BaseMenuUI
 	protected override void FindOwnComponents()
 	{
 		topicText = FindComponent<TMPro.TextMeshProUGUI>("Topic");
-		buttons = new Button[7];
-		buttonTexts = new TMPro.TextMeshProUGUI[7];
+		buttons = new Button[8];
+		buttonTexts = new TMPro.TextMeshProUGUI[8];
 
-		for (int i = 1; i < 8; i++)
+		for (int i = 1; i < 9; i++)
 		{
 			buttons[i - 1] = FindComponent<Button>("Button" + i);
 			buttonTexts[i - 1] = FindComponent<TMPro.TextMeshProUGUI>("Text" + i);
@@ -264,13 +264,14 @@ public partial class ActionPopupUI : BaseMenuUI
 		}
 
 
-		bgs = new GameObject[6];
+		bgs = new GameObject[7];
 		bgs[0] = FindGameObject("BGfor2");
 		bgs[1] = FindGameObject("BGfor3");
 		bgs[2] = FindGameObject("BGfor4");
 		bgs[3] = FindGameObject("BGfor5");
 		bgs[4] = FindGameObject("BGfor6");
 		bgs[5] = FindGameObject("BGfor7");
+		bgs[6] = FindGameObject("BGfor8");
 
 
 		defaultBottomPeakY = peaks[3].transform.localPosition.y;

@@ -203,6 +203,27 @@ public class PlayersTests
     }
 
     [Fact]
+    public void TheWorldOwnerKicksAnotherPlayerFromThePlayerList()
+    {
+        using (var start = new Start(WorldName))
+        {
+            var server = start.Host.GameServer;
+            var (x, y) = server.GetSpawnPoint(WorldName);
+            server.PutLock(WorldName, x + 2, y, (int)World.BlockType.LockWorld, Host.ReturningPlayerId);
+            server.AddBot(WorldName, Bot);
+            Assert.True(start.RunUntil(InWorld, 20f), "not in the world");
+
+            // The owner's actions for the other player: all eight of them, and the kick works.
+            PlayerSlot(start, PlayerList(start), Bot).GetComponent<Button>().Press();
+            var popup = Menu<ActionPopupUI>(start);
+            Assert.Equal(new[] { "Player Info", "Add Friend", "Trade", "Kick", "Ban", "Summon", "Mute", "Report" },
+                Enumerable.Range(1, 8).Select(i => popup.transform.Find("Text" + i).GetComponent<TextMeshProUGUI>().text));
+            Press(start, popup.transform, "Button4");
+            Assert.True(start.RunUntil(() => server.GetPlayerPlace("bot-" + Bot).world == null, 3f), "not kicked");
+        }
+    }
+
+    [Fact]
     public void ReportAnotherPlayerFromThePlayerList()
     {
         using (var start = new Start(WorldName))
