@@ -173,9 +173,9 @@ public class EffectAnimatorJalvovik : MonoBehaviour
             }
         }
 
-        SetEffect();
-
         isStarted = true;
+
+        SetEffect();
     }
 
     void FixedUpdate()

@@ -437,6 +437,18 @@ public class WorldTests
             Assert.True(start.RunUntil(() => server.GetHotSpot(me, (int)AnimationHotSpots.TopArmItem) == (int)World.BlockType.WeaponPickAxe
                 && server.GetHotSpot(me, (int)AnimationHotSpots.Back) == (int)World.BlockType.CapeAchievementBlue, 2f), "not worn on the server");
 
+            // An effect that starts on the arm holding the melee pick axe swings it at once.
+            var arm = player.transform.Find(ConfigData.playerTopArm).GetComponent<AnimatorJalvovik>();
+            var swing = new GameObject("Swing", typeof(SpriteRenderer));
+            swing.transform.SetParent(arm.transform);
+            new GameObject("Glow", typeof(SpriteRenderer)).transform.SetParent(swing.transform);
+            var effect = swing.AddComponent<EffectAnimatorJalvovik>();
+            effect.masterAnimatorJalvovik = arm;
+            effect.indexBlockTypeInMasterAnimatorJalvovik = arm.effectAnimator.indexBlockTypeInMasterAnimatorJalvovik;
+            effect.animationsArray = new[] { new EffectAnimatorJalvovik.AnimationsArray { blockType = World.BlockType.WeaponPickAxe, loop = true, framesArray = new[] { new EffectAnimatorJalvovik.FramesArray() } } };
+            start.RunUntil(() => false, 0.1f);
+            Assert.True(effect.IsPlaying(), "the pick axe's effect not playing");
+
             // The fist slot on the belt takes the fist again.
             var belt = ControllerHelper.gameplayUI.GetInventoryControl().transform.parent.GetComponentInChildren<BeltControl>();
             Press(start, belt.transform.Find("BeltMain/Button").gameObject);
