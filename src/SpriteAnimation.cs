@@ -230,8 +230,8 @@ public class SpriteAnimation : MonoBehaviour
 			case SpriteAnimationType.EffectRandomCooldownWithFadeAndPosition:
 				{
 					if (randomCooldownCounter <= 0f) {
+						spriteRenderer.sprite = sprites [frameIndex];
 						if (spriteRenderer.isVisible) {
-							spriteRenderer.sprite = sprites [frameIndex];
 							pingPongLerpValue += Time.deltaTime * animationSpeed;
 
 							if (pingPongLerpValue >= 2f) {
