@@ -345,6 +345,10 @@ public class AnimatorJalvovik : MonoBehaviour
 				{
 					if(animationsArray[i].framesArray[animationsArray[i].realFramesArray[currentFrameNumber]].soundType==AudioManager.SoundType.PlayerStep)
 					{
+						if(childIndex>0)
+						{
+							continue; // a step sounds once a frame, not once for each child
+						}
 						while (randomAudioIndexHelper == tempRandomAudioIndexHelper)
 						{
 							tempRandomAudioIndexHelper=Random.Range(0,5);
